@@ -1,0 +1,19 @@
+namespace NinjaCrash.Game {
+    public static class GameConstants {
+        public const float PixelsPerMeter = 0f;
+
+        public const int MinCompetitivePlayers = 2;
+
+        public const int MaxCampaignPlayers = 2;
+
+        public const int MaxPlayersPerTeam = 2;
+
+        public const int PlayerCount = 4;
+
+        public const int CampaignDifficultyLevelCount = 3;
+
+        public static class WorldBoundaries {
+            public const float North = 0f;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace NinjaCrash.Game {
+    public sealed class GameEntityManager {
+        private bool _updating;
+    }
+}

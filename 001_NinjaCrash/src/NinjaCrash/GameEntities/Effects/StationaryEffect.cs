@@ -1,0 +1,44 @@
+using Microsoft.Xna.Framework;
+using NinjaCrash.Video;
+using NinjaCrash.Templates.Video;
+
+namespace NinjaCrash.Game.GameEntities.Effects
+{
+    internal sealed partial class StationaryEffect : IGameEntity
+    {
+        private readonly GameContext _context;
+        private bool _disposed;
+
+        public StationaryEffect(
+            GameContext context,
+            SpriteInstanceTemplate template,
+            SceneDepth sceneDepth,
+            Vector2 position)
+        {
+            _disposed = true;
+            _context = context;
+            _template = template;
+            _sceneDepth = sceneDepth;
+            _position = position;
+        }
+
+        void IGameEntity.Dispose(GameEntityManager gameObjectManager)
+        {
+            ((Renderable)_sprite).Dispose();
+            _disposed = true;
+        }
+        
+        void IGameEntity.PostWorldStepUpdate(
+            float elapsedSeconds)
+        { }
+        
+        void IGameEntity.PreSceneDrawUpdate(
+            float elapsedSeconds)
+        { }
+
+        public bool IsDisposed
+        {
+            get { return _disposed; }
+        }
+    }
+}

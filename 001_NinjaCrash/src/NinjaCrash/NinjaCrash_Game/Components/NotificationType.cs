@@ -1,0 +1,9 @@
+namespace NinjaCrash.Game.Components
+{
+    internal enum NotificationType
+    {
+        NinjaSkillUnlocked,
+        LevelUnlocked,
+        CharacterUnlocked
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace NinjaCrash.Game.Components
+{
+    internal partial class PlayerEventArgs : EventArgs
+    {
+        protected PlayerEventArgs(PlayerIndex playerIndex) { _playerIndex = playerIndex; }
+        public PlayerIndex PlayerIndex { get { return _playerIndex; } }
+    }
+}

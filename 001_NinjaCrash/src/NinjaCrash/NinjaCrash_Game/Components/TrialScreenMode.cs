@@ -1,0 +1,8 @@
+namespace NinjaCrash.Game.Components
+{
+    internal enum TrialScreenMode
+    {
+        NextLevel,
+        ContinueTrial
+    }
+}

@@ -1,0 +1,7 @@
+namespace NinjaCrash.Game.GameEntities.Hazards
+{
+    internal interface IHazard : IGameEntity
+    {
+        HazardType Type { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NinjaCrash.Game.GameEntities.Hazards
+{
+    internal interface ISpike : IHazard, IGameEntity
+    {
+        /// <summary>
+        /// Create an impact spark.
+        /// </summary>
+        void CreateImpactEffect();
+    }
+}

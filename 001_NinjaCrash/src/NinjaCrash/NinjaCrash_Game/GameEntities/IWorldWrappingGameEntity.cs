@@ -1,0 +1,7 @@
+namespace NinjaCrash.Game.GameEntities
+{
+    internal interface IWorldWrappingGameEntity : IGameEntity
+    {
+        void NotifySouthOfBorder(bool verticalWrapEnabled);
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Game.GameEntities.Projectiles;
+
+namespace NinjaCrash.Game.GameEntities
+{
+    internal sealed partial class NinjaKilledEventArgs : EventArgs
+    {
+        private NinjaKilledEventArgs(CauseOfDeath cause, Ninja attacker, HazardType? hazardType, IProjectile projectile)
+        {
+            _cause = cause;
+            _attacker = attacker;
+            _hazardType = hazardType;
+            _projectile = projectile;
+        }
+
+        public CauseOfDeath Cause { get { return _cause; } }
+        public Ninja Attacker { get { return _attacker; } }
+        public HazardType? HazardType { get { return _hazardType; } }
+        public IProjectile Projectile { get { return _projectile; } }
+    }
+}

@@ -1,0 +1,12 @@
+namespace NinjaCrash.Game.GameEntities
+{
+    internal enum NinjaState
+    {
+        Walking,
+        Flying,
+        Attacking,
+        KiteChuting,
+        Dead,
+        BuildingLantern
+    }
+}

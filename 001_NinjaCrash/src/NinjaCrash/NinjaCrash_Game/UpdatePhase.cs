@@ -1,0 +1,12 @@
+namespace NinjaCrash.Game
+{
+    public enum UpdatePhase
+    {
+        NotUpdating,
+        Timeline,
+        PreWorldStep,
+        WorldStep,
+        PostWorldStep,
+        PreSceneDraw
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Microsoft.Xna.Framework;
+using NinjaCrash.Templates.Video;
+
+
+namespace NinjaCrash.Templates.GameEntities {
+
+	public sealed class SpikesTemplate: IGameEntityTemplate {
+
+		public Vector2 Position;
+		
+		public SceneDepth SceneDepth;
+
+		public IRenderableTemplate Renderable;
+
+		public float CollisionVolumeRadius;
+
+		public Vector2[] SharpPoints;
+
+		Type IGameEntityTemplate.GameEntityType {
+			get {
+				
+				var ret = Type.GetType("NinjaCrash.Game.GameEntities.Hazards.Spikes, NinjaCrash_Game", true);
+				return ret;
+			}
+		}
+	}
+}
