@@ -22,6 +22,72 @@ namespace NinjaCrash.Game {
         private static bool _clearProgress;
         private static bool _simulateTrial;
 
+        public static void Initialize(CommandLineArguments args) {
+            _goTo = args.GetString("goto", null);
+            _level = args.GetString("level", null);
+            _gameType = args.GetString("gametype", null);
+            _menusMusic = args.GetString("menusmusic", null);
+            _screenHeight = args.GetInt32("screenheight", 0);
+            _players = args.GetInt32("players", 0);
+            _aiPlayers = args.GetInt32("aiplayers", 0);
+            _aiAptitude = args.GetSingle("aiaptitude", 1f);
+            _targetScore = args.GetInt32("targetscore", 0);
+            _graphicsAdapter = args.GetInt32("graphicsadapter", 0);
+            _musicLevel = args.GetInt32("musiclevel", -1);
+            _friendlyFire = args.GetBoolean("friendlyfire");
+            _fullScreen = args.GetBoolean("fullscreen");
+            _drawFixtures = args.GetBoolean("drawfixtures");
+            _drawGrid = args.GetBoolean("drawgrid");
+            _drawNavGraph = args.GetBoolean("drawnavgraph");
+            _skipLogos = args.GetBoolean("skiplogos");
+            _noGamerTags = args.GetBoolean("nogamertags");
+            _clearOptions = args.GetBoolean("clearoptions");
+            _clearProgress = args.GetBoolean("clearprogress");
+            _simulateTrial = args.GetBoolean("simulatetrial");
+        }
+
+        public static string GoTo {
+            get {
+                return _goTo;
+            }
+        }
+
+        public static string Level {
+            get {
+                return _level;
+            }
+        }
+
+        public static string GameType {
+            get {
+                return _gameType;
+            }
+        }
+
+        public static string MenusMusic {
+            get {
+                return _menusMusic;
+            }
+        }
+
+        public static float AIAptitude {
+            get {
+                return _aiAptitude;
+            }
+        }
+
+        public static int MusicLevel {
+            get {
+                return _musicLevel;
+            }
+        }
+
+        public static bool DrawNavGraph {
+            get {
+                return _drawNavGraph;
+            }
+        }
+
         public static int ScreenHeight {
             get {
                 return _screenHeight;

@@ -16,7 +16,9 @@ namespace NinjaCrash.Threading
         [Conditional("XBOX360")]
         public static void SetCurrentHardwareThread(X360HardwareThread x360HardwareThread)
         {
+#if XBOX360
             Thread.CurrentThread.SetProcessorAffinity(new[] { (int)x360HardwareThread });
+#endif
         }
     }
 }

@@ -1,0 +1,36 @@
+using NinjaCrash.Video;
+
+namespace NinjaCrash.Circus.Tweening
+{
+    public sealed class Blinker
+    {
+        private readonly Renderable _renderable;
+        private readonly float _period;
+        private float _time;
+        private bool _stopped;
+
+        public Blinker(Renderable renderable, float period)
+        {
+            _renderable = renderable;
+            _period = period;
+        }
+
+        public void Update(float dt)
+        {
+            if (_stopped)
+                return;
+            _time += dt;
+            while (_time >= _period)
+            {
+                _time -= _period;
+                _renderable.Visible = !_renderable.Visible;
+            }
+        }
+
+        public void Stop()
+        {
+            _stopped = true;
+            _renderable.Visible = true;
+        }
+    }
+}
