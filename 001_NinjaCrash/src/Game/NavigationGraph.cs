@@ -6,6 +6,104 @@ using Microsoft.Xna.Framework;
 namespace NinjaCrash.Game {
     internal sealed partial class NavigationGraph {
         private readonly float[] _connectionDistances;
+        private readonly Vector2[] _nodePositions;
+        private readonly int[] _firstConnections;
+        private readonly int[] _connectionFromNodes;
+        private readonly int[] _connectionToNodes;
+
+        public NavigationGraph(Vector2[] nodePositions, IList<int>[] neighbours) {
+            _nodePositions = nodePositions;
+            _firstConnections = new int[nodePositions.Length + 1];
+            int count = 0;
+            for (int i = 0; i < neighbours.Length; ++i) {
+                _firstConnections[i] = count;
+                count += neighbours[i].Count;
+            }
+            _firstConnections[nodePositions.Length] = count;
+            _connectionFromNodes = new int[count];
+            _connectionToNodes = new int[count];
+            _connectionDistances = new float[count];
+            int c = 0;
+            for (int i = 0; i < neighbours.Length; ++i) {
+                foreach (int to in neighbours[i]) {
+                    _connectionFromNodes[c] = i;
+                    _connectionToNodes[c] = to;
+                    _connectionDistances[c] = Vector2.Distance(nodePositions[i], nodePositions[to]);
+                    ++c;
+                }
+            }
+        }
+
+        public int NodeCount {
+            get {
+                return _nodePositions.Length;
+            }
+        }
+
+        public Node GetNode(int index) {
+            return new Node(this, index);
+        }
+
+        public Node GetNearestNode(Vector2 position) {
+            int nearest = 0;
+            float nearestDistance = float.MaxValue;
+            for (int i = 0; i < _nodePositions.Length; ++i) {
+                float distance = Vector2.DistanceSquared(_nodePositions[i], position);
+                if (distance < nearestDistance) {
+                    nearest = i;
+                    nearestDistance = distance;
+                }
+            }
+            return new Node(this, nearest);
+        }
+
+        // A* search; fills path with the nodes from start to goal (both included), or leaves it empty if there is no path.
+        public bool FindPath(Node start, Node goal, List<Node> path) {
+            path.Clear();
+            var records = new NodeRecord[_nodePositions.Length];
+            var visited = new bool[_nodePositions.Length];
+            for (int i = 0; i < records.Length; ++i) {
+                records[i].ConnectionIndex = -1;
+                records[i].DistanceSoFar = float.MaxValue;
+            }
+            var open = new List<int>();
+            records[start.Index].DistanceSoFar = 0f;
+            records[start.Index].EstimatedTotalDistance = Vector2.Distance(_nodePositions[start.Index], _nodePositions[goal.Index]);
+            open.Add(start.Index);
+            while (open.Count > 0) {
+                int best = 0;
+                for (int i = 1; i < open.Count; ++i) {
+                    if (records[open[i]].EstimatedTotalDistance < records[open[best]].EstimatedTotalDistance) {
+                        best = i;
+                    }
+                }
+                int current = open[best];
+                open.RemoveAt(best);
+                if (current == goal.Index) {
+                    for (int n = current; n != start.Index; n = _connectionFromNodes[records[n].ConnectionIndex]) {
+                        path.Add(new Node(this, n));
+                    }
+                    path.Add(start);
+                    path.Reverse();
+                    return true;
+                }
+                visited[current] = true;
+                foreach (Connection connection in new Node(this, current).Connections) {
+                    int to = _connectionToNodes[connection.Index];
+                    float distance = records[current].DistanceSoFar + _connectionDistances[connection.Index];
+                    if (visited[to] || distance >= records[to].DistanceSoFar) {
+                        continue;
+                    }
+                    if (records[to].DistanceSoFar == float.MaxValue) {
+                        open.Add(to);
+                    }
+                    records[to].ConnectionIndex = connection.Index;
+                    records[to].DistanceSoFar = distance;
+                    records[to].EstimatedTotalDistance = distance + Vector2.Distance(_nodePositions[to], _nodePositions[goal.Index]);
+                }
+            }
+            return false;
+        }
 
         private void GetNodePosition(int index, out Vector2 value) {
             value = _nodePositions[index];
@@ -15,10 +113,33 @@ namespace NinjaCrash.Game {
             private readonly NavigationGraph _graph;
             private readonly int _index;
 
+            internal Node(NavigationGraph graph, int index) {
+                _graph = graph;
+                _index = index;
+            }
+
             internal int Index {
                 get {
                     return _index;
                 }
+            }
+
+            public Vector2 Position {
+                get {
+                    Vector2 value;
+                    _graph.GetNodePosition(_index, out value);
+                    return value;
+                }
+            }
+
+            public ConnectionList Connections {
+                get {
+                    return new ConnectionList(_graph, _graph._firstConnections[_index], _graph._firstConnections[_index + 1]);
+                }
+            }
+
+            public bool Equals(NavigationGraph.Node other) {
+                return _graph == other._graph && _index == other._index;
             }
 
             public override int GetHashCode() {
@@ -36,7 +157,32 @@ namespace NinjaCrash.Game {
                 }
             }
 
-            public float Distance { get; }
+            internal Connection(NavigationGraph graph, int index) {
+                _graph = graph;
+                _index = index;
+            }
+
+            public float Distance {
+                get {
+                    return _graph._connectionDistances[_index];
+                }
+            }
+
+            public Node From {
+                get {
+                    return new Node(_graph, _graph._connectionFromNodes[_index]);
+                }
+            }
+
+            public Node To {
+                get {
+                    return new Node(_graph, _graph._connectionToNodes[_index]);
+                }
+            }
+
+            public bool Equals(NavigationGraph.Connection other) {
+                return _graph == other._graph && _index == other._index;
+            }
 
             public override int GetHashCode() {
                 return _index;
@@ -47,6 +193,65 @@ namespace NinjaCrash.Game {
             private readonly NavigationGraph _graph;
             private readonly int _connectionsFromIndex;
             private readonly int _connectionsToIndex;
+
+            internal ConnectionList(NavigationGraph graph, int connectionsFromIndex, int connectionsToIndex) {
+                _graph = graph;
+                _connectionsFromIndex = connectionsFromIndex;
+                _connectionsToIndex = connectionsToIndex;
+            }
+
+            public int Count {
+                get {
+                    return _connectionsToIndex - _connectionsFromIndex;
+                }
+            }
+
+            public NavigationGraph.Connection this[int index] {
+                get {
+                    return new Connection(_graph, _connectionsFromIndex + index);
+                }
+                set {
+                    throw new NotSupportedException();
+                }
+            }
+
+            public int IndexOf(NavigationGraph.Connection item) {
+                return item.Index >= _connectionsFromIndex && item.Index < _connectionsToIndex ? item.Index - _connectionsFromIndex : -1;
+            }
+
+            public bool Contains(NavigationGraph.Connection item) {
+                return IndexOf(item) != -1;
+            }
+
+            public void CopyTo(NavigationGraph.Connection[] array, int arrayIndex) {
+                for (int i = 0; i < Count; ++i) {
+                    array[arrayIndex + i] = this[i];
+                }
+            }
+
+            public void Add(NavigationGraph.Connection item) {
+                throw new NotSupportedException();
+            }
+
+            public void Insert(int index, NavigationGraph.Connection item) {
+                throw new NotSupportedException();
+            }
+
+            public bool Remove(NavigationGraph.Connection item) {
+                throw new NotSupportedException();
+            }
+
+            public Enumerator GetEnumerator() {
+                return new Enumerator(_graph, _connectionsFromIndex, _connectionsToIndex);
+            }
+
+            IEnumerator<NavigationGraph.Connection> IEnumerable<NavigationGraph.Connection>.GetEnumerator() {
+                return GetEnumerator();
+            }
+
+            IEnumerator IEnumerable.GetEnumerator() {
+                return GetEnumerator();
+            }
 
             bool ICollection<NavigationGraph.Connection>.IsReadOnly {
                 get {
@@ -67,10 +272,30 @@ namespace NinjaCrash.Game {
                 private int _connectionsCurrentIndex;
                 private readonly int _connectionsToIndex;
 
+                internal Enumerator(NavigationGraph graph, int connectionsFromIndex, int connectionsToIndex) {
+                    _graph = graph;
+                    _connectionsCurrentIndex = connectionsFromIndex - 1;
+                    _connectionsToIndex = connectionsToIndex;
+                }
+
+                public NavigationGraph.Connection Current {
+                    get {
+                        return new Connection(_graph, _connectionsCurrentIndex);
+                    }
+                }
+
+                public bool MoveNext() {
+                    return ++_connectionsCurrentIndex < _connectionsToIndex;
+                }
+
                 void IDisposable.Dispose() {
                 }
 
-                object IEnumerator.Current { get; }
+                object IEnumerator.Current {
+                    get {
+                        return Current;
+                    }
+                }
 
                 void IEnumerator.Reset() {
                     throw new NotSupportedException();

@@ -15,7 +15,6 @@ namespace NinjaCrash.Video
         private readonly ContentManager _content;
         private readonly SpriteBatch _spriteBatch;
         private readonly List<Renderable> _renderables = new List<Renderable>();
-        private readonly List<Renderable> _drawList = new List<Renderable>();
         private Texture2D _placeholder;
         private SpriteFont _font;
         private int _nextOrder;
@@ -107,15 +106,13 @@ namespace NinjaCrash.Video
                 _renderables.Sort(Compare);
                 _sorted = true;
             }
-            _drawList.Clear();
-            _drawList.AddRange(_renderables);
 
             Viewport viewport = _graphics.Viewport;
             Matrix matrix = Transform * Matrix.CreateScale((float)viewport.Width / VirtualWidth, (float)viewport.Height / VirtualHeight, 1f);
             SamplerState current = null;
-            foreach (Renderable renderable in _drawList)
+            foreach (Renderable renderable in _renderables)
             {
-                if (!renderable.Visible || renderable.IsDisposed)
+                if (!renderable.Visible)
                     continue;
                 SamplerState sampler = renderable.Template.SamplerStateType == SamplerStateType.LinearWrap ? SamplerState.LinearWrap : SamplerState.LinearClamp;
                 if (sampler != current)
@@ -139,9 +136,9 @@ namespace NinjaCrash.Video
 
         private static int Compare(Renderable x, Renderable y)
         {
-            int result = ((int)y.Depth).CompareTo((int)x.Depth);
+            int result = ((int)x.Depth).CompareTo((int)y.Depth);
             if (result == 0)
-                result = y.Template.RelativeDepth.CompareTo(x.Template.RelativeDepth);
+                result = x.Template.RelativeDepth.CompareTo(y.Template.RelativeDepth);
             if (result == 0)
                 result = x.Order.CompareTo(y.Order);
             return result;

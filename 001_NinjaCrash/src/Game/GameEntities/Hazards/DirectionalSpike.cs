@@ -1,10 +1,15 @@
 using System;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game.GameEntities;
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Contacts;
+using FarseerPhysics.Factories;
+using NinjaCrash.Game.GameEntities.Effects;
+using NinjaCrash.Templates.Parameters;
 
 namespace NinjaCrash.Game.GameEntities.Hazards {
     internal sealed partial class DirectionalSpike : ISpike, IHazard, IGameEntity {
-        private const string ParametersAssetName = "";
+        private const string ParametersAssetName = "parameters\\directionalspike";
         private readonly GameContext _context;
         private readonly float _coefficient1;
         private readonly float _coefficient2;
@@ -45,6 +50,43 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             get {
                 throw new NotSupportedException();
             }
+        }
+    
+        private readonly DirectionalSpikeParameters _parameters;
+        private readonly Body _body;
+        private readonly Vector2 _localPosition;
+        private Vector2 _normal;
+
+        public event NinjaCrash.EventHandler<ISpike, EventArgs> PiercedSomething;
+
+        public DirectionalSpike(GameContext context, Body body, Vector2 localPosition, float angle) {
+            _context = context;
+            _parameters = context.Content.Load<DirectionalSpikeParameters>("gameparameters#" + ParametersAssetName);
+            _body = body;
+            _localPosition = localPosition;
+            _normal = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+            // Offsets along the normal of the spike's base line and of its tip line, in the body's frame.
+            _coefficient1 = Vector2.Dot(_normal, localPosition);
+            _coefficient2 = _coefficient1 + _parameters.CollisionVolumeRadius;
+            Fixture fixture = FixtureFactory.AttachCircle(_parameters.CollisionVolumeRadius, 0f, body, localPosition, this);
+            fixture.OnCollision += fixture_OnCollision;
+        }
+
+        public Vector2 TipPosition {
+            get {
+                return _body.GetWorldPoint(_localPosition + _normal * (_coefficient2 - _coefficient1));
+            }
+        }
+
+        public void CreateImpactEffect() {
+            _context.GameEntities.Add(new StationaryEffect(_context, _parameters.SpikeImpactEffect, SceneDepth.Effects, TipPosition));
+        }
+
+        private bool fixture_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
+            // Only what comes from the sharp side of the base line is pierced.
+            if (Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1 && PiercedSomething != null)
+                PiercedSomething(this, EventArgs.Empty);
+            return true;
         }
     }
 }

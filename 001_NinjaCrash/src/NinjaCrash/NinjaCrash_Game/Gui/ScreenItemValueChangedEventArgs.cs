@@ -4,6 +4,10 @@ namespace NinjaCrash.Game.Gui
 {
     public sealed partial class ScreenItemValueChangedEventArgs : EventArgs
     {
+        private readonly int _screenItemId;
+        private readonly int _oldValue;
+        private readonly int _newValue;
+
         public ScreenItemValueChangedEventArgs(int screenItemId, int oldValue, int newValue)
         {
             _screenItemId = screenItemId;

@@ -1,0 +1,10 @@
+namespace NinjaCrash.Game.GameEntities.Hazards
+{
+    internal enum HazardType
+    {
+        Ocean,
+        Spikes,
+        LavaFlames,
+        Explosion,
+    }
+}

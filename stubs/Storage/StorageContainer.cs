@@ -1,0 +1,53 @@
+// Stand-in for XNA Storage's StorageContainer: a subfolder of the device's folder, named after the container.
+using System;
+using System.IO;
+
+namespace Microsoft.Xna.Framework.Storage
+{
+    public sealed class StorageContainer : IDisposable
+    {
+        private readonly string _path;
+
+        internal StorageContainer(StorageDevice device, string displayName, string path)
+        {
+            StorageDevice = device;
+            DisplayName = displayName;
+            _path = path;
+            Directory.CreateDirectory(path);
+        }
+
+        public StorageDevice StorageDevice { get; private set; }
+        public string DisplayName { get; private set; }
+        public bool IsDisposed { get; private set; }
+
+        public bool FileExists(string file)
+        {
+            return File.Exists(Path.Combine(_path, file));
+        }
+
+        public Stream OpenFile(string file, FileMode fileMode)
+        {
+            return File.Open(Path.Combine(_path, file), fileMode);
+        }
+
+        public Stream OpenFile(string file, FileMode fileMode, FileAccess fileAccess)
+        {
+            return File.Open(Path.Combine(_path, file), fileMode, fileAccess);
+        }
+
+        public Stream CreateFile(string file)
+        {
+            return File.Create(Path.Combine(_path, file));
+        }
+
+        public void DeleteFile(string file)
+        {
+            File.Delete(Path.Combine(_path, file));
+        }
+
+        public void Dispose()
+        {
+            IsDisposed = true;
+        }
+    }
+}
