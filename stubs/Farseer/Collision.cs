@@ -41,13 +41,14 @@ namespace FarseerPhysics.Collision
     internal struct ContactPoint
     {
         public Vector2 Point, Normal;
-        public float Penetration;
+        public float Penetration, NormalImpulse, TangentImpulse;
 
         public ContactPoint(Vector2 point, Vector2 normal, float penetration)
         {
             Point = point;
             Normal = normal;
             Penetration = penetration;
+            NormalImpulse = TangentImpulse = 0f;
         }
     }
 
@@ -80,6 +81,102 @@ namespace FarseerPhysics.Collision
                     foreach (Poly pb in b.Polys)
                         if (Overlap(pa.Min, pa.Max, pb.Min, pb.Max))
                             PolyPoly(pa, pb, points);
+        }
+
+        public static bool TestPoint(Fixture f, Vector2 point)
+        {
+            if (f.Shape.ShapeType == ShapeType.Circle)
+                return Vector2.DistanceSquared(point, f.Center) <= f.Radius * f.Radius;
+            if (f.IsEdge)
+                return false;
+            Poly p = f.Polys[0];
+            for (int i = 0; i < p.V.Length; i++)
+                if (Vector2.Dot(p.N[i], point - p.V[i]) > 0f)
+                    return false;
+            return true;
+        }
+
+        // The first hit of the segment p1 + t (p2 - p1), t in [0, maxFraction], with the fixture (not from inside).
+        public static bool RayCast(Fixture f, Vector2 p1, Vector2 p2, float maxFraction, out Vector2 normal, out float fraction)
+        {
+            Vector2 d = p2 - p1;
+            normal = Vector2.Zero;
+            fraction = maxFraction;
+            if (f.Shape.ShapeType == ShapeType.Circle)
+            {
+                Vector2 s = p1 - f.Center;
+                float b = s.LengthSquared() - f.Radius * f.Radius, c = Vector2.Dot(s, d), rr = d.LengthSquared();
+                float sigma = c * c - rr * b;
+                if (sigma < 0f || rr < Epsilon)
+                    return false;
+                float a = -(c + (float)Math.Sqrt(sigma));
+                if (a < 0f || a > maxFraction * rr)
+                    return false;
+                fraction = a / rr;
+                normal = Vector2.Normalize(s + fraction * d);
+                return true;
+            }
+            bool hit = false;
+            foreach (Poly p in f.Polys)
+            {
+                float t;
+                Vector2 n;
+                if ((p.V.Length == 2 ? RaySegment(p, p1, d, fraction, out n, out t) : RayPolygon(p, p1, d, fraction, out n, out t)))
+                {
+                    hit = true;
+                    fraction = t;
+                    normal = n;
+                }
+            }
+            return hit;
+        }
+
+        private static bool RaySegment(Poly p, Vector2 p1, Vector2 d, float maxFraction, out Vector2 normal, out float t)
+        {
+            normal = p.N[0];
+            t = 0f;
+            float denominator = Vector2.Dot(normal, d);
+            if (denominator == 0f)
+                return false;
+            t = Vector2.Dot(normal, p.V[0] - p1) / denominator;
+            Vector2 e = p.V[1] - p.V[0];
+            float s = Vector2.Dot(p1 + t * d - p.V[0], e) / e.LengthSquared();
+            if (t < 0f || t > maxFraction || !(s >= 0f && s <= 1f))
+                return false;
+            if (denominator > 0f)
+                normal = -normal;
+            return true;
+        }
+
+        private static bool RayPolygon(Poly p, Vector2 p1, Vector2 d, float maxFraction, out Vector2 normal, out float t)
+        {
+            float lower = 0f, upper = maxFraction;
+            int index = -1;
+            normal = Vector2.Zero;
+            t = 0f;
+            for (int i = 0; i < p.V.Length; i++)
+            {
+                float numerator = Vector2.Dot(p.N[i], p.V[i] - p1), denominator = Vector2.Dot(p.N[i], d);
+                if (denominator == 0f)
+                {
+                    if (numerator < 0f)
+                        return false;
+                }
+                else if (denominator < 0f && numerator < lower * denominator)
+                {
+                    lower = numerator / denominator;
+                    index = i;
+                }
+                else if (denominator > 0f && numerator < upper * denominator)
+                    upper = numerator / denominator;
+                if (upper < lower)
+                    return false;
+            }
+            if (index < 0)
+                return false;
+            t = lower;
+            normal = p.N[index];
+            return true;
         }
 
         private static void CircleCircle(Vector2 cA, float rA, Vector2 cB, float rB, List<ContactPoint> points)

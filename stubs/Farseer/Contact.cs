@@ -8,7 +8,7 @@ namespace FarseerPhysics.Dynamics.Contacts
     public class Contact
     {
         internal readonly List<ContactPoint> Points = new List<ContactPoint>();
-        internal bool Touching, Seen;
+        internal bool Touching, Seen, Destroyed;
 
         internal Contact(Fixture fixtureA, Fixture fixtureB)
         {
@@ -44,6 +44,25 @@ namespace FarseerPhysics.Dynamics.Contacts
                     normal = Points[i].Normal;
                 }
             }
+        }
+
+        // Keeps the impulses of the points that stayed (for warm starting the solver).
+        internal void Update(List<ContactPoint> points)
+        {
+            for (int i = 0; i < points.Count; i++)
+            {
+                ContactPoint point = points[i];
+                foreach (ContactPoint old in Points)
+                    if (Vector2.DistanceSquared(old.Point, point.Point) < 0.0025f)
+                    {
+                        point.NormalImpulse = old.NormalImpulse;
+                        point.TangentImpulse = old.TangentImpulse;
+                        break;
+                    }
+                points[i] = point;
+            }
+            Points.Clear();
+            Points.AddRange(points);
         }
 
         internal bool HasResponse

@@ -2,6 +2,7 @@
 using System;
 using FarseerPhysics.Collision;
 using FarseerPhysics.Collision.Shapes;
+using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 
 namespace FarseerPhysics.Dynamics
@@ -13,7 +14,6 @@ namespace FarseerPhysics.Dynamics
         internal readonly Poly[] Polys;
         internal Vector2 Center, Min, Max;
         internal float Radius;
-        private bool _isSensor;
 
         public Fixture(Body body, Shape shape, object userData = null)
         {
@@ -48,15 +48,17 @@ namespace FarseerPhysics.Dynamics
             set { Shape.Density = value; Body.ResetMassData(); }
         }
 
-        public bool IsSensor
-        {
-            get { return _isSensor; }
-            set { _isSensor = value; }
-        }
+        public bool IsSensor { get; set; }
 
         internal bool IsEdge
         {
             get { return Shape.ShapeType == ShapeType.Edge || Shape.ShapeType == ShapeType.Chain; }
+        }
+
+        // Whether the world point is inside the shape (edges and chains contain no point).
+        public bool TestPoint(ref Vector2 point)
+        {
+            return Collider.TestPoint(this, point);
         }
 
         internal bool RaiseCollision(Fixture other, Contact contact)

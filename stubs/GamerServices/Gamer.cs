@@ -16,11 +16,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public string Gamertag { get; internal set; }
-
-        public override string ToString()
-        {
-            return Gamertag;
-        }
     }
 
     public sealed class SignedInGamer : Gamer
@@ -44,6 +39,7 @@ namespace Microsoft.Xna.Framework.GamerServices
                 SignedIn(null, new SignedInEventArgs(gamer));
         }
 
+        // Nothing here signs a profile out by itself (XNA keeps a gamer signed in when the pad goes): a test may.
         internal static void SignOut(PlayerIndex playerIndex)
         {
             SignedInGamer gamer = SignedInGamers[playerIndex];

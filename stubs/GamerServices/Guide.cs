@@ -65,12 +65,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             return CompletedAsyncResult.Complete(focusButton, callback, state);
         }
 
-        public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons,
-            int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
-        {
-            return CompletedAsyncResult.Complete(focusButton, callback, state);
-        }
-
         // The message box is answered at once with its focused (default) button.
         public static int? EndShowMessageBox(IAsyncResult result)
         {

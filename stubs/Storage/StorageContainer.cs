@@ -8,17 +8,11 @@ namespace Microsoft.Xna.Framework.Storage
     {
         private readonly string _path;
 
-        internal StorageContainer(StorageDevice device, string displayName, string path)
+        internal StorageContainer(string path)
         {
-            StorageDevice = device;
-            DisplayName = displayName;
             _path = path;
             Directory.CreateDirectory(path);
         }
-
-        public StorageDevice StorageDevice { get; private set; }
-        public string DisplayName { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         public bool FileExists(string file)
         {
@@ -28,11 +22,6 @@ namespace Microsoft.Xna.Framework.Storage
         public Stream OpenFile(string file, FileMode fileMode)
         {
             return File.Open(Path.Combine(_path, file), fileMode);
-        }
-
-        public Stream OpenFile(string file, FileMode fileMode, FileAccess fileAccess)
-        {
-            return File.Open(Path.Combine(_path, file), fileMode, fileAccess);
         }
 
         public Stream CreateFile(string file)
@@ -45,9 +34,9 @@ namespace Microsoft.Xna.Framework.Storage
             File.Delete(Path.Combine(_path, file));
         }
 
+        // Files are closed by their streams: nothing is held open here.
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

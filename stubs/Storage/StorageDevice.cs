@@ -53,7 +53,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
         {
-            return CompletedAsyncResult.Complete(new StorageContainer(this, displayName, Path.Combine(_path, displayName)), callback, state);
+            return CompletedAsyncResult.Complete(new StorageContainer(Path.Combine(_path, displayName)), callback, state);
         }
 
         public StorageContainer EndOpenContainer(IAsyncResult result)

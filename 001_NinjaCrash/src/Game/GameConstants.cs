@@ -1,6 +1,6 @@
 namespace NinjaCrash.Game {
     public static class GameConstants {
-        public const float PixelsPerMeter = 0f;
+        public const float PixelsPerMeter = 64f;
 
         public const int MinCompetitivePlayers = 2;
 
@@ -13,7 +13,7 @@ namespace NinjaCrash.Game {
         public const int CampaignDifficultyLevelCount = 3;
 
         public static class WorldBoundaries {
-            public const float North = 0f;
+            public const float North = -1f;
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
+using NinjaCrash.Game.GameEntities.Hazards;
 
 namespace NinjaCrash.Game {
     internal sealed partial class NavigationGraph {
@@ -301,6 +303,108 @@ namespace NinjaCrash.Game {
                     throw new NotSupportedException();
                 }
             }
+        }
+
+        private const float NodeSpacing = 0.625f;
+        private const float NodeClearance = 0.3f;
+
+        public static float WorldWidth {
+            get {
+                return Video.Scene.VirtualWidth / GameConstants.PixelsPerMeter;
+            }
+        }
+
+        public static float WorldHeight {
+            get {
+                return Video.Scene.VirtualHeight / GameConstants.PixelsPerMeter;
+            }
+        }
+
+        // Builds a grid over the free space of the play area (points off the platforms, the ocean and the hazards),
+        // each node joined to its free neighbours; the world wraps left to right, and top to bottom if asked.
+        public static NavigationGraph Build(World world, bool verticalWorldWrap) {
+            int columns = (int)Math.Round(WorldWidth / NodeSpacing);
+            int rows = (int)Math.Round(WorldHeight / NodeSpacing);
+            var indices = new int[columns, rows];
+            var positions = new List<Vector2>();
+            for (int y = 0; y < rows; ++y) {
+                for (int x = 0; x < columns; ++x) {
+                    var position = new Vector2((x + 0.5f) * NodeSpacing, (y + 0.5f) * NodeSpacing);
+                    indices[x, y] = IsFree(world, position) ? positions.Count : -1;
+                    if (indices[x, y] != -1) {
+                        positions.Add(position);
+                    }
+                }
+            }
+            var neighbours = new IList<int>[positions.Count];
+            var offsets = new List<Vector2>();
+            for (int i = 0; i < neighbours.Length; ++i) {
+                neighbours[i] = new List<int>();
+            }
+            for (int y = 0; y < rows; ++y) {
+                for (int x = 0; x < columns; ++x) {
+                    int from = indices[x, y];
+                    if (from == -1) {
+                        continue;
+                    }
+                    for (int dy = -1; dy <= 1; ++dy) {
+                        for (int dx = -1; dx <= 1; ++dx) {
+                            int ny = y + dy;
+                            if ((dx == 0 && dy == 0) || (!verticalWorldWrap && (ny < 0 || ny >= rows))) {
+                                continue;
+                            }
+                            int to = indices[(x + dx + columns) % columns, (ny + rows) % rows];
+                            var offset = new Vector2(dx, dy) * NodeSpacing;
+                            if (to != -1 && IsFree(world, positions[from] + offset / 2f)) {
+                                neighbours[from].Add(to);
+                                offsets.Add(offset);
+                            }
+                        }
+                    }
+                }
+            }
+            var graph = new NavigationGraph(positions.ToArray(), neighbours);
+            for (int c = 0; c < offsets.Count; ++c) {
+                graph._connectionDistances[c] = offsets[c].Length();
+            }
+            return graph;
+        }
+
+        // The shortest offset from one point to another, across the borders where the world wraps.
+        public static Vector2 GetWrappedOffset(Vector2 from, Vector2 to, bool verticalWorldWrap) {
+            Vector2 offset = to - from;
+            offset.X = MathUtils.Wrap(offset.X, -WorldWidth / 2f, WorldWidth / 2f);
+            if (verticalWorldWrap) {
+                offset.Y = MathUtils.Wrap(offset.Y, -WorldHeight / 2f, WorldHeight / 2f);
+            }
+            return offset;
+        }
+
+        private static bool IsFree(World world, Vector2 point) {
+            return !IsBlocked(world, point)
+                && !IsBlocked(world, point + new Vector2(NodeClearance, 0f))
+                && !IsBlocked(world, point - new Vector2(NodeClearance, 0f))
+                && !IsBlocked(world, point + new Vector2(0f, NodeClearance))
+                && !IsBlocked(world, point - new Vector2(0f, NodeClearance));
+        }
+
+        private static bool IsBlocked(World world, Vector2 point) {
+            foreach (Body body in world.BodyList) {
+                foreach (Fixture fixture in body.FixtureList) {
+                    if (IsObstacle(fixture) && fixture.TestPoint(ref point)) {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        // Platforms, the ocean and other fixed solids, and anything that hurts.
+        public static bool IsObstacle(Fixture fixture) {
+            if (fixture.UserData is IHazard || fixture.Body.UserData is IHazard) {
+                return true;
+            }
+            return !fixture.IsSensor && fixture.Body.BodyType != BodyType.Dynamic;
         }
 
         private struct NodeRecord {

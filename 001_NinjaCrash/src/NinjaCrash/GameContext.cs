@@ -11,6 +11,12 @@ namespace NinjaCrash.Game
         public readonly Audio Audio;
         public readonly GameEntityManager GameEntities;
         public readonly bool FriendlyFire;
+        public readonly ContentManager Content;
+        public readonly GraphicsDevice Graphics;
+        public readonly World World;
+        public readonly Video.Scene Scene;
+        public readonly Timeline Timeline;
+        public readonly GameType GameType;
 
         public GameContext(
             ContentManager content, 
@@ -33,10 +39,13 @@ namespace NinjaCrash.Game
             GameType = gameType;
             FriendlyFire = friendlyFire;
             UpdatePhase = UpdatePhase.NotUpdating;
+            entities.Context = this;
         }
 
         public UpdatePhase UpdatePhase { get; set; }
 
         public int CampaignDifficultyLevel { get; set; }
+
+        public Templates.LevelTemplate LevelTemplate { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using Microsoft.Xna.Framework.Storage;
 
 namespace NinjaCrash.Game
@@ -26,6 +27,56 @@ namespace NinjaCrash.Game
         public static bool HowToPlayViewed
         {
             get { return _howToPlayViewed; }
+        }
+
+        public static void MarkHowToPlayViewed()
+        {
+            _howToPlayViewed = true;
+        }
+
+        public static void Load()
+        {
+            using (StorageContainer container = OpenContainer())
+            {
+                if (!container.FileExists(FileName))
+                    return;
+                using (BinaryReader reader = new BinaryReader(container.OpenFile(FileName, FileMode.Open)))
+                {
+                    _musicLevel = reader.ReadInt32();
+                    _effectsLevel = reader.ReadInt32();
+                    _howToPlayViewed = reader.ReadBoolean();
+                }
+            }
+        }
+
+        public static void Save()
+        {
+            using (StorageContainer container = OpenContainer())
+            using (BinaryWriter writer = new BinaryWriter(container.CreateFile(FileName)))
+            {
+                writer.Write(_musicLevel);
+                writer.Write(_effectsLevel);
+                writer.Write(_howToPlayViewed);
+            }
+        }
+
+        // Back to the first-run options, and nothing saved.
+        public static void Clear()
+        {
+            _musicLevel = 10;
+            _effectsLevel = 10;
+            _howToPlayViewed = false;
+            using (StorageContainer container = OpenContainer())
+            {
+                if (container.FileExists(FileName))
+                    container.DeleteFile(FileName);
+            }
+        }
+
+        private static StorageContainer OpenContainer()
+        {
+            StorageDevice device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(null, null));
+            return device.EndOpenContainer(device.BeginOpenContainer(StorageContainerName, null, null));
         }
     }
 }

@@ -1,6 +1,9 @@
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game;
 using NinjaCrash.Game.GameEntities;
+using NinjaCrash.Game.GameEntities.Projectiles;
+using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Templates.Video;
 
 namespace NinjaCrash.Game.GameEntities {
     internal sealed class IronLantern : AbstractLantern {
@@ -10,6 +13,29 @@ namespace NinjaCrash.Game.GameEntities {
             get {
                 return _hitPoints;
             }
+        }
+
+        public IronLantern(GameContext context, Ninja owner, Vector2 position)
+            : base(context, owner, position) {
+            _hitPoints = context.Content.Load<LanternParameters>(ParametersAssetName).IronLantern.Renderables.Length;
+        }
+
+        protected override IRenderableTemplate RenderableTemplate {
+            get {
+                var renderables = _parameters.IronLantern.Renderables;
+                return renderables[renderables.Length - _hitPoints];
+            }
+        }
+
+        public override bool TryDestroy(Ninja attacker, IProjectile attackedWith) {
+            if (--_hitPoints > 0) {
+                _context.Audio.Play(_parameters.IronLantern.DamagedSound);
+                ChangeRenderable();
+                return false;
+            }
+            _context.Audio.Play(_parameters.IronLantern.DestroyedSound);
+            Burst(attacker, attackedWith);
+            return true;
         }
     }
 }

@@ -6,6 +6,12 @@ namespace NinjaCrash.Game.GameEntities {
         private readonly int _lanternCount;
         private readonly bool _falling;
 
+        public NinjaStateSnapshot(NinjaState state, int lanternCount, bool falling) {
+            _state = state;
+            _lanternCount = lanternCount;
+            _falling = falling;
+        }
+
         public NinjaState State {
             get {
                 return _state;

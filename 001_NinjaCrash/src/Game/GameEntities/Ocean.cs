@@ -2,6 +2,14 @@ using Microsoft.Xna.Framework;
 using NinjaCrash;
 using NinjaCrash.Game;
 using NinjaCrash.Game.GameEntities;
+using System;
+using System.Collections.Generic;
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Contacts;
+using NinjaCrash.Game.GameEntities.Effects;
+using NinjaCrash.Templates.GameEntities;
+using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities {
     internal sealed class Ocean : IGameEntity {
@@ -21,6 +29,87 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
+        }
+
+        private const string ParametersAssetName = "parameters\\ocean";
+        private readonly OceanTemplate _template;
+        private readonly HashSet<Body> _splashed = new HashSet<Body>();
+        private OceanParameters _parameters;
+        private Body _body;
+        private Renderable[][] _layers;
+        private Oscillation[] _oscillations;
+        private float[] _scrollOffsets;
+
+        public Ocean(GameContext context, OceanTemplate template) {
+            _context = context;
+            _template = template;
+        }
+
+        public float Altitude {
+            get {
+                return _parameters.Altitude;
+            }
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
+            _parameters = _context.Content.Load<OceanParameters>("gameparameters#" + ParametersAssetName);
+            float middle = Scene.VirtualWidth * 0.5f / GameConstants.PixelsPerMeter;
+            _body = _parameters.Body.CreateBody(_context.World, new Vector2(middle, _parameters.Altitude), this);
+            _body.BodyType = BodyType.Static;
+            _body.OnCollision += body_OnCollision;
+            _body.OnSeparation += body_OnSeparation;
+
+            _layers = new Renderable[_template.Layers.Length][];
+            _oscillations = new Oscillation[_template.Layers.Length];
+            _scrollOffsets = new float[_template.Layers.Length];
+            for (int i = 0; i < _layers.Length; i++) {
+                OceanTemplate.LayerTemplate layer = _template.Layers[i];
+                _layers[i] = new Renderable[layer.RenderableCount];
+                for (int j = 0; j < layer.RenderableCount; j++)
+                    _layers[i][j] = _context.Scene.Add(layer.Renderable, layer.SceneDepth);
+                _oscillations[i].MaximumDeviation = layer.VerticalOscillation.MaximumDeviation;
+                _oscillations[i].Frequency = layer.VerticalOscillation.Frequency;
+            }
+            _initialized = true;
+            ((IGameEntity)this).PreWorldStepUpdate(0f);
+        }
+
+        // Scrolls each layer of waves sideways (its tiles overlap by PixelHPosOffset) and bobs it up and down.
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
+            for (int i = 0; i < _layers.Length; i++) {
+                OceanTemplate.LayerTemplate layer = _template.Layers[i];
+                if (_layers[i].Length == 0)
+                    continue;
+                Renderable first = _layers[i][0];
+                float tileWidth = first.Size.X * layer.Renderable.Scale.X - PixelHPosOffset;
+                _oscillations[i].ElapsedIntervals += elapsedSeconds * _oscillations[i].Frequency;
+                _scrollOffsets[i] = MathUtils.Wrap(_scrollOffsets[i] + layer.HorizontalSpeed * GameConstants.PixelsPerMeter * elapsedSeconds, 0f, tileWidth);
+                float y = (_parameters.Altitude + _oscillations[i].MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * _oscillations[i].ElapsedIntervals)) * GameConstants.PixelsPerMeter;
+                for (int j = 0; j < _layers[i].Length; j++)
+                    _layers[i][j].Position = new Vector2(_scrollOffsets[i] + (j - 1) * tileWidth, y);
+            }
+        }
+
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
+            _body.Dispose();
+            foreach (Renderable[] layer in _layers)
+                foreach (Renderable renderable in layer)
+                    renderable.Dispose();
+            _initialized = false;
+        }
+
+        private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
+            if (_splashed.Add(fixtureB.Body)) {
+                OceanTemplate.SplashEffectTemplate splash = fixtureB.Body.UserData is Ninja ? _template.NinjaSplashEffect : _template.MiscSplashEffect;
+                Vector2 position = new Vector2(fixtureB.Body.Position.X, _parameters.Altitude);
+                _context.GameEntities.Add(new StationaryEffect(_context, splash.SpriteInstance, SceneDepth.Effects, position));
+                _context.Audio.Play(splash.SoundEffect);
+            }
+            return true;
+        }
+
+        private void body_OnSeparation(Fixture fixtureA, Fixture fixtureB) {
+            _splashed.Remove(fixtureB.Body);
         }
 
         private struct Oscillation {

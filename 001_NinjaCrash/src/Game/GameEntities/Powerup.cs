@@ -1,6 +1,11 @@
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game;
 using NinjaCrash.Game.GameEntities;
+using System;
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Factories;
+using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities {
     internal sealed partial class Powerup : Collectable, IGameEntity {
@@ -38,6 +43,60 @@ namespace NinjaCrash.Game.GameEntities {
             get {
                 return !_initialized;
             }
+        }
+
+        private static readonly Random _random = new Random();
+        private readonly PowerupType _type;
+        private readonly Vector2 _position;
+        private readonly PowerupsParameters.PowerupParameters _parameters;
+        private readonly PowerupsParameters.SpawnerParameters _spawnerParameters;
+        private Renderable _renderable;
+        private Body _sensor;
+
+        public Powerup(GameContext context, PowerupType type, Vector2 position, PowerupsParameters parameters) {
+            _context = context;
+            _type = type;
+            _position = position;
+            _radius = parameters.Radius;
+            _parameters = parameters.Powerups[type];
+            _spawnerParameters = parameters.Spawner;
+        }
+
+        public PowerupType Type {
+            get {
+                return _type;
+            }
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
+            _sensor = BodyFactory.CreateBody(_context.World, _position, this);
+            _sensor.BodyType = BodyType.Static;
+            FixtureFactory.AttachCircle(_radius, 0f, _sensor, Vector2.Zero, this);
+            _sensor.IsSensor = true;
+            _renderable = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
+            _renderable.Position = _position * GameConstants.PixelsPerMeter;
+
+            float expireDelay = _random.NextFloat(_spawnerParameters.MinExpireDelay, _spawnerParameters.MaxExpireDelay);
+            _context.Timeline.AddEvent(StartFlashing, Math.Max(0f, expireDelay - _spawnerParameters.ExpireFlashDuration));
+            _context.Timeline.AddEvent(Expire, expireDelay);
+            _initialized = true;
+        }
+
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
+            _context.Timeline.CancelAll(StartFlashing);
+            _context.Timeline.CancelAll(ToggleVisibility);
+            _context.Timeline.CancelAll(Expire);
+            _sensor.Dispose();
+            _renderable.Dispose();
+            _initialized = false;
+        }
+
+        private void StartFlashing() {
+            _context.Timeline.AddEvent(ToggleVisibility, _spawnerParameters.ExpireFlashPeriod, true);
+        }
+
+        private void Expire() {
+            _context.GameEntities.Remove(this);
         }
     }
 }

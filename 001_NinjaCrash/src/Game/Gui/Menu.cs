@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Game;
 using NinjaCrash.Templates;
+using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Gui {

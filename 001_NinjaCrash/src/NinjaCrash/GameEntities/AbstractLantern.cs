@@ -1,8 +1,12 @@
 using System;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
+using FarseerPhysics.Dynamics.Contacts;
+using NinjaCrash.Game.GameEntities.Effects;
 using NinjaCrash.Game.GameEntities.Projectiles;
 using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Templates.Video;
+using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities
 {
@@ -42,5 +46,161 @@ namespace NinjaCrash.Game.GameEntities
         public abstract bool TryDestroy(
             Ninja attacker,
             IProjectile attackedWith);
+
+        private static readonly Random _random;
+        protected LanternParameters _parameters;
+        private Body _body;
+        private Renderable _renderable;
+        private Renderable _tether;
+        private Ninja _owner;
+        private Vector2 _spawnPosition;
+        private bool _noClip;
+        private bool _burst;
+
+        protected AbstractLantern(
+            GameContext context,
+            Ninja owner,
+            Vector2 position)
+        {
+            _context = context;
+            _owner = owner;
+            _spawnPosition = position;
+        }
+
+        public event Action<AbstractLantern, Ninja, IProjectile> LanternHit;
+
+        public Ninja Owner
+        {
+            get { return _owner; }
+        }
+
+        public Vector2 BodyPosition
+        {
+            get { return _body.Position; }
+        }
+
+        public bool Visible
+        {
+            get { return _renderable.Visible; }
+            set { _renderable.Visible = value; }
+        }
+
+        protected abstract IRenderableTemplate RenderableTemplate { get; }
+
+        internal void Attach(
+            Ninja owner)
+        {
+            _owner = owner;
+        }
+
+        public void Detach()
+        {
+            _owner = null;
+        }
+
+        protected void ChangeRenderable()
+        {
+            bool visible = _renderable.Visible;
+            _renderable.Dispose();
+            _renderable = _context.Scene.Add(RenderableTemplate, SceneDepth.Lanterns);
+            _renderable.Visible = visible;
+        }
+
+        protected void Burst(
+            Ninja attackedBy,
+            IProjectile attackedWith)
+        {
+            if (_burst)
+                return;
+            _burst = true;
+            _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Burst.Sprite, SceneDepth.Effects, _body.Position));
+            _context.Audio.Play(_parameters.Burst.Sound);
+            OnLanternHit(attackedBy, attackedWith);
+            _context.GameEntities.Remove(this);
+        }
+
+        public virtual void Initialize(
+            GameEntityManager gameEntityManager)
+        {
+            _parameters = _context.Content.Load<LanternParameters>(ParametersAssetName);
+            if (_owner != null)
+                _spawnPosition = _owner.LanternAnchor + new Vector2(_random.NextFloat(-0.5f, 0.5f), -_parameters.Tether.Length);
+            _body = _parameters.Body.CreateBody(_context.World, _spawnPosition, this);
+            _body.OnCollision += body_OnCollision;
+            _renderable = _context.Scene.Add(RenderableTemplate, SceneDepth.Lanterns);
+            _tether = _context.Scene.Add(_parameters.Tether.Renderable, SceneDepth.LanternTethers);
+            _initialized = true;
+        }
+
+        public void PreWorldStepUpdate(
+            float elapsedSeconds)
+        {
+            _body.ApplyForce(new Vector2(0, -_parameters.UnattachedFlotationForce));
+            if (_owner == null)
+            {
+                Vector2 position = _body.Position;
+                if (position.Y < GameConstants.WorldBoundaries.North - _parameters.Tether.Length)
+                    _context.GameEntities.Remove(this);
+                else if (position.X < 0 || position.X >= GameEntityManager.WorldWidth)
+                    _body.Position = new Vector2(MathUtils.Wrap(position.X, 0, GameEntityManager.WorldWidth), position.Y);
+                return;
+            }
+
+            _owner.Body.ApplyForce(new Vector2(0, -_parameters.AttachedFlotationForce));
+            Vector2 tether = _body.Position - _owner.LanternAnchor;
+            float length = tether.Length();
+            float maxLength = _parameters.Tether.Length;
+            SetNoClip(length > maxLength * _parameters.Tether.MaxStretchFactorBeforeLanternNoClip || (_noClip && length > maxLength));
+            if (length > maxLength)
+            {
+                tether /= length;
+                float outwardSpeed = Vector2.Dot(_body.LinearVelocity - _owner.Body.LinearVelocity, tether);
+                _body.LinearVelocity -= tether * (Math.Max(outwardSpeed, 0) + (length - maxLength) * 0.5f / elapsedSeconds);
+            }
+        }
+
+        private void SetNoClip(
+            bool noClip)
+        {
+            if (noClip != _noClip)
+                _body.IsSensor = _noClip = noClip;
+        }
+
+        public void PostWorldStepUpdate(
+            float elapsedSeconds)
+        { }
+
+        public void PreSceneDrawUpdate(
+            float elapsedSeconds)
+        {
+            Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
+            _renderable.Position = position;
+            _tether.Visible = _owner != null && _renderable.Visible;
+            if (_owner == null)
+                return;
+            Vector2 anchor = _owner.LanternAnchor * GameConstants.PixelsPerMeter;
+            Vector2 tether = position - anchor;
+            _tether.Position = (position + anchor) / 2;
+            _tether.Rotation = (float)Math.Atan2(-tether.X, tether.Y);
+            _tether.Scale = new Vector2(1, tether.Length() / _tether.Size.Y);
+        }
+
+        public void Dispose(
+            GameEntityManager gameEntityManager)
+        {
+            _body.Dispose();
+            _renderable.Dispose();
+            _tether.Dispose();
+            _initialized = false;
+        }
+
+        private bool body_OnCollision(
+            Fixture fixtureA,
+            Fixture fixtureB,
+            Contact contact)
+        {
+            object other = fixtureB.UserData ?? fixtureB.Body.UserData;
+            return !_noClip && (_owner == null || other != _owner);
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Templates.GameEntities;
+using NinjaCrash.Templates.Video;
+using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities
 {
@@ -61,5 +64,128 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.PostWorldStepUpdate(
             float elapsedSeconds)
         { }
+
+        private static readonly Random _random;
+        private readonly ParticleSystemTemplate.ParticlesTemplate _template;
+        private Particles _particles;
+        private Vector2 _position;
+        private float _spawnCredit;
+
+        public ParticleSystem(
+            GameContext context,
+            ParticleSystemTemplate template)
+        {
+            _context = context;
+            _template = template.Particles;
+            _position = template.Position;
+            _enabled = true;
+            switch (template.Emitter.Type)
+            {
+                case ParticleSystemTemplate.EmitterType.Ring:
+                    _emitter = new RingEmitter((ParticleSystemTemplate.RingEmitterTemplate)template.Emitter);
+                    break;
+                case ParticleSystemTemplate.EmitterType.LineSegment:
+                    _emitter = new LineSegmentEmitter((ParticleSystemTemplate.LineSegmentEmitterTemplate)template.Emitter);
+                    break;
+                default:
+                    _emitter = new BoxEmitter((ParticleSystemTemplate.BoxEmitterTemplate)template.Emitter);
+                    break;
+            }
+            _particles = new Particles((int)Math.Ceiling(_template.SpawnRate * _template.LifeTime) + 1);
+        }
+
+        private void Start()
+        {
+            _spawnCredit = 1f;
+        }
+
+        private void Stop()
+        {
+            _spawnCredit = 0f;
+        }
+
+        void IGameEntity.PreWorldStepUpdate(
+            float elapsedSeconds)
+        { }
+
+        void IGameEntity.PreSceneDrawUpdate(
+            float elapsedSeconds)
+        {
+            while (_particles.Count > 0 && _particles.Ages[_particles.First] + elapsedSeconds >= _template.LifeTime)
+                DisposeParticle();
+
+            for (int n = 0; n < _particles.Count; n++)
+            {
+                int i = (_particles.First + n) % _particles.Capacity;
+                _particles.Ages[i] += elapsedSeconds;
+                _particles.Velocities[i] += _template.Acceleration * elapsedSeconds;
+                _particles.Positions[i] += _particles.Velocities[i] * elapsedSeconds;
+                UpdateRenderable(i);
+            }
+
+            if (_enabled)
+            {
+                _spawnCredit += _template.SpawnRate * elapsedSeconds;
+                for (; _spawnCredit >= 1f; _spawnCredit -= 1f)
+                    SpawnParticle();
+            }
+        }
+
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
+        {
+            while (_particles.Count > 0)
+                DisposeParticle();
+            _initialized = false;
+        }
+
+        private void SpawnParticle()
+        {
+            if (_particles.Count == _particles.Capacity)
+                DisposeParticle();
+
+            int i = (_particles.First + _particles.Count) % _particles.Capacity;
+            Vector2 offset;
+            _emitter.Emit(out offset, out _particles.Velocities[i]);
+            _particles.Positions[i] = _position + offset;
+            _particles.Ages[i] = 0f;
+            IRenderableTemplate[] renderables = _template.Renderables;
+            _particles.Renderables[i] = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.SceneDepth);
+            _particles.Count++;
+            UpdateRenderable(i);
+        }
+
+        private void UpdateRenderable(int i)
+        {
+            Renderable renderable = _particles.Renderables[i];
+            renderable.Position = _particles.Positions[i] * GameConstants.PixelsPerMeter;
+            if (_template.FadeDuration > 0f)
+            {
+                float alpha = MathHelper.Clamp((_template.LifeTime - _particles.Ages[i]) / _template.FadeDuration, 0f, 1f);
+                renderable.Color = new Vector4(1f, 1f, 1f, alpha);
+            }
+        }
+
+        private interface IEmitter
+        {
+            void Emit(out Vector2 position, out Vector2 velocity);
+        }
+
+        private abstract class AbstractEmitter<TTemplate> : IEmitter
+            where TTemplate : ParticleSystemTemplate.IEmitterTemplate
+        {
+            protected readonly TTemplate _template;
+
+            protected AbstractEmitter(TTemplate template)
+            {
+                _template = template;
+            }
+
+            public abstract void Emit(out Vector2 position, out Vector2 velocity);
+
+            protected static Vector2 NextVector(Vector2 min, Vector2 max)
+            {
+                return new Vector2(_random.NextFloat(min.X, max.X), _random.NextFloat(min.Y, max.Y));
+            }
+        }
     }
 }

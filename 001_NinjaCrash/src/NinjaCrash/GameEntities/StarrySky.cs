@@ -1,6 +1,10 @@
 using System;
 using Microsoft.Xna.Framework.Audio;
 using NinjaCrash.Video;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using NinjaCrash.Templates.GameEntities;
+using NinjaCrash.Templates.Video;
 
 namespace NinjaCrash.Game.GameEntities
 {
@@ -9,6 +13,7 @@ namespace NinjaCrash.Game.GameEntities
         private class Star
         {
             public float BlinkTime;
+            public Renderable Renderable;
         }
 
         private readonly GameContext _context;
@@ -32,6 +37,66 @@ namespace NinjaCrash.Game.GameEntities
         public bool IsDisposed
         {
             get { return !_initialized; }
+        }
+
+        private static readonly Random _random;
+        private readonly StarrySkyTemplate _template;
+        private readonly List<Star> _stars = new List<Star>();
+
+        public StarrySky(
+            GameContext context,
+            StarrySkyTemplate template)
+        {
+            _context = context;
+            _template = template;
+        }
+
+        // A star blinks once at a random place, and the next one comes after a random pause.
+        private void CreateStar()
+        {
+            IRenderableTemplate[] renderables = _template.StarSprites.Renderables;
+            Star star = new Star
+            {
+                BlinkTime = 0f,
+                Renderable = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.StarSprites.SceneDepth),
+            };
+            star.Renderable.Position = new Vector2(
+                _random.NextFloat(Scene.VirtualWidth),
+                _random.NextFloat(_template.StartAltitude, _template.EndAltitude) * GameConstants.PixelsPerMeter);
+            star.Renderable.Color = new Vector4(1f, 1f, 1f, 0f);
+            _stars.Add(star);
+            _context.Timeline.AddEvent(CreateStar, _random.NextFloat(_template.MinPause, _template.MaxPause));
+        }
+
+        void IGameEntity.PreWorldStepUpdate(
+            float elapsedSeconds)
+        { }
+
+        void IGameEntity.PreSceneDrawUpdate(
+            float elapsedSeconds)
+        {
+            for (int i = _stars.Count - 1; i >= 0; i--)
+            {
+                Star star = _stars[i];
+                star.BlinkTime += elapsedSeconds;
+                if (star.BlinkTime >= _template.BlinkDuration)
+                {
+                    star.Renderable.Dispose();
+                    _stars.RemoveAt(i);
+                    continue;
+                }
+                float alpha = (float)Math.Sin(MathHelper.Pi * star.BlinkTime / _template.BlinkDuration);
+                star.Renderable.Color = new Vector4(1f, 1f, 1f, alpha);
+            }
+        }
+
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
+        {
+            _context.Timeline.CancelAll(CreateStar);
+            foreach (Star star in _stars)
+                star.Renderable.Dispose();
+            _stars.Clear();
+            _initialized = false;
         }
     }
 }

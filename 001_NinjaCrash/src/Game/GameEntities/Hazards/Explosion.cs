@@ -2,6 +2,9 @@ using System;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Video;
+using FarseerPhysics.Dynamics;
+using NinjaCrash.Game.GameEntities.Projectiles;
+using NinjaCrash.Templates.Parameters;
 
 namespace NinjaCrash.Game.GameEntities.Hazards {
     internal sealed partial class Explosion : IHazard, IGameEntity {
@@ -42,6 +45,57 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             get {
                 return HazardType.Explosion;
             }
+        }
+
+        public const string ParametersAssetName = "parameters\\explosion";
+        private readonly Vector2 _position;
+        private readonly Ninja _owner;
+        private readonly IProjectile _projectile;
+        private ExplosionParameters _parameters;
+        private Body _body;
+        private SpriteInstance _sprite;
+
+        public Explosion(GameContext context, Vector2 position, Ninja owner, IProjectile projectile) {
+            _context = context;
+            _position = position;
+            _owner = owner;
+            _projectile = projectile;
+        }
+
+        public Ninja Owner {
+            get {
+                return _owner;
+            }
+        }
+
+        public IProjectile Projectile {
+            get {
+                return _projectile;
+            }
+        }
+
+        public float Radius {
+            get {
+                return _parameters.Radius;
+            }
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
+            _parameters = _context.Content.Load<ExplosionParameters>("gameparameters#" + ParametersAssetName);
+            _body = _parameters.Body.CreateBody(_context.World, _position, this);
+            _body.IgnoreGravity = true;
+            _body.IsSensor = true;
+            _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
+            _sprite.Position = _position * GameConstants.PixelsPerMeter;
+            _sprite.Play(_sprite.CurrentAnimation, false);
+            _context.Audio.Play(_parameters.SoundEffect);
+            _first = true;
+            _initialized = true;
+        }
+
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
+            if (_sprite.IsAnimationFinished())
+                _context.GameEntities.Remove(this);
         }
     }
 }

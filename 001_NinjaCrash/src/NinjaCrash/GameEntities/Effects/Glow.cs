@@ -4,6 +4,8 @@ using Microsoft.Xna.Framework;
 using NinjaCrash.Time;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Templates.GameEntities;
+using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities.Effects
 {
@@ -29,6 +31,41 @@ namespace NinjaCrash.Game.GameEntities.Effects
         public bool IsDisposed
         {
             get { return !_initialized; }
+        }
+
+        private readonly GlowTemplate _template;
+        private Renderable _renderable;
+
+        public Glow(
+            GameContext context,
+            GlowTemplate template)
+        {
+            _context = context;
+            _template = template;
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
+        {
+            _renderable = _context.Scene.Add(_template.Renderable, _template.SceneDepth);
+            _renderable.Position = _template.Position * GameConstants.PixelsPerMeter;
+            _renderable.Color = new Vector4(1f, 1f, 1f, _template.MinStrength);
+            _initialized = true;
+        }
+
+        // Glows brighter as an active hazard (e.g. an erupting flame) comes within its radius.
+        void IGameEntity.PreSceneDrawUpdate(
+            float elapsedSeconds)
+        {
+            float strength = _template.MinStrength;
+            foreach (Body body in _context.World.BodyList)
+            {
+                if (body.Enabled && body.UserData is IHazard)
+                {
+                    float distance = Vector2.Distance(body.Position, _template.Position);
+                    strength = MathHelper.Max(strength, 1f - distance / _template.Radius);
+                }
+            }
+            _renderable.Color = new Vector4(1f, 1f, 1f, strength);
         }
     }
 }

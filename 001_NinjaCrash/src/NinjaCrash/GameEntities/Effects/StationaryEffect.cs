@@ -40,5 +40,25 @@ namespace NinjaCrash.Game.GameEntities.Effects
         {
             get { return _disposed; }
         }
+
+        private readonly SpriteInstanceTemplate _template;
+        private readonly SceneDepth _sceneDepth;
+        private readonly Vector2 _position;
+        private SpriteInstance _sprite;
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
+        {
+            _sprite = _context.Scene.Add(_template, _sceneDepth);
+            _sprite.Position = _position * GameConstants.PixelsPerMeter;
+            _sprite.Play(_sprite.CurrentAnimation, false);
+            _disposed = false;
+        }
+
+        void IGameEntity.PreWorldStepUpdate(
+            float elapsedSeconds)
+        {
+            if (_sprite.IsAnimationFinished())
+                _context.GameEntities.Remove(this);
+        }
     }
 }

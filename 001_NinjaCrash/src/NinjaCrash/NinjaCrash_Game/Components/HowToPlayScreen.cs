@@ -1,4 +1,6 @@
+using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Business;
@@ -6,6 +8,7 @@ using NinjaCrash.Circus;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.Graphics;
+using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 using NinjaCrash.Video.Graphics;
 using NinjaCrash.Video.Text;
@@ -14,7 +17,43 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class HowToPlayScreen : DrawableGameComponent
     {
+        private const string ParametersAssetName = "gameparameters#parameters\\howtoplay";
+
+        private readonly PlayerIndex _playerIndex;
+        private ContentManager _content;
+        private Scene _scene;
+
+        public HowToPlayScreen(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex)
+            : base(game)
+        {
+            _playerIndex = playerIndex;
+        }
+
+        public event EventHandler<HowToPlayScreen, EventArgs> Closed;
+
         public PlayerIndex PlayerIndex { get { return _playerIndex; } }
+
+        protected override void LoadContent()
+        {
+            _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
+            _scene = new Scene(GraphicsDevice, _content);
+            foreach (IRenderableTemplate template in _content.Load<IRenderableTemplate[]>(ParametersAssetName))
+            {
+                _scene.Add(template, SceneDepth.HUD);
+            }
+            GameOptions.MarkHowToPlayViewed();
+            GameOptions.Save();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            _scene.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            if (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back) || input.IsButtonPressed(Buttons.A))
+            {
+                if (Closed != null) { Closed(this, EventArgs.Empty); }
+            }
+        }
 
         protected override void Dispose(bool disposing)
         {

@@ -1,18 +1,95 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Business;
 using NinjaCrash.Circus;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Templates.Graphics;
+using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
 using NinjaCrash.Video.Graphics;
 using NinjaCrash.Video.Text;
 
 namespace NinjaCrash.Game.Components
 {
+    // Shows a tip while the match loads (the match is added to the game's components, hidden and disabled),
+    // then waits for the player to continue.
     public sealed partial class LoadingScreen : DrawableGameComponent
     {
+        private const string ParametersAssetName = "gameparameters#parameters\\loadingscreen";
+
+        private static readonly Random _random;
+
+        private readonly PlayerIndex _playerIndex;
+        private readonly DrawableGameComponent _match;
+        private ContentManager _content;
+        private LoadingScreenParameters _parameters;
+        private Scene _scene;
+        private Renderable _loadingMessage;
+        private Renderable _continuePrompt;
+        private Blinker _continuePromptBlinker;
+        private bool _drawn;
+        private bool _loaded;
+
+        public LoadingScreen(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex, DrawableGameComponent match)
+            : base(game)
+        {
+            _playerIndex = playerIndex;
+            _match = match;
+        }
+
+        public event EventHandler<LoadingScreen, EventArgs> Continued;
+
+        public DrawableGameComponent Match { get { return _match; } }
+
+        protected override void LoadContent()
+        {
+            _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
+            _parameters = _content.Load<LoadingScreenParameters>(ParametersAssetName);
+            _scene = new Scene(GraphicsDevice, _content);
+            _scene.Add(_parameters.Tips[_random.Next(_parameters.Tips.Length)], SceneDepth.HUD);
+            _loadingMessage = _scene.Add(_parameters.LoadingMessage.Renderable, SceneDepth.HUD);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            _scene.Update(elapsedSeconds);
+            if (!_loaded)
+            {
+                if (_drawn)
+                {
+                    _match.Enabled = false;
+                    _match.Visible = false;
+                    Game.Components.Add(_match);
+                    _loaded = true;
+                    _loadingMessage.Visible = false;
+                    _continuePrompt = _scene.Add(_parameters.ContinuePrompt.Renderable, SceneDepth.HUD);
+                    _continuePromptBlinker = new Blinker(_continuePrompt, _parameters.ContinuePrompt.FlashPeriod);
+                }
+            }
+            else
+            {
+                _continuePromptBlinker.Update(elapsedSeconds);
+                GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+                if ((input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) && Continued != null)
+                {
+                    Continued(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            GraphicsDevice.Clear(new Color(_loaded ? _parameters.TipsBackgroundColor : _parameters.WaitBackgroundColor));
+            _scene.Draw();
+            _drawn = true;
+        }
+
+        protected override void UnloadContent() { _content.Dispose(); }
+
         static LoadingScreen() { _random = new Random(); }
     }
 }

@@ -1,9 +1,10 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using FarseerPhysics.DebugView;
 using FarseerPhysics.Dynamics;
 using NinjaCrash.Circus;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {
@@ -14,5 +15,32 @@ namespace NinjaCrash.Game.Components
         protected override void UnloadContent() { _content.Dispose(); }
 
         public override void Update(GameTime gameTime) {}
+
+        private readonly World _world;
+        private ContentManager _content;
+        private DebugViewXNA _debugView;
+
+        public PhysicsOverlay(Microsoft.Xna.Framework.Game game, World world)
+            : base(game)
+        {
+            _world = world;
+        }
+
+        protected override void LoadContent()
+        {
+            _content = new ContentManager(Game.Services, Game.Content.RootDirectory);
+            _debugView = new DebugViewXNA(_world);
+            _debugView.LoadContent(GraphicsDevice, _content);
+        }
+
+        // Meters to virtual-screen pixels, then the 1280x720 virtual screen to the back buffer (as Scene draws).
+        public override void Draw(GameTime gameTime)
+        {
+            Viewport viewport = GraphicsDevice.Viewport;
+            Matrix projection = Matrix.CreateOrthographicOffCenter(0f, viewport.Width, viewport.Height, 0f, 0f, 1f);
+            Matrix view = Matrix.CreateScale(GameConstants.PixelsPerMeter)
+                * Matrix.CreateScale((float)viewport.Width / Scene.VirtualWidth, (float)viewport.Height / Scene.VirtualHeight, 1f);
+            _debugView.RenderDebugData(ref projection, ref view);
+        }
     }
 }

@@ -1,5 +1,12 @@
+using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Business;
+using NinjaCrash.Circus.Tweening;
+using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Templates.Video;
+using NinjaCrash.Time;
 using NinjaCrash.Video;
 using NinjaCrash.Video.Graphics;
 
@@ -7,6 +14,83 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class TitleScreen : DrawableGameComponent
     {
+        private const string ParametersAssetName = "gameparameters#parameters\\titlescreen";
+
+        private ContentManager _content;
+        private Scene _scene;
+        private Timeline _timeline;
+        private Renderable _ninja;
+        private Renderable _crash;
+        private Renderable _pressStart;
+        private KeyFrameTween _ninjaAnimation;
+        private KeyFrameTween _crashAnimation;
+        private bool _drawPressStart;
+        private PlayerIndex _playerIndex;
+
+        public TitleScreen(Microsoft.Xna.Framework.Game game) : base(game) { }
+
+        public event EventHandler<TitleScreen, EventArgs> StartPressed;
+
+        public PlayerIndex PlayerIndex { get { return _playerIndex; } }
+
+        protected override void LoadContent()
+        {
+            _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
+            TitleScreenParameters parameters = _content.Load<TitleScreenParameters>(ParametersAssetName);
+            _scene = new Scene(GraphicsDevice, _content);
+            AddImage(parameters.Background.Image, Vector2.Zero, Vector2.Zero, 0);
+            AddImage(parameters.Sword.Image, parameters.Sword.Position, Vector2.Zero, 1);
+            _ninja = AddImage(parameters.Ninja.Image, parameters.Ninja.Position, parameters.Ninja.Origin, 2);
+            _crash = AddImage(parameters.Crash.Image, parameters.Crash.Position, parameters.Crash.Origin, 2);
+            _pressStart = AddImage(parameters.PressStart.Image, parameters.PressStart.Position, Vector2.Zero, 3);
+            _ninjaAnimation = new KeyFrameTween(parameters.Ninja.Animation.KeyFrames);
+            _crashAnimation = new KeyFrameTween(parameters.Crash.Animation.KeyFrames);
+            Animate(_ninja, _ninjaAnimation, 0f);
+            Animate(_crash, _crashAnimation, 0f);
+            _timeline = new Timeline();
+            _timeline.AddEvent(ToggleDrawPressStart, parameters.PressStart.BlinkPeriod, true);
+            _drawPressStart = true;
+        }
+
+        private Renderable AddImage(string image, Vector2 position, Vector2 origin, int relativeDepth)
+        {
+            StaticImageTemplate template = new StaticImageTemplate();
+            template.ImageAssetName = image;
+            template.Origin = origin;
+            template.RelativeDepth = relativeDepth;
+            Renderable renderable = _scene.Add(template, SceneDepth.HUD);
+            renderable.Position = position;
+            return renderable;
+        }
+
+        private static void Animate(Renderable renderable, KeyFrameTween animation, float elapsedSeconds)
+        {
+            animation.Update(elapsedSeconds);
+            renderable.Scale = animation.Scale;
+            renderable.Rotation = animation.Rotation;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            _timeline.AddTime(elapsedSeconds);
+            Animate(_ninja, _ninjaAnimation, elapsedSeconds);
+            Animate(_crash, _crashAnimation, elapsedSeconds);
+            _pressStart.Visible = _drawPressStart;
+
+            foreach (GamePadInputSource input in GamePadInputSource.All)
+            {
+                if (input.IsButtonPressed(Buttons.Start))
+                {
+                    _playerIndex = input.PlayerIndex;
+                    if (StartPressed != null) { StartPressed(this, EventArgs.Empty); }
+                    break;
+                }
+            }
+        }
+
+        public override void Draw(GameTime gameTime) { _scene.Draw(); }
+
         private void ToggleDrawPressStart() { _drawPressStart = !_drawPressStart; }
 
         protected override void UnloadContent() { _content.Dispose(); }

@@ -1,4 +1,7 @@
+using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Business;
@@ -7,13 +10,59 @@ using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.Graphics;
+using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {
+    // Offers the full game (A) between trial levels; B or Start goes on with the trial.
     internal sealed partial class TrialScreen : DrawableGameComponent
     {
+        private const string ParametersAssetName = "gameparameters#parameters\\trialscreen";
+
+        private readonly PlayerIndex _playerIndex;
+        private readonly TrialScreenMode _mode;
+        private ContentManager _content;
+        private Scene _scene;
+
+        public TrialScreen(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex, TrialScreenMode mode)
+            : base(game)
+        {
+            _playerIndex = playerIndex;
+            _mode = mode;
+        }
+
+        public event EventHandler<TrialScreen, EventArgs> Closed;
+
+        public TrialScreenMode Mode { get { return _mode; } }
+
+        protected override void LoadContent()
+        {
+            _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
+            TrialScreenParameters parameters = _content.Load<TrialScreenParameters>(ParametersAssetName);
+            _scene = new Scene(GraphicsDevice, _content);
+            foreach (IRenderableTemplate template in _mode == TrialScreenMode.NextLevel ? parameters.NextLevelRenderables : parameters.ContinueTrialRenderables)
+            {
+                _scene.Add(template, SceneDepth.HUD);
+            }
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            _scene.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            if (input.IsButtonPressed(Buttons.A))
+            {
+                Guide.ShowMarketplace(_playerIndex);
+            }
+            if (!Guide.IsTrialMode || input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Start))
+            {
+                if (Closed != null) { Closed(this, EventArgs.Empty); }
+            }
+        }
+
         protected override void UnloadContent()
         {
             _content.Dispose();

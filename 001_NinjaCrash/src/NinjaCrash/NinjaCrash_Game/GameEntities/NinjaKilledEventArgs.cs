@@ -18,5 +18,45 @@ namespace NinjaCrash.Game.GameEntities
         public Ninja Attacker { get { return _attacker; } }
         public HazardType? HazardType { get { return _hazardType; } }
         public IProjectile Projectile { get { return _projectile; } }
+
+        private readonly CauseOfDeath _cause;
+        private readonly Ninja _attacker;
+        private readonly HazardType? _hazardType;
+        private readonly IProjectile _projectile;
+
+        public static NinjaKilledEventArgs FromHazard(HazardType hazardType, Ninja attacker, IProjectile projectile)
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.Hazard, attacker, hazardType, projectile);
+        }
+
+        public static NinjaKilledEventArgs FromCrash(Ninja attacker, IProjectile projectile)
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.Crash, attacker, null, projectile);
+        }
+
+        public static NinjaKilledEventArgs FromAttack(Ninja attacker)
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.Attack, attacker, null, null);
+        }
+
+        public static NinjaKilledEventArgs FromProjectile(IProjectile projectile)
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.Projectile, projectile.Owner, null, projectile);
+        }
+
+        public static NinjaKilledEventArgs FromTenguSpirit(Ninja tenguOwner)
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.TenguSpirit, tenguOwner, null, null);
+        }
+
+        public static NinjaKilledEventArgs FromArrow()
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.Arrow, null, null, null);
+        }
+
+        public static NinjaKilledEventArgs Unconditional()
+        {
+            return new NinjaKilledEventArgs(CauseOfDeath.Unconditional, null, null, null);
+        }
     }
 }

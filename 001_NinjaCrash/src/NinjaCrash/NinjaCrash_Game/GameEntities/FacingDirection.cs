@@ -1,0 +1,8 @@
+namespace NinjaCrash.Game.GameEntities
+{
+    internal enum FacingDirection
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,8 @@
+namespace NinjaCrash.Game
+{
+    internal enum PlayerType
+    {
+        Local,
+        AI
+    }
+}
