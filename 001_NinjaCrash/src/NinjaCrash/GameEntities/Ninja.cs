@@ -1,11 +1,14 @@
+using System;
+using System.Collections.Generic;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
+using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using NinjaCrash.Audio;
 using NinjaCrash.Game.GameEntities.Effects;
 using NinjaCrash.Game.GameEntities.Hazards;
 using NinjaCrash.Game.GameEntities.Projectiles;
+using NinjaCrash.Templates;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
@@ -212,9 +215,9 @@ namespace NinjaCrash.Game.GameEntities
             Visible = !Visible;
         }
 
-        public bool Pricked { get; }
+        public bool Pricked { get; private set; }
 
-        public bool Burning { get; }
+        public bool Burning { get; private set; }
 
         public float Movement
         {
@@ -460,6 +463,20 @@ namespace NinjaCrash.Game.GameEntities
             {
                 return ninja.GroundedState_OnPlatformCollision(f1, f2, contact);
             }
+
+            public override bool OnHitByProjectile(
+                Ninja ninja,
+                IProjectile projectile)
+            {
+                return ninja.AliveState_OnHitByProjectile(projectile);
+            }
+
+            public override bool OnHazardContact(
+                Ninja ninja,
+                IHazard hazard)
+            {
+                return ninja.AliveState_OnHazardContact(hazard);
+            }
         }
 
         private abstract class AirborneState : AbstractState
@@ -533,6 +550,20 @@ namespace NinjaCrash.Game.GameEntities
                 Ninja ninja)
             {
                 ninja.AirborneState_DieUnconditionally();
+            }
+
+            public override bool OnHitByProjectile(
+                Ninja ninja,
+                IProjectile projectile)
+            {
+                return ninja.AliveState_OnHitByProjectile(projectile);
+            }
+
+            public override bool OnHazardContact(
+                Ninja ninja,
+                IHazard hazard)
+            {
+                return ninja.AliveState_OnHazardContact(hazard);
             }
         }
 
@@ -731,6 +762,1200 @@ namespace NinjaCrash.Game.GameEntities
             Expanding,
             Deployed,
             Retracting,
+        }
+
+        public static partial class Animations
+        {
+            public static readonly StringId Stand, Run, Glide, FlapLight, FlapStrong, Slash, Fall_Alive, Crash_Alive, Kick, Build,
+                Throw_Air, Throw_Ground, Fall_Dead, Crash_Dead, Win, Burn, Prick;
+        }
+
+        private static partial class KiteChuteAnimations
+        {
+            public static readonly StringId Expand, Deployed;
+        }
+
+        private struct StateRecord
+        {
+            public Vector2 Position;
+            public Vector2 Velocity;
+            public FacingDirection FacingDirection;
+            public NinjaState State;
+            public int LanternCount;
+        }
+
+        private sealed class KiteChute
+        {
+            public KiteChuteState State;
+            public SpriteInstance Sprite;
+            public float Tilt;
+        }
+
+        private sealed class Inventory
+        {
+            public PowerupType? OnDemandPowerup;
+            public PowerupType? AutoActivatePowerup;
+            public readonly KiteChute KiteChute = new KiteChute();
+        }
+
+        private readonly Inventory _inventory = new Inventory();
+        private readonly List<AbstractLantern> _lanterns = new List<AbstractLantern>();
+        private readonly Queue<SpriteInstance> _ghosts = new Queue<SpriteInstance>();
+        private NinjaParameters _parameters;
+        private Body _body;
+        private StateRecord _currentState;
+        private StateRecord _previousState;
+        private SpriteInstance _sprite;
+        private SpriteInstance _lanternBuildPrompt;
+        private Renderable _aimArrow;
+        private Vector2 _aimDirection;
+        private Vector2 _spawnPosition;
+        private bool _usePowerup;
+        private bool _sinking;
+        private int _platformContacts;
+        private int _ghostFrames;
+        private float _buildProgress;
+        private float _timeSinceBuildPress;
+        private float _crashTimeRemaining;
+        private float _speedBoostTimeRemaining;
+        private float _invincibilityTimeRemaining;
+        private float _respawnWaitRemaining;
+        private float _flashTime;
+
+        public event NinjaKilledEventHandler Killed;
+        public event Action<Ninja> HardImpact;
+        public event Action<Ninja, bool> FlappedArms;
+        public event Action<Ninja, PowerupType, Ninja> DefensivePowerupUsed;
+        public event Action<Ninja, NinjaState, NinjaState> StateChanged;
+        public event Action<Ninja> Disposing;
+        public event Action<Ninja, PowerupType> PowerupCollected;
+        public event Action<Ninja> LanternCollected;
+        public event Action<Ninja> LanternBuilt;
+
+        static Ninja()
+        {
+            State_Walking = new WalkingState();
+            State_Flying = new FlyingState();
+            State_Attacking = new AttackingState();
+            State_KiteChuting = new KiteChutingState();
+            State_Dead = new DeadState();
+            State_BuildingLantern = new BuildingLanternState();
+        }
+
+        public Ninja(
+            GameContext context,
+            int characterIndex,
+            int team,
+            int initialLanternCount,
+            Vector2 position)
+        {
+            _context = context;
+            _characterIndex = characterIndex;
+            _team = team;
+            _initialLanternCount = initialLanternCount;
+            _spawnPosition = position;
+            _canCollectPowerups = true;
+        }
+
+        public int LanternCount
+        {
+            get { return _lanterns.Count; }
+        }
+
+        public int MaxLanternCount
+        {
+            get { return _parameters.AttachedLanterns.MaxAttached; }
+        }
+
+        public bool IsFalling
+        {
+            get { return _state.Classification != NinjaState.Dead && _state != State_Walking && _state != State_BuildingLantern && _lanterns.Count == 0; }
+        }
+
+        internal Body Body
+        {
+            get { return _body; }
+        }
+
+        internal int LanternIndex
+        {
+            get { return _parameters.Characters[_characterIndex].LanternIndex; }
+        }
+
+        internal Vector2 LanternAnchor
+        {
+            get { return _body.Position - new Vector2(0, _parameters.CollisionVolume.Height / 2); }
+        }
+
+        private float SpeedFactor
+        {
+            get { return _speedBoostTimeRemaining > 0 ? _parameters.Powerups.SpeedBoost.BoostFactor : 1; }
+        }
+
+        private int FacingSign
+        {
+            get { return _currentState.FacingDirection == FacingDirection.Left ? -1 : 1; }
+        }
+
+        public void Move(
+            float movement)
+        {
+            _movement = MathHelper.Clamp(movement, -1, 1);
+        }
+
+        public void UsePowerup() { _usePowerup = true; }
+
+        public NinjaStateSnapshot CreateStateSnapshot()
+        {
+            return new NinjaStateSnapshot(State, _lanterns.Count, IsFalling);
+        }
+
+        internal bool IsEnemy(
+            Ninja other)
+        {
+            return other != this && (other._team != _team || _context.FriendlyFire);
+        }
+
+        public bool TakeProjectileHit(
+            IProjectile projectile)
+        {
+            return _state.OnHitByProjectile(this, projectile);
+        }
+
+        public void CollectPowerup(
+            PowerupType powerup)
+        {
+            switch (powerup)
+            {
+                case PowerupType.ExtraLife:
+                    break;
+                case PowerupType.SpeedBoost:
+                    _speedBoostTimeRemaining = _parameters.Powerups.SpeedBoost.Duration;
+                    break;
+                case PowerupType.IronLanterns:
+                    int count = _lanterns.Count;
+                    foreach (var lantern in _lanterns.ToArray())
+                    {
+                        RemoveLantern(lantern);
+                        _context.GameEntities.Remove(lantern);
+                    }
+                    for (int i = 0; i < count; i++)
+                        CreateLantern(true);
+                    break;
+                case PowerupType.TenguSpirit:
+                    _context.GameEntities.Add(new TenguSpirit(_context, this));
+                    break;
+                case PowerupType.KiteChute:
+                case PowerupType.SpiritShield:
+                    _inventory.AutoActivatePowerup = powerup;
+                    break;
+                default:
+                    _inventory.OnDemandPowerup = powerup;
+                    break;
+            }
+
+            if (PowerupCollected != null)
+                PowerupCollected(this, powerup);
+        }
+
+        private void CollectPowerup(
+            Powerup powerup)
+        {
+            var collect = _parameters.Powerups.Collect;
+            _context.GameEntities.Add(new StationaryEffect(_context, collect.EffectSprite, SceneDepth.Effects, powerup.Position));
+            _context.GameEntities.Add(new Marquee(_context, powerup.PickupMessage, Position, collect.Marquee));
+            CollectPowerup(powerup.Type);
+        }
+
+        public void Respawn(
+            Vector2 position)
+        {
+            Pricked = false;
+            Burning = false;
+            _sinking = false;
+            _platformContacts = 0;
+            ClearAttacker();
+            _body.Enabled = true;
+            _body.IsSensor = false;
+            _body.BodyType = BodyType.Kinematic;
+            _body.Position = position;
+            _body.LinearVelocity = Vector2.Zero;
+            _currentState.Position = position;
+            _currentState.Velocity = Vector2.Zero;
+            _previousState = _currentState;
+            Visible = true;
+            SetState_Flying();
+            for (int i = _lanterns.Count; i < _initialLanternCount; i++)
+                CreateLantern();
+            _respawnWaitRemaining = _parameters.Respawn.WaitPeriod;
+            StartInvincibility();
+        }
+
+        private void StartInvincibility()
+        {
+            _respawning = true;
+            _invincibilityTimeRemaining = _parameters.Respawn.InvincibilityPeriod;
+            _flashTime = 0;
+        }
+
+        private void CreateLantern(
+            bool iron)
+        {
+            AbstractLantern lantern = iron
+                ? (AbstractLantern)new IronLantern(_context, this, Position)
+                : new PaperLantern(_context, this, Position);
+            _context.GameEntities.Add(lantern);
+            AttachLantern(lantern);
+        }
+
+        private void AttachLantern(
+            AbstractLantern lantern)
+        {
+            lantern.Attach(this);
+            lantern.LanternHit += lantern_LanternHit;
+            _lanterns.Add(lantern);
+        }
+
+        private void RemoveLantern(
+            AbstractLantern lantern)
+        {
+            lantern.LanternHit -= lantern_LanternHit;
+            lantern.Detach();
+            _lanterns.Remove(lantern);
+        }
+
+        private void DetachLanterns()
+        {
+            while (_lanterns.Count > 0)
+                RemoveLantern(_lanterns[_lanterns.Count - 1]);
+        }
+
+        private void lantern_LanternHit(
+            AbstractLantern lantern,
+            Ninja attackedBy,
+            IProjectile attackedWith)
+        {
+            RemoveLantern(lantern);
+            Vector2 away = _body.Position - lantern.BodyPosition;
+            if (away != Vector2.Zero)
+                _body.ApplyLinearImpulse(Vector2.Normalize(away) * _parameters.AttachedLanterns.BurstMagnitude);
+            _state.OnLanternDestroyed(this, attackedBy, attackedWith);
+        }
+
+        private void PlayAnimation(
+            StringId animation,
+            bool loop)
+        {
+            if (_sprite.CurrentAnimation != animation || (!loop && _sprite.IsAnimationFinished()))
+                _sprite.Play(animation, loop);
+        }
+
+        private bool IsPlaying(
+            StringId animation)
+        {
+            return _sprite.CurrentAnimation == animation && !_sprite.IsAnimationFinished();
+        }
+
+        private void PlaySound(
+            SoundEffectTemplate sound)
+        {
+            _context.Audio.Play(sound);
+        }
+
+        private void UpdateFacingDirection()
+        {
+            if (_movement < 0)
+                _currentState.FacingDirection = FacingDirection.Left;
+            else if (_movement > 0)
+                _currentState.FacingDirection = FacingDirection.Right;
+        }
+
+        private void SetState(
+            AbstractState state)
+        {
+            var oldState = _currentState.State;
+            _state.ChangingTo(this, state);
+            _state = state;
+            _currentState.State = state.Classification;
+            if (StateChanged != null)
+                StateChanged(this, oldState, state.Classification);
+        }
+
+        private void SetState_Walking()
+        {
+            _fallingAlarmSounded = false;
+            SetState(State_Walking);
+            PlayAnimation(Animations.Stand, true);
+        }
+
+        private void SetState_Flying()
+        {
+            SetState(State_Flying);
+            PlayAnimation(_lanterns.Count > 0 ? Animations.Glide : Animations.Fall_Alive, true);
+        }
+
+        private void SetState_Attacking(
+            StringId animation)
+        {
+            SetState(State_Attacking);
+            _sprite.Play(animation, false);
+        }
+
+        private void SetState_KiteChuting()
+        {
+            var chute = _inventory.KiteChute;
+            var parameters = _parameters.Powerups.KiteChute;
+            _inventory.AutoActivatePowerup = null;
+            chute.State = KiteChuteState.Expanding;
+            chute.Tilt = 0;
+            ((Renderable)chute.Sprite).Visible = true;
+            chute.Sprite.Play(KiteChuteAnimations.Expand, false);
+            PlaySound(parameters.ExpandingSoundEffect);
+            _body.LinearDamping = parameters.LinearDamping;
+            OnDefensivePowerupUsed(PowerupType.KiteChute, _attacker);
+            SetState(State_KiteChuting);
+            PlayAnimation(Animations.Glide, true);
+        }
+
+        private void SetState_BuildingLantern()
+        {
+            _buildProgress = 0;
+            _timeSinceBuildPress = 0;
+            SetState(State_BuildingLantern);
+            _sprite.Play(Animations.Build, true);
+            ((Renderable)_lanternBuildPrompt).Visible = _showPrompts;
+        }
+
+        private void SetState_Dead(
+            NinjaKilledEventArgs e)
+        {
+            var priorState = CreateStateSnapshot();
+            DetachLanterns();
+            RetractKiteChute();
+            _respawning = false;
+            if (_respawnWaitRemaining > 0)
+            {
+                _respawnWaitRemaining = 0;
+                _body.BodyType = BodyType.Dynamic;
+            }
+            _speedBoostTimeRemaining = 0;
+            if (e.Projectile != null)
+                e.Projectile.KillCount++;
+            SetState(State_Dead);
+
+            if (Burning || Pricked)
+            {
+                PlaySound(Burning ? _parameters.SoundEffects.Burning : _parameters.SoundEffects.Prick);
+                _sprite.Play(Burning ? Animations.Burn : Animations.Prick, true);
+                _body.IsSensor = true;
+                _body.LinearVelocity = new Vector2(0, -(Burning ? _parameters.Burn.VerticalSpeed : _parameters.Prick.VerticalSpeed));
+            }
+            else if (e.Cause == CauseOfDeath.Crash)
+            {
+                PlaySound(_parameters.SoundEffects.Crash);
+                _sprite.Play(Animations.Crash_Dead, false);
+                _body.LinearVelocity = Vector2.Zero;
+            }
+            else
+            {
+                _sprite.Play(Animations.Fall_Dead, true);
+                _sinking = e.HazardType == HazardType.Ocean;
+            }
+
+            if (Killed != null)
+                Killed(this, ref priorState, e);
+        }
+
+        private void Die(
+            NinjaKilledEventArgs e,
+            Ninja triggeredBy)
+        {
+            if (!_respawning && !UseSpiritShield(triggeredBy))
+                SetState_Dead(e);
+        }
+
+        private bool UseSpiritShield(
+            Ninja triggeredBy)
+        {
+            if (_inventory.AutoActivatePowerup != PowerupType.SpiritShield)
+                return false;
+            var shield = _parameters.Powerups.SpiritShield;
+            _inventory.AutoActivatePowerup = null;
+            _context.GameEntities.Add(new StationaryEffect(_context, shield.BreakEffectSprite, SceneDepth.Effects, _body.Position));
+            PlaySound(shield.BreakSoundEffect);
+            StartInvincibility();
+            OnDefensivePowerupUsed(PowerupType.SpiritShield, triggeredBy);
+            return true;
+        }
+
+        private void ApplyBlast(
+            Vector2 origin,
+            float impulse)
+        {
+            Vector2 away = _body.Position - origin;
+            if (away != Vector2.Zero)
+                _body.ApplyLinearImpulse(Vector2.Normalize(away) * impulse);
+        }
+
+        private void RetractKiteChute()
+        {
+            var chute = _inventory.KiteChute;
+            if (chute.State != KiteChuteState.Expanding && chute.State != KiteChuteState.Deployed)
+                return;
+            chute.State = KiteChuteState.Retracting;
+            chute.Sprite.Play(KiteChuteAnimations.Expand, false);
+            _body.LinearDamping = _parameters.CollisionVolume.LinearDamping;
+        }
+
+        private void Flap()
+        {
+            var motion = _parameters.Motion;
+            var sounds = _parameters.SoundEffects;
+            Vector2 impulse = new Vector2(motion.JumpImpulse.X * _movement, motion.JumpImpulse.Y);
+            bool emergency = _lanterns.Count == 0;
+            if (emergency)
+            {
+                if (_timeSinceLastFlap < motion.EmergencyFlapPeriod)
+                {
+                    PlaySound(sounds.FlapSoft);
+                    return;
+                }
+                impulse *= motion.NoLanternStrengthFactor;
+            }
+            _timeSinceLastFlap = 0;
+            _body.ApplyLinearImpulse(impulse);
+            _sprite.Play(emergency ? Animations.FlapLight : Animations.FlapStrong, false);
+            PlaySound(emergency ? sounds.FlapLight : sounds.FlapStrong);
+            OnFlappedArms(emergency);
+        }
+
+        private void AttackEnemies()
+        {
+            var volume = _parameters.CollisionVolume;
+            Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
+            foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
+            {
+                if (IsEnemy(enemy) && !enemy.IsDead
+                    && Math.Abs(enemy.Position.X - reach.X) <= volume.Width
+                    && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
+                    enemy.TakeEnemyAttack(this);
+            }
+        }
+
+        private void Attack(
+            bool airborne)
+        {
+            if (airborne)
+            {
+                PlaySound(_parameters.SoundEffects.Slash);
+                SetState_Attacking(Animations.Slash);
+            }
+            else
+            {
+                PlaySound(_parameters.SoundEffects.Kick);
+                _sprite.Play(Animations.Kick, false);
+            }
+            AttackEnemies();
+        }
+
+        private void ThrowPowerup(
+            bool airborne)
+        {
+            var projectiles = _parameters.Projectiles;
+            var powerup = _inventory.OnDemandPowerup.Value;
+            Vector2 position = _body.Position + new Vector2(projectiles.SpawnPositionOffset.X * FacingSign, projectiles.SpawnPositionOffset.Y);
+            Vector2 aim = _aimDirection.LengthSquared() > 0.01f ? Vector2.Normalize(_aimDirection) : new Vector2(FacingSign, 0);
+            var bombAngles = airborne ? projectiles.AirborneBombs : projectiles.GroundedBombs;
+            var entities = _context.GameEntities;
+            _inventory.OnDemandPowerup = null;
+
+            switch (powerup)
+            {
+                case PowerupType.DoubleKunai:
+                case PowerupType.Kunai:
+                    PlaySound(_parameters.SoundEffects.KunaiThrow);
+                    entities.Add(new Kunai(_context, this, position, aim));
+                    if (powerup == PowerupType.DoubleKunai)
+                        _inventory.OnDemandPowerup = PowerupType.Kunai;
+                    break;
+                case PowerupType.Kama:
+                    entities.Add(new Kama(_context, this, position, aim));
+                    break;
+                case PowerupType.Whirlriken:
+                    entities.Add(new Whirlriken(_context, this));
+                    break;
+                case PowerupType.Bomb:
+                    ThrowBomb(position, bombAngles.BombAngle);
+                    break;
+                case PowerupType.DoubleBomb:
+                    ThrowBomb(position, bombAngles.DoubleBombAngle1);
+                    ThrowBomb(position, bombAngles.DoubleBombAngle2);
+                    break;
+                case PowerupType.Fireballs:
+                    entities.Add(new Fireball(_context, this, position, aim));
+                    break;
+            }
+
+            if (airborne)
+                SetState_Attacking(Animations.Throw_Air);
+            else
+                _sprite.Play(Animations.Throw_Ground, false);
+        }
+
+        private void ThrowBomb(
+            Vector2 position,
+            float angle)
+        {
+            Vector2 velocity = new Vector2((float)Math.Cos(angle) * FacingSign, -(float)Math.Sin(angle)) * _parameters.Projectiles.BombSpeed;
+            _context.GameEntities.Add(new Bomb(_context, this, position, velocity + _body.LinearVelocity));
+        }
+
+        private bool IsLanding(
+            Fixture f1,
+            Contact contact)
+        {
+            Vector2 normal;
+            Vector2[] points;
+            contact.GetWorldManifold(out normal, out points);
+            if (contact.FixtureA != f1)
+                normal = -normal;
+            return normal.Y > 0.5f;
+        }
+
+        private bool Land(
+            Fixture f1,
+            Contact contact,
+            bool mayCrash)
+        {
+            if (!IsLanding(f1, contact))
+                return true;
+
+            Vector2 velocity = Velocity;
+            float speed = velocity.Length();
+            if (mayCrash && speed >= _parameters.MinFallingSpeedToKill
+                && Math.Acos(MathHelper.Clamp(-velocity.Y / speed, -1, 1)) >= _parameters.MinFallingAngleFromUpToKill)
+            {
+                Die(NinjaKilledEventArgs.FromCrash(_attacker, _attackedWith), _attacker);
+                if (IsDead)
+                    return true;
+            }
+
+            RetractKiteChute();
+            ClearAttacker();
+            SetState_Walking();
+            if (speed >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
+            {
+                PlaySound(_parameters.SoundEffects.Bounce);
+                OnHardImpact();
+                if (_lanterns.Count == 0)
+                {
+                    _crashTimeRemaining = _parameters.CrashDuration;
+                    _sprite.Play(Animations.Crash_Alive, false);
+                }
+            }
+            else
+                PlaySound(_parameters.SoundEffects.Land);
+            return true;
+        }
+
+        private void ApplyFlightControls(
+            float strength)
+        {
+            var motion = _parameters.Motion;
+            _body.ApplyForce(new Vector2(_movement * motion.HorizontalFlightAcceleration * _body.Mass * strength * SpeedFactor, 0));
+            Vector2 velocity = _body.LinearVelocity;
+            float maxSpeed = motion.MaxHorizontalFlightSpeed * SpeedFactor;
+            velocity.X = MathHelper.Clamp(velocity.X, -maxSpeed, maxSpeed);
+            velocity.Y = Math.Max(velocity.Y, -motion.MaxAscendFlightSpeed);
+            if (_lanterns.Count > 0)
+                velocity.Y = Math.Min(velocity.Y, motion.MaxDescendFlightSpeed);
+            _body.LinearVelocity = velocity;
+            UpdateFacingDirection();
+        }
+
+        private void WalkingState_Update(
+            float elapsedSeconds)
+        {
+            Vector2 velocity = _body.LinearVelocity;
+            ((Renderable)_lanternBuildPrompt).Visible = _showPrompts && _lanterns.Count == 0;
+            if (_crashTimeRemaining > 0)
+            {
+                _crashTimeRemaining -= elapsedSeconds;
+                velocity.X = 0;
+                _body.LinearVelocity = velocity;
+                return;
+            }
+
+            velocity.X = _movement * _parameters.Motion.HorizontalWalkSpeed * SpeedFactor;
+            _body.LinearVelocity = velocity;
+            UpdateFacingDirection();
+
+            if (_jump)
+            {
+                if (_lanterns.Count == 0)
+                {
+                    SetState_BuildingLantern();
+                    return;
+                }
+                PlaySound(_parameters.SoundEffects.Jump);
+                _body.ApplyLinearImpulse(new Vector2(_parameters.Motion.JumpImpulse.X * _movement, _parameters.Motion.JumpImpulse.Y));
+                _timeSinceLastFlap = 0;
+                SetState_Flying();
+                _sprite.Play(Animations.FlapStrong, false);
+                return;
+            }
+            if (_attack)
+                Attack(false);
+            else if (_usePowerup && _inventory.OnDemandPowerup != null)
+                ThrowPowerup(false);
+
+            if (!IsPlaying(Animations.Kick) && !IsPlaying(Animations.Throw_Ground) && !IsPlaying(Animations.Crash_Alive))
+                PlayAnimation(Winner ? Animations.Win : _movement != 0 ? Animations.Run : Animations.Stand, true);
+        }
+
+        private void WalkingState_ChangingTo(
+            AbstractState state)
+        {
+            _crashTimeRemaining = 0;
+            ((Renderable)_lanternBuildPrompt).Visible = false;
+        }
+
+        private void FlyingState_Update(
+            float elapsedSeconds)
+        {
+            _timeSinceLastFlap += elapsedSeconds;
+            bool falling = _lanterns.Count == 0;
+            ApplyFlightControls(falling ? _parameters.Motion.NoLanternStrengthFactor.X : 1);
+
+            if (_jump)
+                Flap();
+            if (falling && _body.LinearVelocity.Y > 0)
+            {
+                if (!_fallingAlarmSounded)
+                {
+                    PlaySound(_parameters.SoundEffects.Fall);
+                    _fallingAlarmSounded = true;
+                }
+                if (_inventory.AutoActivatePowerup == PowerupType.KiteChute)
+                {
+                    SetState_KiteChuting();
+                    return;
+                }
+            }
+            if (_attack)
+                Attack(true);
+            else if (_usePowerup && _inventory.OnDemandPowerup != null)
+                ThrowPowerup(true);
+            else if (!IsPlaying(Animations.FlapStrong) && !IsPlaying(Animations.FlapLight))
+                PlayAnimation(falling ? Animations.Fall_Alive : Animations.Glide, true);
+        }
+
+        private void FlyingState_ChangingTo(
+            AbstractState state)
+        {
+            if (state != State_Attacking)
+                _fallingAlarmSounded = false;
+        }
+
+        private bool FlyingState_OnPlatformCollision(
+            Fixture f1,
+            Fixture f2,
+            Contact contact)
+        {
+            return Land(f1, contact, true);
+        }
+
+        private void KiteChutingState_Update(
+            float elapsedSeconds)
+        {
+            var chute = _inventory.KiteChute;
+            var parameters = _parameters.Powerups.KiteChute;
+            if (chute.State == KiteChuteState.Expanding && chute.Sprite.IsAnimationFinished())
+            {
+                chute.State = KiteChuteState.Deployed;
+                chute.Sprite.Play(KiteChuteAnimations.Deployed, true);
+                PlaySound(parameters.DeployedSoundEffect);
+                _body.ApplyLinearImpulse(new Vector2(0, -parameters.DeployImpulse));
+            }
+            if (chute.State == KiteChuteState.Deployed)
+                _body.ApplyForce(new Vector2(_movement * parameters.GlideForce, 0));
+
+            float maxTiltChange = parameters.MaxTiltSpeed * elapsedSeconds;
+            chute.Tilt += MathHelper.Clamp(_movement * parameters.MaxTiltAngle - chute.Tilt, -maxTiltChange, maxTiltChange);
+            UpdateFacingDirection();
+
+            if (_attack)
+                Attack(true);
+            else if (_usePowerup && _inventory.OnDemandPowerup != null)
+                ThrowPowerup(true);
+        }
+
+        private void KiteChutingState_ChangingTo(
+            AbstractState state)
+        {
+            if (state != State_Attacking)
+                RetractKiteChute();
+        }
+
+        private void BuildingLanternState_Update(
+            float elapsedSeconds)
+        {
+            var building = _parameters.LanternBuilding;
+            _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
+            if (_jump)
+                _timeSinceBuildPress = 0;
+            else
+                _timeSinceBuildPress += elapsedSeconds;
+            if (_timeSinceBuildPress > building.FailPeriod || _movement != 0)
+            {
+                SetState_Walking();
+                return;
+            }
+
+            float rate = _timeSinceBuildPress <= building.BoostPeriod ? building.BoostedRate : building.NormalRate;
+            _sprite.PlaybackRate = rate / building.NormalRate;
+            _buildProgress += rate * elapsedSeconds;
+            if (_buildProgress >= 1)
+            {
+                _buildProgress = 0;
+                CreateLantern();
+                if (LanternBuilt != null)
+                    LanternBuilt(this);
+                if (_lanterns.Count >= _parameters.AttachedLanterns.MaxAttached)
+                    SetState_Walking();
+            }
+        }
+
+        private void DeadState_Update(
+            float elapsedSeconds)
+        {
+            if (_platformContacts > 0)
+                _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
+        }
+
+        private void DeadState_OnPlatformSeparation(
+            FloatingPlatform platform)
+        {
+            if (!Burning && !Pricked)
+                _sprite.Play(Animations.Fall_Dead, true);
+        }
+
+        private bool DeadState_OnPlatformCollision(
+            Fixture f1,
+            Fixture f2,
+            Contact contact)
+        {
+            if (Burning || Pricked)
+                return false;
+            if (IsLanding(f1, contact) && _sprite.CurrentAnimation != Animations.Crash_Dead)
+            {
+                PlaySound(_parameters.SoundEffects.Crash);
+                _sprite.Play(Animations.Crash_Dead, false);
+            }
+            return true;
+        }
+
+        private void DeadState_OnOceanContact(
+            Ocean ocean)
+        {
+            _sinking = true;
+        }
+
+        private void GroundedState_OnAttackedByEnemy(
+            Ninja enemy)
+        {
+            AliveState_OnAttackedByEnemy(enemy);
+        }
+
+        private void AirborneState_OnAttackedByEnemy(
+            Ninja enemy)
+        {
+            AliveState_OnAttackedByEnemy(enemy);
+        }
+
+        private void AliveState_OnAttackedByEnemy(
+            Ninja enemy)
+        {
+            SetAttacker(enemy, null);
+            if (!_respawning)
+                ApplyBlast(enemy.Position, -_parameters.Motion.JumpImpulse.Y);
+            Die(NinjaKilledEventArgs.FromAttack(enemy), enemy);
+        }
+
+        private void GroundedState_OnAttackedByTengu(
+            TenguSpirit tengu)
+        {
+            Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner);
+        }
+
+        private void AirborneState_OnAttackedByTengu(
+            TenguSpirit tengu)
+        {
+            Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner);
+        }
+
+        private void GroundedState_OnHitByArrow()
+        {
+            AliveState_OnHitByArrow();
+        }
+
+        private void AirborneState_OnHitByArrow()
+        {
+            AliveState_OnHitByArrow();
+        }
+
+        private void AliveState_OnHitByArrow()
+        {
+            if (_immuneToArrowStorm || _respawning)
+                return;
+            if (_lanterns.Count > 0)
+                _lanterns[_lanterns.Count - 1].TryDestroy(null, null);
+            else
+                Die(NinjaKilledEventArgs.FromArrow(), null);
+        }
+
+        private bool AliveState_OnHitByProjectile(
+            IProjectile projectile)
+        {
+            if (_respawning)
+                return false;
+            PlaySound(_parameters.SoundEffects.KunaiHit);
+            var fireball = projectile as Fireball;
+            if (fireball != null)
+                ApplyBlast(fireball.Position, _parameters.FireballExplosion.MaxImpulse);
+            Die(NinjaKilledEventArgs.FromProjectile(projectile), projectile.Owner);
+            return true;
+        }
+
+        private bool AliveState_OnHazardContact(
+            IHazard hazard)
+        {
+            var spike = hazard as DirectionalSpike;
+            if (spike != null && Vector2.Dot(Velocity, spike.Normal) >= 0)
+                return true;
+            if (_respawning)
+                return hazard is ISpike;
+
+            var e = NinjaKilledEventArgs.FromHazard(hazard.Type, _attacker, _attackedWith);
+            var explosion = hazard as Explosion;
+            if (explosion != null)
+            {
+                e = NinjaKilledEventArgs.FromHazard(hazard.Type, explosion.Owner, explosion.Projectile);
+                ApplyBlast(explosion.Position, _parameters.BombExplosion.MaxImpulse);
+            }
+            if (UseSpiritShield(e.Attacker))
+                return false;
+
+            Burning = hazard.Type == HazardType.LavaFlames;
+            Pricked = hazard.Type == HazardType.Spikes;
+            var spikeHit = hazard as ISpike;
+            if (spikeHit != null)
+                spikeHit.CreateImpactEffect();
+            SetState_Dead(e);
+            return false;
+        }
+
+        private void GroundedState_DieUnconditionally()
+        {
+            SetState_Dead(NinjaKilledEventArgs.Unconditional());
+        }
+
+        private void AirborneState_DieUnconditionally()
+        {
+            SetState_Dead(NinjaKilledEventArgs.Unconditional());
+        }
+
+        private bool GroundedState_OnPlatformCollision(
+            Fixture f1,
+            Fixture f2,
+            Contact contact)
+        {
+            return true;
+        }
+
+        private bool AirborneState_OnPlatformCollision(
+            Fixture f1,
+            Fixture f2,
+            Contact contact)
+        {
+            return Land(f1, contact, _inventory.KiteChute.State == KiteChuteState.NotInUse);
+        }
+
+        private void AirborneState_OnOceanContact(
+            Ocean ocean)
+        {
+            GroundedState_OnOceanContact(ocean);
+        }
+
+        private void AirborneState_OnEnemyLanternContact(
+            Ninja enemy,
+            ILantern lantern)
+        {
+            var abstractLantern = (AbstractLantern)lantern;
+            if (Position.Y < abstractLantern.BodyPosition.Y && lantern.TryDestroy(this, null))
+                _body.ApplyLinearImpulse(new Vector2(0, _parameters.Motion.JumpImpulse.Y));
+        }
+
+        private void AirborneState_OnEnemyContact(
+            Ninja enemy)
+        {
+            if ((Velocity - enemy.Velocity).Length() >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
+                PlaySound(_parameters.SoundEffects.Bounce);
+        }
+
+        private void AirborneState_OnLanternDestroyed(
+            Ninja destroyedBy,
+            IProjectile destroyedWith)
+        {
+            SetAttacker(destroyedBy, destroyedWith);
+        }
+
+        private bool body_OnCollision(
+            Fixture f1,
+            Fixture f2,
+            Contact contact)
+        {
+            object other = f2.UserData ?? f2.Body.UserData;
+
+            var platform = other as FloatingPlatform;
+            if (platform != null)
+            {
+                _platformContacts++;
+                return _state.OnPlatformCollision(this, f1, f2, contact);
+            }
+
+            var lantern = other as AbstractLantern;
+            if (lantern != null)
+            {
+                if (lantern.Owner == this)
+                    return false;
+                if (lantern.Owner == null)
+                {
+                    if (!IsDead && _lanterns.Count < _parameters.AttachedLanterns.MaxAttached)
+                    {
+                        AttachLantern(lantern);
+                        _state.OnLanternCollected(this);
+                        if (LanternCollected != null)
+                            LanternCollected(this);
+                    }
+                    return false;
+                }
+                if (IsEnemy(lantern.Owner))
+                    _state.OnEnemyLanternContact(this, lantern.Owner, lantern);
+                return true;
+            }
+
+            var ninja = other as Ninja;
+            if (ninja != null)
+            {
+                if (IsEnemy(ninja))
+                    _state.OnEnemyContact(this, ninja);
+                return !IsDead && !ninja.IsDead;
+            }
+
+            var ocean = other as Ocean;
+            if (ocean != null)
+            {
+                _state.OnOceanContact(this, ocean);
+                return _immuneToOcean && !IsDead;
+            }
+
+            var hazard = other as IHazard;
+            if (hazard != null)
+                return _state.OnHazardContact(this, hazard);
+
+            var powerup = other as Powerup;
+            if (powerup != null)
+            {
+                if (_canCollectPowerups && !IsDead && !powerup.IsCollected)
+                {
+                    powerup.Collect();
+                    CollectPowerup(powerup);
+                }
+                return false;
+            }
+
+            return !(other is IProjectile);
+        }
+
+        private void body_OnSeparation(
+            Fixture f1,
+            Fixture f2)
+        {
+            var platform = (f2.UserData ?? f2.Body.UserData) as FloatingPlatform;
+            if (platform != null && _platformContacts > 0 && --_platformContacts == 0)
+                _state.OnPlatformSeparation(this, platform);
+        }
+
+        void IGameEntity.Initialize(
+            GameEntityManager gameEntityManager)
+        {
+            _parameters = _context.Content.Load<NinjaParameters>("gameparameters#" + ParametersAssetName);
+            var volume = _parameters.CollisionVolume;
+            _body = BodyFactory.CreateBody(_context.World, _spawnPosition, this);
+            _body.BodyType = BodyType.Dynamic;
+            _body.FixedRotation = true;
+            _body.LinearDamping = volume.LinearDamping;
+            FixtureFactory.AttachRectangle(volume.Width, volume.Height, volume.Density, Vector2.Zero, _body, this).Restitution = volume.Restitution;
+            _body.OnCollision += body_OnCollision;
+            _body.OnSeparation += body_OnSeparation;
+
+            var scene = _context.Scene;
+            _sprite = scene.Add(_parameters.Characters[_characterIndex].PlayerSprite, SceneDepth.Ninjas);
+            _lanternBuildPrompt = scene.Add(_parameters.LanternBuilding.ButtonPrompt.Sprite, SceneDepth.HUD);
+            ((Renderable)_lanternBuildPrompt).Visible = false;
+            _inventory.KiteChute.Sprite = scene.Add(_parameters.Powerups.KiteChute.Sprite, SceneDepth.Ninjas);
+            ((Renderable)_inventory.KiteChute.Sprite).Visible = false;
+            _aimArrow = scene.Add(_parameters.Projectiles.AimArrow, SceneDepth.Effects);
+            _aimArrow.Visible = false;
+
+            _currentState.Position = _spawnPosition;
+            _currentState.FacingDirection = FacingDirection.Right;
+            _previousState = _currentState;
+            _state = State_Flying;
+            SetState_Flying();
+            for (int i = 0; i < _initialLanternCount; i++)
+                CreateLantern();
+        }
+
+        void IGameEntity.PreWorldStepUpdate(
+            float elapsedSeconds)
+        {
+            _previousState = _currentState;
+            if (_speedBoostTimeRemaining > 0)
+                _speedBoostTimeRemaining -= elapsedSeconds;
+            if (_respawnWaitRemaining > 0)
+            {
+                _respawnWaitRemaining -= elapsedSeconds;
+                if (_respawnWaitRemaining <= 0 || _jump)
+                {
+                    _respawnWaitRemaining = 0;
+                    _body.BodyType = BodyType.Dynamic;
+                }
+            }
+            if (_releaseLanterns && !IsDead)
+                DetachLanterns();
+
+            _state.Update(this, elapsedSeconds);
+            _jump = false;
+            _attack = false;
+            _usePowerup = false;
+            _releaseLanterns = false;
+        }
+
+        void IGameEntity.PostWorldStepUpdate(
+            float elapsedSeconds)
+        {
+            if (_sinking)
+            {
+                _sinking = false;
+                _body.Enabled = false;
+                Visible = false;
+            }
+            _currentState.Position = _body.Position;
+            _currentState.Velocity = _body.LinearVelocity;
+            _currentState.LanternCount = _lanterns.Count;
+        }
+
+        void IGameEntity.PreSceneDrawUpdate(
+            float elapsedSeconds)
+        {
+            float ppm = GameConstants.PixelsPerMeter;
+            Vector2 position = _body.Position * ppm;
+            bool flip = _currentState.FacingDirection == FacingDirection.Left;
+            _sprite.Position = position;
+            _sprite.FlipHorizontally = flip;
+
+            if (_respawning)
+            {
+                _invincibilityTimeRemaining -= elapsedSeconds;
+                _flashTime += elapsedSeconds;
+                if (_invincibilityTimeRemaining <= 0)
+                {
+                    _respawning = false;
+                    Visible = _body.Enabled;
+                }
+                else if (_flashTime >= _parameters.Respawn.FlashPeriod)
+                {
+                    _flashTime -= _parameters.Respawn.FlashPeriod;
+                    ToggleVisibility();
+                }
+            }
+
+            ((Renderable)_lanternBuildPrompt).Position = position + _parameters.LanternBuilding.ButtonPrompt.PositionOffset;
+
+            var chute = _inventory.KiteChute;
+            if (chute.State == KiteChuteState.Retracting && chute.Sprite.IsAnimationFinished())
+            {
+                chute.State = KiteChuteState.NotInUse;
+                ((Renderable)chute.Sprite).Visible = false;
+            }
+            chute.Sprite.Position = position;
+            chute.Sprite.Rotation = chute.Tilt;
+
+            var powerup = _inventory.OnDemandPowerup;
+            _aimArrow.Visible = !IsDead && powerup != null && powerup != PowerupType.Whirlriken;
+            Vector2 aim = _aimDirection.LengthSquared() > 0.01f ? _aimDirection : new Vector2(FacingSign, 0);
+            _aimArrow.Position = position;
+            _aimArrow.Rotation = (float)Math.Atan2(aim.Y, aim.X);
+
+            var speedBoost = _parameters.Powerups.SpeedBoost;
+            bool boosted = _speedBoostTimeRemaining > 0;
+            if (boosted && ++_ghostFrames >= speedBoost.GhostFrequency)
+            {
+                _ghostFrames = 0;
+                var ghost = _context.Scene.Add(_parameters.Characters[_characterIndex].PlayerSprite, SceneDepth.NinjaGhosts);
+                ghost.Play(_sprite.CurrentAnimation, false);
+                ghost.PlaybackRate = 0;
+                ghost.Position = position;
+                ghost.FlipHorizontally = flip;
+                ghost.Color = speedBoost.GhostTint;
+                _ghosts.Enqueue(ghost);
+            }
+            while (_ghosts.Count > (boosted ? speedBoost.GhostCount : 0))
+                _ghosts.Dequeue().Dispose();
+        }
+
+        void IGameEntity.Dispose(
+            GameEntityManager gameEntityManager)
+        {
+            if (Disposing != null)
+                Disposing(this);
+            DetachLanterns();
+            _body.Dispose();
+            _sprite.Dispose();
+            _lanternBuildPrompt.Dispose();
+            _inventory.KiteChute.Sprite.Dispose();
+            _aimArrow.Dispose();
+            while (_ghosts.Count > 0)
+                _ghosts.Dequeue().Dispose();
+            _disposed = true;
+        }
+
+        void IWorldWrappingGameEntity.NotifySouthOfBorder(
+            bool verticalWrapEnabled)
+        {
+            if (!IsDead && !verticalWrapEnabled)
+                SetState_Dead(NinjaKilledEventArgs.FromCrash(_attacker, _attackedWith));
+            if (IsDead)
+                _sinking = true;
+        }
+
+        Vector2 IWorldWrappingGameEntity.Position
+        {
+            get { return _body.Position; }
+            set
+            {
+                Vector2 offset = value - _body.Position;
+                _body.Position = value;
+                foreach (var lantern in _lanterns)
+                    lantern.Position = lantern.BodyPosition + offset;
+            }
+        }
+
+        Vector2 IWorldWrappingGameEntity.Velocity
+        {
+            set { _body.LinearVelocity = value; }
         }
     }
 }

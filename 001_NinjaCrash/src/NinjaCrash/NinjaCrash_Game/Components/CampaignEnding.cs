@@ -38,9 +38,8 @@ namespace NinjaCrash.Game.Components
             Renderable altar = Scene.Add(parameters.Altar.Altar, SceneDepth.Platforms);
             _cheese = Scene.Add(parameters.Altar.Cheese, SceneDepth.Effects);
 
-            if (parameters.Celebration.Renderables != null)
-                foreach (IRenderableTemplate template in parameters.Celebration.Renderables)
-                    _slidingRenderables.Add(Scene.Add(template, SceneDepth.Foreground));
+            foreach (IRenderableTemplate template in parameters.Celebration.Renderables)
+                _slidingRenderables.Add(Scene.Add(template, SceneDepth.Foreground));
             AddMessage(parameters.Celebration.Congratulations, true);
             AddMessage(parameters.Celebration.RetrievedCheese, true);
             AddMessage(parameters.Celebration.AMelbeLiaGame, true);
@@ -131,8 +130,6 @@ namespace NinjaCrash.Game.Components
 
         private void AddMessage(CampaignEndingParameters.MessageParameters message, bool slides)
         {
-            if (message.Renderable == null)
-                return;
             Renderable renderable = Scene.Add(message.Renderable, SceneDepth.HUD);
             renderable.Visible = false;
             if (slides)

@@ -7,6 +7,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Game.GameEntities.Effects;
+using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Game.GameEntities.Projectiles;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.GameEntities;
@@ -47,6 +49,8 @@ namespace NinjaCrash.Game.Components
         private readonly string _levelTemplateAssetName;
         private readonly GameType _gameType;
         private readonly bool _friendlyFire;
+        private readonly List<IGameComponent> _overlays = new List<IGameComponent>();
+        private readonly Dictionary<IProjectile, BombKills> _bombKills = new Dictionary<IProjectile, BombKills>();
         private StaticImageTemplate _pauseOverlayTemplate;
         private Renderable _pauseOverlay;
         private PlayerIndex _pausingPlayer;
@@ -85,11 +89,32 @@ namespace NinjaCrash.Game.Components
                 Region = new Rectangle(0, 0, Scene.VirtualWidth, Scene.VirtualHeight),
                 Color = _parameters.Pause.OverlayColor
             };
+
+            _scene = new Scene(GraphicsDevice, _content);
+            _context = new GameContext(_content, GraphicsDevice, new World(_parameters.GravitationalAcceleration), _scene, _audio,
+                new GameEntityManager(), new Timeline(), _gameType, _friendlyFire);
+            _context.LevelTemplate = _level;
             Begin();
+            _context.NavigationGraph = NavigationGraph.Build(_context.World);
+
+            if (LaunchParameters.DrawFixtures)
+                _overlays.Add(new PhysicsOverlay(Game, _context.World));
+            if (LaunchParameters.DrawNavGraph)
+                _overlays.Add(new NavGraphOverlay(Game, _context.NavigationGraph, Color.Yellow));
+            foreach (IGameComponent overlay in _overlays)
+            {
+                ((DrawableGameComponent)overlay).DrawOrder = DrawOrder + 1;
+                Game.Components.Add(overlay);
+            }
         }
 
         protected override void UnloadContent()
         {
+            foreach (IGameComponent overlay in _overlays)
+            {
+                Game.Components.Remove(overlay);
+                ((IDisposable)overlay).Dispose();
+            }
             End();
             _audio.StopMusic();
             _audio.MusicVolumeFactor = 1f;
@@ -106,21 +131,15 @@ namespace NinjaCrash.Game.Components
             }
         }
 
+        // Builds the level in the scene and world, then lets the match add its contenders.
         private void Begin()
         {
-            _scene = new Scene(GraphicsDevice, _content);
-            GameEntityManager entities = new GameEntityManager();
-            _context = new GameContext(_content, GraphicsDevice, new World(_parameters.GravitationalAcceleration), _scene, _audio,
-                entities, new Timeline(), _gameType, _friendlyFire);
-            _context.LevelTemplate = _level;
-
             foreach (IRenderableTemplate background in _level.Backgrounds)
                 _scene.Add(background, SceneDepth.Background);
             foreach (IRenderableTemplate foreground in _level.Foregrounds)
                 _scene.Add(foreground, SceneDepth.Foreground);
             foreach (IGameEntityTemplate template in _level.GameEntities)
-                entities.Add((IGameEntity)Activator.CreateInstance(template.GameEntityType,
-                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { _context, template }, null));
+                _context.GameEntities.Add(template);
 
             _paused = false;
             _playersEnabled = false;
@@ -132,7 +151,9 @@ namespace NinjaCrash.Game.Components
             foreach (Contender contender in _contenders)
                 contender.Player.Dispose();
             _contenders.Clear();
+            _bombKills.Clear();
             _context.GameEntities.Clear();
+            _context.Timeline.Clear();
             _scene.Clear();
         }
 
@@ -174,34 +195,18 @@ namespace NinjaCrash.Game.Components
                 }
             }
 
-            GameEntityManager entities = _context.GameEntities;
-
-            _context.UpdatePhase = UpdatePhase.Timeline;
-            _context.Timeline.AddTime(elapsedSeconds);
-
-            _context.UpdatePhase = UpdatePhase.PreWorldStep;
             if (_playersEnabled)
             {
                 foreach (Contender contender in _contenders)
                     contender.Player.PreWorldStepUpdate(elapsedSeconds);
             }
-            entities.PreWorldStepUpdate(elapsedSeconds);
-
-            _context.UpdatePhase = UpdatePhase.WorldStep;
-            _context.World.Step(elapsedSeconds);
-
-            _context.UpdatePhase = UpdatePhase.PostWorldStep;
+            _context.GameEntities.Update(elapsedSeconds);
             if (_playersEnabled)
             {
                 foreach (Contender contender in _contenders)
                     contender.Player.PostWorldStepUpdate(elapsedSeconds);
             }
-            entities.PostWorldStepUpdate(elapsedSeconds);
 
-            _context.UpdatePhase = UpdatePhase.PreSceneDraw;
-            entities.PreSceneDrawUpdate(elapsedSeconds);
-
-            _context.UpdatePhase = UpdatePhase.NotUpdating;
             OnMatchUpdate(elapsedSeconds);
             _scene.Update(elapsedSeconds);
         }
@@ -237,12 +242,16 @@ namespace NinjaCrash.Game.Components
             return contender;
         }
 
-        // Gives the contender a new ninja at the position (meters); its player, if any, takes control of it.
-        protected Ninja SpawnNinja(Contender contender, Vector2 position, bool respawning)
+        // Gives the contender its ninja at the position (meters); its player, if any, takes control of it.
+        protected Ninja SpawnNinja(Contender contender, Vector2 position)
         {
-            Ninja ninja = new Ninja(_context, contender.CharacterIndex, contender.Team, contender.LanternCount, position, respawning);
+            Ninja ninja = new Ninja(_context, contender.CharacterIndex, contender.Team, contender.LanternCount, position);
             ninja.UserData = contender;
             ninja.Killed += ninja_Killed;
+            ninja.PowerupCollected += ninja_PowerupCollected;
+            ninja.PowerupUsed += ninja_PowerupUsed;
+            ninja.LanternBuilt += ninja_LanternBuilt;
+            ninja.LanternCollected += ninja_LanternCollected;
             _context.GameEntities.Add(ninja);
             contender.Ninja = ninja;
             if (contender.Player != null)
@@ -252,20 +261,23 @@ namespace NinjaCrash.Game.Components
 
         protected void QueueRespawn(Contender contender)
         {
-            _context.Timeline.AddEvent(() => Respawn(contender), _ninjaParameters.Respawn.WaitPeriod);
-        }
-
-        private void Respawn(Contender contender)
-        {
-            if (!contender.Ninja.IsDisposed)
-                _context.GameEntities.Remove(contender.Ninja);
-            SpawnNinja(contender, _level.SpawnPoints[_random.Next(_level.SpawnPoints.Length)], true);
+            _context.Timeline.AddEvent(() => contender.Ninja.Respawn(_level.SpawnPoints[_random.Next(_level.SpawnPoints.Length)]),
+                _ninjaParameters.Respawn.WaitPeriod);
         }
 
         private void ninja_Killed(Ninja sender, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e)
         {
             Contender victim = (Contender)sender.UserData;
             Contender killer = e.Attacker == null ? null : e.Attacker.UserData as Contender;
+
+            if (killer == victim && e.HazardType == HazardType.Explosion && e.Projectile != null)
+            {
+                BombKills bombKills = GetBombKills(e.Projectile);
+                bombKills.OwnerKilled = true;
+                GameProgressTracker tracker = GetProgressTracker(victim);
+                if (tracker != null && bombKills.EnemyKills > 0)
+                    tracker.OnKamikazeKill();
+            }
 
             if (victim.Lives > 0)
                 victim.Lives--;
@@ -274,10 +286,51 @@ namespace NinjaCrash.Game.Components
                 QueueRespawn(victim);
         }
 
-        // Counts a kill towards the killer's kill multiplier, which ends when no kill follows within the expiry length.
-        protected void CountKill(Contender killer)
+        private void ninja_PowerupCollected(Ninja ninja, PowerupType powerup)
+        {
+            Contender contender = (Contender)ninja.UserData;
+            if (powerup == PowerupType.ExtraLife && contender.Lives > 0)
+                contender.Lives++;
+        }
+
+        private void ninja_PowerupUsed(Ninja ninja, PowerupType powerup)
+        {
+            GameProgressTracker tracker = GetProgressTracker((Contender)ninja.UserData);
+            if (tracker != null)
+                tracker.OnPowerupUsed(powerup);
+        }
+
+        private void ninja_LanternBuilt(Ninja ninja)
+        {
+            GameProgressTracker tracker = GetProgressTracker((Contender)ninja.UserData);
+            if (tracker != null)
+                tracker.OnLanternBuilt();
+        }
+
+        private void ninja_LanternCollected(Ninja ninja)
+        {
+            GameProgressTracker tracker = GetProgressTracker((Contender)ninja.UserData);
+            if (tracker != null)
+                tracker.OnLanternCollected();
+        }
+
+        private BombKills GetBombKills(IProjectile bomb)
+        {
+            BombKills bombKills;
+            if (!_bombKills.TryGetValue(bomb, out bombKills))
+            {
+                bombKills = new BombKills();
+                _bombKills.Add(bomb, bombKills);
+            }
+            return bombKills;
+        }
+
+        // Counts an enemy killed by a contender: towards its kill multiplier, which ends when no kill follows within the
+        // expiry length, and the deeds its gamer's progress tracker counts.
+        protected void CountKill(Contender killer, ref NinjaStateSnapshot victimPriorState, NinjaKilledEventArgs e)
         {
             MatchParameters.OverheadMessageParameters[] multipliers = _parameters.KillMultipliers.Multipliers;
+            GameProgressTracker tracker = GetProgressTracker(killer);
 
             _context.Timeline.CancelEvent(killer.EndKillMultiplier);
             _context.Timeline.AddEvent(killer.EndKillMultiplier, _parameters.KillMultipliers.ExpiryLength);
@@ -287,9 +340,27 @@ namespace NinjaCrash.Game.Components
             if (index >= 0)
             {
                 ShowOverheadMessage(multipliers[index], killer.Ninja.Position);
-                GameProgressTracker tracker = GetProgressTracker(killer);
                 if (tracker != null && index == multipliers.Length - 1)
                     tracker.OnGreatestKillMultiplierAchieved();
+            }
+
+            if (tracker == null)
+                return;
+            tracker.OnEnemyKilled();
+            NinjaStateSnapshot killerState = killer.Ninja.CreateStateSnapshot();
+            if (killerState.Falling)
+                tracker.OnEnemyKilledWhilstFalling();
+            else if (killerState.LanternCount == 0 && (killerState.State == NinjaState.Walking || killerState.State == NinjaState.BuildingLantern))
+                tracker.OnEnemyKilledWhilstGroundedWithNoLanterns();
+            if (e.Cause == CauseOfDeath.Attack && victimPriorState.Falling)
+                tracker.OnFallingEnemyKicked();
+            if (e.HazardType == HazardType.Explosion && e.Projectile != null)
+            {
+                BombKills bombKills = GetBombKills(e.Projectile);
+                bombKills.EnemyKills++;
+                tracker.OnEnemiesKilledByOneBomb(bombKills.EnemyKills);
+                if (bombKills.OwnerKilled)
+                    tracker.OnKamikazeKill();
             }
         }
 
@@ -353,6 +424,12 @@ namespace NinjaCrash.Game.Components
             // Lives left, counting the current ninja; negative for no limit.
             public int Lives { get; set; }
             public int KillMultiplierCount { get; set; }
+        }
+
+        private sealed class BombKills
+        {
+            public int EnemyKills;
+            public bool OwnerKilled;
         }
         #endregion
     }

@@ -125,10 +125,11 @@ namespace NinjaCrash.Game.Components
                 JoinedPlayer joined = _joinedPlayers[i];
                 int side = GameType.IsTeamGameType() ? joined.Team : i % sides.Length;
                 Contender contender = AddContender(joined.PlayerIndex, joined.CharacterIndex, joined.Team, lives, lanternCount);
-                Ninja ninja = SpawnNinja(contender, _level.SpawnPoints[sides[side][sideCounts[side]++]], false);
-                contender.Player = joined.PlayerType == PlayerType.Local
-                    ? (Player)new LocalPlayer(_context, ninja, joined.PlayerIndex)
-                    : new AIPlayer(_context, ninja, _aiAptitude);
+                Ninja ninja = SpawnNinja(contender, _level.SpawnPoints[sides[side][sideCounts[side]++]]);
+                if (joined.PlayerType == PlayerType.Local)
+                    contender.Player = new LocalPlayer(_context, joined.PlayerIndex) { Ninja = ninja };
+                else
+                    contender.Player = new AIPlayer(_context, ninja, _aiAptitude);
             }
 
             CreateHud();
@@ -186,10 +187,7 @@ namespace NinjaCrash.Game.Components
             else
             {
                 killer.Score++;
-                CountKill(killer);
-                GameProgressTracker tracker = GetProgressTracker(killer);
-                if (tracker != null)
-                    tracker.OnEnemyKilled(killer.Ninja, victim.Ninja, ref priorState, e);
+                CountKill(killer, ref priorState, e);
             }
         }
 
@@ -297,7 +295,7 @@ namespace NinjaCrash.Game.Components
             _matchOver = true;
             _playersEnabled = false;
 
-            int winnerCount = 0;
+            int winnerCount = 0, localPlayerCount = 0;
             foreach (Contender contender in _contenders)
             {
                 if (contender.Team == winningTeam)
@@ -306,18 +304,29 @@ namespace NinjaCrash.Game.Components
                     if (!contender.Ninja.IsDead)
                         contender.Ninja.Winner = true;
                 }
+                if (contender.Player is LocalPlayer)
+                    localPlayerCount++;
             }
 
+            bool twoOnTwo = GameType.IsTeamGameType() && winnerCount == GameConstants.MaxPlayersPerTeam
+                && _contenders.Count == 2 * GameConstants.MaxPlayersPerTeam;
             foreach (Contender contender in _contenders)
             {
                 GameProgressTracker tracker = GetProgressTracker(contender);
-                if (tracker != null)
+                if (tracker == null)
+                    continue;
+                tracker.OnMultiplayerMatchCompleted(Level, localPlayerCount);
+                if (contender.Team == winningTeam)
                 {
-                    tracker.OnMultiplayerMatchCompleted(GameType, contender.Team == winningTeam,
-                        winnerCount == GameConstants.MaxPlayersPerTeam && _contenders.Count == 2 * GameConstants.MaxPlayersPerTeam,
-                        _suddenDeath);
+                    if (!GameType.IsTeamGameType())
+                        tracker.OnFreeForAllMatchWon();
+                    if (twoOnTwo)
+                        tracker.OnTwoOnTwoTeamMatchWon();
+                    if (_suddenDeath)
+                        tracker.OnSuddenDeathSurvived();
                 }
             }
+            GameProgressTracker.SaveAll();
 
             ShowMessage(_parameters.Messages.End, () => ShowWinnerMessage(winningTeam));
         }
