@@ -26,8 +26,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         // No billing service here: the game is never paid for. Only a test may change this.
         public static bool IsTrialMode
         {
-            get { return _isTrialMode; }
+            get { return _isTrialMode || SimulateTrialMode; }
         }
+
+        // As in XNA, asks for trial mode even where the game would be paid for (here it always is a trial).
+        public static bool SimulateTrialMode { get; set; }
 
         internal static void SetTrialMode(bool isTrialMode)
         {

@@ -322,7 +322,7 @@ namespace NinjaCrash.Game {
 
         // Builds a grid over the free space of the play area (points off the platforms, the ocean and the hazards),
         // each node joined to its free neighbours; the world wraps left to right, and top to bottom if asked.
-        public static NavigationGraph Build(World world, bool verticalWorldWrap) {
+        public static NavigationGraph Build(World world, bool verticalWorldWrap = false) {
             int columns = (int)Math.Round(WorldWidth / NodeSpacing);
             int rows = (int)Math.Round(WorldHeight / NodeSpacing);
             var indices = new int[columns, rows];
@@ -399,12 +399,33 @@ namespace NinjaCrash.Game {
             return false;
         }
 
+        // Casts a ray against the obstacles: the fixture nearest to the start (null if none), how far along the ray it is
+        // (0..1) and its normal.
+        public static Fixture CastRay(World world, Vector2 from, Vector2 to, out float fraction, out Vector2 normal) {
+            Fixture nearest = null;
+            float nearestFraction = 1f;
+            Vector2 nearestNormal = Vector2.Zero;
+            world.RayCast((fixture, point, n, f) => {
+                if (!IsObstacle(fixture)) {
+                    return -1f;
+                }
+                nearest = fixture;
+                nearestFraction = f;
+                nearestNormal = n;
+                return f;
+            }, from, to);
+            fraction = nearestFraction;
+            normal = nearestNormal;
+            return nearest;
+        }
+
+        public static bool IsHazard(Fixture fixture) {
+            return fixture.UserData is IHazard || fixture.Body.UserData is IHazard;
+        }
+
         // Platforms, the ocean and other fixed solids, and anything that hurts.
         public static bool IsObstacle(Fixture fixture) {
-            if (fixture.UserData is IHazard || fixture.Body.UserData is IHazard) {
-                return true;
-            }
-            return !fixture.IsSensor && fixture.Body.BodyType != BodyType.Dynamic;
+            return IsHazard(fixture) || (!fixture.IsSensor && fixture.Body.BodyType != BodyType.Dynamic);
         }
 
         private struct NodeRecord {

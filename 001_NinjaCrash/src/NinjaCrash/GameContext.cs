@@ -47,5 +47,7 @@ namespace NinjaCrash.Game
         public int CampaignDifficultyLevel { get; set; }
 
         public Templates.LevelTemplate LevelTemplate { get; set; }
+
+        public NavigationGraph NavigationGraph { get; set; }
     }
 }

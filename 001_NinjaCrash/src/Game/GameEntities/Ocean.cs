@@ -99,7 +99,7 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
-            if (_splashed.Add(fixtureB.Body)) {
+            if (!fixtureB.IsSensor && _splashed.Add(fixtureB.Body)) {
                 OceanTemplate.SplashEffectTemplate splash = fixtureB.Body.UserData is Ninja ? _template.NinjaSplashEffect : _template.MiscSplashEffect;
                 Vector2 position = new Vector2(fixtureB.Body.Position.X, _parameters.Altitude);
                 _context.GameEntities.Add(new StationaryEffect(_context, splash.SpriteInstance, SceneDepth.Effects, position));

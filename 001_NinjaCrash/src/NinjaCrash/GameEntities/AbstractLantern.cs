@@ -151,7 +151,7 @@ namespace NinjaCrash.Game.GameEntities
             float length = tether.Length();
             float maxLength = _parameters.Tether.Length;
             SetNoClip(length > maxLength * _parameters.Tether.MaxStretchFactorBeforeLanternNoClip || (_noClip && length > maxLength));
-            if (length > maxLength)
+            if (length > maxLength && elapsedSeconds > 0)
             {
                 tether /= length;
                 float outwardSpeed = Vector2.Dot(_body.LinearVelocity - _owner.Body.LinearVelocity, tether);

@@ -1,3 +1,4 @@
+using System;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Video;
@@ -12,6 +13,54 @@ namespace NinjaCrash.Game.GameEntities
         private readonly GameContext _context;
         private Ninja _target;
         private bool _initialized;
+        private HolyCheeseParameters _parameters;
+        private Renderable _renderable;
+        private Vector2 _position;
+        private bool _atCentre;
+
+        // The cheese keeps near its target (the Cheddarmancer's ninja); once it has none it drifts back to the
+        // centre of the play area.
+        public HolyCheese(GameContext context, Vector2 position)
+        {
+            _context = context;
+            _position = position;
+        }
+
+        public bool IsAtCentre
+        {
+            get { return _atCentre; }
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
+        {
+            _parameters = _context.Content.Load<HolyCheeseParameters>("gameparameters#" + ParametersAssetName);
+            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _initialized = true;
+        }
+
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds)
+        {
+            if (_target != null)
+            {
+                _atCentre = false;
+                Vector2 offset = _position - _target.Position;
+                float distance = offset.Length();
+                if (distance > _parameters.FollowTarget.MaxDistance)
+                    _position = _target.Position + offset / distance * _parameters.FollowTarget.MaxDistance;
+                return;
+            }
+            Vector2 centre = new Vector2(NavigationGraph.WorldWidth, NavigationGraph.WorldHeight) / 2f;
+            Vector2 toCentre = centre - _position;
+            float distanceToCentre = toCentre.Length();
+            _atCentre = distanceToCentre <= _parameters.MoveToCenter.SatisfactoryDistance;
+            if (!_atCentre)
+                _position += toCentre / distanceToCentre * Math.Min(distanceToCentre, _parameters.MoveToCenter.Speed * elapsedSeconds);
+        }
+
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
+        {
+            _renderable.Position = _position * GameConstants.PixelsPerMeter;
+        }
 
         public Ninja Target
         {

@@ -287,6 +287,7 @@ namespace NinjaCrash.Game.GameEntities
             PowerupType powerup,
             Ninja triggeredBy)
         {
+            OnPowerupUsed(powerup);
             if (DefensivePowerupUsed != null)
                 DefensivePowerupUsed(this, powerup, triggeredBy);
         }
@@ -812,14 +813,15 @@ namespace NinjaCrash.Game.GameEntities
         private Vector2 _spawnPosition;
         private bool _usePowerup;
         private bool _sinking;
-        private int _platformContacts;
+        private bool _withdrawn;
+        private readonly Dictionary<Fixture, Contact> _platformContacts = new Dictionary<Fixture, Contact>();
+        private Fixture _fixture;
         private int _ghostFrames;
         private float _buildProgress;
         private float _timeSinceBuildPress;
         private float _crashTimeRemaining;
         private float _speedBoostTimeRemaining;
         private float _invincibilityTimeRemaining;
-        private float _respawnWaitRemaining;
         private float _flashTime;
 
         public event NinjaKilledEventHandler Killed;
@@ -829,6 +831,7 @@ namespace NinjaCrash.Game.GameEntities
         public event Action<Ninja, NinjaState, NinjaState> StateChanged;
         public event Action<Ninja> Disposing;
         public event Action<Ninja, PowerupType> PowerupCollected;
+        public event Action<Ninja, PowerupType> PowerupUsed;
         public event Action<Ninja> LanternCollected;
         public event Action<Ninja> LanternBuilt;
 
@@ -934,11 +937,7 @@ namespace NinjaCrash.Game.GameEntities
                     break;
                 case PowerupType.IronLanterns:
                     int count = _lanterns.Count;
-                    foreach (var lantern in _lanterns.ToArray())
-                    {
-                        RemoveLantern(lantern);
-                        _context.GameEntities.Remove(lantern);
-                    }
+                    RemoveLanterns();
                     for (int i = 0; i < count; i++)
                         CreateLantern(true);
                     break;
@@ -956,6 +955,8 @@ namespace NinjaCrash.Game.GameEntities
 
             if (PowerupCollected != null)
                 PowerupCollected(this, powerup);
+            if (powerup == PowerupType.SpeedBoost || powerup == PowerupType.IronLanterns || powerup == PowerupType.TenguSpirit)
+                OnPowerupUsed(powerup);
         }
 
         private void CollectPowerup(
@@ -973,11 +974,11 @@ namespace NinjaCrash.Game.GameEntities
             Pricked = false;
             Burning = false;
             _sinking = false;
-            _platformContacts = 0;
+            _withdrawn = false;
+            _platformContacts.Clear();
             ClearAttacker();
             _body.Enabled = true;
             _body.IsSensor = false;
-            _body.BodyType = BodyType.Kinematic;
             _body.Position = position;
             _body.LinearVelocity = Vector2.Zero;
             _currentState.Position = position;
@@ -987,8 +988,14 @@ namespace NinjaCrash.Game.GameEntities
             SetState_Flying();
             for (int i = _lanterns.Count; i < _initialLanternCount; i++)
                 CreateLantern();
-            _respawnWaitRemaining = _parameters.Respawn.WaitPeriod;
             StartInvincibility();
+        }
+
+        private void OnPowerupUsed(
+            PowerupType powerup)
+        {
+            if (PowerupUsed != null)
+                PowerupUsed(this, powerup);
         }
 
         private void StartInvincibility()
@@ -1022,6 +1029,30 @@ namespace NinjaCrash.Game.GameEntities
             lantern.LanternHit -= lantern_LanternHit;
             lantern.Detach();
             _lanterns.Remove(lantern);
+        }
+
+        private void RemoveLanterns()
+        {
+            foreach (var lantern in _lanterns.ToArray())
+            {
+                RemoveLantern(lantern);
+                _context.GameEntities.Remove(lantern);
+            }
+        }
+
+        public bool IsWithdrawn
+        {
+            get { return _withdrawn; }
+        }
+
+        public void Withdraw()
+        {
+            RemoveLanterns();
+            _withdrawn = true;
+            _respawning = false;
+            _body.Enabled = false;
+            Visible = false;
+            ((Renderable)_lanternBuildPrompt).Visible = false;
         }
 
         private void DetachLanterns()
@@ -1105,14 +1136,17 @@ namespace NinjaCrash.Game.GameEntities
         {
             var chute = _inventory.KiteChute;
             var parameters = _parameters.Powerups.KiteChute;
-            _inventory.AutoActivatePowerup = null;
-            chute.State = KiteChuteState.Expanding;
-            chute.Tilt = 0;
-            ((Renderable)chute.Sprite).Visible = true;
-            chute.Sprite.Play(KiteChuteAnimations.Expand, false);
-            PlaySound(parameters.ExpandingSoundEffect);
-            _body.LinearDamping = parameters.LinearDamping;
-            OnDefensivePowerupUsed(PowerupType.KiteChute, _attacker);
+            if (chute.State == KiteChuteState.NotInUse || chute.State == KiteChuteState.Retracting)
+            {
+                _inventory.AutoActivatePowerup = null;
+                chute.State = KiteChuteState.Expanding;
+                chute.Tilt = 0;
+                ((Renderable)chute.Sprite).Visible = true;
+                chute.Sprite.Play(KiteChuteAnimations.Expand, false);
+                PlaySound(parameters.ExpandingSoundEffect);
+                _body.LinearDamping = parameters.LinearDamping;
+                OnDefensivePowerupUsed(PowerupType.KiteChute, _attacker);
+            }
             SetState(State_KiteChuting);
             PlayAnimation(Animations.Glide, true);
         }
@@ -1133,12 +1167,9 @@ namespace NinjaCrash.Game.GameEntities
             DetachLanterns();
             RetractKiteChute();
             _respawning = false;
-            if (_respawnWaitRemaining > 0)
-            {
-                _respawnWaitRemaining = 0;
-                _body.BodyType = BodyType.Dynamic;
-            }
             _speedBoostTimeRemaining = 0;
+            _inventory.OnDemandPowerup = null;
+            _inventory.AutoActivatePowerup = null;
             if (e.Projectile != null)
                 e.Projectile.KillCount++;
             SetState(State_Dead);
@@ -1150,15 +1181,15 @@ namespace NinjaCrash.Game.GameEntities
                 _body.IsSensor = true;
                 _body.LinearVelocity = new Vector2(0, -(Burning ? _parameters.Burn.VerticalSpeed : _parameters.Prick.VerticalSpeed));
             }
-            else if (e.Cause == CauseOfDeath.Crash)
-            {
-                PlaySound(_parameters.SoundEffects.Crash);
-                _sprite.Play(Animations.Crash_Dead, false);
-                _body.LinearVelocity = Vector2.Zero;
-            }
             else
             {
-                _sprite.Play(Animations.Fall_Dead, true);
+                if (e.Cause == CauseOfDeath.Crash)
+                {
+                    PlaySound(_parameters.SoundEffects.Crash);
+                    _body.LinearVelocity = Vector2.Zero;
+                }
+                bool lying = e.Cause == CauseOfDeath.Crash || _platformContacts.Count > 0;
+                _sprite.Play(lying ? Animations.Crash_Dead : Animations.Fall_Dead, !lying);
                 _sinking = e.HazardType == HazardType.Ocean;
             }
 
@@ -1170,7 +1201,7 @@ namespace NinjaCrash.Game.GameEntities
             NinjaKilledEventArgs e,
             Ninja triggeredBy)
         {
-            if (!_respawning && !UseSpiritShield(triggeredBy))
+            if (!_respawning && !_withdrawn && !UseSpiritShield(triggeredBy))
                 SetState_Dead(e);
         }
 
@@ -1235,7 +1266,7 @@ namespace NinjaCrash.Game.GameEntities
             Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
             foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
             {
-                if (IsEnemy(enemy) && !enemy.IsDead
+                if (IsEnemy(enemy) && !enemy.IsDead && !enemy._withdrawn
                     && Math.Abs(enemy.Position.X - reach.X) <= volume.Width
                     && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
                     enemy.TakeEnemyAttack(this);
@@ -1296,6 +1327,7 @@ namespace NinjaCrash.Game.GameEntities
                     break;
             }
 
+            OnPowerupUsed(powerup);
             if (airborne)
                 SetState_Attacking(Animations.Throw_Air);
             else
@@ -1356,6 +1388,19 @@ namespace NinjaCrash.Game.GameEntities
             else
                 PlaySound(_parameters.SoundEffects.Land);
             return true;
+        }
+
+        private bool TryLandOnRestingPlatform()
+        {
+            if (_body.LinearVelocity.Y < 0)
+                return false;
+            foreach (var contact in _platformContacts.Values)
+                if (IsLanding(_fixture, contact))
+                {
+                    Land(_fixture, contact, false);
+                    return true;
+                }
+            return false;
         }
 
         private void ApplyFlightControls(
@@ -1424,6 +1469,8 @@ namespace NinjaCrash.Game.GameEntities
             float elapsedSeconds)
         {
             _timeSinceLastFlap += elapsedSeconds;
+            if (TryLandOnRestingPlatform())
+                return;
             bool falling = _lanterns.Count == 0;
             ApplyFlightControls(falling ? _parameters.Motion.NoLanternStrengthFactor.X : 1);
 
@@ -1470,6 +1517,8 @@ namespace NinjaCrash.Game.GameEntities
         {
             var chute = _inventory.KiteChute;
             var parameters = _parameters.Powerups.KiteChute;
+            if (TryLandOnRestingPlatform())
+                return;
             if (chute.State == KiteChuteState.Expanding && chute.Sprite.IsAnimationFinished())
             {
                 chute.State = KiteChuteState.Deployed;
@@ -1529,7 +1578,7 @@ namespace NinjaCrash.Game.GameEntities
         private void DeadState_Update(
             float elapsedSeconds)
         {
-            if (_platformContacts > 0)
+            if (_platformContacts.Count > 0)
                 _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
         }
 
@@ -1641,7 +1690,8 @@ namespace NinjaCrash.Game.GameEntities
             if (explosion != null)
             {
                 e = NinjaKilledEventArgs.FromHazard(hazard.Type, explosion.Owner, explosion.Projectile);
-                ApplyBlast(explosion.Position, _parameters.BombExplosion.MaxImpulse);
+                float falloff = 1 - Vector2.Distance(_body.Position, explosion.Position) / explosion.Radius;
+                ApplyBlast(explosion.Position, _parameters.BombExplosion.MaxImpulse * MathHelper.Clamp(falloff, 0, 1));
             }
             if (UseSpiritShield(e.Attacker))
                 return false;
@@ -1720,7 +1770,7 @@ namespace NinjaCrash.Game.GameEntities
             var platform = other as FloatingPlatform;
             if (platform != null)
             {
-                _platformContacts++;
+                _platformContacts[f2] = contact;
                 return _state.OnPlatformCollision(this, f1, f2, contact);
             }
 
@@ -1783,7 +1833,7 @@ namespace NinjaCrash.Game.GameEntities
             Fixture f2)
         {
             var platform = (f2.UserData ?? f2.Body.UserData) as FloatingPlatform;
-            if (platform != null && _platformContacts > 0 && --_platformContacts == 0)
+            if (platform != null && _platformContacts.Remove(f2) && _platformContacts.Count == 0)
                 _state.OnPlatformSeparation(this, platform);
         }
 
@@ -1796,7 +1846,8 @@ namespace NinjaCrash.Game.GameEntities
             _body.BodyType = BodyType.Dynamic;
             _body.FixedRotation = true;
             _body.LinearDamping = volume.LinearDamping;
-            FixtureFactory.AttachRectangle(volume.Width, volume.Height, volume.Density, Vector2.Zero, _body, this).Restitution = volume.Restitution;
+            _fixture = FixtureFactory.AttachRectangle(volume.Width, volume.Height, volume.Density, Vector2.Zero, _body, this);
+            _fixture.Restitution = volume.Restitution;
             _body.OnCollision += body_OnCollision;
             _body.OnSeparation += body_OnSeparation;
 
@@ -1824,15 +1875,6 @@ namespace NinjaCrash.Game.GameEntities
             _previousState = _currentState;
             if (_speedBoostTimeRemaining > 0)
                 _speedBoostTimeRemaining -= elapsedSeconds;
-            if (_respawnWaitRemaining > 0)
-            {
-                _respawnWaitRemaining -= elapsedSeconds;
-                if (_respawnWaitRemaining <= 0 || _jump)
-                {
-                    _respawnWaitRemaining = 0;
-                    _body.BodyType = BodyType.Dynamic;
-                }
-            }
             if (_releaseLanterns && !IsDead)
                 DetachLanterns();
 
@@ -1849,6 +1891,8 @@ namespace NinjaCrash.Game.GameEntities
             if (_sinking)
             {
                 _sinking = false;
+                Burning = false;
+                Pricked = false;
                 _body.Enabled = false;
                 Visible = false;
             }

@@ -83,8 +83,8 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         }
 
         private bool fixture_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
-            // Only what comes from the sharp side of the base line is pierced.
-            if (Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1 && PiercedSomething != null)
+            // Only solid things coming from the sharp side of the base line are pierced.
+            if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1 && PiercedSomething != null)
                 PiercedSomething(this, EventArgs.Empty);
             return true;
         }

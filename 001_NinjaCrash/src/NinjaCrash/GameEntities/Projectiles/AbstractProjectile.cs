@@ -1,3 +1,6 @@
+using FarseerPhysics.Dynamics;
+using Microsoft.Xna.Framework;
+
 namespace NinjaCrash.Game.GameEntities.Projectiles
 {
     internal abstract class AbstractProjectile
@@ -25,6 +28,38 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         public NinjaStateSnapshot OwnerState
         {
             get { return _ownerState; }
+        }
+
+        protected static object GetUserData(
+            Fixture fixture)
+        {
+            return fixture.UserData ?? fixture.Body.UserData;
+        }
+
+        protected static bool IsOutsideWorld(
+            Vector2 position)
+        {
+            return position.X < -1 || position.X > GameEntityManager.WorldWidth + 1
+                || position.Y > GameEntityManager.SouthBorder || position.Y < GameConstants.WorldBoundaries.North - 1;
+        }
+
+        protected bool CanHurt(
+            Ninja ninja,
+            bool lethalToOwner)
+        {
+            return ninja == null || (ninja == _owner ? lethalToOwner : _owner.IsEnemy(ninja));
+        }
+
+        protected bool TryPickUp(
+            Ninja ninja,
+            PowerupType powerup)
+        {
+            if (ninja.IsDead || !ninja.CanCollectPowerups)
+                return false;
+            ((IProjectile)this).Collect();
+            ninja.CollectPowerup(powerup);
+            _context.GameEntities.Remove((IGameEntity)this);
+            return true;
         }
     }
 }

@@ -92,7 +92,7 @@ namespace NinjaCrash.Game.Components
             Timeline.AddEvent(() =>
             {
                 Play(altar, pirateAttack.AltarFallAnimationName, false);
-                _cheeseOrbitOffset = _cheese.Position - pirateAttack.CheeseOrbitCenter;
+                _cheeseOrbitOffset = parameters.Altar.Cheese.Position + _cheese.Position - pirateAttack.CheeseOrbitCenter;
                 _cheeseOrbiting = true;
             }, pirateAttack.AltarFallTime);
             Timeline.AddEvent(() => Play(pirate, pirateAttack.StandAnimationName, true), pirateAttack.StandTime);
@@ -122,7 +122,7 @@ namespace NinjaCrash.Game.Components
             {
                 var parameters = (CampaignEndingParameters)Parameters;
                 _cheeseOrbitTime += elapsedSeconds;
-                _cheese.Position = parameters.PirateAttack.CheeseOrbitCenter
+                _cheese.Position = parameters.PirateAttack.CheeseOrbitCenter - parameters.Altar.Cheese.Position
                     + Vector2.Transform(_cheeseOrbitOffset, Matrix.CreateRotationZ(parameters.PirateAttack.CheeseOrbitRotation * _cheeseOrbitTime));
             }
             _creditsScene.Update(elapsedSeconds);

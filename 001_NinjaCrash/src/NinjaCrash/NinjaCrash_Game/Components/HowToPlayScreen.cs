@@ -3,15 +3,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using NinjaCrash.Business;
 using NinjaCrash.Circus;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
-using NinjaCrash.Video.Text;
 
 namespace NinjaCrash.Game.Components
 {

@@ -5,16 +5,12 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using NinjaCrash.Business;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
-using NinjaCrash.Video.Text;
 
 namespace NinjaCrash.Game.Components
 {

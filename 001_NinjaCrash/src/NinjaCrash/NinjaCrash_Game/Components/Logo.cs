@@ -2,12 +2,9 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using NinjaCrash.Business;
 using NinjaCrash.Circus.Tweening;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {

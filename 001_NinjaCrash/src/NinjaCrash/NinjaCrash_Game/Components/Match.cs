@@ -2,7 +2,6 @@ using System;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Game.GameEntities;
@@ -32,7 +31,7 @@ namespace NinjaCrash.Game.Components
 
         public const string ParametersAssetName = "parameters\\match";
 
-        private static readonly Random _random;
+        protected static readonly Random _random;
 
         protected PlayerIndex _initiatingPlayer;
         protected GameContext _context;
@@ -49,7 +48,7 @@ namespace NinjaCrash.Game.Components
         private readonly string _levelTemplateAssetName;
         private readonly GameType _gameType;
         private readonly bool _friendlyFire;
-        private readonly List<IGameComponent> _overlays = new List<IGameComponent>();
+        private readonly List<DrawableGameComponent> _overlays = new List<DrawableGameComponent>();
         private readonly Dictionary<IProjectile, BombKills> _bombKills = new Dictionary<IProjectile, BombKills>();
         private StaticImageTemplate _pauseOverlayTemplate;
         private Renderable _pauseOverlay;
@@ -95,25 +94,25 @@ namespace NinjaCrash.Game.Components
                 new GameEntityManager(), new Timeline(), _gameType, _friendlyFire);
             _context.LevelTemplate = _level;
             Begin();
-            _context.NavigationGraph = NavigationGraph.Build(_context.World);
 
             if (LaunchParameters.DrawFixtures)
                 _overlays.Add(new PhysicsOverlay(Game, _context.World));
             if (LaunchParameters.DrawNavGraph)
                 _overlays.Add(new NavGraphOverlay(Game, _context.NavigationGraph, Color.Yellow));
-            foreach (IGameComponent overlay in _overlays)
+            foreach (DrawableGameComponent overlay in _overlays)
             {
-                ((DrawableGameComponent)overlay).DrawOrder = DrawOrder + 1;
+                overlay.DrawOrder = DrawOrder + 1;
+                overlay.Visible = Visible;
                 Game.Components.Add(overlay);
             }
         }
 
         protected override void UnloadContent()
         {
-            foreach (IGameComponent overlay in _overlays)
+            foreach (DrawableGameComponent overlay in _overlays)
             {
                 Game.Components.Remove(overlay);
-                ((IDisposable)overlay).Dispose();
+                overlay.Dispose();
             }
             End();
             _audio.StopMusic();
@@ -131,6 +130,13 @@ namespace NinjaCrash.Game.Components
             }
         }
 
+        protected override void OnVisibleChanged(object sender, EventArgs args)
+        {
+            base.OnVisibleChanged(sender, args);
+            foreach (DrawableGameComponent overlay in _overlays)
+                overlay.Visible = Visible;
+        }
+
         // Builds the level in the scene and world, then lets the match add its contenders.
         private void Begin()
         {
@@ -140,6 +146,7 @@ namespace NinjaCrash.Game.Components
                 _scene.Add(foreground, SceneDepth.Foreground);
             foreach (IGameEntityTemplate template in _level.GameEntities)
                 _context.GameEntities.Add(template);
+            _context.NavigationGraph = NavigationGraph.Build(_context.World, _level.VerticalWorldWrap);
 
             _paused = false;
             _playersEnabled = false;
@@ -220,6 +227,12 @@ namespace NinjaCrash.Game.Components
         {
             _paused = true;
             _pausingPlayer = playerIndex;
+            foreach (Contender contender in _contenders)
+            {
+                LocalPlayer localPlayer = contender.Player as LocalPlayer;
+                if (localPlayer != null)
+                    localPlayer.StopVibration();
+            }
             _audio.Pause();
             _audio.MusicVolumeFactor = _level.MusicVolume * _parameters.Pause.VolumeFactor;
             _pauseOverlay = _scene.Add(_pauseOverlayTemplate, SceneDepth.HUD);

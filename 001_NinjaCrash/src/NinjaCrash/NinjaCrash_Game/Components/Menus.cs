@@ -6,13 +6,10 @@ using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Circus;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Game.Gui;
-using NinjaCrash.Settings;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {
@@ -60,6 +57,7 @@ namespace NinjaCrash.Game.Components
         private Menu _multiplayerGameTypeMenu;
         private Screen _campaignSetupScreen;
         private Screen[] _setupScreens;
+        private ScreenTemplate[] _setupScreenTemplates;
         private Screen _optionsScreen;
         private Renderable[] _quitConfirmation;
         private Renderable _howToPlayNewTag;
@@ -109,13 +107,14 @@ namespace NinjaCrash.Game.Components
             _multiplayerGameTypeMenu.SelectionMade += multiplayerGameTypeMenu_SelectionMade;
             _multiplayerGameTypeMenu.SelectionCancelled += multiplayerGameTypeMenu_SelectionCancelled;
             _campaignSetupScreen = CreateScreen(audio, parameters.CampaignSetupScreen);
-            _setupScreens = new Screen[]
+            _setupScreenTemplates = new ScreenTemplate[]
             {
-                CreateScreen(audio, parameters.CrashMatchSetupScreen),
-                CreateScreen(audio, parameters.TeamCrashMatchSetupScreen),
-                CreateScreen(audio, parameters.LastNinjaStandingSetupScreen),
-                CreateScreen(audio, parameters.LastTeamStandingSetupScreen)
+                parameters.CrashMatchSetupScreen,
+                parameters.TeamCrashMatchSetupScreen,
+                parameters.LastNinjaStandingSetupScreen,
+                parameters.LastTeamStandingSetupScreen
             };
+            _setupScreens = Array.ConvertAll(_setupScreenTemplates, template => CreateScreen(audio, template));
             _optionsScreen = CreateScreen(audio, parameters.OptionsScreen);
             _optionsScreen.ScreenItemValueChanged += optionsScreen_ScreenItemValueChanged;
 
@@ -222,12 +221,19 @@ namespace NinjaCrash.Game.Components
             }
             else
             {
-                _targetScore = sender.GetValue(TargetScoreItem);
+                ScreenTemplate template = _setupScreenTemplates[(int)_gameType];
+                _targetScore = HasItem(template, TargetScoreItem) ? sender.GetValue(TargetScoreItem) : 0;
                 _aiPlayers = sender.GetValue(AIPlayersItem);
                 _aiAptitude = sender.GetValue(AIAptitudeItem) * AIAptitudeListItemUnit;
-                _friendlyFire = _gameType.IsTeamGameType() && sender.GetValue(FriendlyFireItem) != 0;
+                _friendlyFire = HasItem(template, FriendlyFireItem) && sender.GetValue(FriendlyFireItem) != 0;
                 Raise(MultiplayerSelected);
             }
+        }
+
+        // The setup screens of the games played for lives have no target score, those without teams no friendly fire.
+        private static bool HasItem(ScreenTemplate template, int itemId)
+        {
+            return Array.Exists(template.ScreenItems, item => item.Id == itemId);
         }
 
         private void screen_Cancelled(Screen sender, EventArgs e)

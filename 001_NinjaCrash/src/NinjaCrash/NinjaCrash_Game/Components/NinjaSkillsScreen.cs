@@ -4,18 +4,14 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
-using NinjaCrash.Business;
 using NinjaCrash.Circus;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
-using NinjaCrash.Video.Text;
 
 namespace NinjaCrash.Game.Components
 {
@@ -119,7 +115,7 @@ namespace NinjaCrash.Game.Components
             GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
             int target = 0;
             int progress = tracker != null ? tracker.GetNinjaSkillProgress(skill.Key, out target) : 0;
-            _skillProgress.Text = target > 0 ? string.Format("{0}/{1}", Math.Min(progress, target), target) : string.Empty;
+            _skillProgress.Text = target > 1 ? string.Format("{0}/{1}", Math.Min(progress, target), target) : string.Empty;
         }
 
         private Renderable Add(IRenderableTemplate template, Vector2 position)

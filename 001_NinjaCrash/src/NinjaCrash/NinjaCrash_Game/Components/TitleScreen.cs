@@ -2,13 +2,11 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using NinjaCrash.Business;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {

@@ -4,16 +4,13 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using NinjaCrash.Business;
 using NinjaCrash.Circus;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {

@@ -1,6 +1,11 @@
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Templates.Parameters;
+using NinjaCrash.Video;
 using NinjaCrash.Templates.GameEntities;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.GameEntities.Projectiles
 {
@@ -28,5 +33,59 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         public void Collect() {}
         public bool IsCollected { get { return false; } }
+
+        public const string ParametersAssetName = "parameters\\bomb";
+        private readonly Vector2 _position;
+        private readonly Vector2 _velocity;
+        private BombParameters _parameters;
+        private Body _body;
+        private Renderable _renderable;
+        private SoundEffectInstance _soundEffect;
+        private bool _initialized;
+        private bool _exploded;
+
+        public Bomb(GameContext context, Ninja owner, Vector2 position, Vector2 velocity)
+            : base(context, owner)
+        {
+            _position = position;
+            _velocity = velocity;
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
+        {
+            _parameters = _context.Content.Load<BombParameters>("gameparameters#" + ParametersAssetName);
+            _body = _parameters.Body.CreateBody(_context.World, _position, this);
+            _body.LinearVelocity = _velocity;
+            _body.OnCollision += body_OnCollision;
+            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _soundEffect = _context.Audio.CreateInstance(_parameters.SoundEffect, true);
+            _soundEffect.Play();
+            _initialized = true;
+        }
+
+        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
+        {
+            if (IsOutsideWorld(_body.Position))
+                _context.GameEntities.Remove(this);
+        }
+
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
+        {
+            _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
+            _renderable.Rotation = _body.Rotation;
+        }
+
+        private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
+        {
+            object other = GetUserData(fixtureB);
+            var lantern = other as AbstractLantern;
+            if (_exploded || other == _owner || fixtureB.IsSensor || other is IProjectile || (lantern != null && lantern.Owner == _owner))
+                return false;
+            _exploded = true;
+            if (!(other is Ocean))
+                _context.GameEntities.Add(new Explosion(_context, _body.Position, _owner, this));
+            _context.GameEntities.Remove(this);
+            return false;
+        }
     }
 }

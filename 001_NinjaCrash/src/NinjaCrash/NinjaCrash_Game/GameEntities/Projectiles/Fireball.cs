@@ -1,10 +1,15 @@
+using System;
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
+using NinjaCrash.Game.GameEntities.Effects;
+using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Circus;
 using NinjaCrash.Game.Components;
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.GameEntities;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.GameEntities.Projectiles
 {
@@ -33,5 +38,63 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         void IProjectile.Collect() {}
         bool IProjectile.IsCollected { get { return false; } }
+
+        public const string ParametersAssetName = "parameters\\fireball";
+        private readonly Vector2 _position;
+        private readonly Vector2 _direction;
+        private FireballParameters _parameters;
+        private Body _body;
+        private Renderable _renderable;
+        private bool _initialized;
+        private bool _exploded;
+
+        public Fireball(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
+            : base(context, owner)
+        {
+            _position = position;
+            _direction = direction;
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
+        {
+            _parameters = _context.Content.Load<FireballParameters>("gameparameters#" + ParametersAssetName);
+            _body = _parameters.Body.CreateBody(_context.World, _position, this);
+            _body.Rotation = (float)Math.Atan2(_direction.Y, _direction.X);
+            _body.LinearVelocity = _direction * _parameters.Speed;
+            _body.OnCollision += body_OnCollision;
+            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _initialized = true;
+        }
+
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds)
+        {
+            if (IsOutsideWorld(_body.Position))
+                _context.GameEntities.Remove(this);
+        }
+
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
+        {
+            _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
+            _renderable.Rotation = _body.Rotation;
+        }
+
+        private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
+        {
+            object other = GetUserData(fixtureB);
+            var ninja = other as Ninja;
+            var lantern = other as AbstractLantern;
+            if (_exploded || fixtureB.IsSensor || other is IProjectile || other is IHazard
+                || (ninja != null && !CanHurt(ninja, false))
+                || (lantern != null && (!CanHurt(lantern.Owner, false) || lantern.TryDestroy(_owner, this))))
+                return false;
+
+            if (ninja != null && !ninja.TakeProjectileHit(this))
+                return false;
+            _exploded = true;
+            _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Explosion.Sprite, SceneDepth.Effects, _body.Position));
+            _context.Audio.Play(_parameters.Explosion.SoundEffect);
+            _context.GameEntities.Remove(this);
+            return false;
+        }
     }
 }

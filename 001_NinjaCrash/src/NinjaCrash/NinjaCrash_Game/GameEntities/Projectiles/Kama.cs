@@ -1,6 +1,10 @@
+using System;
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
+using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.GameEntities.Projectiles
 {
@@ -28,5 +32,91 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         public bool IsDisposed { get { return !_initialized; } }
 
         #endregion
+
+        public const string ParametersAssetName = "parameters\\kama";
+        private readonly Vector2 _position;
+        private readonly Vector2 _direction;
+        private KamaParameters _parameters;
+        private Body _body;
+        private Renderable _renderable;
+        private SpriteInstance _deadlyEffect;
+        private bool _lethalToOwner;
+        private bool _collected;
+        private bool _initialized;
+
+        public Kama(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
+            : base(context, owner)
+        {
+            _position = position;
+            _direction = direction;
+        }
+
+        private bool IsLethal
+        {
+            get { return Math.Abs(_body.AngularVelocity) >= _parameters.MinAngularSpeedToKillAny; }
+        }
+
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
+        {
+            _parameters = _context.Content.Load<KamaParameters>("gameparameters#" + ParametersAssetName);
+            var physics = _parameters.Physics;
+            _body = physics.Body.CreateBody(_context.World, _position, this);
+            _body.LinearVelocity = _direction * physics.InitialLinearSpeed;
+            _body.AngularVelocity = _direction.X < 0 ? -physics.InitialAngularSpeed : physics.InitialAngularSpeed;
+            _body.OnCollision += body_OnCollision;
+            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _deadlyEffect = _context.Scene.Add(_parameters.DeadlyEffect, SceneDepth.Effects);
+            _context.Audio.Play(_parameters.SoundEffects.Launch);
+            _context.Timeline.AddEvent(SetAsLethalToOwner, _parameters.MinAgeToKillOwner);
+            _initialized = true;
+        }
+
+        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
+        {
+            if (IsOutsideWorld(_body.Position))
+                _context.GameEntities.Remove(this);
+        }
+
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
+        {
+            Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
+            _renderable.Position = position;
+            _renderable.Rotation = _body.Rotation;
+            _deadlyEffect.Position = position;
+            _deadlyEffect.Visible = IsLethal;
+        }
+
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
+        {
+            _body.Dispose();
+            _renderable.Dispose();
+            _deadlyEffect.Dispose();
+            _initialized = false;
+        }
+
+        private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
+        {
+            object other = GetUserData(fixtureB);
+            var ninja = other as Ninja;
+            if (ninja != null)
+            {
+                if (!IsLethal)
+                    TryPickUp(ninja, PowerupType.Kama);
+                else if (CanHurt(ninja, _lethalToOwner))
+                    ninja.TakeProjectileHit(this);
+                return false;
+            }
+
+            var lantern = other as AbstractLantern;
+            if (lantern != null)
+                return !(IsLethal && CanHurt(lantern.Owner, _lethalToOwner) && lantern.TryDestroy(_owner, this)) && lantern.Owner != _owner;
+
+            if (other is Ocean)
+                _context.GameEntities.Remove(this);
+            if (fixtureB.IsSensor || other is Ocean || other is IProjectile || other is IHazard)
+                return false;
+            _context.Audio.Play(_parameters.SoundEffects.ImpactMisc);
+            return true;
+        }
     }
 }

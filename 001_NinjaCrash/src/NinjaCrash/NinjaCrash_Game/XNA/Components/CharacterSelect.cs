@@ -9,12 +9,10 @@ using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
 using NinjaCrash.Circus.Tweening;
-using NinjaCrash.Templates.Graphics;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
 using NinjaCrash.Video;
-using NinjaCrash.Video.Graphics;
 
 namespace NinjaCrash.Game.Components
 {
@@ -261,7 +259,7 @@ namespace NinjaCrash.Game.Components
             return Math.Min(_aiPlayers, MaxPlayers - joined);
         }
 
-        // The AI players go to the smaller team, one by one.
+        // The AI players go to the smaller team, one by one; a team has at most half of the players.
         private bool AreTeamsValid()
         {
             int[] counts = new int[2];
@@ -375,8 +373,17 @@ namespace NinjaCrash.Game.Components
             }
             else if ((input.IsLeftPressed && _playerTeams[player] == Team.Undead) || (input.IsRightPressed && _playerTeams[player] == Team.Ninja))
             {
-                _playerTeams[player] = input.IsLeftPressed ? Team.Ninja : Team.Undead;
-                RefreshPlayers();
+                Team team = input.IsLeftPressed ? Team.Ninja : Team.Undead;
+                int teamCount = 0;
+                for (int i = 0; i < MaxPlayers; i++)
+                {
+                    teamCount += _states[i] == PlayerState.Ready && _playerTeams[i] == team ? 1 : 0;
+                }
+                if (teamCount < MaxPlayers / 2)
+                {
+                    _playerTeams[player] = team;
+                    RefreshPlayers();
+                }
             }
         }
 
