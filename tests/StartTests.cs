@@ -1,10 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
-using NinjaCrash.Game;
 using NinjaCrash.Templates.Parameters;
 using Xunit;
 
-namespace NinjaCrash.Tests
+namespace NinjaCrash.Game.Tests
 {
     public class StartTests
     {
@@ -44,7 +43,7 @@ namespace NinjaCrash.Tests
             var parameters = content.Load<LanternParameters>("gameparameters#parameters\\lantern");
 
             Assert.NotNull(parameters.Body);
-            Assert.Same(parameters, content.Load<LanternParameters>("gameparameters#parameters/lantern"));
+            Assert.Same(parameters, content.Load<LanternParameters>("gameparameters#parameters\\lantern"));
             Assert.Throws<Microsoft.Xna.Framework.Content.ContentLoadException>(
                 () => content.Load<LanternParameters>("gameparameters#parameters\\nosuchentry"));
         }

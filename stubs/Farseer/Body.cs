@@ -1,322 +1,271 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics.Body), written from this game's callers.
+// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics Body and Fixture), written from this game's callers.
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 
-namespace FarseerPhysics.Dynamics
+namespace FarseerPhysics.Dynamics;
+
+public class Body
 {
-    public class Body : IDisposable
+    internal Vector2 V, Force, LocalCenter;
+    internal float W, InvMass, InvI;
+    private BodyType _bodyType;
+    private Vector2 _position;
+    private float _rotation;
+    private bool _enabled = true, _fixedRotation;
+
+    public Body(World world)
     {
-        internal Vector2 V;
-        internal float W, InvMass, InvI;
-        private BodyType _bodyType = BodyType.Static;
-        private Vector2 _position, _localCenter, _force;
-        private float _rotation, _torque, _mass;
-        private bool _enabled = true, _awake = true, _fixedRotation;
+        World = world;
+        world.BodyList.Add(this);
+    }
 
-        public Body(World world)
+    public event OnCollisionEventHandler OnCollision;
+    public event OnSeparationEventHandler OnSeparation;
+    internal OnCollisionEventHandler Collision => OnCollision;
+    internal OnSeparationEventHandler Separation => OnSeparation;
+
+    public World World { get; }
+    public List<Fixture> FixtureList { get; } = new List<Fixture>();
+    public object UserData { get; set; }
+    public float LinearDamping { get; set; }
+    public float AngularDamping { get; set; }
+    public bool IgnoreGravity { get; set; }
+    public bool IsDisposed { get; private set; }
+    public float Mass { get; private set; }
+    public Vector2 LinearVelocity { get { return V; } set { V = value; } }
+    public float AngularVelocity { get { return W; } set { W = value; } }
+
+    public BodyType BodyType
+    {
+        get { return _bodyType; }
+        set
         {
-            World = world;
-            FixtureList = new List<Fixture>();
-            world.BodyList.Add(this);
-        }
-
-        public event OnCollisionEventHandler OnCollision;
-        public event OnSeparationEventHandler OnSeparation;
-
-        public World World { get; private set; }
-
-        public List<Fixture> FixtureList { get; private set; }
-
-        public object UserData { get; set; }
-
-        public float LinearDamping { get; set; }
-
-        public float AngularDamping { get; set; }
-
-        public bool IgnoreGravity { get; set; }
-
-        // Stored only: no continuous collision here.
-        public bool IsBullet { get; set; }
-
-        public bool IsDisposed { get; private set; }
-
-        public BodyType BodyType
-        {
-            get { return _bodyType; }
-            set
+            _bodyType = value;
+            if (value == BodyType.Static)
             {
-                _bodyType = value;
-                if (value == BodyType.Static)
-                {
-                    V = Vector2.Zero;
-                    W = 0f;
-                }
-                ResetMassData();
+                V = Vector2.Zero;
+                W = 0f;
             }
+            ResetMassData();
         }
+    }
 
-        public Vector2 Position
+    public Vector2 Position
+    {
+        get { return _position; }
+        set { _position = value; Synchronize(); }
+    }
+
+    public float Rotation
+    {
+        get { return _rotation; }
+        set { _rotation = value; Synchronize(); }
+    }
+
+    public bool FixedRotation
+    {
+        set
         {
-            get { return _position; }
-            set { SetTransform(value, _rotation); }
+            _fixedRotation = value;
+            if (value)
+                W = 0f;
+            ResetMassData();
         }
+    }
 
-        public float Rotation
+    public bool IsSensor
+    {
+        set { FixtureList.ForEach(f => f.IsSensor = value); }
+    }
+
+    // A disabled body neither moves nor collides; disabling it ends its contacts.
+    public bool Enabled
+    {
+        get { return _enabled; }
+        set
         {
-            get { return _rotation; }
-            set { SetTransform(_position, value); }
+            _enabled = value;
+            if (!value)
+                World.DestroyContacts(this);
         }
+    }
 
-        public Vector2 LinearVelocity
-        {
-            get { return V; }
-            set
-            {
-                if (_bodyType == BodyType.Static)
-                    return;
-                V = value;
-                if (value != Vector2.Zero)
-                    _awake = true;
-            }
-        }
+    internal Vector2 WorldCenter => GetWorldPoint(LocalCenter);
 
-        public float AngularVelocity
-        {
-            get { return W; }
-            set
-            {
-                if (_bodyType == BodyType.Static)
-                    return;
-                W = value;
-                if (value != 0f)
-                    _awake = true;
-            }
-        }
+    public void ApplyForce(Vector2 force)
+    {
+        if (_bodyType == BodyType.Dynamic)
+            Force += force;
+    }
 
-        public bool FixedRotation
-        {
-            get { return _fixedRotation; }
-            set
-            {
-                _fixedRotation = value;
-                if (value)
-                    W = 0f;
-                ResetMassData();
-            }
-        }
-
-        public bool IsSensor
-        {
-            set
-            {
-                foreach (Fixture fixture in FixtureList)
-                    fixture.IsSensor = value;
-            }
-        }
-
-        // A disabled body neither moves nor collides; disabling it ends its contacts.
-        public bool Enabled
-        {
-            get { return _enabled; }
-            set
-            {
-                if (_enabled == value)
-                    return;
-                _enabled = value;
-                if (value)
-                    Synchronize();
-                else
-                    World.DestroyContacts(this);
-            }
-        }
-
-        // A body that is not awake is not simulated until something wakes it (a force, an impulse, a velocity,
-        // or a contact with a moving body).
-        public bool Awake
-        {
-            get { return _awake; }
-            set
-            {
-                _awake = value;
-                if (!value)
-                {
-                    V = Vector2.Zero;
-                    W = 0f;
-                    _force = Vector2.Zero;
-                    _torque = 0f;
-                }
-            }
-        }
-
-        public float Mass
-        {
-            get { return _mass; }
-        }
-
-        public Vector2 WorldCenter
-        {
-            get { return GetWorldPoint(_localCenter); }
-        }
-
-        public void ApplyForce(Vector2 force)
-        {
-            ApplyForce(force, WorldCenter);
-        }
-
-        public void ApplyForce(Vector2 force, Vector2 point)
-        {
-            if (_bodyType != BodyType.Dynamic)
-                return;
-            _awake = true;
-            _force += force;
-            _torque += Cross(point - WorldCenter, force);
-        }
-
-        public void ApplyTorque(float torque)
-        {
-            if (_bodyType != BodyType.Dynamic)
-                return;
-            _awake = true;
-            _torque += torque;
-        }
-
-        public void ApplyLinearImpulse(Vector2 impulse)
-        {
-            if (_bodyType != BodyType.Dynamic)
-                return;
-            _awake = true;
+    public void ApplyLinearImpulse(Vector2 impulse)
+    {
+        if (_bodyType == BodyType.Dynamic)
             V += InvMass * impulse;
-        }
+    }
 
-        public void SetTransform(Vector2 position, float rotation)
-        {
-            _position = position;
-            _rotation = rotation;
-            Synchronize();
-        }
+    public Vector2 GetWorldPoint(Vector2 localPoint)
+    {
+        return _position + Rotate(localPoint, _rotation);
+    }
 
-        public Vector2 GetWorldPoint(Vector2 localPoint)
-        {
-            return _position + Rotate(localPoint, _rotation);
-        }
+    public Vector2 GetLocalPoint(Vector2 worldPoint)
+    {
+        return Rotate(worldPoint - _position, -_rotation);
+    }
 
-        public Vector2 GetLocalPoint(Vector2 worldPoint)
-        {
-            return Rotate(worldPoint - _position, -_rotation);
-        }
+    public void Dispose()
+    {
+        IsDisposed = true;
+        World.DestroyContacts(this);
+        World.BodyList.Remove(this);
+    }
 
-        public void Dispose()
+    internal void ResetMassData()
+    {
+        Mass = InvMass = InvI = 0f;
+        LocalCenter = Vector2.Zero;
+        if (_bodyType != BodyType.Dynamic)
+            return;
+        float inertia = 0f;
+        foreach (Fixture f in FixtureList)
         {
-            World.RemoveBody(this);
+            Mass += f.Mass;
+            LocalCenter += f.Mass * f.Offset;
+            inertia += f.Inertia;
         }
+        if (Mass > 0f)
+            LocalCenter /= Mass;
+        else
+            Mass = 1f;
+        InvMass = 1f / Mass;
+        inertia -= Mass * LocalCenter.LengthSquared();
+        if (inertia > 0f && !_fixedRotation)
+            InvI = 1f / inertia;
+    }
 
-        internal void MarkDisposed()
+    internal void Move(float dt)
+    {
+        Vector2 center = WorldCenter + V * dt;
+        _rotation += W * dt;
+        _position = center - Rotate(LocalCenter, _rotation);
+        Synchronize();
+    }
+
+    private void Synchronize()
+    {
+        FixtureList.ForEach(f => f.Synchronize());
+    }
+
+    internal static Vector2 Rotate(Vector2 v, float angle)
+    {
+        float cos = MathF.Cos(angle), sin = MathF.Sin(angle);
+        return new Vector2(cos * v.X - sin * v.Y, sin * v.X + cos * v.Y);
+    }
+}
+
+// A circle (V null) or a rectangle (V, N: its world corners and outward edge normals).
+public class Fixture
+{
+    private static readonly Vector2[] Corners = { new Vector2(-1f), new Vector2(1f, -1f), Vector2.One, new Vector2(-1f, 1f) };
+    internal readonly Vector2 Offset, Half;
+    internal readonly float Radius, Mass, Inertia;
+    internal readonly Vector2[] V, N;
+    internal Vector2 Center, Min, Max;
+
+    internal Fixture(Body body, Vector2 offset, float radius, Vector2 half, float density, object userData)
+    {
+        Body = body;
+        Offset = offset;
+        Radius = radius;
+        Half = half;
+        UserData = userData;
+        Friction = 0.2f;
+        bool circle = half == Vector2.Zero;
+        Mass = density * (circle ? MathHelper.Pi * radius * radius : 4f * half.X * half.Y);
+        Inertia = Mass * ((circle ? radius * radius / 2f : half.LengthSquared() / 3f) + offset.LengthSquared());
+        if (!circle)
         {
-            IsDisposed = true;
+            V = new Vector2[4];
+            N = new Vector2[4];
         }
+        body.FixtureList.Add(this);
+        body.ResetMassData();
+        Synchronize();
+    }
 
-        internal bool IsSimulated
+    public event OnCollisionEventHandler OnCollision;
+    internal OnCollisionEventHandler Collision => OnCollision;
+
+    public Body Body { get; }
+    public object UserData { get; set; }
+    public float Friction { get; set; }
+    public float Restitution { get; set; }
+    public bool IsSensor { get; set; }
+
+    // Whether the world point is inside the shape.
+    public bool TestPoint(ref Vector2 point)
+    {
+        if (V == null)
+            return Vector2.DistanceSquared(point, Center) <= Radius * Radius;
+        for (int i = 0; i < 4; i++)
+            if (Vector2.Dot(N[i], point - V[i]) > 0f)
+                return false;
+        return true;
+    }
+
+    // The first hit of the segment p + t d, t in [0, maxFraction], from outside.
+    internal bool RayCast(Vector2 p, Vector2 d, float maxFraction, out Vector2 normal, out float fraction)
+    {
+        normal = Vector2.Zero;
+        fraction = 0f;
+        if (V == null)
         {
-            get { return _enabled && _awake && _bodyType == BodyType.Dynamic; }
+            Vector2 s = p - Center;
+            float c = Vector2.Dot(s, d), rr = d.LengthSquared(), sigma = c * c - rr * (s.LengthSquared() - Radius * Radius);
+            if (sigma < 0f || rr < 1e-10f)
+                return false;
+            fraction = -(c + MathF.Sqrt(sigma)) / rr;
+            normal = Vector2.Normalize(s + fraction * d);
+            return fraction >= 0f && fraction <= maxFraction;
         }
-
-        internal bool RaiseCollision(Fixture fixture, Fixture other, Contact contact)
+        float upper = maxFraction;
+        int index = -1;
+        for (int i = 0; i < 4; i++)
         {
-            bool result = true;
-            if (OnCollision != null)
-                foreach (OnCollisionEventHandler handler in OnCollision.GetInvocationList())
-                    result &= handler(fixture, other, contact);
-            return result;
-        }
-
-        internal void RaiseSeparation(Fixture fixture, Fixture other)
-        {
-            if (OnSeparation != null)
-                OnSeparation(fixture, other);
-        }
-
-        internal void ResetMassData()
-        {
-            _mass = InvMass = InvI = 0f;
-            _localCenter = Vector2.Zero;
-            if (_bodyType != BodyType.Dynamic)
-                return;
-            float inertia = 0f;
-            foreach (Fixture fixture in FixtureList)
+            float numerator = Vector2.Dot(N[i], V[i] - p), denominator = Vector2.Dot(N[i], d);
+            if (denominator == 0f && numerator < 0f)
+                return false;
+            if (denominator < 0f && numerator < fraction * denominator)
             {
-                float m, i;
-                Vector2 c;
-                fixture.Shape.ComputeMass(out m, out c, out i);
-                _mass += m;
-                _localCenter += m * c;
-                inertia += i;
+                fraction = numerator / denominator;
+                index = i;
             }
-            if (_mass > 0f)
-                _localCenter /= _mass;
-            else
-                _mass = 1f;
-            InvMass = 1f / _mass;
-            inertia -= _mass * _localCenter.LengthSquared();
-            if (inertia > 0f && !_fixedRotation)
-                InvI = 1f / inertia;
+            else if (denominator > 0f && numerator < upper * denominator)
+                upper = numerator / denominator;
+            if (upper < fraction)
+                return false;
         }
+        if (index >= 0)
+            normal = N[index];
+        return index >= 0;
+    }
 
-        internal void IntegrateVelocity(float dt, Vector2 gravity)
+    internal void Synchronize()
+    {
+        Center = Body.GetWorldPoint(Offset);
+        Min = Center - new Vector2(Radius);
+        Max = Center + new Vector2(Radius);
+        if (V == null)
+            return;
+        for (int i = 0; i < 4; i++)
         {
-            if (!IgnoreGravity)
-                V += gravity * dt;
-            V += InvMass * _force * dt;
-            W += InvI * _torque * dt;
-            V *= 1f / (1f + dt * LinearDamping);
-            W *= 1f / (1f + dt * AngularDamping);
-        }
-
-        internal void IntegratePosition(float dt)
-        {
-            SetCenter(WorldCenter + V * dt, _rotation + W * dt);
-        }
-
-        internal void MoveCenter(Vector2 offset, float angle)
-        {
-            if (InvMass != 0f)
-                SetCenter(WorldCenter + offset, _rotation + angle);
-        }
-
-        internal void ClearForces()
-        {
-            _force = Vector2.Zero;
-            _torque = 0f;
-        }
-
-        private void SetCenter(Vector2 center, float rotation)
-        {
-            _rotation = rotation;
-            _position = center - Rotate(_localCenter, rotation);
-            Synchronize();
-        }
-
-        private void Synchronize()
-        {
-            foreach (Fixture fixture in FixtureList)
-                fixture.Synchronize();
-        }
-
-        internal static float Cross(Vector2 a, Vector2 b)
-        {
-            return a.X * b.Y - a.Y * b.X;
-        }
-
-        internal static Vector2 Cross(float w, Vector2 r)
-        {
-            return new Vector2(-w * r.Y, w * r.X);
-        }
-
-        private static Vector2 Rotate(Vector2 v, float angle)
-        {
-            float cos = (float)Math.Cos(angle), sin = (float)Math.Sin(angle);
-            return new Vector2(cos * v.X - sin * v.Y, sin * v.X + cos * v.Y);
+            V[i] = Body.GetWorldPoint(Offset + Half * Corners[i]);
+            N[i] = Body.Rotate((Corners[i] + Corners[(i + 1) % 4]) / 2f, Body.Rotation);
+            Min = Vector2.Min(Min, V[i]);
+            Max = Vector2.Max(Max, V[i]);
         }
     }
 }

@@ -14,29 +14,11 @@ namespace Microsoft.Xna.Framework.Storage
             Directory.CreateDirectory(path);
         }
 
-        public bool FileExists(string file)
-        {
-            return File.Exists(Path.Combine(_path, file));
-        }
-
-        public Stream OpenFile(string file, FileMode fileMode)
-        {
-            return File.Open(Path.Combine(_path, file), fileMode);
-        }
-
-        public Stream CreateFile(string file)
-        {
-            return File.Create(Path.Combine(_path, file));
-        }
-
-        public void DeleteFile(string file)
-        {
-            File.Delete(Path.Combine(_path, file));
-        }
+        public bool FileExists(string file) => File.Exists(Path.Combine(_path, file));
+        public Stream OpenFile(string file, FileMode fileMode) => File.Open(Path.Combine(_path, file), fileMode);
+        public Stream CreateFile(string file) => File.Create(Path.Combine(_path, file));
 
         // Files are closed by their streams: nothing is held open here.
-        public void Dispose()
-        {
-        }
+        public void Dispose() { }
     }
 }

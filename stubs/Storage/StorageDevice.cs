@@ -1,9 +1,9 @@
 // Stand-in for XNA Storage's StorageDevice (an Xbox hard drive or memory unit): a folder on disk,
-// $NINJACRASH_SAVE_DIR if set, else ~/.local/share/NinjaCrash. A device chosen for a player keeps that
-// gamer's containers in a folder named after the gamertag.
+// $NINJACRASH_SAVE_DIR if set, else ~/.local/share/NinjaCrash; a device chosen for a player keeps that
+// gamer's containers in a folder named after the gamertag. Each asynchronous call finishes at once.
 using System;
 using System.IO;
-using Microsoft.Xna.Framework;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace Microsoft.Xna.Framework.Storage
@@ -17,48 +17,41 @@ namespace Microsoft.Xna.Framework.Storage
             _path = path;
         }
 
-        public bool IsConnected
-        {
-            get { return true; }
-        }
-
         private static string RootPath
         {
             get
             {
                 string root = Environment.GetEnvironmentVariable("NINJACRASH_SAVE_DIR");
-                if (string.IsNullOrEmpty(root))
-                    root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "NinjaCrash");
-                return root;
+                return string.IsNullOrEmpty(root) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "NinjaCrash") : root;
             }
+        }
+
+        private static IAsyncResult Complete(object result, AsyncCallback callback)
+        {
+            IAsyncResult asyncResult = Task.FromResult(result);
+            callback?.Invoke(asyncResult);
+            return asyncResult;
         }
 
         // There is one device, so the selector chooses it at once.
         public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state)
         {
-            return CompletedAsyncResult.Complete(new StorageDevice(RootPath), callback, state);
+            return Complete(new StorageDevice(RootPath), callback);
         }
 
         public static IAsyncResult BeginShowSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
-            SignedInGamer gamer = Gamer.SignedInGamers[player];
-            string gamertag = gamer != null ? gamer.Gamertag : "Player " + ((int)player + 1);
-            return CompletedAsyncResult.Complete(new StorageDevice(Path.Combine(RootPath, gamertag)), callback, state);
+            string gamertag = Gamer.SignedInGamers[player]?.Gamertag ?? "Player " + ((int)player + 1);
+            return Complete(new StorageDevice(Path.Combine(RootPath, gamertag)), callback);
         }
 
-        public static StorageDevice EndShowSelector(IAsyncResult result)
-        {
-            return (StorageDevice)((CompletedAsyncResult)result).Result;
-        }
+        public static StorageDevice EndShowSelector(IAsyncResult result) => (StorageDevice)((Task<object>)result).Result;
 
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
         {
-            return CompletedAsyncResult.Complete(new StorageContainer(Path.Combine(_path, displayName)), callback, state);
+            return Complete(new StorageContainer(Path.Combine(_path, displayName)), callback);
         }
 
-        public StorageContainer EndOpenContainer(IAsyncResult result)
-        {
-            return (StorageContainer)((CompletedAsyncResult)result).Result;
-        }
+        public StorageContainer EndOpenContainer(IAsyncResult result) => (StorageContainer)((Task<object>)result).Result;
     }
 }

@@ -121,12 +121,7 @@ namespace NinjaCrash.Game {
                     if (verticalWrap)
                         wrapped.Y -= SouthBorder - north;
                 } else if (wrapped.Y < north) {
-                    if (verticalWrap)
-                        wrapped.Y += SouthBorder - north;
-                    else {
-                        wrapped.Y = north;
-                        entity.Velocity = Vector2.Zero;
-                    }
+                    wrapped.Y = verticalWrap ? wrapped.Y + SouthBorder - north : north;
                 }
                 if (wrapped != position && !entity.IsDisposed)
                     entity.Position = wrapped;

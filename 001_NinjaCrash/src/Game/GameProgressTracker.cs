@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Numerics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -63,57 +64,41 @@ namespace NinjaCrash.Game {
         private static NinjaParameters _ninjaParameters;
         private static bool _clearProgress;
 
-        public static event EventHandler<GameProgressTracker, EventArgs> NinjaSkillUnlocked;
-        public static event EventHandler<GameProgressTracker, EventArgs> LevelUnlocked;
-        public static event EventHandler<GameProgressTracker, EventArgs> CharacterUnlocked;
+        public static event EventHandler<GameProgressTracker, EventArgs> NinjaSkillUnlocked, LevelUnlocked, CharacterUnlocked;
 
         private readonly PlayerIndex _playerIndex;
-
-        // Bit sets: by NinjaSkill, by PowerupType and by LevelId.
-        private int _unlockedNinjaSkills;
-        private int _recentlyUnlockedNinjaSkills;
-        private int _usedPowerups;
-        private int _playedLevels;
-        private int _completedCampaignLevels;
+        // Bit sets by NinjaSkill, PowerupType and LevelId.
+        private int _unlockedNinjaSkills, _recentlyUnlockedNinjaSkills, _usedPowerups, _playedLevels, _completedCampaignLevels;
         private int _campaignCompletedDifficultyLevel = -1;
-        private bool _fourPlayerMatchCompleted;
-        private bool _campaignLevelCompletedWithTwoNinjas;
-        private bool _kamikazeKillAchieved;
+        private bool _fourPlayerMatchCompleted, _campaignLevelCompletedWithTwoNinjas, _kamikazeKillAchieved;
 
         private GameProgressTracker(PlayerIndex playerIndex) {
             _playerIndex = playerIndex;
         }
 
-        // Call once the content exists: from then on every signed-in gamer has a tracker, loaded at sign-in and saved
-        // at sign-out. clearProgress (-clearprogress) starts each gamer's progress afresh.
+        // Every signed-in gamer has a tracker, loaded at sign-in (or cleared: -clearprogress) and saved at sign-out.
         public static void Initialize(ContentManager content, bool clearProgress) {
             _parameters = content.Load<GameProgressTrackerParameters>(ParametersAssetName);
             _ninjaParameters = content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
             _clearProgress = clearProgress;
-            SignedInGamer.SignedIn += SignedInGamer_SignedIn;
-            SignedInGamer.SignedOut += SignedInGamer_SignedOut;
+            SignedInGamer.SignedIn += (sender, e) => Add(e.Gamer.PlayerIndex);
+            SignedInGamer.SignedOut += (sender, e) => {
+                GameProgressTracker tracker = _trackers[(int)e.Gamer.PlayerIndex];
+                if (tracker.IsUpdated) {
+                    tracker.Save();
+                }
+                tracker.Dispose();
+                _trackers[(int)e.Gamer.PlayerIndex] = null;
+            };
             foreach (SignedInGamer gamer in Gamer.SignedInGamers) {
                 Add(gamer.PlayerIndex);
             }
         }
 
-        private static void SignedInGamer_SignedIn(object sender, SignedInEventArgs e) {
-            Add(e.Gamer.PlayerIndex);
-        }
-
-        private static void SignedInGamer_SignedOut(object sender, SignedOutEventArgs e) {
-            GameProgressTracker tracker = _trackers[(int)e.Gamer.PlayerIndex];
-            if (tracker.IsUpdated) {
-                tracker.Save();
-            }
-            tracker.Dispose();
-            _trackers[(int)e.Gamer.PlayerIndex] = null;
-        }
-
         private static void Add(PlayerIndex playerIndex) {
             GameProgressTracker tracker = new GameProgressTracker(playerIndex);
             if (_clearProgress) {
-                tracker.Reset();
+                tracker.Save();
             }
             else {
                 tracker.Load();
@@ -121,7 +106,6 @@ namespace NinjaCrash.Game {
             _trackers[(int)playerIndex] = tracker;
         }
 
-        // The tracker of the gamer signed in on that controller, or null.
         public static GameProgressTracker FromPlayerIndex(PlayerIndex playerIndex) {
             return _trackers[(int)playerIndex];
         }
@@ -134,149 +118,64 @@ namespace NinjaCrash.Game {
             }
         }
 
-        public int UnlockedNinjaSkillCount {
-            get {
-                return BitOperations.PopCount((uint)_unlockedNinjaSkills);
-            }
-        }
+        public int UnlockedNinjaSkillCount => BitOperations.PopCount((uint)_unlockedNinjaSkills);
+        public bool IsChaosVoidUnlocked => _campaignCompletedDifficultyLevel >= _parameters.DifficultyLevelToUnlockChaosVoid;
+        public bool IsSenseiUnlocked => _campaignCompletedDifficultyLevel >= _parameters.DifficultyLevelToUnlockSensei;
+        public bool IsNinjaSkillUnlocked(NinjaSkill skill) => IsSet(_unlockedNinjaSkills, (int)skill);
+        public bool IsNinjaSkillRecentlyUnlocked(NinjaSkill skill) => IsSet(_recentlyUnlockedNinjaSkills, (int)skill);
+        public bool IsLevelCompleted(LevelId level) => IsSet(_completedCampaignLevels, (int)level);
+        private static bool IsSet(int bits, int index) => (bits & 1 << index) != 0;
+        private static int Flag(bool flag) => flag ? 1 : 0;
 
-        public bool IsChaosVoidUnlocked {
-            get {
-                return _campaignCompletedDifficultyLevel >= _parameters.DifficultyLevelToUnlockChaosVoid;
-            }
-        }
-
-        public bool IsSenseiUnlocked {
-            get {
-                return _campaignCompletedDifficultyLevel >= _parameters.DifficultyLevelToUnlockSensei;
-            }
-        }
-
-        public bool IsNinjaSkillUnlocked(NinjaSkill skill) {
-            return IsSet(_unlockedNinjaSkills, (int)skill);
-        }
-
-        public bool IsNinjaSkillRecentlyUnlocked(NinjaSkill skill) {
-            return IsSet(_recentlyUnlockedNinjaSkills, (int)skill);
-        }
-
-        // The Ninja Skills screen has shown this gamer the skills unlocked since it last did.
         public void ClearRecentlyUnlockedNinjaSkills() {
-            if (_recentlyUnlockedNinjaSkills != 0) {
-                _recentlyUnlockedNinjaSkills = 0;
-                _updated = true;
-            }
+            _updated |= _recentlyUnlockedNinjaSkills != 0;
+            _recentlyUnlockedNinjaSkills = 0;
         }
 
-        // Campaign level completed at any difficulty.
-        public bool IsLevelCompleted(LevelId level) {
-            return IsSet(_completedCampaignLevels, (int)level);
-        }
-
-        // A level that is not unlocked at start opens when its corresponding campaign level is completed; the Chaos
-        // Void opens when the campaign is completed at the difficulty its parameters name.
+        // The Chaos Void opens with the campaign completed at its difficulty, other locked levels with their campaign level.
         public bool IsLevelUnlocked(LevelId level, LevelSelectParameters.LevelParameters parameters) {
-            if (parameters.UnlockedAtStart) {
-                return true;
-            }
-            if (level == _parameters.ChaosVoidKey) {
-                return IsChaosVoidUnlocked;
-            }
-            return parameters.CorrespondingLevel.HasValue && IsLevelCompleted(parameters.CorrespondingLevel.Value);
+            return parameters.UnlockedAtStart || (level == _parameters.ChaosVoidKey ? IsChaosVoidUnlocked
+                : parameters.CorrespondingLevel.HasValue && IsLevelCompleted(parameters.CorrespondingLevel.Value));
         }
 
         public bool IsCharacterUnlocked(int characterIndex) {
             NinjaParameters.CharacterParameters character = _ninjaParameters.Characters[characterIndex];
-            if (character.UnlockedAtStart || (characterIndex == _parameters.SenseiCharacterIndex && IsSenseiUnlocked)) {
-                return true;
-            }
-            if (character.LevelsUnlockedBy != null) {
-                foreach (LevelId level in character.LevelsUnlockedBy) {
-                    if (IsLevelCompleted(level)) {
-                        return true;
-                    }
-                }
-            }
-            return false;
+            return character.UnlockedAtStart || (characterIndex == _parameters.SenseiCharacterIndex && IsSenseiUnlocked)
+                || (character.LevelsUnlockedBy != null && character.LevelsUnlockedBy.Any(IsLevelCompleted));
         }
 
-        // How far the gamer is towards a skill, out of target (1 for a skill won by one deed).
+        private int UnlockedCharacterCount => Enumerable.Range(0, _ninjaParameters.Characters.Length).Count(IsCharacterUnlocked);
+
+        // Progress towards a skill, out of target (1 for a skill won by one deed); in NinjaSkill order.
         public int GetNinjaSkillProgress(NinjaSkill skill, out int target) {
-            GameProgressTrackerParameters.NinjaSkillsParameters skills = _parameters.NinjaSkills;
-            target = 1;
-            switch (skill) {
-                case NinjaSkill.MmmCheese:
-                    return Flag(_campaignCompletedDifficultyLevel >= 0);
-                case NinjaSkill.TwoNinjasStrikeBack:
-                    return Flag(_campaignLevelCompletedWithTwoNinjas);
-                case NinjaSkill.NinjasAssemble:
-                    return Flag(_fourPlayerMatchCompleted);
-                case NinjaSkill.AirJitsu:
-                    return Flag(_killedEnemyWhilstFalling);
-                case NinjaSkill.CrashProof:
-                    return Flag(_campaignLevelCompletedWithoutCrashing);
-                case NinjaSkill.WeaponsExpert:
-                    return CountUsedPowerups(skills.WeaponsExpert.WeaponPowerups, out target);
-                case NinjaSkill.AlwaysUseProtection:
-                    return CountUsedPowerups(skills.AlwaysUseProtection.DefensivePowerups, out target);
-                case NinjaSkill.MasterOfExploding:
-                    return Flag(_bombMultiKillAchieved);
-                case NinjaSkill.LanternHunter:
-                    return Count(_lanternCollectCount, skills.LanternHunter.TargetLanternCollectCount, out target);
-                case NinjaSkill.ButtonMasher:
-                    return Count(_lanternBuildCount, skills.ButtonMasher.TargetLanternBuildCount, out target);
-                case NinjaSkill.ModernArt:
-                    return Count(_enemyKillCount, skills.ModernArt.TargetKillCount, out target);
-                case NinjaSkill.WellTravelled:
-                    return Count(BitOperations.PopCount((uint)_playedLevels), (int)LevelId.ChaosVoid + 1, out target);
-                case NinjaSkill.DoubleTeamYall:
-                    return Flag(_twoOnTwoTeamMatchWon);
-                case NinjaSkill.ShogunOfTheSky:
-                    return Count(_freeForAllMatchWonCount, skills.ShogunOfTheSky.TargetFreeForAllWinCount, out target);
-                case NinjaSkill.AdaptAndSurvive:
-                    return Flag(_survivedSuddenDeath);
-                case NinjaSkill.SuperiorNinja:
-                    return Flag(_greatestKillMultiplierAchieved);
-                case NinjaSkill.DownButNotOut:
-                    return Flag(_killedEnemyWhilstGroundedWithNoLanterns);
-                case NinjaSkill.Kamikaze:
-                    return Flag(_kamikazeKillAchieved);
-                case NinjaSkill.InsultToInjury:
-                    return Flag(_kickedFallingEnemy);
-                default:
-                    return Count(_multiplayerMatchCompletedCount, skills.BigLaat.TargetMultiplayerMatchCount, out target);
-            }
+            GameProgressTrackerParameters.NinjaSkillsParameters p = _parameters.NinjaSkills;
+            PowerupType[] weapons = p.WeaponsExpert.WeaponPowerups, defences = p.AlwaysUseProtection.DefensivePowerups;
+            Func<PowerupType, bool> used = powerup => IsSet(_usedPowerups, (int)powerup);
+            int[] progress = { Flag(_campaignCompletedDifficultyLevel >= 0), Flag(_campaignLevelCompletedWithTwoNinjas),
+                Flag(_fourPlayerMatchCompleted), Flag(_killedEnemyWhilstFalling), Flag(_campaignLevelCompletedWithoutCrashing),
+                weapons.Count(used), defences.Count(used), Flag(_bombMultiKillAchieved), _lanternCollectCount, _lanternBuildCount,
+                _enemyKillCount, BitOperations.PopCount((uint)_playedLevels), Flag(_twoOnTwoTeamMatchWon), _freeForAllMatchWonCount,
+                Flag(_survivedSuddenDeath), Flag(_greatestKillMultiplierAchieved), Flag(_killedEnemyWhilstGroundedWithNoLanterns),
+                Flag(_kamikazeKillAchieved), Flag(_kickedFallingEnemy), _multiplayerMatchCompletedCount };
+            int[] targets = { 1, 1, 1, 1, 1, weapons.Length, defences.Length, 1, p.LanternHunter.TargetLanternCollectCount,
+                p.ButtonMasher.TargetLanternBuildCount, p.ModernArt.TargetKillCount, (int)LevelId.ChaosVoid + 1, 1,
+                p.ShogunOfTheSky.TargetFreeForAllWinCount, 1, 1, 1, 1, 1, p.BigLaat.TargetMultiplayerMatchCount };
+            target = targets[(int)skill];
+            return Math.Min(progress[(int)skill], target);
         }
 
-        public void OnLanternBuilt() {
-            _lanternBuildCount++;
-            OnProgress();
-        }
-
-        public void OnLanternCollected() {
-            _lanternCollectCount++;
-            OnProgress();
-        }
-
-        public void OnEnemyKilled() {
-            _enemyKillCount++;
-            OnProgress();
-        }
-
-        public void OnEnemyKilledWhilstFalling() {
-            _killedEnemyWhilstFalling = true;
-            OnProgress();
-        }
-
-        public void OnEnemyKilledWhilstGroundedWithNoLanterns() {
-            _killedEnemyWhilstGroundedWithNoLanterns = true;
-            OnProgress();
-        }
-
-        public void OnFallingEnemyKicked() {
-            _kickedFallingEnemy = true;
-            OnProgress();
-        }
+        public void OnLanternBuilt() { _lanternBuildCount++; OnProgress(); }
+        public void OnLanternCollected() { _lanternCollectCount++; OnProgress(); }
+        public void OnEnemyKilled() { _enemyKillCount++; OnProgress(); }
+        public void OnEnemyKilledWhilstFalling() { _killedEnemyWhilstFalling = true; OnProgress(); }
+        public void OnEnemyKilledWhilstGroundedWithNoLanterns() { _killedEnemyWhilstGroundedWithNoLanterns = true; OnProgress(); }
+        public void OnFallingEnemyKicked() { _kickedFallingEnemy = true; OnProgress(); }
+        public void OnKamikazeKill() { _kamikazeKillAchieved = true; OnProgress(); }
+        public void OnGreatestKillMultiplierAchieved() { _greatestKillMultiplierAchieved = true; OnProgress(); }
+        public void OnPowerupUsed(PowerupType powerup) { _usedPowerups |= 1 << (int)powerup; OnProgress(); }
+        public void OnSuddenDeathSurvived() { _survivedSuddenDeath = true; OnProgress(); }
+        public void OnFreeForAllMatchWon() { _freeForAllMatchWonCount++; OnProgress(); }
+        public void OnTwoOnTwoTeamMatchWon() { _twoOnTwoTeamMatchWon = true; OnProgress(); }
 
         // killCount: enemies killed so far by one explosion of this gamer's bomb.
         public void OnEnemiesKilledByOneBomb(int killCount) {
@@ -286,38 +185,6 @@ namespace NinjaCrash.Game {
             }
         }
 
-        // This gamer's own explosion killed an enemy and the gamer's ninja with it.
-        public void OnKamikazeKill() {
-            _kamikazeKillAchieved = true;
-            OnProgress();
-        }
-
-        public void OnGreatestKillMultiplierAchieved() {
-            _greatestKillMultiplierAchieved = true;
-            OnProgress();
-        }
-
-        public void OnPowerupUsed(PowerupType powerup) {
-            _usedPowerups |= 1 << (int)powerup;
-            OnProgress();
-        }
-
-        public void OnSuddenDeathSurvived() {
-            _survivedSuddenDeath = true;
-            OnProgress();
-        }
-
-        public void OnFreeForAllMatchWon() {
-            _freeForAllMatchWonCount++;
-            OnProgress();
-        }
-
-        public void OnTwoOnTwoTeamMatchWon() {
-            _twoOnTwoTeamMatchWon = true;
-            OnProgress();
-        }
-
-        // playerCount: the human players who took part.
         public void OnMultiplayerMatchCompleted(LevelId level, int playerCount) {
             _multiplayerMatchCompletedCount++;
             _playedLevels |= 1 << (int)level;
@@ -325,16 +192,9 @@ namespace NinjaCrash.Game {
             OnProgress();
         }
 
-        // ninjaCount: the players' ninjas in the level (two when a second player joined); crashed: this gamer's ninja
-        // crashed at least once in the level.
         public void OnCampaignLevelCompleted(LevelId level, int difficultyLevel, int ninjaCount, bool crashed) {
-            bool firstCompletion = !IsLevelCompleted(level);
-            bool chaosVoidUnlocked = IsChaosVoidUnlocked;
-            bool[] charactersUnlocked = new bool[_ninjaParameters.Characters.Length];
-            for (int i = 0; i < charactersUnlocked.Length; i++) {
-                charactersUnlocked[i] = IsCharacterUnlocked(i);
-            }
-
+            bool firstCompletion = !IsLevelCompleted(level), chaosVoidUnlocked = IsChaosVoidUnlocked;
+            int characterCount = UnlockedCharacterCount;
             _playedLevels |= 1 << (int)level;
             _completedCampaignLevels |= 1 << (int)level;
             _campaignLevelCompletedWithoutCrashing |= !crashed;
@@ -343,86 +203,24 @@ namespace NinjaCrash.Game {
                 _campaignCompletedDifficultyLevel = Math.Max(_campaignCompletedDifficultyLevel, difficultyLevel);
             }
             OnProgress();
-
-            // Each campaign level completed for the first time opens the next one, the last one the Chaos Void
-            // when the difficulty was high enough.
+            // A campaign level completed for the first time opens the next one.
             if ((firstCompletion && level != LevelId.Cheddarmancer) || (!chaosVoidUnlocked && IsChaosVoidUnlocked)) {
-                Raise(LevelUnlocked);
+                LevelUnlocked?.Invoke(this, EventArgs.Empty);
             }
-            for (int i = 0; i < charactersUnlocked.Length; i++) {
-                if (!charactersUnlocked[i] && IsCharacterUnlocked(i)) {
-                    Raise(CharacterUnlocked);
-                }
+            for (int i = UnlockedCharacterCount; i > characterCount; i--) {
+                CharacterUnlocked?.Invoke(this, EventArgs.Empty);
             }
         }
 
-        // Unlocks every skill whose target is now met.
         private void OnProgress() {
             _updated = true;
             for (NinjaSkill skill = 0; skill < NinjaSkill.Count; skill++) {
-                int target;
-                if (!IsNinjaSkillUnlocked(skill) && GetNinjaSkillProgress(skill, out target) >= target) {
+                if (!IsNinjaSkillUnlocked(skill) && GetNinjaSkillProgress(skill, out int target) >= target) {
                     _unlockedNinjaSkills |= 1 << (int)skill;
                     _recentlyUnlockedNinjaSkills |= 1 << (int)skill;
-                    Raise(NinjaSkillUnlocked);
+                    NinjaSkillUnlocked?.Invoke(this, EventArgs.Empty);
                 }
             }
-        }
-
-        private void Raise(EventHandler<GameProgressTracker, EventArgs> handler) {
-            if (handler != null) {
-                handler(this, EventArgs.Empty);
-            }
-        }
-
-        private int CountUsedPowerups(PowerupType[] powerups, out int target) {
-            int count = 0;
-            foreach (PowerupType powerup in powerups) {
-                if (IsSet(_usedPowerups, (int)powerup)) {
-                    count++;
-                }
-            }
-            target = powerups.Length;
-            return count;
-        }
-
-        private static int Count(int count, int targetCount, out int target) {
-            target = targetCount;
-            return Math.Min(count, targetCount);
-        }
-
-        private static int Flag(bool flag) {
-            return flag ? 1 : 0;
-        }
-
-        private static bool IsSet(int bits, int index) {
-            return (bits & (1 << index)) != 0;
-        }
-
-        public void Reset() {
-            _lanternBuildCount = 0;
-            _lanternCollectCount = 0;
-            _enemyKillCount = 0;
-            _freeForAllMatchWonCount = 0;
-            _multiplayerMatchCompletedCount = 0;
-            _greatestKillMultiplierAchieved = false;
-            _campaignLevelCompletedWithoutCrashing = false;
-            _bombMultiKillAchieved = false;
-            _twoOnTwoTeamMatchWon = false;
-            _survivedSuddenDeath = false;
-            _kickedFallingEnemy = false;
-            _killedEnemyWhilstGroundedWithNoLanterns = false;
-            _killedEnemyWhilstFalling = false;
-            _unlockedNinjaSkills = 0;
-            _recentlyUnlockedNinjaSkills = 0;
-            _usedPowerups = 0;
-            _playedLevels = 0;
-            _completedCampaignLevels = 0;
-            _campaignCompletedDifficultyLevel = -1;
-            _fourPlayerMatchCompleted = false;
-            _campaignLevelCompletedWithTwoNinjas = false;
-            _kamikazeKillAchieved = false;
-            Save();
         }
 
         private StorageContainer OpenContainer() {
@@ -433,35 +231,12 @@ namespace NinjaCrash.Game {
         // Progress saved in another version's layout is not read: the gamer starts afresh.
         private void Load() {
             using (StorageContainer container = OpenContainer()) {
-                if (!container.FileExists(FileName)) {
-                    return;
-                }
-                using (BinaryReader reader = new BinaryReader(container.OpenFile(FileName, FileMode.Open))) {
-                    if (reader.ReadInt32() != Version) {
-                        return;
+                if (container.FileExists(FileName)) {
+                    using (BinaryReader reader = new BinaryReader(container.OpenFile(FileName, FileMode.Open))) {
+                        if (reader.ReadInt32() == Version) {
+                            Transfer(reader, null);
+                        }
                     }
-                    _lanternBuildCount = reader.ReadInt32();
-                    _lanternCollectCount = reader.ReadInt32();
-                    _enemyKillCount = reader.ReadInt32();
-                    _freeForAllMatchWonCount = reader.ReadInt32();
-                    _multiplayerMatchCompletedCount = reader.ReadInt32();
-                    _greatestKillMultiplierAchieved = reader.ReadBoolean();
-                    _campaignLevelCompletedWithoutCrashing = reader.ReadBoolean();
-                    _bombMultiKillAchieved = reader.ReadBoolean();
-                    _twoOnTwoTeamMatchWon = reader.ReadBoolean();
-                    _survivedSuddenDeath = reader.ReadBoolean();
-                    _kickedFallingEnemy = reader.ReadBoolean();
-                    _killedEnemyWhilstGroundedWithNoLanterns = reader.ReadBoolean();
-                    _killedEnemyWhilstFalling = reader.ReadBoolean();
-                    _unlockedNinjaSkills = reader.ReadInt32();
-                    _recentlyUnlockedNinjaSkills = reader.ReadInt32();
-                    _usedPowerups = reader.ReadInt32();
-                    _playedLevels = reader.ReadInt32();
-                    _completedCampaignLevels = reader.ReadInt32();
-                    _campaignCompletedDifficultyLevel = reader.ReadInt32();
-                    _fourPlayerMatchCompleted = reader.ReadBoolean();
-                    _campaignLevelCompletedWithTwoNinjas = reader.ReadBoolean();
-                    _kamikazeKillAchieved = reader.ReadBoolean();
                 }
             }
         }
@@ -470,30 +245,22 @@ namespace NinjaCrash.Game {
             using (StorageContainer container = OpenContainer())
             using (BinaryWriter writer = new BinaryWriter(container.CreateFile(FileName))) {
                 writer.Write(Version);
-                writer.Write(_lanternBuildCount);
-                writer.Write(_lanternCollectCount);
-                writer.Write(_enemyKillCount);
-                writer.Write(_freeForAllMatchWonCount);
-                writer.Write(_multiplayerMatchCompletedCount);
-                writer.Write(_greatestKillMultiplierAchieved);
-                writer.Write(_campaignLevelCompletedWithoutCrashing);
-                writer.Write(_bombMultiKillAchieved);
-                writer.Write(_twoOnTwoTeamMatchWon);
-                writer.Write(_survivedSuddenDeath);
-                writer.Write(_kickedFallingEnemy);
-                writer.Write(_killedEnemyWhilstGroundedWithNoLanterns);
-                writer.Write(_killedEnemyWhilstFalling);
-                writer.Write(_unlockedNinjaSkills);
-                writer.Write(_recentlyUnlockedNinjaSkills);
-                writer.Write(_usedPowerups);
-                writer.Write(_playedLevels);
-                writer.Write(_completedCampaignLevels);
-                writer.Write(_campaignCompletedDifficultyLevel);
-                writer.Write(_fourPlayerMatchCompleted);
-                writer.Write(_campaignLevelCompletedWithTwoNinjas);
-                writer.Write(_kamikazeKillAchieved);
+                Transfer(null, writer);
             }
             _updated = false;
+        }
+
+        // Reads every count and flag from reader, or writes them to writer.
+        private void Transfer(BinaryReader reader, BinaryWriter writer) {
+            void I(ref int value) { if (reader != null) value = reader.ReadInt32(); else writer.Write(value); }
+            void B(ref bool value) { if (reader != null) value = reader.ReadBoolean(); else writer.Write(value); }
+            I(ref _lanternBuildCount); I(ref _lanternCollectCount); I(ref _enemyKillCount); I(ref _freeForAllMatchWonCount);
+            I(ref _multiplayerMatchCompletedCount); B(ref _greatestKillMultiplierAchieved); B(ref _campaignLevelCompletedWithoutCrashing);
+            B(ref _bombMultiKillAchieved); B(ref _twoOnTwoTeamMatchWon); B(ref _survivedSuddenDeath); B(ref _kickedFallingEnemy);
+            B(ref _killedEnemyWhilstGroundedWithNoLanterns); B(ref _killedEnemyWhilstFalling); I(ref _unlockedNinjaSkills);
+            I(ref _recentlyUnlockedNinjaSkills); I(ref _usedPowerups); I(ref _playedLevels); I(ref _completedCampaignLevels);
+            I(ref _campaignCompletedDifficultyLevel); B(ref _fourPlayerMatchCompleted); B(ref _campaignLevelCompletedWithTwoNinjas);
+            B(ref _kamikazeKillAchieved);
         }
     }
 }

@@ -60,17 +60,12 @@ namespace NinjaCrash.Game
             }
         }
 
-        // Back to the first-run options, and nothing saved.
         public static void Clear()
         {
             _musicLevel = 10;
             _effectsLevel = 10;
             _howToPlayViewed = false;
-            using (StorageContainer container = OpenContainer())
-            {
-                if (container.FileExists(FileName))
-                    container.DeleteFile(FileName);
-            }
+            Save();
         }
 
         private static StorageContainer OpenContainer()

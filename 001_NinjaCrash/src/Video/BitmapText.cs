@@ -6,28 +6,23 @@ namespace NinjaCrash.Video
 {
     public sealed class BitmapText : Renderable
     {
-        private readonly BitmapTextTemplate _template;
-
         internal BitmapText(Scene scene, BitmapTextTemplate template, SceneDepth depth)
             : base(scene, template, depth)
         {
-            _template = template;
+            Origin = template.Origin;
             Text = template.String;
         }
 
         public string Text { get; set; }
 
-        public override Vector2 Size
+        internal SpriteFont Font
         {
-            get { return Scene.Font.MeasureString(Text); }
+            get { return Scene.Content.Load<SpriteFont>("fonts\\default"); }
         }
 
-        internal override void Draw(SpriteBatch spriteBatch)
+        public override Vector2 Size
         {
-            bool flipHorizontally;
-            SpriteEffects effects = DrawEffects(out flipHorizontally);
-            spriteBatch.DrawString(Scene.Font, Text, DrawPosition(flipHorizontally), DrawColor, DrawRotation,
-                _template.Origin, DrawScale, effects, 0f);
+            get { return Font.MeasureString(Text); }
         }
     }
 }

@@ -7,20 +7,20 @@ namespace NinjaCrash.Video
 {
     public abstract class Renderable : IDisposable
     {
-        private readonly Scene _scene;
-        private readonly IRenderableTemplate _template;
-        private SceneDepth _depth;
-
-        internal int Order;
+        internal readonly Scene Scene;
+        internal readonly IRenderableTemplate Template;
+        internal readonly SceneDepth Depth;
+        internal Vector2 Origin;
 
         protected Renderable(Scene scene, IRenderableTemplate template, SceneDepth depth)
         {
-            _scene = scene;
-            _template = template;
-            _depth = depth;
+            Scene = scene;
+            Template = template;
+            Depth = depth;
             Visible = true;
             Scale = Vector2.One;
             Color = Vector4.One;
+            scene.Renderables.Add(this);
         }
 
         public bool Visible { get; set; }
@@ -35,81 +35,31 @@ namespace NinjaCrash.Video
 
         public bool FlipHorizontally { get; set; }
 
-        public SceneDepth Depth
+        public virtual Vector2 Size
         {
-            get { return _depth; }
-            set
-            {
-                _depth = value;
-                _scene.Resort();
-            }
+            get { return new Vector2(64f); }
         }
-
-        public bool IsDisposed { get; private set; }
-
-        public abstract Vector2 Size { get; }
-
-        internal IRenderableTemplate Template { get { return _template; } }
-
-        protected Scene Scene { get { return _scene; } }
 
         public void Dispose()
         {
-            if (IsDisposed)
-                return;
-            IsDisposed = true;
-            _scene.Remove(this);
+            Scene.Renderables.Remove(this);
         }
 
-        internal abstract void Draw(SpriteBatch spriteBatch);
-
-        // The template's Position is an offset applied before the rotation: it turns, flips and scales with the renderable.
-        protected Vector2 DrawPosition(bool flipHorizontally)
+        // The template's Position is an offset applied before the rotation; the placeholder texture is stretched to Size.
+        internal void Draw(SpriteBatch spriteBatch, Texture2D texture)
         {
-            Vector2 offset = _template.Position * Scale;
-            if (flipHorizontally)
-                offset.X = -offset.X;
-            if (Rotation != 0f)
-                offset = Vector2.Transform(offset, Matrix.CreateRotationZ(Rotation));
-            return Position + offset;
-        }
-
-        protected SpriteEffects DrawEffects(out bool flipHorizontally)
-        {
-            flipHorizontally = _template.FlipHorizontally ^ FlipHorizontally;
-            SpriteEffects effects = SpriteEffects.None;
-            if (flipHorizontally)
-                effects |= SpriteEffects.FlipHorizontally;
-            if (_template.FlipVertically)
-                effects |= SpriteEffects.FlipVertically;
-            return effects;
-        }
-
-        protected Color DrawColor
-        {
-            get { return Microsoft.Xna.Framework.Color.FromNonPremultiplied(_template.Color * Color); }
-        }
-
-        protected float DrawRotation
-        {
-            get { return _template.Rotation + Rotation; }
-        }
-
-        protected Vector2 DrawScale
-        {
-            get { return _template.Scale * Scale; }
-        }
-
-        // Draws the placeholder texture stretched to a box of the given size, turning about origin (pixels in that box).
-        protected void DrawPlaceholder(SpriteBatch spriteBatch, Vector2 size, Vector2 origin)
-        {
-            Texture2D texture = _scene.Placeholder;
-            Vector2 textureSize = new Vector2(texture.Width, texture.Height);
-            bool flipHorizontally;
-            SpriteEffects effects = DrawEffects(out flipHorizontally);
-            Vector2 scale = DrawScale;
-            spriteBatch.Draw(texture, DrawPosition(flipHorizontally), null, DrawColor, DrawRotation,
-                origin * textureSize / size, scale * size / textureSize, effects, 0f);
+            bool flip = Template.FlipHorizontally ^ FlipHorizontally;
+            Vector2 position = Position + Vector2.Transform(Template.Position * Scale * new Vector2(flip ? -1f : 1f, 1f), Matrix.CreateRotationZ(Rotation));
+            SpriteEffects effects = (flip ? SpriteEffects.FlipHorizontally : 0) | (Template.FlipVertically ? SpriteEffects.FlipVertically : 0);
+            Color color = Microsoft.Xna.Framework.Color.FromNonPremultiplied(Template.Color * Color);
+            BitmapText text = this as BitmapText;
+            if (text != null)
+                spriteBatch.DrawString(text.Font, text.Text, position, color, Template.Rotation + Rotation, Origin, Template.Scale * Scale, effects, 0f);
+            else
+            {
+                Vector2 size = Size / new Vector2(texture.Width, texture.Height);
+                spriteBatch.Draw(texture, position, null, color, Template.Rotation + Rotation, Origin / size, Template.Scale * Scale * size, effects, 0f);
+            }
         }
     }
 }

@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using NinjaCrash.Templates.Video;
 
 namespace NinjaCrash.Video
 {
     public sealed class SpriteInstance : Renderable
     {
-        private static readonly Vector2 FrameSize = new Vector2(64f, 64f);
-
         private readonly Sprite _sprite;
         private bool _loop;
 
@@ -16,6 +13,7 @@ namespace NinjaCrash.Video
             : base(scene, template, depth)
         {
             _sprite = scene.Content.Load<Sprite>(template.SkinAssetName);
+            Origin = Size / 2f;
             PlaybackRate = template.PlaybackRate;
             Play(new StringId(template.Animation), template.Loop);
             AnimationTime = template.StartTime;
@@ -23,16 +21,11 @@ namespace NinjaCrash.Video
 
         public StringId CurrentAnimation { get; private set; }
 
-        public float AnimationTime { get; set; }
+        public float AnimationTime { get; private set; }
 
         public float AnimationDuration { get; private set; }
 
         public float PlaybackRate { get; set; }
-
-        public override Vector2 Size
-        {
-            get { return FrameSize; }
-        }
 
         public void Play(StringId animation, bool loop)
         {
@@ -56,20 +49,8 @@ namespace NinjaCrash.Video
 
         internal void Advance(float elapsedSeconds)
         {
-            AnimationTime += elapsedSeconds * PlaybackRate;
-            if (_loop)
-            {
-                AnimationTime %= AnimationDuration;
-                if (AnimationTime < 0f)
-                    AnimationTime += AnimationDuration;
-            }
-            else
-                AnimationTime = MathHelper.Clamp(AnimationTime, 0f, AnimationDuration);
-        }
-
-        internal override void Draw(SpriteBatch spriteBatch)
-        {
-            DrawPlaceholder(spriteBatch, FrameSize, FrameSize / 2f);
+            float time = AnimationTime + elapsedSeconds * PlaybackRate;
+            AnimationTime = _loop ? (time % AnimationDuration + AnimationDuration) % AnimationDuration : MathHelper.Clamp(time, 0f, AnimationDuration);
         }
     }
 }

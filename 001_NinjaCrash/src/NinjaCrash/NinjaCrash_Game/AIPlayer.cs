@@ -27,6 +27,7 @@ namespace NinjaCrash.Game
         private float _timeSincePathSearch;
         private float _wanderAngle;
         private float _movement;
+        private float _facingRequest;
         private AbstractLantern _strayLantern;
         private Vector2 _strayLanternPreviousPosition;
 
@@ -75,6 +76,7 @@ namespace NinjaCrash.Game
             _timeSinceLastJump += elapsedSeconds;
             _timeSinceDirectionChange += elapsedSeconds;
             _timeSincePathSearch += elapsedSeconds;
+            _facingRequest = 0f;
             if (!_enabled || _ninja.IsDead)
             {
                 _ninja.Move(0f);
@@ -158,6 +160,7 @@ namespace NinjaCrash.Game
             }
 
             Vector2 target;
+            Vector2 toEnemy = GetOffset(position, enemy.Position + lookAhead);
             NinjaParameters.CollisionVolumeParameters volume = _ninjaParameters.CollisionVolume;
             if (lantern != null)
             {
@@ -168,17 +171,24 @@ namespace NinjaCrash.Game
             }
             else
             {
-                target = enemy.Position + lookAhead;
+                target = enemy.Position + lookAhead - new Vector2((toEnemy.X < 0f ? -1f : 1f) * volume.Width * 1.5f, 0f);
             }
 
-            Vector2 toEnemy = GetOffset(position, enemy.Position + lookAhead);
+            // Strikes when the enemy is within the fan ahead, turning to face it first.
             float distanceToEnemy = toEnemy.Length();
-            if (distanceToEnemy <= _parameters.LookAheadFanLength && distanceToEnemy > 0f)
+            if (distanceToEnemy <= _parameters.LookAheadFanLength && distanceToEnemy > 0f
+                && Math.Atan2(Math.Abs(toEnemy.Y), Math.Abs(toEnemy.X)) <= _parameters.LookAheadFanAngle)
             {
-                Vector2 facing = new Vector2(_ninja.CurrentFacingDirection == FacingDirection.Left ? -1f : 1f, 0f);
-                float angle = (float)Math.Acos(MathHelper.Clamp(Vector2.Dot(facing, toEnemy / distanceToEnemy), -1f, 1f));
-                if (angle <= _parameters.LookAheadFanAngle && _ninja.State != NinjaState.Attacking)
-                    _ninja.Attack();
+                float side = Math.Sign(toEnemy.X);
+                if (side == (_ninja.CurrentFacingDirection == FacingDirection.Left ? -1f : 1f))
+                {
+                    if (_ninja.State != NinjaState.Attacking)
+                        _ninja.Attack();
+                }
+                else
+                {
+                    _facingRequest = side;
+                }
             }
             if (_ninja.OnDemandPowerupType.HasValue && distanceToEnemy > 0f)
             {
@@ -363,6 +373,8 @@ namespace NinjaCrash.Game
                     _timeSinceDirectionChange = 0f;
                 _movement = movement;
             }
+            if (_facingRequest != 0f)
+                _movement = _facingRequest;
             _ninja.Move(_movement * MathHelper.Clamp(Math.Abs(offset.X), 0.25f, 1f));
 
             float verticalSpeed = _ninja.Velocity.Y;

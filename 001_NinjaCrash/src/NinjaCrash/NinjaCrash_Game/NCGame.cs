@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -40,6 +41,7 @@ namespace NinjaCrash.Game
         private bool _friendlyFire;
         private int _difficultyLevel;
         private CharacterSelect _characterSelect;
+        private LevelId _goToLevel;
 
         public NCGame()
         {
@@ -49,6 +51,7 @@ namespace NinjaCrash.Game
             _graphics.PreferredBackBufferWidth = height * VirtualWidth / VirtualHeight;
             _graphics.IsFullScreen = Launch.FullScreen;
             _graphics.PreparingDeviceSettings += graphics_PreparingDeviceSettings;
+            ParseLaunchParameters();
         }
 
         private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
@@ -386,32 +389,48 @@ namespace NinjaCrash.Game
 
         // -goto: straight to a screen (the level select is the campaign's: the multiplayer one follows the character select),
         // or to a match ("match") set up by -level, -gametype, -players, -aiplayers, -aiaptitude, -targetscore and -friendlyfire, led by pad One.
+        private Dictionary<string, Action> GoToTargets
+        {
+            get
+            {
+                Dictionary<string, Action> targets = new Dictionary<string, Action>();
+                targets.Add("titlescreen", ShowTitleScreen);
+                targets.Add("mainmenu", delegate { ShowMenus(Menus.Page.MainMenu); });
+                targets.Add("options", delegate { ShowMenus(Menus.Page.Options); });
+                targets.Add("campaignsetup", delegate { ShowMenus(Menus.Page.CampaignSetup); });
+                targets.Add("multiplayersetup", delegate { ShowMenus(_gameType == GameType.Campaign ? Menus.Page.CampaignSetup : Menus.Page.MultiplayerSetup); });
+                targets.Add("howtoplay", ShowHowToPlay);
+                targets.Add("ninjaskills", ShowNinjaSkills);
+                targets.Add("characterselect", ShowCharacterSelect);
+                targets.Add("levelselect", delegate { ShowLevelSelect(LevelSelectMode.Campaign); });
+                targets.Add("match", GoToMatch);
+                return targets;
+            }
+        }
+
+        // A bad -goto, -gametype or -level is reported before the game window opens.
+        private void ParseLaunchParameters()
+        {
+            if (Launch.GoTo != null && !GoToTargets.ContainsKey(Launch.GoTo.ToLowerInvariant()))
+            {
+                throw new CommandLineArgumentsException(string.Format("Argument \"goto\" has an unknown value \"{0}\".", Launch.GoTo));
+            }
+            _gameType = Launch.GameType != null ? ParseArgument<GameType>("gametype", Launch.GameType) : GameType.CrashMatch;
+            _goToLevel = Launch.Level != null ? ParseArgument<LevelId>("level", Launch.Level) : LevelId.BrightLake;
+        }
+
         private void GoTo(string name)
         {
             _initiatingPlayer = PlayerIndex.One;
             EnsureUserIsSignedIn();
-            _gameType = Launch.GameType != null ? ParseArgument<GameType>("gametype", Launch.GameType) : GameType.CrashMatch;
             _aiPlayers = Launch.AIPlayers;
-            switch (name.ToLowerInvariant())
-            {
-                case "titlescreen": ShowTitleScreen(); break;
-                case "mainmenu": ShowMenus(Menus.Page.MainMenu); break;
-                case "options": ShowMenus(Menus.Page.Options); break;
-                case "campaignsetup": ShowMenus(Menus.Page.CampaignSetup); break;
-                case "multiplayersetup": ShowMenus(_gameType == GameType.Campaign ? Menus.Page.CampaignSetup : Menus.Page.MultiplayerSetup); break;
-                case "howtoplay": ShowHowToPlay(); break;
-                case "ninjaskills": ShowNinjaSkills(); break;
-                case "characterselect": ShowCharacterSelect(); break;
-                case "levelselect": ShowLevelSelect(LevelSelectMode.Campaign); break;
-                case "match": GoToMatch(); break;
-                default: throw new CommandLineArgumentsException(string.Format("Unknown screen \"{0}\" for -goto.", name));
-            }
+            GoToTargets[name.ToLowerInvariant()]();
         }
 
         // Pads One to -players are local players, the next ones AI players; each plays the character of its index.
         private void GoToMatch()
         {
-            LevelId level = Launch.Level != null ? ParseArgument<LevelId>("level", Launch.Level) : LevelId.BrightLake;
+            LevelId level = _goToLevel;
             int players = Math.Max(1, Launch.Players);
             if (_gameType == GameType.Campaign)
             {

@@ -5,15 +5,12 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using NinjaCrash;
 using NinjaCrash.Templates.Parameters;
-using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
     internal sealed partial class Notifications : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\notifications";
-
         private readonly Queue<Notification> _notificationQueue = new Queue<Notification>();
         private NotificationsParameters _parameters;
         private Audio _audio;
@@ -22,7 +19,6 @@ namespace NinjaCrash.Game.Components
         private SpriteInstance _scroll;
         private Renderable _playerIcon;
         private float _openTime;
-        private bool _closing;
 
         public Notifications(Microsoft.Xna.Framework.Game game)
             : base(game)
@@ -37,7 +33,7 @@ namespace NinjaCrash.Game.Components
         {
             ContentManager content = Game.Services.GetService<ContentManager>();
             _audio = Game.Services.GetService<Audio>();
-            _parameters = content.Load<NotificationsParameters>(ParametersAssetName);
+            _parameters = content.Load<NotificationsParameters>("gameparameters#parameters\\notifications");
             _scene = new Scene(GraphicsDevice, content);
         }
 
@@ -53,48 +49,33 @@ namespace NinjaCrash.Game.Components
         private void tracker_LevelUnlocked(GameProgressTracker sender, EventArgs e) { QueueNotification(sender.PlayerIndex, NotificationType.LevelUnlocked); }
         private void tracker_CharacterUnlocked(GameProgressTracker sender, EventArgs e) { QueueNotification(sender.PlayerIndex, NotificationType.CharacterUnlocked); }
 
-        // A scroll opens, stays open for its duration with the player's icon on it, closes, then the next one opens.
+        // The scroll opens, shows the player's icon for OpenDuration, closes, then the next one opens.
         public override void Update(GameTime gameTime)
         {
             if (!_notificationInProgress) { return; }
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _scene.Update(elapsedSeconds);
             if (!_scroll.IsAnimationFinished()) { return; }
-            if (_closing)
+            if (_openTime >= _parameters.Scroll.OpenDuration)
             {
-                _scroll.Dispose();
-                _playerIcon.Dispose();
+                _scene.Clear();
+                _notificationInProgress = false;
                 if (_notificationQueue.Count > 0)
                 {
                     Notification next = _notificationQueue.Dequeue();
                     ShowNotification(next.Player, next.Type);
                 }
-                else { _notificationInProgress = false; }
+                return;
             }
-            else
-            {
-                _playerIcon.Visible = true;
-                _openTime += elapsedSeconds;
-                if (_openTime >= _parameters.Scroll.OpenDuration)
-                {
-                    _closing = true;
-                    _playerIcon.Visible = false;
-                    _scroll.Play(new StringId(_parameters.Scroll.CloseAnimationName), false);
-                }
-            }
+            _openTime += elapsedSeconds;
+            _playerIcon.Visible = _openTime < _parameters.Scroll.OpenDuration;
+            if (!_playerIcon.Visible) { _scroll.Play(new StringId(_parameters.Scroll.CloseAnimationName), false); }
         }
 
         private void ShowNotification(PlayerIndex player, NotificationType type)
         {
-            SpriteInstanceTemplate template;
-            switch (type)
-            {
-                case NotificationType.NinjaSkillUnlocked: template = _parameters.NinjaSkillUnlockedScrollSprite; break;
-                case NotificationType.LevelUnlocked: template = _parameters.LevelUnlockedScrollSprite; break;
-                default: template = _parameters.CharacterUnlockedScrollSprite; break;
-            }
+            var template = new[] { _parameters.NinjaSkillUnlockedScrollSprite, _parameters.LevelUnlockedScrollSprite, _parameters.CharacterUnlockedScrollSprite }[(int)type];
             _notificationInProgress = true;
-            _closing = false;
             _openTime = 0f;
             _scroll = _scene.Add(template, SceneDepth.HUD);
             _scroll.Play(new StringId(_parameters.Scroll.OpenAnimationName), false);

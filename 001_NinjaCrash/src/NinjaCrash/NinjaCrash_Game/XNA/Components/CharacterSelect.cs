@@ -17,7 +17,7 @@ using NinjaCrash.Video;
 namespace NinjaCrash.Game.Components
 {
     // Each pad joins and picks a character (avatar select); in team game types the players then pick their team.
-    // The empty places are given to the AI players the setup screen asked for.
+    // The empty places go to the AI players that the setup screen asked for.
     internal sealed partial class CharacterSelect : DrawableGameComponent
     {
         private const string ParametersAssetName = "gameparameters#parameters\\characterselect";
@@ -41,13 +41,13 @@ namespace NinjaCrash.Game.Components
         private readonly Team[] _playerTeams = new Team[MaxPlayers];
         private readonly List<Renderable>[] _playerRenderables = new List<Renderable>[MaxPlayers];
         private readonly List<Renderable> _arrows = new List<Renderable>();
+        private readonly List<Renderable> _avatarSelectRenderables = new List<Renderable>();
+        private readonly List<Renderable> _teamSelectRenderables = new List<Renderable>();
         private ContentManager _content;
         private Scene _scene;
         private Timeline _timeline;
         private CharacterSelectParameters _parameters;
         private NinjaParameters.CharacterParameters[] _characters;
-        private Renderable[] _avatarSelectRenderables;
-        private Renderable[] _teamSelectRenderables;
         private Renderable _pressStartPrompt;
         private Renderable _insufficientPlayersPrompt;
         private Renderable _promptRenderable;
@@ -71,10 +71,7 @@ namespace NinjaCrash.Game.Components
         public event EventHandler<CharacterSelect, EventArgs> Finished;
         public event EventHandler<CharacterSelect, EventArgs> Cancelled;
 
-        public bool IsPlaying(PlayerIndex playerIndex)
-        {
-            return _states[(int)playerIndex] == PlayerState.Ready || _states[(int)playerIndex] == PlayerState.AI;
-        }
+        public bool IsPlaying(PlayerIndex playerIndex) { return _states[(int)playerIndex] >= PlayerState.Ready; }
 
         public PlayerType GetPlayerType(PlayerIndex playerIndex)
         {
@@ -91,21 +88,20 @@ namespace NinjaCrash.Game.Components
             _parameters = _content.Load<CharacterSelectParameters>(ParametersAssetName);
             _characters = _content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName).Characters;
             _scene = new Scene(GraphicsDevice, _content);
-            _avatarSelectRenderables = AddAll(_parameters.AvatarSelect.Backgrounds, _parameters.AvatarSelect.Foregrounds);
-            _teamSelectRenderables = AddAll(_parameters.TeamSelect.Backgrounds, _parameters.TeamSelect.Foregrounds);
+            AddAll(_avatarSelectRenderables, _parameters.AvatarSelect.Backgrounds, _parameters.AvatarSelect.Foregrounds);
+            AddAll(_teamSelectRenderables, _parameters.TeamSelect.Backgrounds, _parameters.TeamSelect.Foregrounds);
             _pressStartPrompt = _scene.Add(_parameters.PressStartPrompt.Renderable, SceneDepth.HUD);
             _insufficientPlayersPrompt = _scene.Add(_parameters.InsufficientPlayersPrompt.Renderable, SceneDepth.HUD);
             _pressStartPrompt.Visible = false;
             _insufficientPlayersPrompt.Visible = false;
             _timeline = new Timeline();
             _timeline.AddEvent(ToggleArrowsVisibility, 1f / _parameters.TeamSelect.Arrows.BlinkRate, true);
-            _characterIndices[(int)_initiatingPlayer] = NextSelectableCharacter((int)_initiatingPlayer, 0, 1);
+            _characterIndices[(int)_initiatingPlayer] = NextSelectableCharacter((int)_initiatingPlayer, 0);
             ShowTeamSelect(false);
         }
 
-        private Renderable[] AddAll(IRenderableTemplate[] backgrounds, IRenderableTemplate[] foregrounds)
+        private void AddAll(List<Renderable> renderables, IRenderableTemplate[] backgrounds, IRenderableTemplate[] foregrounds)
         {
-            List<Renderable> renderables = new List<Renderable>();
             foreach (IRenderableTemplate background in backgrounds)
             {
                 renderables.Add(_scene.Add(background, SceneDepth.Background));
@@ -114,39 +110,36 @@ namespace NinjaCrash.Game.Components
             {
                 renderables.Add(_scene.Add(foreground, SceneDepth.Foreground));
             }
-            return renderables.ToArray();
         }
 
         private void ShowTeamSelect(bool teamSelect)
         {
             _teamSelect = teamSelect;
-            foreach (Renderable renderable in _avatarSelectRenderables)
-            {
-                renderable.Visible = !teamSelect;
-            }
-            foreach (Renderable renderable in _teamSelectRenderables)
-            {
-                renderable.Visible = teamSelect;
-            }
+            _avatarSelectRenderables.ForEach(renderable => renderable.Visible = !teamSelect);
+            _teamSelectRenderables.ForEach(renderable => renderable.Visible = teamSelect);
             RefreshPlayers();
         }
 
+        private int Count(Predicate<int> predicate)
+        {
+            int count = 0;
+            for (int i = 0; i < MaxPlayers; i++)
+            {
+                count += predicate(i) ? 1 : 0;
+            }
+            return count;
+        }
+
+        // Once every player that joined is ready, a blinking prompt says whether the players may go on.
         private void RefreshPlayers()
         {
             for (int i = 0; i < MaxPlayers; i++)
             {
                 RefreshPlayer(i);
             }
-            bool allReady = true;
-            int joined = 0;
-            for (int i = 0; i < MaxPlayers; i++)
-            {
-                allReady &= _states[i] != PlayerState.Choosing;
-                joined += _states[i] != PlayerState.Absent ? 1 : 0;
-            }
-            bool enough = _teamSelect ? AreTeamsValid() : joined + AIPlayerCount(joined) >= 2;
-            if (!allReady) { ShowPrompt(null, 0f); }
-            else if (enough) { ShowPrompt(_pressStartPrompt, _parameters.PressStartPrompt.BlinkRate); }
+            int joined = Count(i => _states[i] != PlayerState.Absent);
+            if (Count(i => _states[i] == PlayerState.Choosing) > 0) { ShowPrompt(null, 0f); }
+            else if (_teamSelect ? AreTeamsValid() : joined + AIPlayerCount(joined) >= 2) { ShowPrompt(_pressStartPrompt, _parameters.PressStartPrompt.BlinkRate); }
             else { ShowPrompt(_insufficientPlayersPrompt, _parameters.InsufficientPlayersPrompt.BlinkRate); }
         }
 
@@ -165,10 +158,10 @@ namespace NinjaCrash.Game.Components
                 if (state == PlayerState.Ready)
                 {
                     CharacterSelectParameters.TeamSelectPlayerParameters parameters = _parameters.TeamSelect.Players[player];
-                    Team team = _playerTeams[player];
-                    Vector2 position = new Vector2(Scene.VirtualWidth * (team == Team.Ninja ? 1 : 3) / 4f, parameters.Height);
+                    bool ninja = _playerTeams[player] == Team.Ninja;
+                    Vector2 position = new Vector2(Scene.VirtualWidth * (ninja ? 1 : 3) / 4f, parameters.Height);
                     Add(player, parameters.Icon, position);
-                    Renderable arrow = Add(player, team == Team.Ninja ? _parameters.TeamSelect.Arrows.RightArrowIcon : _parameters.TeamSelect.Arrows.LeftArrowIcon, position);
+                    Renderable arrow = Add(player, ninja ? _parameters.TeamSelect.Arrows.RightArrowIcon : _parameters.TeamSelect.Arrows.LeftArrowIcon, position);
                     arrow.Visible = _arrowsVisible;
                     _arrows.Add(arrow);
                 }
@@ -184,9 +177,8 @@ namespace NinjaCrash.Game.Components
                 return;
             }
             int characterIndex = _characterIndices[player];
-            NinjaParameters.CharacterParameters character = _characters[characterIndex];
-            Renderable backdrop = Add(player, character.CharacterSelectBackdrop, anchor);
-            Renderable sprite = Add(player, character.CharacterSelectSprite, anchor);
+            Renderable backdrop = Add(player, _characters[characterIndex].CharacterSelectBackdrop, anchor);
+            Renderable sprite = Add(player, _characters[characterIndex].CharacterSelectSprite, anchor);
             if (state == PlayerState.Choosing && !IsSelectable(player, characterIndex))
             {
                 backdrop.Color = avatarSelect.CharaterUnavailableColor;
@@ -226,57 +218,34 @@ namespace NinjaCrash.Game.Components
             return tracker != null ? !tracker.IsCharacterUnlocked(characterIndex) : !_characters[characterIndex].UnlockedAtStart;
         }
 
-        private bool IsTaken(int player, int characterIndex)
-        {
-            for (int i = 0; i < MaxPlayers; i++)
-            {
-                if (i != player && (_states[i] == PlayerState.Ready || _states[i] == PlayerState.AI) && _characterIndices[i] == characterIndex)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         private bool IsSelectable(int player, int characterIndex)
         {
-            return !IsLocked(player, characterIndex) && !IsTaken(player, characterIndex);
+            return !IsLocked(player, characterIndex) &&
+                Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0;
         }
 
-        // The first selectable character from start on in the direction step, or start if none is.
-        private int NextSelectableCharacter(int player, int start, int step)
+        // The first selectable character from start on, or start if none is.
+        private int NextSelectableCharacter(int player, int start)
         {
             for (int i = 0; i < _characters.Length; i++)
             {
-                int characterIndex = ((start + i * step) % _characters.Length + _characters.Length) % _characters.Length;
-                if (IsSelectable(player, characterIndex)) { return characterIndex; }
+                if (IsSelectable(player, (start + i) % _characters.Length)) { return (start + i) % _characters.Length; }
             }
             return start;
         }
 
-        private int AIPlayerCount(int joined)
-        {
-            return Math.Min(_aiPlayers, MaxPlayers - joined);
-        }
+        private int AIPlayerCount(int joined) { return Math.Min(_aiPlayers, MaxPlayers - joined); }
 
-        // The AI players go to the smaller team, one by one; a team has at most half of the players.
+        // The AI players go to the smaller team one by one; a team has at most half of the players.
         private bool AreTeamsValid()
         {
-            int[] counts = new int[2];
-            int joined = 0;
-            for (int i = 0; i < MaxPlayers; i++)
+            int ninjas = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Ninja);
+            int undead = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Undead);
+            for (int i = AIPlayerCount(ninjas + undead); i > 0; i--)
             {
-                if (_states[i] == PlayerState.Ready)
-                {
-                    counts[(int)_playerTeams[i]]++;
-                    joined++;
-                }
+                if (ninjas <= undead) { ninjas++; } else { undead++; }
             }
-            for (int i = AIPlayerCount(joined); i > 0; i--)
-            {
-                counts[counts[0] <= counts[1] ? 0 : 1]++;
-            }
-            return counts[0] > 0 && counts[1] > 0;
+            return ninjas > 0 && undead > 0;
         }
 
         public override void Update(GameTime gameTime)
@@ -296,14 +265,13 @@ namespace NinjaCrash.Game.Components
 
         private void UpdateAvatarSelect(int player, GamePadInputSource input)
         {
-            bool initiating = player == (int)_initiatingPlayer;
             switch (_states[player])
             {
                 case PlayerState.Absent:
                     if (input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start))
                     {
                         _states[player] = PlayerState.Choosing;
-                        _characterIndices[player] = NextSelectableCharacter(player, player, 1);
+                        _characterIndices[player] = NextSelectableCharacter(player, player);
                         RefreshPlayers();
                     }
                     break;
@@ -313,14 +281,13 @@ namespace NinjaCrash.Game.Components
                         _states[player] = PlayerState.Ready;
                         RefreshPlayers();
                     }
+                    else if (input.IsButtonPressed(Buttons.B) && player == (int)_initiatingPlayer)
+                    {
+                        _finished = true;
+                        if (Cancelled != null) { Cancelled(this, EventArgs.Empty); }
+                    }
                     else if (input.IsButtonPressed(Buttons.B))
                     {
-                        if (initiating)
-                        {
-                            _finished = true;
-                            if (Cancelled != null) { Cancelled(this, EventArgs.Empty); }
-                            return;
-                        }
                         _states[player] = PlayerState.Absent;
                         RefreshPlayers();
                     }
@@ -336,25 +303,19 @@ namespace NinjaCrash.Game.Components
                         _states[player] = PlayerState.Choosing;
                         RefreshPlayers();
                     }
-                    else if (initiating && input.IsButtonPressed(Buttons.Start) && _promptRenderable == _pressStartPrompt)
+                    else if (player == (int)_initiatingPlayer && input.IsButtonPressed(Buttons.Start) && _promptRenderable == _pressStartPrompt)
                     {
-                        if (_teams)
-                        {
-                            Team team = Team.Ninja;
-                            for (int i = 0; i < MaxPlayers; i++)
-                            {
-                                if (_states[i] == PlayerState.Ready)
-                                {
-                                    _playerTeams[i] = team;
-                                    team = team == Team.Ninja ? Team.Undead : Team.Ninja;
-                                }
-                            }
-                            ShowTeamSelect(true);
-                        }
-                        else
+                        if (!_teams)
                         {
                             Finish();
+                            return;
                         }
+                        int joined = 0;
+                        for (int i = 0; i < MaxPlayers; i++)
+                        {
+                            _playerTeams[i] = _states[i] == PlayerState.Ready && joined++ % 2 == 1 ? Team.Undead : Team.Ninja;
+                        }
+                        ShowTeamSelect(true);
                     }
                     break;
             }
@@ -363,6 +324,7 @@ namespace NinjaCrash.Game.Components
         private void UpdateTeamSelect(int player, GamePadInputSource input)
         {
             if (_states[player] != PlayerState.Ready) { return; }
+            Team team = input.IsLeftPressed ? Team.Ninja : Team.Undead;
             if (player == (int)_initiatingPlayer && input.IsButtonPressed(Buttons.B))
             {
                 ShowTeamSelect(false);
@@ -371,56 +333,35 @@ namespace NinjaCrash.Game.Components
             {
                 Finish();
             }
-            else if ((input.IsLeftPressed && _playerTeams[player] == Team.Undead) || (input.IsRightPressed && _playerTeams[player] == Team.Ninja))
+            else if ((input.IsLeftPressed || input.IsRightPressed) && _playerTeams[player] != team &&
+                Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == team) < MaxPlayers / 2)
             {
-                Team team = input.IsLeftPressed ? Team.Ninja : Team.Undead;
-                int teamCount = 0;
-                for (int i = 0; i < MaxPlayers; i++)
-                {
-                    teamCount += _states[i] == PlayerState.Ready && _playerTeams[i] == team ? 1 : 0;
-                }
-                if (teamCount < MaxPlayers / 2)
-                {
-                    _playerTeams[player] = team;
-                    RefreshPlayers();
-                }
+                _playerTeams[player] = team;
+                RefreshPlayers();
             }
         }
 
         // Gives the empty places to the AI players: a random selectable character each, and the smaller team.
         private void Finish()
         {
-            int joined = 0;
-            int[] teamCounts = new int[2];
-            for (int i = 0; i < MaxPlayers; i++)
-            {
-                if (_states[i] == PlayerState.Ready)
-                {
-                    joined++;
-                    teamCounts[(int)_playerTeams[i]]++;
-                }
-            }
+            int joined = Count(i => _states[i] == PlayerState.Ready);
+            int ninjas = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Ninja);
             int aiPlayers = AIPlayerCount(joined);
-            for (int i = 0; i < MaxPlayers && aiPlayers > 0; i++)
-            {
-                if (_states[i] != PlayerState.Ready)
-                {
-                    _states[i] = PlayerState.Absent;
-                    List<int> characters = new List<int>();
-                    for (int c = 0; c < _characters.Length; c++)
-                    {
-                        if (IsSelectable(i, c)) { characters.Add(c); }
-                    }
-                    _characterIndices[i] = characters[_random.Next(characters.Count)];
-                    _playerTeams[i] = teamCounts[0] <= teamCounts[1] ? Team.Ninja : Team.Undead;
-                    teamCounts[(int)_playerTeams[i]]++;
-                    _states[i] = PlayerState.AI;
-                    aiPlayers--;
-                }
-            }
             for (int i = 0; i < MaxPlayers; i++)
             {
-                if (_states[i] == PlayerState.Choosing) { _states[i] = PlayerState.Absent; }
+                if (_states[i] == PlayerState.Ready) { continue; }
+                _states[i] = PlayerState.Absent;
+                if (aiPlayers-- <= 0) { continue; }
+                List<int> characters = new List<int>();
+                for (int c = 0; c < _characters.Length; c++)
+                {
+                    if (IsSelectable(i, c)) { characters.Add(c); }
+                }
+                _characterIndices[i] = characters[_random.Next(characters.Count)];
+                _playerTeams[i] = ninjas <= joined - ninjas ? Team.Ninja : Team.Undead;
+                ninjas += _playerTeams[i] == Team.Ninja ? 1 : 0;
+                joined++;
+                _states[i] = PlayerState.AI;
             }
             _finished = true;
             if (Finished != null) { Finished(this, EventArgs.Empty); }
@@ -429,10 +370,7 @@ namespace NinjaCrash.Game.Components
         private void ToggleArrowsVisibility()
         {
             _arrowsVisible = !_arrowsVisible;
-            foreach (Renderable arrow in _arrows)
-            {
-                arrow.Visible = _arrowsVisible;
-            }
+            _arrows.ForEach(arrow => arrow.Visible = _arrowsVisible);
         }
 
         public override void Draw(GameTime gameTime) { _scene.Draw(); }
