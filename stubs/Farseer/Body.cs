@@ -34,56 +34,19 @@ public class Body
     public bool IgnoreGravity { get; set; }
     public bool IsDisposed { get; private set; }
     public float Mass { get; private set; }
-    public Vector2 LinearVelocity { get { return V; } set { V = value; } }
-    public float AngularVelocity { get { return W; } set { W = value; } }
+    public Vector2 LinearVelocity { get => V; set => V = value; }
+    public float AngularVelocity { get => W; set => W = value; }
 
-    public BodyType BodyType
-    {
-        get { return _bodyType; }
-        set
-        {
-            _bodyType = value;
-            if (value == BodyType.Static)
-            {
-                V = Vector2.Zero;
-                W = 0f;
-            }
-            ResetMassData();
-        }
-    }
-
-    public Vector2 Position
-    {
-        get { return _position; }
-        set { _position = value; Synchronize(); }
-    }
-
-    public float Rotation
-    {
-        get { return _rotation; }
-        set { _rotation = value; Synchronize(); }
-    }
-
-    public bool FixedRotation
-    {
-        set
-        {
-            _fixedRotation = value;
-            if (value)
-                W = 0f;
-            ResetMassData();
-        }
-    }
-
-    public bool IsSensor
-    {
-        set { FixtureList.ForEach(f => f.IsSensor = value); }
-    }
+    public BodyType BodyType { get => _bodyType; set { _bodyType = value; ResetMassData(); } }
+    public Vector2 Position { get => _position; set { _position = value; Synchronize(); } }
+    public float Rotation { get => _rotation; set { _rotation = value; Synchronize(); } }
+    public bool FixedRotation { set { _fixedRotation = value; ResetMassData(); } }
+    public bool IsSensor { set { FixtureList.ForEach(f => f.IsSensor = value); } }
 
     // A disabled body neither moves nor collides; disabling it ends its contacts.
     public bool Enabled
     {
-        get { return _enabled; }
+        get => _enabled;
         set
         {
             _enabled = value;
@@ -94,27 +57,10 @@ public class Body
 
     internal Vector2 WorldCenter => GetWorldPoint(LocalCenter);
 
-    public void ApplyForce(Vector2 force)
-    {
-        if (_bodyType == BodyType.Dynamic)
-            Force += force;
-    }
-
-    public void ApplyLinearImpulse(Vector2 impulse)
-    {
-        if (_bodyType == BodyType.Dynamic)
-            V += InvMass * impulse;
-    }
-
-    public Vector2 GetWorldPoint(Vector2 localPoint)
-    {
-        return _position + Rotate(localPoint, _rotation);
-    }
-
-    public Vector2 GetLocalPoint(Vector2 worldPoint)
-    {
-        return Rotate(worldPoint - _position, -_rotation);
-    }
+    public void ApplyForce(Vector2 force) => Force += force;
+    public void ApplyLinearImpulse(Vector2 impulse) => V += InvMass * impulse;
+    public Vector2 GetWorldPoint(Vector2 localPoint) => _position + Rotate(localPoint, _rotation);
+    public Vector2 GetLocalPoint(Vector2 worldPoint) => Rotate(worldPoint - _position, -_rotation);
 
     public void Dispose()
     {
@@ -146,18 +92,15 @@ public class Body
             InvI = 1f / inertia;
     }
 
-    internal void Move(float dt)
+    internal void Shift(Vector2 offset, float angle)
     {
-        Vector2 center = WorldCenter + V * dt;
-        _rotation += W * dt;
+        Vector2 center = WorldCenter + offset;
+        _rotation += angle;
         _position = center - Rotate(LocalCenter, _rotation);
         Synchronize();
     }
 
-    private void Synchronize()
-    {
-        FixtureList.ForEach(f => f.Synchronize());
-    }
+    private void Synchronize() => FixtureList.ForEach(f => f.Synchronize());
 
     internal static Vector2 Rotate(Vector2 v, float angle)
     {
@@ -182,7 +125,6 @@ public class Fixture
         Radius = radius;
         Half = half;
         UserData = userData;
-        Friction = 0.2f;
         bool circle = half == Vector2.Zero;
         Mass = density * (circle ? MathHelper.Pi * radius * radius : 4f * half.X * half.Y);
         Inertia = Mass * ((circle ? radius * radius / 2f : half.LengthSquared() / 3f) + offset.LengthSquared());
@@ -201,7 +143,7 @@ public class Fixture
 
     public Body Body { get; }
     public object UserData { get; set; }
-    public float Friction { get; set; }
+    public float Friction { get; set; } = 0.2f;
     public float Restitution { get; set; }
     public bool IsSensor { get; set; }
 

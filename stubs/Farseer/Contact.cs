@@ -1,77 +1,272 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics.Contacts), written from this game's callers.
+// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics.Contacts and the narrow phase of
+// FarseerPhysics.Collision), written from this game's callers.
+using System;
 using System.Collections.Generic;
-using FarseerPhysics.Collision;
 using Microsoft.Xna.Framework;
 
-namespace FarseerPhysics.Dynamics.Contacts
+namespace FarseerPhysics.Dynamics.Contacts;
+
+internal class ContactPoint
 {
-    public class Contact
+    public Vector2 Point, Normal, RA, RB;
+    public float Penetration, NormalMass, TangentMass, Bias, NormalImpulse, TangentImpulse;
+}
+
+public class Contact
+{
+    private const float Slop = 0.005f, Baumgarte = 0.2f;
+    private List<ContactPoint> _points;
+    private float _friction;
+    internal bool Touching, Enabled;
+
+    internal Contact(Fixture fixtureA, Fixture fixtureB, List<ContactPoint> points)
     {
-        internal readonly List<ContactPoint> Points = new List<ContactPoint>();
-        internal bool Touching, Seen, Destroyed;
+        FixtureA = fixtureA;
+        FixtureB = fixtureB;
+        _points = points;
+    }
 
-        internal Contact(Fixture fixtureA, Fixture fixtureB)
+    public Fixture FixtureA { get; }
+    public Fixture FixtureB { get; }
+
+    internal bool HasResponse => Enabled && !FixtureA.IsSensor && !FixtureB.IsSensor;
+
+    // The normal points from FixtureA to FixtureB.
+    public void GetWorldManifold(out Vector2 normal, out Vector2[] points)
+    {
+        normal = _points[0].Normal;
+        points = _points.ConvertAll(p => p.Point).ToArray();
+    }
+
+    // Keeps the impulses of the points that stayed (to warm start the solver).
+    internal void Update(List<ContactPoint> points)
+    {
+        foreach (ContactPoint point in points)
         {
-            FixtureA = fixtureA;
-            FixtureB = fixtureB;
-            Enabled = true;
-        }
-
-        public Fixture FixtureA { get; private set; }
-
-        public Fixture FixtureB { get; private set; }
-
-        // Set from the OnCollision handlers when the contact begins; stays until the fixtures separate.
-        public bool Enabled { get; set; }
-
-        public bool IsTouching()
-        {
-            return Touching;
-        }
-
-        // The normal (of the deepest point) points from FixtureA to FixtureB.
-        public void GetWorldManifold(out Vector2 normal, out Vector2[] points)
-        {
-            normal = Vector2.Zero;
-            points = new Vector2[Points.Count];
-            float deepest = float.MinValue;
-            for (int i = 0; i < Points.Count; i++)
+            ContactPoint old = _points.Find(p => Vector2.DistanceSquared(p.Point, point.Point) < 0.0025f);
+            if (old != null)
             {
-                points[i] = Points[i].Point;
-                if (Points[i].Penetration > deepest)
+                point.NormalImpulse = old.NormalImpulse;
+                point.TangentImpulse = old.TangentImpulse;
+            }
+        }
+        _points = points;
+    }
+
+    internal void Prepare()
+    {
+        Body a = FixtureA.Body, b = FixtureB.Body;
+        _friction = MathF.Sqrt(FixtureA.Friction * FixtureB.Friction);
+        float restitution = Math.Max(FixtureA.Restitution, FixtureB.Restitution);
+        foreach (ContactPoint p in _points)
+        {
+            p.RA = p.Point - a.WorldCenter;
+            p.RB = p.Point - b.WorldCenter;
+            p.NormalMass = EffectiveMass(a, b, p, p.Normal);
+            p.TangentMass = EffectiveMass(a, b, p, Tangent(p));
+            float vn = Vector2.Dot(RelativeVelocity(a, b, p), p.Normal);
+            p.Bias = vn < -1f ? -restitution * vn : 0f;
+            ApplyImpulse(a, b, p, p.NormalImpulse * p.Normal + p.TangentImpulse * Tangent(p));
+        }
+    }
+
+    internal void Solve()
+    {
+        Body a = FixtureA.Body, b = FixtureB.Body;
+        foreach (ContactPoint p in _points)
+        {
+            float max = _friction * p.NormalImpulse;
+            float impulse = MathHelper.Clamp(p.TangentImpulse - p.TangentMass * Vector2.Dot(RelativeVelocity(a, b, p), Tangent(p)), -max, max);
+            ApplyImpulse(a, b, p, (impulse - p.TangentImpulse) * Tangent(p));
+            p.TangentImpulse = impulse;
+        }
+        if (_points.Count == 2 && SolveBlock(a, b, _points[0], _points[1]))
+            return;
+        foreach (ContactPoint p in _points)
+        {
+            float impulse = Math.Max(p.NormalImpulse - p.NormalMass * (Vector2.Dot(RelativeVelocity(a, b, p), p.Normal) - p.Bias), 0f);
+            ApplyImpulse(a, b, p, (impulse - p.NormalImpulse) * p.Normal);
+            p.NormalImpulse = impulse;
+        }
+    }
+
+    // Solves the two normal impulses of a two-point contact together (a 2x2 linear complementarity problem),
+    // so that a box resting on a face gets no spurious spin.
+    private static bool SolveBlock(Body a, Body b, ContactPoint p1, ContactPoint p2)
+    {
+        Vector2 n = p1.Normal;
+        float rn1a = Cross(p1.RA, n), rn1b = Cross(p1.RB, n), rn2a = Cross(p2.RA, n), rn2b = Cross(p2.RB, n), m = a.InvMass + b.InvMass;
+        float k11 = m + a.InvI * rn1a * rn1a + b.InvI * rn1b * rn1b, k22 = m + a.InvI * rn2a * rn2a + b.InvI * rn2b * rn2b;
+        float k12 = m + a.InvI * rn1a * rn2a + b.InvI * rn1b * rn2b, det = k11 * k22 - k12 * k12;
+        if (k11 * k11 >= 1000f * det)
+            return false;
+        float a1 = p1.NormalImpulse, a2 = p2.NormalImpulse;
+        float b1 = Vector2.Dot(RelativeVelocity(a, b, p1), n) - p1.Bias - (k11 * a1 + k12 * a2);
+        float b2 = Vector2.Dot(RelativeVelocity(a, b, p2), n) - p2.Bias - (k12 * a1 + k22 * a2);
+        float x1 = -(k22 * b1 - k12 * b2) / det, x2 = -(k11 * b2 - k12 * b1) / det;
+        if (x1 < 0f || x2 < 0f)
+        {
+            x1 = -b1 / k11;
+            x2 = 0f;
+            if (x1 < 0f || k12 * x1 + b2 < 0f)
+            {
+                x1 = 0f;
+                x2 = -b2 / k22;
+                if (x2 < 0f || k12 * x2 + b1 < 0f)
                 {
-                    deepest = Points[i].Penetration;
-                    normal = Points[i].Normal;
+                    x2 = 0f;
+                    if (b1 < 0f || b2 < 0f)
+                        return true;
                 }
             }
         }
+        ApplyImpulse(a, b, p1, (x1 - a1) * n);
+        ApplyImpulse(a, b, p2, (x2 - a2) * n);
+        p1.NormalImpulse = x1;
+        p2.NormalImpulse = x2;
+        return true;
+    }
 
-        // Keeps the impulses of the points that stayed (for warm starting the solver).
-        internal void Update(List<ContactPoint> points)
+    // Pushes the bodies out of the overlap found at their current positions.
+    internal void SolvePosition()
+    {
+        Body a = FixtureA.Body, b = FixtureB.Body;
+        foreach (ContactPoint p in Collide(FixtureA, FixtureB))
         {
-            for (int i = 0; i < points.Count; i++)
-            {
-                ContactPoint point = points[i];
-                foreach (ContactPoint old in Points)
-                    if (Vector2.DistanceSquared(old.Point, point.Point) < 0.0025f)
-                    {
-                        point.NormalImpulse = old.NormalImpulse;
-                        point.TangentImpulse = old.TangentImpulse;
-                        break;
-                    }
-                points[i] = point;
-            }
-            Points.Clear();
-            Points.AddRange(points);
+            p.RA = p.Point - a.WorldCenter;
+            p.RB = p.Point - b.WorldCenter;
+            Vector2 impulse = MathHelper.Clamp(Baumgarte * (p.Penetration - Slop), 0f, 0.2f) * EffectiveMass(a, b, p, p.Normal) * p.Normal;
+            a.Shift(-a.InvMass * impulse, -a.InvI * Cross(p.RA, impulse));
+            b.Shift(b.InvMass * impulse, b.InvI * Cross(p.RB, impulse));
         }
+    }
 
-        internal bool HasResponse
+    private static Vector2 Tangent(ContactPoint p) => new Vector2(p.Normal.Y, -p.Normal.X);
+
+    private static float Cross(Vector2 a, Vector2 b) => a.X * b.Y - a.Y * b.X;
+
+    private static float EffectiveMass(Body a, Body b, ContactPoint p, Vector2 direction)
+    {
+        float ra = Cross(p.RA, direction), rb = Cross(p.RB, direction);
+        float k = a.InvMass + b.InvMass + a.InvI * ra * ra + b.InvI * rb * rb;
+        return k > 0f ? 1f / k : 0f;
+    }
+
+    private static Vector2 RelativeVelocity(Body a, Body b, ContactPoint p)
+    {
+        return b.V + b.W * new Vector2(-p.RB.Y, p.RB.X) - a.V - a.W * new Vector2(-p.RA.Y, p.RA.X);
+    }
+
+    private static void ApplyImpulse(Body a, Body b, ContactPoint p, Vector2 impulse)
+    {
+        a.V -= a.InvMass * impulse;
+        a.W -= a.InvI * Cross(p.RA, impulse);
+        b.V += b.InvMass * impulse;
+        b.W += b.InvI * Cross(p.RB, impulse);
+    }
+
+    // The contact points of a and b (none if apart); every normal points from a to b.
+    internal static List<ContactPoint> Collide(Fixture a, Fixture b)
+    {
+        List<ContactPoint> points = new List<ContactPoint>();
+        if (a.V == null && b.V == null)
         {
-            get
+            Vector2 d = b.Center - a.Center;
+            float dist = d.Length();
+            Vector2 n = dist > 1e-5f ? d / dist : Vector2.UnitY;
+            if (dist <= a.Radius + b.Radius)
+                Add(points, (a.Center + n * a.Radius + b.Center - n * b.Radius) / 2f, n, a.Radius + b.Radius - dist);
+        }
+        else if (a.V == null || b.V == null)
+        {
+            Fixture box = a.V == null ? b : a, circle = a.V == null ? a : b;
+            Vector2 c = circle.Center, point = c;
+            int face = 0;
+            float separation = float.MinValue, best = float.MaxValue;
+            for (int i = 0; i < 4; i++)
             {
-                return Touching && Enabled && !FixtureA.IsSensor && !FixtureB.IsSensor
-                    && FixtureA.Body.Enabled && FixtureB.Body.Enabled;
+                float s = Vector2.Dot(box.N[i], c - box.V[i]);
+                if (s > separation)
+                {
+                    separation = s;
+                    face = i;
+                }
+                Vector2 e = box.V[(i + 1) % 4] - box.V[i];
+                Vector2 q = box.V[i] + e * MathHelper.Clamp(Vector2.Dot(c - box.V[i], e) / e.LengthSquared(), 0f, 1f);
+                if (Vector2.DistanceSquared(c, q) < best)
+                {
+                    best = Vector2.DistanceSquared(c, q);
+                    point = q;
+                }
+            }
+            float dist = MathF.Sqrt(best);
+            // Inside the box: out through the nearest face; outside: from the nearest point of the outline.
+            Vector2 normal = separation < 1e-5f || dist < 1e-5f ? box.N[face] : (c - point) / dist;
+            float penetration = circle.Radius - (separation < 1e-5f ? separation : dist);
+            if (penetration >= 0f)
+                Add(points, separation < 1e-5f ? c - normal * separation : point, box == a ? normal : -normal, penetration);
+        }
+        else
+        {
+            // Separating axes; the incident edge is clipped to the reference face.
+            int edgeA, edgeB;
+            float sepA = MaxSeparation(a, b, out edgeA), sepB = MaxSeparation(b, a, out edgeB);
+            if (sepA > 0f || sepB > 0f)
+                return points;
+            bool flip = sepB > sepA + 0.0005f;
+            Fixture reference = flip ? b : a, incident = flip ? a : b;
+            int edge = flip ? edgeB : edgeA, inc = 0;
+            Vector2 n = reference.N[edge];
+            for (int i = 1; i < 4; i++)
+                if (Vector2.Dot(n, incident.N[i]) < Vector2.Dot(n, incident.N[inc]))
+                    inc = i;
+            Vector2 i1 = incident.V[inc], i2 = incident.V[(inc + 1) % 4], v1 = reference.V[edge], v2 = reference.V[(edge + 1) % 4];
+            Vector2 t = Vector2.Normalize(v2 - v1);
+            if (!Clip(ref i1, ref i2, t, Vector2.Dot(t, v1)) || !Clip(ref i1, ref i2, -t, -Vector2.Dot(t, v2)))
+                return points;
+            float s1 = Vector2.Dot(n, i1 - v1), s2 = Vector2.Dot(n, i2 - v1);
+            if (s1 <= 0f)
+                Add(points, i1, flip ? -n : n, -s1);
+            if (s2 <= 0f && Vector2.DistanceSquared(i1, i2) > 1e-10f)
+                Add(points, i2, flip ? -n : n, -s2);
+        }
+        return points;
+    }
+
+    private static void Add(List<ContactPoint> points, Vector2 point, Vector2 normal, float penetration)
+    {
+        points.Add(new ContactPoint { Point = point, Normal = normal, Penetration = penetration });
+    }
+
+    private static float MaxSeparation(Fixture p1, Fixture p2, out int edge)
+    {
+        float best = float.MinValue;
+        edge = 0;
+        for (int i = 0; i < 4; i++)
+        {
+            float s = float.MaxValue;
+            foreach (Vector2 v in p2.V)
+                s = Math.Min(s, Vector2.Dot(p1.N[i], v - p1.V[i]));
+            if (s > best)
+            {
+                best = s;
+                edge = i;
             }
         }
+        return best;
+    }
+
+    // Keeps the part of segment p1-p2 where dot(direction, x) >= offset.
+    private static bool Clip(ref Vector2 p1, ref Vector2 p2, Vector2 direction, float offset)
+    {
+        float d1 = Vector2.Dot(direction, p1) - offset, d2 = Vector2.Dot(direction, p2) - offset;
+        if (d1 < 0f && d2 < 0f)
+            return false;
+        Vector2 x = p1 + (p2 - p1) * (d1 / (d1 - d2));
+        if (d1 < 0f)
+            p1 = x;
+        else if (d2 < 0f)
+            p2 = x;
+        return true;
     }
 }

@@ -1,59 +1,26 @@
 // Stand-in for the Farseer Physics library (FarseerPhysics.Factories), written from this game's callers.
-using FarseerPhysics.Collision.Shapes;
-using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 
-namespace FarseerPhysics.Factories
+namespace FarseerPhysics.Factories;
+
+public static class BodyFactory
 {
-    public static class BodyFactory
+    public static Body CreateBody(World world, Vector2 position, object userData = null)
     {
-        public static Body CreateBody(World world, Vector2 position, object userData = null)
-        {
-            Body body = new Body(world);
-            body.Position = position;
-            body.UserData = userData;
-            return body;
-        }
+        return new Body(world) { Position = position, UserData = userData };
+    }
+}
+
+public static class FixtureFactory
+{
+    public static Fixture AttachCircle(float radius, float density, Body body, Vector2 offset, object userData = null)
+    {
+        return new Fixture(body, offset, radius, Vector2.Zero, density, userData);
     }
 
-    public static class FixtureFactory
+    public static Fixture AttachRectangle(float width, float height, float density, Vector2 offset, Body body, object userData = null)
     {
-        public static Fixture AttachCircle(float radius, float density, Body body, Vector2 offset, object userData = null)
-        {
-            CircleShape shape = new CircleShape(radius, density);
-            shape.Position = offset;
-            return new Fixture(body, shape, userData);
-        }
-
-        public static Fixture AttachRectangle(float width, float height, float density, Vector2 offset, Body body, object userData = null)
-        {
-            return AttachPolygon(PolygonTools.CreateRectangle(width / 2f, height / 2f, offset), density, body, userData);
-        }
-
-        public static Fixture AttachPolygon(Vertices vertices, float density, Body body, object userData = null)
-        {
-            return new Fixture(body, new PolygonShape(vertices, density), userData);
-        }
-
-        public static Fixture AttachEllipse(float xRadius, float yRadius, int edges, float density, Body body, object userData = null)
-        {
-            return AttachPolygon(PolygonTools.CreateEllipse(xRadius, yRadius, edges), density, body, userData);
-        }
-
-        public static Fixture AttachEdge(Vector2 start, Vector2 end, Body body, object userData = null)
-        {
-            return new Fixture(body, new EdgeShape(start, end), userData);
-        }
-
-        public static Fixture AttachChainShape(Vertices vertices, Body body, object userData = null)
-        {
-            return new Fixture(body, new ChainShape(vertices, false), userData);
-        }
-
-        public static Fixture AttachLoopShape(Vertices vertices, Body body, object userData = null)
-        {
-            return new Fixture(body, new ChainShape(vertices, true), userData);
-        }
+        return new Fixture(body, offset, 0f, new Vector2(width, height) / 2f, density, userData);
     }
 }

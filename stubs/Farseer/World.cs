@@ -1,6 +1,6 @@
 // Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics World), written from this game's callers.
 // Step: find contacts and raise their events, integrate velocities, solve contact impulses (restitution,
-// friction, a push out of overlaps) in a few iterations, then integrate positions.
+// friction) in a few iterations, integrate positions, then push overlaps apart.
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics.Contacts;
@@ -62,15 +62,17 @@ public class World
                 body.W /= 1f + dt * body.AngularDamping;
             }
         List<Contact> solved = new List<Contact>(_contacts.Values).FindAll(c => c.HasResponse);
-        solved.ForEach(c => c.Prepare(dt));
+        solved.ForEach(c => c.Prepare());
         for (int i = 0; i < 8; i++)
             solved.ForEach(c => c.Solve());
         foreach (Body body in BodyList)
         {
             if (body.Enabled && body.BodyType != BodyType.Static)
-                body.Move(dt);
+                body.Shift(body.V * dt, body.W * dt);
             body.Force = Vector2.Zero;
         }
+        for (int i = 0; i < 3; i++)
+            solved.ForEach(c => c.SolvePosition());
     }
 
     internal void DestroyContacts(Body body)

@@ -16,10 +16,8 @@ namespace NinjaCrash.Stubs
         [DllImport(Sdl)] private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(Sdl)] private static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 
-        // SDL game controller button numbers of A, B, X, Y, Back, Start.
+        // Keys of each pad: up, down, left, right, then A, B, X, Y, Back, Start (SDL buttons 0, 1, 2, 3, 4, 6).
         private static readonly int[] ButtonNumbers = { 0, 1, 2, 3, 4, 6 };
-
-        // Keys of each pad: up, down, left, right, then A, B, X, Y, Back, Start (one of several keys: a,b).
         private static readonly Keys[][][] Pads = Array.ConvertAll(
             new[] { "Up Down Left Right Space,Z X C V Escape,Back Enter", "W S A D G H J K Y T" },
             pad => Array.ConvertAll(pad.Split(' '), keys => Array.ConvertAll(keys.Split(','), Enum.Parse<Keys>)));
@@ -31,7 +29,7 @@ namespace NinjaCrash.Stubs
         {
         }
 
-        // Attached one after another, the first becomes PlayerIndex.One and the second PlayerIndex.Two.
+        // The first attached becomes PlayerIndex.One, the second PlayerIndex.Two.
         public override void Initialize()
         {
             for (int i = 0; i < Pads.Length; i++)

@@ -16,8 +16,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static event EventHandler<SignedInEventArgs> SignedIn;
         public static event EventHandler<SignedOutEventArgs> SignedOut;
 
-        private SignedInGamer() { }
-
         public PlayerIndex PlayerIndex { get; private set; }
 
         internal static void SignIn(PlayerIndex playerIndex)
@@ -28,7 +26,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             SignedIn?.Invoke(null, new SignedInEventArgs(gamer));
         }
 
-        // Nothing here signs a profile out by itself (XNA keeps a gamer signed in when the pad goes): a test may.
+        // Only a test signs a gamer out.
         internal static void SignOut(PlayerIndex playerIndex)
         {
             SignedInGamer gamer = SignedInGamers[playerIndex];

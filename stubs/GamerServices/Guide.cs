@@ -11,17 +11,16 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         private static bool _isTrialMode = true;
 
-        // No billing service here: the game is never paid for. Only a test may change this.
+        // Never paid for here; only a test may change this.
         public static bool IsTrialMode => _isTrialMode || SimulateTrialMode;
 
         public static bool SimulateTrialMode { get; set; }
 
         internal static void SetTrialMode(bool isTrialMode) { _isTrialMode = isTrialMode; }
 
-        // Nothing is ever drawn over the game.
         public static bool IsVisible => false;
 
-        // Each pane signs in the local profile of the lowest-numbered connected pad that has no signed-in gamer yet.
+        // Each pane signs in the lowest-numbered connected pad that has no gamer yet.
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
             for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four && paneCount > 0; i++)
@@ -34,7 +33,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             }
         }
 
-        // The offer to buy is declined: the game stays a trial.
         public static void ShowMarketplace(PlayerIndex player) { }
     }
 

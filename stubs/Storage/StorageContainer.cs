@@ -18,7 +18,6 @@ namespace Microsoft.Xna.Framework.Storage
         public Stream OpenFile(string file, FileMode fileMode) => File.Open(Path.Combine(_path, file), fileMode);
         public Stream CreateFile(string file) => File.Create(Path.Combine(_path, file));
 
-        // Files are closed by their streams: nothing is held open here.
         public void Dispose() { }
     }
 }

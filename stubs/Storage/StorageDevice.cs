@@ -1,6 +1,5 @@
-// Stand-in for XNA Storage's StorageDevice (an Xbox hard drive or memory unit): a folder on disk,
-// $NINJACRASH_SAVE_DIR if set, else ~/.local/share/NinjaCrash; a device chosen for a player keeps that
-// gamer's containers in a folder named after the gamertag. Each asynchronous call finishes at once.
+// Stand-in for XNA Storage's StorageDevice: the folder $NINJACRASH_SAVE_DIR (else ~/.local/share/NinjaCrash),
+// with a subfolder per gamertag for a player's device. Each call finishes at once.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -10,20 +9,14 @@ namespace Microsoft.Xna.Framework.Storage
 {
     public sealed class StorageDevice
     {
+        private static readonly string RootPath = Environment.GetEnvironmentVariable("NINJACRASH_SAVE_DIR")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "NinjaCrash");
+
         private readonly string _path;
 
         private StorageDevice(string path)
         {
             _path = path;
-        }
-
-        private static string RootPath
-        {
-            get
-            {
-                string root = Environment.GetEnvironmentVariable("NINJACRASH_SAVE_DIR");
-                return string.IsNullOrEmpty(root) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "NinjaCrash") : root;
-            }
         }
 
         private static IAsyncResult Complete(object result, AsyncCallback callback)
@@ -33,11 +26,7 @@ namespace Microsoft.Xna.Framework.Storage
             return asyncResult;
         }
 
-        // There is one device, so the selector chooses it at once.
-        public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state)
-        {
-            return Complete(new StorageDevice(RootPath), callback);
-        }
+        public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state) => Complete(new StorageDevice(RootPath), callback);
 
         public static IAsyncResult BeginShowSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
@@ -48,9 +37,7 @@ namespace Microsoft.Xna.Framework.Storage
         public static StorageDevice EndShowSelector(IAsyncResult result) => (StorageDevice)((Task<object>)result).Result;
 
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
-        {
-            return Complete(new StorageContainer(Path.Combine(_path, displayName)), callback);
-        }
+            => Complete(new StorageContainer(Path.Combine(_path, displayName)), callback);
 
         public StorageContainer EndOpenContainer(IAsyncResult result) => (StorageContainer)((Task<object>)result).Result;
     }

@@ -14,77 +14,62 @@ namespace NinjaCrash.Game {
         private const float InverseTen = 0.1f;
         private bool _paused;
 
-        // Art is missing: every sound effect and song asset plays these silent placeholders.
-        private readonly string _audioDirectory;
-        private readonly List<Tracked> _instances = new List<Tracked>();
+        // Art is missing: every sound effect and song plays the silent placeholders of this folder.
+        private readonly string _directory;
+        private readonly List<SoundEffectInstance> _instances = new List<SoundEffectInstance>();
         private SoundEffect _soundEffect;
         private Song _song;
-        private int _musicLevel;
-        private int _effectsLevel;
+        private int _musicLevel = 10;
         private float _musicVolumeFactor = 1f;
 
-        private struct Tracked {
-            public SoundEffectInstance Instance;
-            public float Volume;
-            public bool OneShot;
+        public Audio(ContentManager content) {
+            _directory = Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "Audio");
+            EffectsLevel = 10;
         }
 
-        public Audio(ContentManager content) {
-            _audioDirectory = Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "Audio");
-            _musicLevel = 10;
-            _effectsLevel = 10;
-        }
+        public int EffectsLevel { get; set; }
 
         public int MusicLevel {
-            get { return _musicLevel; }
             set {
                 _musicLevel = value;
-                ApplyMusicVolume();
-            }
-        }
-
-        public int EffectsLevel {
-            get { return _effectsLevel; }
-            set {
-                _effectsLevel = value;
-                Prune();
-                foreach (Tracked tracked in _instances) {
-                    tracked.Instance.Volume = EffectVolume(tracked.Volume);
-                }
+                MusicVolumeFactor = _musicVolumeFactor;
             }
         }
 
         public float MusicVolumeFactor {
-            get { return _musicVolumeFactor; }
             set {
                 _musicVolumeFactor = value;
-                ApplyMusicVolume();
+                MediaPlayer.Volume = MathHelper.Clamp(_musicLevel * InverseTen * value, 0f, 1f);
             }
-        }
-
-        public bool Paused {
-            get { return _paused; }
         }
 
         public SoundEffectInstance Play(SoundEffectTemplate template) {
             if (template == null) {
                 return null;
             }
-            SoundEffectInstance instance = Create(template, false, true);
+            SoundEffectInstance instance = CreateInstance(template, false);
             instance.Play();
             return instance;
         }
 
         public SoundEffectInstance CreateInstance(SoundEffectTemplate template, bool loop) {
-            return Create(template, loop, false);
+            if (_soundEffect == null) {
+                using (Stream stream = File.OpenRead(Path.Combine(_directory, "silence.wav"))) {
+                    _soundEffect = SoundEffect.FromStream(stream);
+                }
+            }
+            Prune();
+            SoundEffectInstance instance = _soundEffect.CreateInstance();
+            instance.IsLooped = loop;
+            instance.Volume = MathHelper.Clamp(template.Volume * EffectsLevel * InverseTen, 0f, 1f);
+            instance.Pitch = MathHelper.Clamp(template.Pitch, -1f, 1f);
+            _instances.Add(instance);
+            return instance;
         }
 
         public void PlayMusic(string songAssetName) {
-            if (_song == null) {
-                _song = Song.FromUri(songAssetName, new Uri(Path.Combine(_audioDirectory, "silence.ogg")));
-            }
+            _song = _song ?? Song.FromUri(songAssetName, new Uri(Path.Combine(_directory, "silence.ogg")));
             MediaPlayer.IsRepeating = true;
-            ApplyMusicVolume();
             MediaPlayer.Play(_song);
         }
 
@@ -95,49 +80,18 @@ namespace NinjaCrash.Game {
         public void Pause() {
             _paused = true;
             Prune();
-            foreach (Tracked tracked in _instances) {
-                if (tracked.Instance.State == SoundState.Playing) {
-                    tracked.Instance.Pause();
-                }
-            }
+            _instances.ForEach(i => { if (i.State == SoundState.Playing) i.Pause(); });
         }
 
         public void Resume() {
             _paused = false;
             Prune();
-            foreach (Tracked tracked in _instances) {
-                if (tracked.Instance.State == SoundState.Paused) {
-                    tracked.Instance.Resume();
-                }
-            }
+            _instances.ForEach(i => { if (i.State == SoundState.Paused) i.Resume(); });
         }
 
-        private SoundEffectInstance Create(SoundEffectTemplate template, bool loop, bool oneShot) {
-            if (_soundEffect == null) {
-                using (Stream stream = File.OpenRead(Path.Combine(_audioDirectory, "silence.wav"))) {
-                    _soundEffect = SoundEffect.FromStream(stream);
-                }
-            }
-            Prune();
-            SoundEffectInstance instance = _soundEffect.CreateInstance();
-            instance.IsLooped = loop;
-            instance.Volume = EffectVolume(template.Volume);
-            instance.Pitch = MathHelper.Clamp(template.Pitch, -1f, 1f);
-            _instances.Add(new Tracked { Instance = instance, Volume = template.Volume, OneShot = oneShot });
-            return instance;
-        }
-
-        // Forgets disposed instances, and one-shot sounds that have ended.
+        // Forgets disposed instances, and ended sounds that do not loop.
         private void Prune() {
-            _instances.RemoveAll(t => t.Instance.IsDisposed || (t.OneShot && t.Instance.State == SoundState.Stopped));
-        }
-
-        private float EffectVolume(float volume) {
-            return MathHelper.Clamp(volume * _effectsLevel * InverseTen, 0f, 1f);
-        }
-
-        private void ApplyMusicVolume() {
-            MediaPlayer.Volume = MathHelper.Clamp(_musicLevel * InverseTen * _musicVolumeFactor, 0f, 1f);
+            _instances.RemoveAll(i => i.IsDisposed || (!i.IsLooped && i.State == SoundState.Stopped));
         }
     }
 }

@@ -76,18 +76,14 @@ namespace NinjaCrash.Game {
             _playerIndex = playerIndex;
         }
 
-        // Every signed-in gamer has a tracker, loaded at sign-in (or cleared: -clearprogress) and saved at sign-out.
         public static void Initialize(ContentManager content, bool clearProgress) {
             _parameters = content.Load<GameProgressTrackerParameters>(ParametersAssetName);
             _ninjaParameters = content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
             _clearProgress = clearProgress;
             SignedInGamer.SignedIn += (sender, e) => Add(e.Gamer.PlayerIndex);
             SignedInGamer.SignedOut += (sender, e) => {
-                GameProgressTracker tracker = _trackers[(int)e.Gamer.PlayerIndex];
-                if (tracker.IsUpdated) {
-                    tracker.Save();
-                }
-                tracker.Dispose();
+                SaveAll();
+                _trackers[(int)e.Gamer.PlayerIndex].Dispose();
                 _trackers[(int)e.Gamer.PlayerIndex] = null;
             };
             foreach (SignedInGamer gamer in Gamer.SignedInGamers) {
@@ -97,12 +93,7 @@ namespace NinjaCrash.Game {
 
         private static void Add(PlayerIndex playerIndex) {
             GameProgressTracker tracker = new GameProgressTracker(playerIndex);
-            if (_clearProgress) {
-                tracker.Save();
-            }
-            else {
-                tracker.Load();
-            }
+            tracker.Transfer(_clearProgress);
             _trackers[(int)playerIndex] = tracker;
         }
 
@@ -132,23 +123,21 @@ namespace NinjaCrash.Game {
             _recentlyUnlockedNinjaSkills = 0;
         }
 
-        // The Chaos Void opens with the campaign completed at its difficulty, other locked levels with their campaign level.
         public bool IsLevelUnlocked(LevelId level, LevelSelectParameters.LevelParameters parameters) {
             return parameters.UnlockedAtStart || (level == _parameters.ChaosVoidKey ? IsChaosVoidUnlocked
                 : parameters.CorrespondingLevel.HasValue && IsLevelCompleted(parameters.CorrespondingLevel.Value));
         }
 
         public bool IsCharacterUnlocked(int characterIndex) {
-            NinjaParameters.CharacterParameters character = _ninjaParameters.Characters[characterIndex];
+            var character = _ninjaParameters.Characters[characterIndex];
             return character.UnlockedAtStart || (characterIndex == _parameters.SenseiCharacterIndex && IsSenseiUnlocked)
-                || (character.LevelsUnlockedBy != null && character.LevelsUnlockedBy.Any(IsLevelCompleted));
+                || character.LevelsUnlockedBy?.Any(IsLevelCompleted) == true;
         }
 
         private int UnlockedCharacterCount => Enumerable.Range(0, _ninjaParameters.Characters.Length).Count(IsCharacterUnlocked);
 
-        // Progress towards a skill, out of target (1 for a skill won by one deed); in NinjaSkill order.
         public int GetNinjaSkillProgress(NinjaSkill skill, out int target) {
-            GameProgressTrackerParameters.NinjaSkillsParameters p = _parameters.NinjaSkills;
+            var p = _parameters.NinjaSkills;
             PowerupType[] weapons = p.WeaponsExpert.WeaponPowerups, defences = p.AlwaysUseProtection.DefensivePowerups;
             Func<PowerupType, bool> used = powerup => IsSet(_usedPowerups, (int)powerup);
             int[] progress = { Flag(_campaignCompletedDifficultyLevel >= 0), Flag(_campaignLevelCompletedWithTwoNinjas),
@@ -177,7 +166,6 @@ namespace NinjaCrash.Game {
         public void OnFreeForAllMatchWon() { _freeForAllMatchWonCount++; OnProgress(); }
         public void OnTwoOnTwoTeamMatchWon() { _twoOnTwoTeamMatchWon = true; OnProgress(); }
 
-        // killCount: enemies killed so far by one explosion of this gamer's bomb.
         public void OnEnemiesKilledByOneBomb(int killCount) {
             if (killCount >= _parameters.NinjaSkills.MasterOfExploding.TargetBombKillCount) {
                 _bombMultiKillAchieved = true;
@@ -203,7 +191,6 @@ namespace NinjaCrash.Game {
                 _campaignCompletedDifficultyLevel = Math.Max(_campaignCompletedDifficultyLevel, difficultyLevel);
             }
             OnProgress();
-            // A campaign level completed for the first time opens the next one.
             if ((firstCompletion && level != LevelId.Cheddarmancer) || (!chaosVoidUnlocked && IsChaosVoidUnlocked)) {
                 LevelUnlocked?.Invoke(this, EventArgs.Empty);
             }
@@ -223,44 +210,38 @@ namespace NinjaCrash.Game {
             }
         }
 
-        private StorageContainer OpenContainer() {
-            StorageDevice device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(_playerIndex, null, null));
-            return device.EndOpenContainer(device.BeginOpenContainer(StorageContainerName, null, null));
-        }
-
-        // Progress saved in another version's layout is not read: the gamer starts afresh.
-        private void Load() {
-            using (StorageContainer container = OpenContainer()) {
-                if (container.FileExists(FileName)) {
-                    using (BinaryReader reader = new BinaryReader(container.OpenFile(FileName, FileMode.Open))) {
-                        if (reader.ReadInt32() == Version) {
-                            Transfer(reader, null);
-                        }
-                    }
-                }
-            }
-        }
-
         public void Save() {
-            using (StorageContainer container = OpenContainer())
-            using (BinaryWriter writer = new BinaryWriter(container.CreateFile(FileName))) {
-                writer.Write(Version);
-                Transfer(null, writer);
-            }
+            Transfer(true);
             _updated = false;
         }
 
-        // Reads every count and flag from reader, or writes them to writer.
-        private void Transfer(BinaryReader reader, BinaryWriter writer) {
-            void I(ref int value) { if (reader != null) value = reader.ReadInt32(); else writer.Write(value); }
-            void B(ref bool value) { if (reader != null) value = reader.ReadBoolean(); else writer.Write(value); }
-            I(ref _lanternBuildCount); I(ref _lanternCollectCount); I(ref _enemyKillCount); I(ref _freeForAllMatchWonCount);
-            I(ref _multiplayerMatchCompletedCount); B(ref _greatestKillMultiplierAchieved); B(ref _campaignLevelCompletedWithoutCrashing);
-            B(ref _bombMultiKillAchieved); B(ref _twoOnTwoTeamMatchWon); B(ref _survivedSuddenDeath); B(ref _kickedFallingEnemy);
-            B(ref _killedEnemyWhilstGroundedWithNoLanterns); B(ref _killedEnemyWhilstFalling); I(ref _unlockedNinjaSkills);
-            I(ref _recentlyUnlockedNinjaSkills); I(ref _usedPowerups); I(ref _playedLevels); I(ref _completedCampaignLevels);
-            I(ref _campaignCompletedDifficultyLevel); B(ref _fourPlayerMatchCompleted); B(ref _campaignLevelCompletedWithTwoNinjas);
-            B(ref _kamikazeKillAchieved);
+        private void Transfer(bool save) {
+            StorageDevice device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(_playerIndex, null, null));
+            using (StorageContainer container = device.EndOpenContainer(device.BeginOpenContainer(StorageContainerName, null, null))) {
+                if (!save && !container.FileExists(FileName)) {
+                    return;
+                }
+                using (Stream stream = save ? container.CreateFile(FileName) : container.OpenFile(FileName, FileMode.Open)) {
+                    BinaryReader reader = new BinaryReader(stream);
+                    BinaryWriter writer = new BinaryWriter(stream);
+                    void I(ref int value) { if (save) writer.Write(value); else value = reader.ReadInt32(); }
+                    void B(ref bool value) { if (save) writer.Write(value); else value = reader.ReadBoolean(); }
+                    int version = Version;
+                    I(ref version);
+                    if (version != Version) {
+                        return;
+                    }
+                    I(ref _lanternBuildCount); I(ref _lanternCollectCount); I(ref _enemyKillCount);
+                    I(ref _freeForAllMatchWonCount); I(ref _multiplayerMatchCompletedCount);
+                    B(ref _greatestKillMultiplierAchieved); B(ref _campaignLevelCompletedWithoutCrashing);
+                    B(ref _bombMultiKillAchieved); B(ref _twoOnTwoTeamMatchWon); B(ref _survivedSuddenDeath);
+                    B(ref _kickedFallingEnemy); B(ref _killedEnemyWhilstGroundedWithNoLanterns);
+                    B(ref _killedEnemyWhilstFalling); I(ref _unlockedNinjaSkills); I(ref _recentlyUnlockedNinjaSkills);
+                    I(ref _usedPowerups); I(ref _playedLevels); I(ref _completedCampaignLevels);
+                    I(ref _campaignCompletedDifficultyLevel); B(ref _fourPlayerMatchCompleted);
+                    B(ref _campaignLevelCompletedWithTwoNinjas); B(ref _kamikazeKillAchieved);
+                }
+            }
         }
     }
 }

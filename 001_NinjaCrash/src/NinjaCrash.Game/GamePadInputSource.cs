@@ -1,5 +1,5 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
@@ -36,11 +36,7 @@ namespace NinjaCrash.Game
 
         static GamePadInputSource()
         {
-            _inputSources = new GamePadInputSource[4];
-            for (int i = 0; i < _inputSources.Length; i++)
-            {
-                _inputSources[i] = new GamePadInputSource((PlayerIndex) i);
-            }
+            _inputSources = Enumerable.Range(0, 4).Select(i => new GamePadInputSource((PlayerIndex) i)).ToArray();
         }
 
         public static IList<GamePadInputSource> All
@@ -53,35 +49,18 @@ namespace NinjaCrash.Game
             return _inputSources[(int) playerIndex];
         }
 
-        public GamePadState PreviousState
-        {
-            get { return _previousState; }
-        }
-
         public Vector2 LeftThumbstick
         {
-            get { return ApplyDeadZone(_currentState.ThumbSticks.Left); }
+            get { return _currentState.ThumbSticks.Left.Length() < LeftThumbstickDeadZone ? Vector2.Zero : _currentState.ThumbSticks.Left; }
         }
 
-        public bool IsUpPressed
-        {
-            get { return IsButtonPressed(Buttons.DPadUp) || StickCrossed(s => s.Y); }
-        }
+        public bool IsUpPressed { get { return IsPressed(Buttons.DPadUp, Vector2.UnitY); } }
 
-        public bool IsDownPressed
-        {
-            get { return IsButtonPressed(Buttons.DPadDown) || StickCrossed(s => -s.Y); }
-        }
+        public bool IsDownPressed { get { return IsPressed(Buttons.DPadDown, -Vector2.UnitY); } }
 
-        public bool IsLeftPressed
-        {
-            get { return IsButtonPressed(Buttons.DPadLeft) || StickCrossed(s => -s.X); }
-        }
+        public bool IsLeftPressed { get { return IsPressed(Buttons.DPadLeft, -Vector2.UnitX); } }
 
-        public bool IsRightPressed
-        {
-            get { return IsButtonPressed(Buttons.DPadRight) || StickCrossed(s => s.X); }
-        }
+        public bool IsRightPressed { get { return IsPressed(Buttons.DPadRight, Vector2.UnitX); } }
 
         public void Update()
         {
@@ -89,30 +68,16 @@ namespace NinjaCrash.Game
             _currentState = GamePad.GetState(_playerIndex, GamePadDeadZone.None);
         }
 
-        public bool IsButtonDown(Buttons button)
-        {
-            return _currentState.IsButtonDown(button);
-        }
-
         public bool IsButtonPressed(Buttons button)
         {
             return _currentState.IsButtonDown(button) && _previousState.IsButtonUp(button);
         }
 
-        public bool IsButtonReleased(Buttons button)
+        // The d-pad button, or the left stick crossing the dead zone in that direction, this frame.
+        private bool IsPressed(Buttons button, Vector2 direction)
         {
-            return _currentState.IsButtonUp(button) && _previousState.IsButtonDown(button);
-        }
-
-        private static Vector2 ApplyDeadZone(Vector2 stick)
-        {
-            return stick.Length() < LeftThumbstickDeadZone ? Vector2.Zero : stick;
-        }
-
-        private bool StickCrossed(Func<Vector2, float> component)
-        {
-            return component(_currentState.ThumbSticks.Left) > LeftThumbstickDeadZone
-                && component(_previousState.ThumbSticks.Left) <= LeftThumbstickDeadZone;
+            return IsButtonPressed(button) || Vector2.Dot(_currentState.ThumbSticks.Left, direction) > LeftThumbstickDeadZone
+                && Vector2.Dot(_previousState.ThumbSticks.Left, direction) <= LeftThumbstickDeadZone;
         }
     }
 }

@@ -62,8 +62,7 @@ namespace NinjaCrash.Game
 
         public static void Clear()
         {
-            _musicLevel = 10;
-            _effectsLevel = 10;
+            _musicLevel = _effectsLevel = 10;
             _howToPlayViewed = false;
             Save();
         }

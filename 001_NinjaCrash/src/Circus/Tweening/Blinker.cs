@@ -17,14 +17,8 @@ namespace NinjaCrash.Circus.Tweening
 
         public void Update(float dt)
         {
-            if (_stopped)
-                return;
-            _time += dt;
-            while (_time >= _period)
-            {
-                _time -= _period;
+            for (_time += dt; !_stopped && _time >= _period; _time -= _period)
                 _renderable.Visible = !_renderable.Visible;
-            }
         }
 
         public void Stop()

@@ -1,20 +1,16 @@
 using Microsoft.Xna.Framework;
-using NinjaCrash.Templates.Parameters;
 
 namespace NinjaCrash.Circus.Tweening
 {
     public sealed class ColorTween
     {
+        private float _time;
+
         public ColorTween(Vector4 fromColor, Vector4 toColor, float duration)
         {
             FromColor = fromColor;
             ToColor = toColor;
             Duration = duration;
-        }
-
-        public ColorTween(CutsceneParameters.FadeParameters fade)
-            : this(fade.FromColor, fade.ToColor, fade.Duration)
-        {
         }
 
         public Vector4 FromColor { get; set; }
@@ -23,26 +19,24 @@ namespace NinjaCrash.Circus.Tweening
 
         public float Duration { get; set; }
 
-        public float Time { get; set; }
-
         public Vector4 Value
         {
-            get { return Duration > 0f ? Vector4.Lerp(FromColor, ToColor, MathHelper.Clamp(Time / Duration, 0f, 1f)) : ToColor; }
+            get { return IsFinished ? ToColor : Vector4.Lerp(FromColor, ToColor, _time / Duration); }
         }
 
         public bool IsFinished
         {
-            get { return Time >= Duration; }
+            get { return _time >= Duration; }
         }
 
         public void Start()
         {
-            Time = 0f;
+            _time = 0f;
         }
 
         public void Update(float dt)
         {
-            Time = MathHelper.Min(Time + dt, Duration);
+            _time += dt;
         }
     }
 }

@@ -1,58 +1,33 @@
+using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Templates.Parameters;
 using ScaleKeyFrame = NinjaCrash.Templates.Parameters.MatchParameters.CampaignParameters.EnemyCountDownPopupParameters.CounterParameters.ScaleKeyFrame;
 
 namespace NinjaCrash.Circus.Tweening
 {
-    // Key frames hold (x, y, z): a float tween uses x; the title screen's frames are (scale x, scale y, rotation).
-    // With speeds (the count-down's scale key frames) the segments are Hermite curves with those slopes, else straight lines.
+    // Title screen values: (scale x, scale y, rotation), lerped; count-down: (value, 0, 0), Hermite with the key frames' speeds.
     public sealed class KeyFrameTween
     {
         private readonly float[] _times;
         private readonly Vector3[] _values;
         private readonly float[] _speeds;
+        private float _time;
         private Vector3 _current;
-
-        public KeyFrameTween(float[] times, float[] values)
-        {
-            _times = times;
-            _values = new Vector3[values.Length];
-            for (int i = 0; i < values.Length; i++)
-                _values[i] = new Vector3(values[i], 0f, 0f);
-            Start();
-        }
 
         public KeyFrameTween(TitleScreenParameters.AnimationKeyFrame[] keyFrames)
         {
-            _times = new float[keyFrames.Length];
-            _values = new Vector3[keyFrames.Length];
-            for (int i = 0; i < keyFrames.Length; i++)
-            {
-                _times[i] = keyFrames[i].Time;
-                _values[i] = new Vector3(keyFrames[i].Scale, keyFrames[i].Rotation);
-            }
-            Start();
+            _times = keyFrames.Select(k => k.Time).ToArray();
+            _values = keyFrames.Select(k => new Vector3(k.Scale, k.Rotation)).ToArray();
+            Update(0f);
         }
 
         public KeyFrameTween(ScaleKeyFrame[] keyFrames)
         {
-            _times = new float[keyFrames.Length];
-            _values = new Vector3[keyFrames.Length];
-            _speeds = new float[keyFrames.Length];
-            for (int i = 0; i < keyFrames.Length; i++)
-            {
-                _times[i] = keyFrames[i].Time;
-                _values[i] = new Vector3(keyFrames[i].Value, 0f, 0f);
-                _speeds[i] = keyFrames[i].Speed;
-            }
-            Start();
-        }
-
-        public float Time { get; private set; }
-
-        public float Duration
-        {
-            get { return _times[_times.Length - 1]; }
+            _times = keyFrames.Select(k => k.Time).ToArray();
+            _values = keyFrames.Select(k => new Vector3(k.Value, 0f, 0f)).ToArray();
+            _speeds = keyFrames.Select(k => k.Speed).ToArray();
+            Update(0f);
         }
 
         public float Value
@@ -70,41 +45,19 @@ namespace NinjaCrash.Circus.Tweening
             get { return _current.Z; }
         }
 
-        public bool IsFinished
-        {
-            get { return Time >= Duration; }
-        }
-
-        public void Start()
-        {
-            Time = 0f;
-            Evaluate();
-        }
-
         public void Update(float dt)
         {
-            Time = MathHelper.Min(Time + dt, Duration);
-            Evaluate();
-        }
-
-        private void Evaluate()
-        {
-            int next = 0;
-            while (next < _times.Length && _times[next] <= Time)
-                next++;
-            if (next == 0 || next == _times.Length)
+            _time += dt;
+            int next = Array.FindIndex(_times, t => t > _time);
+            if (next <= 0)
             {
-                _current = _values[next == 0 ? 0 : next - 1];
+                _current = _values[next < 0 ? _values.Length - 1 : 0];
                 return;
             }
-            int previous = next - 1;
-            float length = _times[next] - _times[previous];
-            float amount = (Time - _times[previous]) / length;
-            if (_speeds == null)
-                _current = Vector3.Lerp(_values[previous], _values[next], amount);
-            else
-                _current = new Vector3(MathHelper.Hermite(_values[previous].X, _speeds[previous] * length,
-                    _values[next].X, _speeds[next] * length, amount), 0f, 0f);
+            float length = _times[next] - _times[next - 1];
+            float amount = (_time - _times[next - 1]) / length;
+            _current = _speeds == null ? Vector3.Lerp(_values[next - 1], _values[next], amount)
+                : new Vector3(MathHelper.Hermite(_values[next - 1].X, _speeds[next - 1] * length, _values[next].X, _speeds[next] * length, amount), 0f, 0f);
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Xna.Framework;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Game;
@@ -51,9 +51,7 @@ namespace NinjaCrash.Game.Gui {
 
         private readonly Scene _scene;
         private readonly MenuTemplate _template;
-        private readonly Renderable[] _backgrounds;
-        private readonly Renderable[] _unselectedItems;
-        private readonly Renderable[] _selectedItems;
+        private readonly List<Renderable> _renderables = new List<Renderable>();
         private Renderable _confirmationPrompt;
 
         public event EventHandler<Menu, EventArgs> SelectionMade;
@@ -63,99 +61,73 @@ namespace NinjaCrash.Game.Gui {
             _scene = scene;
             _audio = audio;
             _template = template;
-            _backgrounds = new Renderable[template.Backgrounds.Length];
-            _unselectedItems = new Renderable[template.MenuItems.Length];
-            _selectedItems = new Renderable[template.MenuItems.Length];
         }
 
         public void Update(GamePadInputSource input, float elapsedSeconds) {
             if (!_visible) {
                 return;
             }
-
             bool choose = input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start);
             bool cancel = input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back);
-
+            MenuTemplate.SoundEffectsParameters sounds = _template.SoundEffects;
             if (_confirmationPrompt != null) {
                 if (choose || cancel) {
                     _confirmationPrompt.Dispose();
                     _confirmationPrompt = null;
-
                     if (choose) {
                         Choose();
                     } else {
-                        _audio.Play(_template.SoundEffects.SelectionCancelled);
+                        _audio.Play(sounds.SelectionCancelled);
                     }
                 }
+            } else if (choose && _template.MenuItems[_selectedIndex].ConfirmationPrompt != null) {
+                _audio.Play(sounds.MenuItemChosen);
+                _confirmationPrompt = _scene.Add(_template.MenuItems[_selectedIndex].ConfirmationPrompt, Depth);
             } else if (choose) {
-                IRenderableTemplate prompt = _template.MenuItems[_selectedIndex].ConfirmationPrompt;
-
-                if (prompt != null) {
-                    _audio.Play(_template.SoundEffects.MenuItemChosen);
-                    _confirmationPrompt = _scene.Add(prompt, Depth);
-                } else {
-                    Choose();
-                }
+                Choose();
             } else if (cancel) {
-                _audio.Play(_template.SoundEffects.SelectionCancelled);
-
-                if (SelectionCancelled != null) {
-                    SelectionCancelled(this, EventArgs.Empty);
-                }
+                _audio.Play(sounds.SelectionCancelled);
+                SelectionCancelled?.Invoke(this, EventArgs.Empty);
             } else if (input.IsUpPressed && _selectedIndex > 0) {
                 Select(_selectedIndex - 1);
-                _audio.Play(_template.SoundEffects.NavigatePrevious);
+                _audio.Play(sounds.NavigatePrevious);
             } else if (input.IsDownPressed && _selectedIndex < _template.MenuItems.Length - 1) {
                 Select(_selectedIndex + 1);
-                _audio.Play(_template.SoundEffects.NavigateNext);
+                _audio.Play(sounds.NavigateNext);
             }
         }
 
         private void Choose() {
-            SoundEffectTemplate sound = _template.MenuItems[_selectedIndex].SelectionSound;
-            _audio.Play(sound ?? _template.SoundEffects.MenuItemChosen);
-
-            if (SelectionMade != null) {
-                SelectionMade(this, EventArgs.Empty);
-            }
+            _audio.Play(_template.MenuItems[_selectedIndex].SelectionSound ?? _template.SoundEffects.MenuItemChosen);
+            SelectionMade?.Invoke(this, EventArgs.Empty);
         }
 
+        // After the backgrounds, each menu item has its unselected then its selected renderable.
         private void Select(int index) {
             _selectedIndex = index;
-
-            for (int i = 0; i < _selectedItems.Length; i++) {
-                _selectedItems[i].Visible = i == index;
-                _unselectedItems[i].Visible = i != index;
+            for (int i = 0; i < _template.MenuItems.Length; i++) {
+                _renderables[_template.Backgrounds.Length + 2 * i].Visible = i != index;
+                _renderables[_template.Backgrounds.Length + 2 * i + 1].Visible = i == index;
             }
         }
 
         private void ShowImpl() {
-            for (int i = 0; i < _backgrounds.Length; i++) {
-                _backgrounds[i] = _scene.Add(_template.Backgrounds[i], Depth);
+            foreach (IRenderableTemplate background in _template.Backgrounds) {
+                _renderables.Add(_scene.Add(background, Depth));
             }
-
-            Vector2 position = _template.MenuItemsStartPosition;
-
             for (int i = 0; i < _template.MenuItems.Length; i++) {
-                _unselectedItems[i] = _scene.Add(_template.MenuItems[i].Unselected, Depth);
-                _unselectedItems[i].Position = position;
-                _selectedItems[i] = _scene.Add(_template.MenuItems[i].Selected, Depth);
-                _selectedItems[i].Position = position;
-                position += _template.SuccessiveMenuItemOffset;
+                foreach (IRenderableTemplate item in new[] { _template.MenuItems[i].Unselected, _template.MenuItems[i].Selected }) {
+                    Renderable renderable = _scene.Add(item, Depth);
+                    renderable.Position = _template.MenuItemsStartPosition + i * _template.SuccessiveMenuItemOffset;
+                    _renderables.Add(renderable);
+                }
             }
-
             Select(_selectedIndex);
         }
 
         private void HideImpl() {
-            foreach (Renderable renderable in _backgrounds) {
-                renderable.Dispose();
-            }
-
-            for (int i = 0; i < _selectedItems.Length; i++) {
-                _selectedItems[i].Dispose();
-                _unselectedItems[i].Dispose();
-            }
+            _renderables.ForEach(r => r.Dispose());
+            _renderables.Clear();
         }
     }
 }

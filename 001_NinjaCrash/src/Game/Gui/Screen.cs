@@ -1,6 +1,7 @@
 #region Using
 
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -9,6 +10,7 @@ using NinjaCrash;
 using NinjaCrash.Game;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
+using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 #endregion
@@ -30,8 +32,7 @@ namespace NinjaCrash.Game.Gui {
         private readonly Scene _scene;
         private readonly ScreenTemplate _template;
         private readonly IScreenItem[] _screenItems;
-        private readonly int[] _screenItemIds;
-        private readonly Renderable[] _backgrounds;
+        private readonly List<Renderable> _backgrounds = new List<Renderable>();
 
         public event EventHandler<Screen, CommandIssuedEventArgs> CommandIssued;
         public event EventHandler<Screen, ScreenItemValueChangedEventArgs> ScreenItemValueChanged;
@@ -41,17 +42,11 @@ namespace NinjaCrash.Game.Gui {
             _scene = scene;
             _audio = audio;
             _template = template;
-            _backgrounds = new Renderable[template.Backgrounds.Length];
             _screenItems = new IScreenItem[template.ScreenItems.Length];
-            _screenItemIds = new int[template.ScreenItems.Length];
             _focusedItemIndex = -1;
-
             Vector2 position = template.ScreenItemsStartPosition;
-
             for (int i = 0; i < _screenItems.Length; i++) {
                 ScreenTemplate.IScreenItemTemplate itemTemplate = template.ScreenItems[i];
-                _screenItemIds[i] = itemTemplate.Id;
-
                 switch (itemTemplate.Type) {
                     case ScreenTemplate.ScreenItemTemplateType.Command:
                         _screenItems[i] = new CommandScreenItem(this, (ScreenTemplate.CommandTemplate) itemTemplate, position);
@@ -70,11 +65,9 @@ namespace NinjaCrash.Game.Gui {
                         position += ((ScreenTemplate.BreakTemplate) itemTemplate).Offset;
                         continue;
                 }
-
                 if (itemTemplate.IsDefaultScreenItem || _focusedItemIndex < 0) {
                     _focusedItemIndex = i;
                 }
-
                 position += template.SuccessiveScreenItemOffset;
             }
         }
@@ -87,53 +80,25 @@ namespace NinjaCrash.Game.Gui {
             _screenItems[IndexOf(screenItemId)].Value = value;
         }
 
-        public void SetEnabled(int screenItemId, bool enabled) {
-            int index = IndexOf(screenItemId);
-            IScreenItem screenItem = _screenItems[index];
-
-            if (screenItem.Enabled != enabled) {
-                screenItem.Enabled = enabled;
-
-                if (_visible) {
-                    screenItem.Hide();
-                    screenItem.Show(index == _focusedItemIndex);
-                }
-
-                if (!enabled && index == _focusedItemIndex) {
-                    int next = FindFocusable(index, 1);
-                    Focus(next >= 0 ? next : FindFocusable(index, -1));
-                }
-            }
-        }
-
         public void Show() {
             if (!_visible) {
-                for (int i = 0; i < _backgrounds.Length; i++) {
-                    _backgrounds[i] = _scene.Add(_template.Backgrounds[i], Depth);
+                foreach (IRenderableTemplate background in _template.Backgrounds) {
+                    _backgrounds.Add(_scene.Add(background, Depth));
                 }
-
-                if (_focusedItemIndex >= 0 && !_screenItems[_focusedItemIndex].Enabled) {
-                    _focusedItemIndex = FindFocusable(_focusedItemIndex, 1);
-                }
-
                 for (int i = 0; i < _screenItems.Length; i++) {
                     _screenItems[i].Show(i == _focusedItemIndex);
                 }
-
                 _visible = true;
             }
         }
 
         public void Hide() {
             if (_visible) {
-                foreach (Renderable background in _backgrounds) {
-                    background.Dispose();
-                }
-
+                _backgrounds.ForEach(b => b.Dispose());
+                _backgrounds.Clear();
                 foreach (IScreenItem screenItem in _screenItems) {
                     screenItem.Hide();
                 }
-
                 _visible = false;
             }
         }
@@ -142,33 +107,28 @@ namespace NinjaCrash.Game.Gui {
             if (!_visible) {
                 return;
             }
-
+            int step = input.IsUpPressed ? -1 : input.IsDownPressed ? 1 : 0;
             if (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back)) {
                 _audio.Play(_template.SoundEffects.ScreenCancelled);
-
-                if (Cancelled != null) {
-                    Cancelled(this, EventArgs.Empty);
+                Cancelled?.Invoke(this, EventArgs.Empty);
+            } else if (step != 0) {
+                int index = _focusedItemIndex + step;
+                while (index >= 0 && index < _screenItems.Length && !_screenItems[index].IsFocusable) {
+                    index += step;
                 }
-            } else if (input.IsUpPressed) {
-                int index = FindFocusable(_focusedItemIndex, -1);
-
-                if (index >= 0) {
-                    Focus(index);
-                    _audio.Play(_template.SoundEffects.NavigatePreviousItem);
-                }
-            } else if (input.IsDownPressed) {
-                int index = FindFocusable(_focusedItemIndex, 1);
-
-                if (index >= 0) {
-                    Focus(index);
-                    _audio.Play(_template.SoundEffects.NavigateNextItem);
+                if (index >= 0 && index < _screenItems.Length) {
+                    _screenItems[_focusedItemIndex].Hide();
+                    _screenItems[_focusedItemIndex].Show(false);
+                    _focusedItemIndex = index;
+                    _screenItems[index].Hide();
+                    _screenItems[index].Show(true);
+                    _audio.Play(step < 0 ? _template.SoundEffects.NavigatePreviousItem : _template.SoundEffects.NavigateNextItem);
                 }
             } else if (_focusedItemIndex >= 0) {
                 IScreenItem screenItem = _screenItems[_focusedItemIndex];
-                int id = _screenItemIds[_focusedItemIndex];
+                int id = _template.ScreenItems[_focusedItemIndex].Id;
                 int oldValue = screenItem.Value;
                 bool commandIssued = false;
-
                 if (input.IsLeftPressed) {
                     screenItem.Prev();
                 } else if (input.IsRightPressed) {
@@ -176,47 +136,18 @@ namespace NinjaCrash.Game.Gui {
                 } else if (input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) {
                     commandIssued = screenItem.Click();
                 }
-
-                if (screenItem.Value != oldValue && ScreenItemValueChanged != null) {
-                    ScreenItemValueChanged(this, new ScreenItemValueChangedEventArgs(id, oldValue, screenItem.Value));
+                if (screenItem.Value != oldValue) {
+                    ScreenItemValueChanged?.Invoke(this, new ScreenItemValueChangedEventArgs(id, oldValue, screenItem.Value));
                 }
-
                 if (commandIssued) {
                     _audio.Play(_template.SoundEffects.CommandIssued);
-
-                    if (CommandIssued != null) {
-                        CommandIssued(this, new CommandIssuedEventArgs(id));
-                    }
+                    CommandIssued?.Invoke(this, new CommandIssuedEventArgs(id));
                 }
             }
         }
 
         private int IndexOf(int screenItemId) {
-            return Array.IndexOf(_screenItemIds, screenItemId);
-        }
-
-        private int FindFocusable(int start, int step) {
-            for (int i = start + step; i >= 0 && i < _screenItems.Length; i += step) {
-                if (_screenItems[i].IsFocusable && _screenItems[i].Enabled) {
-                    return i;
-                }
-            }
-
-            return -1;
-        }
-
-        private void Focus(int index) {
-            if (_visible && _focusedItemIndex >= 0) {
-                _screenItems[_focusedItemIndex].Hide();
-                _screenItems[_focusedItemIndex].Show(false);
-            }
-
-            _focusedItemIndex = index;
-
-            if (_visible && index >= 0) {
-                _screenItems[index].Hide();
-                _screenItems[index].Show(true);
-            }
+            return Array.FindIndex(_template.ScreenItems, item => item.Id == screenItemId);
         }
 
         private sealed class BreakScreenItem : Screen.IScreenItem {

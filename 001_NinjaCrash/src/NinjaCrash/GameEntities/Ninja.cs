@@ -801,7 +801,6 @@ namespace NinjaCrash.Game.GameEntities
 
         private readonly Inventory _inventory = new Inventory();
         private readonly List<AbstractLantern> _lanterns = new List<AbstractLantern>();
-        private readonly Queue<SpriteInstance> _ghosts = new Queue<SpriteInstance>();
         private NinjaParameters _parameters;
         private Body _body;
         private StateRecord _currentState;
@@ -816,7 +815,6 @@ namespace NinjaCrash.Game.GameEntities
         private bool _withdrawn;
         private readonly Dictionary<Fixture, Contact> _platformContacts = new Dictionary<Fixture, Contact>();
         private Fixture _fixture;
-        private int _ghostFrames;
         private float _buildProgress;
         private float _timeSinceBuildPress;
         private float _crashTimeRemaining;
@@ -845,12 +843,7 @@ namespace NinjaCrash.Game.GameEntities
             State_BuildingLantern = new BuildingLanternState();
         }
 
-        public Ninja(
-            GameContext context,
-            int characterIndex,
-            int team,
-            int initialLanternCount,
-            Vector2 position)
+        public Ninja(GameContext context, int characterIndex, int team, int initialLanternCount, Vector2 position)
         {
             _context = context;
             _characterIndex = characterIndex;
@@ -860,48 +853,23 @@ namespace NinjaCrash.Game.GameEntities
             _canCollectPowerups = true;
         }
 
-        public int LanternCount
-        {
-            get { return _lanterns.Count; }
-        }
+        public int LanternCount { get { return _lanterns.Count; } }
 
-        public int MaxLanternCount
-        {
-            get { return _parameters.AttachedLanterns.MaxAttached; }
-        }
+        public int MaxLanternCount { get { return _parameters.AttachedLanterns.MaxAttached; } }
 
-        public bool IsFalling
-        {
-            get { return _state.Classification != NinjaState.Dead && _state != State_Walking && _state != State_BuildingLantern && _lanterns.Count == 0; }
-        }
+        public bool IsFalling { get { return _state.Classification != NinjaState.Dead && _state != State_Walking && _state != State_BuildingLantern && _lanterns.Count == 0; } }
 
-        internal Body Body
-        {
-            get { return _body; }
-        }
+        internal Body Body { get { return _body; } }
 
-        internal int LanternIndex
-        {
-            get { return _parameters.Characters[_characterIndex].LanternIndex; }
-        }
+        internal int LanternIndex { get { return _parameters.Characters[_characterIndex].LanternIndex; } }
 
-        internal Vector2 LanternAnchor
-        {
-            get { return _body.Position - new Vector2(0, _parameters.CollisionVolume.Height / 2); }
-        }
+        internal Vector2 LanternAnchor { get { return _body.Position - new Vector2(0, _parameters.CollisionVolume.Height / 2); } }
 
-        private float SpeedFactor
-        {
-            get { return _speedBoostTimeRemaining > 0 ? _parameters.Powerups.SpeedBoost.BoostFactor : 1; }
-        }
+        private float SpeedFactor { get { return _speedBoostTimeRemaining > 0 ? _parameters.Powerups.SpeedBoost.BoostFactor : 1; } }
 
-        private int FacingSign
-        {
-            get { return _currentState.FacingDirection == FacingDirection.Left ? -1 : 1; }
-        }
+        private int FacingSign { get { return _currentState.FacingDirection == FacingDirection.Left ? -1 : 1; } }
 
-        public void Move(
-            float movement)
+        public void Move(float movement)
         {
             _movement = MathHelper.Clamp(movement, -1, 1);
         }
@@ -913,20 +881,17 @@ namespace NinjaCrash.Game.GameEntities
             return new NinjaStateSnapshot(State, _lanterns.Count, IsFalling);
         }
 
-        internal bool IsEnemy(
-            Ninja other)
+        internal bool IsEnemy(Ninja other)
         {
             return other != this && (other._team != _team || _context.FriendlyFire);
         }
 
-        public bool TakeProjectileHit(
-            IProjectile projectile)
+        public bool TakeProjectileHit(IProjectile projectile)
         {
             return _state.OnHitByProjectile(this, projectile);
         }
 
-        public void CollectPowerup(
-            PowerupType powerup)
+        public void CollectPowerup(PowerupType powerup)
         {
             switch (powerup)
             {
@@ -959,8 +924,7 @@ namespace NinjaCrash.Game.GameEntities
                 OnPowerupUsed(powerup);
         }
 
-        private void CollectPowerup(
-            Powerup powerup)
+        private void CollectPowerup(Powerup powerup)
         {
             var collect = _parameters.Powerups.Collect;
             _context.GameEntities.Add(new StationaryEffect(_context, collect.EffectSprite, SceneDepth.Effects, powerup.Position));
@@ -968,8 +932,7 @@ namespace NinjaCrash.Game.GameEntities
             CollectPowerup(powerup.Type);
         }
 
-        public void Respawn(
-            Vector2 position)
+        public void Respawn(Vector2 position)
         {
             Pricked = false;
             Burning = false;
@@ -991,8 +954,7 @@ namespace NinjaCrash.Game.GameEntities
             StartInvincibility();
         }
 
-        private void OnPowerupUsed(
-            PowerupType powerup)
+        private void OnPowerupUsed(PowerupType powerup)
         {
             if (PowerupUsed != null)
                 PowerupUsed(this, powerup);
@@ -1005,8 +967,7 @@ namespace NinjaCrash.Game.GameEntities
             _flashTime = 0;
         }
 
-        private void CreateLantern(
-            bool iron)
+        private void CreateLantern(bool iron)
         {
             AbstractLantern lantern = iron
                 ? (AbstractLantern)new IronLantern(_context, this, Position)
@@ -1015,16 +976,14 @@ namespace NinjaCrash.Game.GameEntities
             AttachLantern(lantern);
         }
 
-        private void AttachLantern(
-            AbstractLantern lantern)
+        private void AttachLantern(AbstractLantern lantern)
         {
             lantern.Attach(this);
             lantern.LanternHit += lantern_LanternHit;
             _lanterns.Add(lantern);
         }
 
-        private void RemoveLantern(
-            AbstractLantern lantern)
+        private void RemoveLantern(AbstractLantern lantern)
         {
             lantern.LanternHit -= lantern_LanternHit;
             lantern.Detach();
@@ -1040,10 +999,7 @@ namespace NinjaCrash.Game.GameEntities
             }
         }
 
-        public bool IsWithdrawn
-        {
-            get { return _withdrawn; }
-        }
+        public bool IsWithdrawn { get { return _withdrawn; } }
 
         public void Withdraw()
         {
@@ -1061,10 +1017,7 @@ namespace NinjaCrash.Game.GameEntities
                 RemoveLantern(_lanterns[_lanterns.Count - 1]);
         }
 
-        private void lantern_LanternHit(
-            AbstractLantern lantern,
-            Ninja attackedBy,
-            IProjectile attackedWith)
+        private void lantern_LanternHit(AbstractLantern lantern, Ninja attackedBy, IProjectile attackedWith)
         {
             RemoveLantern(lantern);
             Vector2 away = _body.Position - lantern.BodyPosition;
@@ -1073,22 +1026,18 @@ namespace NinjaCrash.Game.GameEntities
             _state.OnLanternDestroyed(this, attackedBy, attackedWith);
         }
 
-        private void PlayAnimation(
-            StringId animation,
-            bool loop)
+        private void PlayAnimation(StringId animation, bool loop)
         {
             if (_sprite.CurrentAnimation != animation || (!loop && _sprite.IsAnimationFinished()))
                 _sprite.Play(animation, loop);
         }
 
-        private bool IsPlaying(
-            StringId animation)
+        private bool IsPlaying(StringId animation)
         {
             return _sprite.CurrentAnimation == animation && !_sprite.IsAnimationFinished();
         }
 
-        private void PlaySound(
-            SoundEffectTemplate sound)
+        private void PlaySound(SoundEffectTemplate sound)
         {
             _context.Audio.Play(sound);
         }
@@ -1101,8 +1050,7 @@ namespace NinjaCrash.Game.GameEntities
                 _currentState.FacingDirection = FacingDirection.Right;
         }
 
-        private void SetState(
-            AbstractState state)
+        private void SetState(AbstractState state)
         {
             var oldState = _currentState.State;
             _state.ChangingTo(this, state);
@@ -1125,8 +1073,7 @@ namespace NinjaCrash.Game.GameEntities
             PlayAnimation(_lanterns.Count > 0 ? Animations.Glide : Animations.Fall_Alive, true);
         }
 
-        private void SetState_Attacking(
-            StringId animation)
+        private void SetState_Attacking(StringId animation)
         {
             SetState(State_Attacking);
             _sprite.Play(animation, false);
@@ -1160,8 +1107,7 @@ namespace NinjaCrash.Game.GameEntities
             ((Renderable)_lanternBuildPrompt).Visible = _showPrompts;
         }
 
-        private void SetState_Dead(
-            NinjaKilledEventArgs e)
+        private void SetState_Dead(NinjaKilledEventArgs e)
         {
             var priorState = CreateStateSnapshot();
             DetachLanterns();
@@ -1197,16 +1143,13 @@ namespace NinjaCrash.Game.GameEntities
                 Killed(this, ref priorState, e);
         }
 
-        private void Die(
-            NinjaKilledEventArgs e,
-            Ninja triggeredBy)
+        private void Die(NinjaKilledEventArgs e, Ninja triggeredBy)
         {
             if (!_respawning && !_withdrawn && !UseSpiritShield(triggeredBy))
                 SetState_Dead(e);
         }
 
-        private bool UseSpiritShield(
-            Ninja triggeredBy)
+        private bool UseSpiritShield(Ninja triggeredBy)
         {
             if (_inventory.AutoActivatePowerup != PowerupType.SpiritShield)
                 return false;
@@ -1219,9 +1162,7 @@ namespace NinjaCrash.Game.GameEntities
             return true;
         }
 
-        private void ApplyBlast(
-            Vector2 origin,
-            float impulse)
+        private void ApplyBlast(Vector2 origin, float impulse)
         {
             Vector2 away = _body.Position - origin;
             if (away != Vector2.Zero)
@@ -1273,8 +1214,7 @@ namespace NinjaCrash.Game.GameEntities
             }
         }
 
-        private void Attack(
-            bool airborne)
+        private void Attack(bool airborne)
         {
             if (airborne)
             {
@@ -1289,8 +1229,7 @@ namespace NinjaCrash.Game.GameEntities
             AttackEnemies();
         }
 
-        private void ThrowPowerup(
-            bool airborne)
+        private void ThrowPowerup(bool airborne)
         {
             var projectiles = _parameters.Projectiles;
             var powerup = _inventory.OnDemandPowerup.Value;
@@ -1334,17 +1273,13 @@ namespace NinjaCrash.Game.GameEntities
                 _sprite.Play(Animations.Throw_Ground, false);
         }
 
-        private void ThrowBomb(
-            Vector2 position,
-            float angle)
+        private void ThrowBomb(Vector2 position, float angle)
         {
             Vector2 velocity = new Vector2((float)Math.Cos(angle) * FacingSign, -(float)Math.Sin(angle)) * _parameters.Projectiles.BombSpeed;
             _context.GameEntities.Add(new Bomb(_context, this, position, velocity + _body.LinearVelocity));
         }
 
-        private bool IsLanding(
-            Fixture f1,
-            Contact contact)
+        private bool IsLanding(Fixture f1, Contact contact)
         {
             Vector2 normal;
             Vector2[] points;
@@ -1354,10 +1289,7 @@ namespace NinjaCrash.Game.GameEntities
             return normal.Y > 0.5f;
         }
 
-        private bool Land(
-            Fixture f1,
-            Contact contact,
-            bool mayCrash)
+        private bool Land(Fixture f1, Contact contact, bool mayCrash)
         {
             if (!IsLanding(f1, contact))
                 return true;
@@ -1403,8 +1335,7 @@ namespace NinjaCrash.Game.GameEntities
             return false;
         }
 
-        private void ApplyFlightControls(
-            float strength)
+        private void ApplyFlightControls(float strength)
         {
             var motion = _parameters.Motion;
             _body.ApplyForce(new Vector2(_movement * motion.HorizontalFlightAcceleration * _body.Mass * strength * SpeedFactor, 0));
@@ -1418,8 +1349,7 @@ namespace NinjaCrash.Game.GameEntities
             UpdateFacingDirection();
         }
 
-        private void WalkingState_Update(
-            float elapsedSeconds)
+        private void WalkingState_Update(float elapsedSeconds)
         {
             Vector2 velocity = _body.LinearVelocity;
             ((Renderable)_lanternBuildPrompt).Visible = _showPrompts && _lanterns.Count == 0;
@@ -1458,24 +1388,21 @@ namespace NinjaCrash.Game.GameEntities
                 PlayAnimation(Winner ? Animations.Win : _movement != 0 ? Animations.Run : Animations.Stand, true);
         }
 
-        private void WalkingState_ChangingTo(
-            AbstractState state)
+        private void WalkingState_ChangingTo(AbstractState state)
         {
             _crashTimeRemaining = 0;
             ((Renderable)_lanternBuildPrompt).Visible = false;
         }
 
-        private void FlyingState_Update(
-            float elapsedSeconds)
+        private void FlyingState_Update(float elapsedSeconds)
         {
             _timeSinceLastFlap += elapsedSeconds;
             if (TryLandOnRestingPlatform())
                 return;
             bool falling = _lanterns.Count == 0;
-            ApplyFlightControls(falling ? _parameters.Motion.NoLanternStrengthFactor.X : 1);
-
             if (_jump)
                 Flap();
+            ApplyFlightControls(falling ? _parameters.Motion.NoLanternStrengthFactor.X : 1);
             if (falling && _body.LinearVelocity.Y > 0)
             {
                 if (!_fallingAlarmSounded)
@@ -1497,23 +1424,18 @@ namespace NinjaCrash.Game.GameEntities
                 PlayAnimation(falling ? Animations.Fall_Alive : Animations.Glide, true);
         }
 
-        private void FlyingState_ChangingTo(
-            AbstractState state)
+        private void FlyingState_ChangingTo(AbstractState state)
         {
             if (state != State_Attacking)
                 _fallingAlarmSounded = false;
         }
 
-        private bool FlyingState_OnPlatformCollision(
-            Fixture f1,
-            Fixture f2,
-            Contact contact)
+        private bool FlyingState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
         {
             return Land(f1, contact, true);
         }
 
-        private void KiteChutingState_Update(
-            float elapsedSeconds)
+        private void KiteChutingState_Update(float elapsedSeconds)
         {
             var chute = _inventory.KiteChute;
             var parameters = _parameters.Powerups.KiteChute;
@@ -1539,15 +1461,13 @@ namespace NinjaCrash.Game.GameEntities
                 ThrowPowerup(true);
         }
 
-        private void KiteChutingState_ChangingTo(
-            AbstractState state)
+        private void KiteChutingState_ChangingTo(AbstractState state)
         {
             if (state != State_Attacking)
                 RetractKiteChute();
         }
 
-        private void BuildingLanternState_Update(
-            float elapsedSeconds)
+        private void BuildingLanternState_Update(float elapsedSeconds)
         {
             var building = _parameters.LanternBuilding;
             _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
@@ -1575,24 +1495,19 @@ namespace NinjaCrash.Game.GameEntities
             }
         }
 
-        private void DeadState_Update(
-            float elapsedSeconds)
+        private void DeadState_Update(float elapsedSeconds)
         {
             if (_platformContacts.Count > 0)
                 _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
         }
 
-        private void DeadState_OnPlatformSeparation(
-            FloatingPlatform platform)
+        private void DeadState_OnPlatformSeparation(FloatingPlatform platform)
         {
             if (!Burning && !Pricked)
                 _sprite.Play(Animations.Fall_Dead, true);
         }
 
-        private bool DeadState_OnPlatformCollision(
-            Fixture f1,
-            Fixture f2,
-            Contact contact)
+        private bool DeadState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
         {
             if (Burning || Pricked)
                 return false;
@@ -1604,26 +1519,17 @@ namespace NinjaCrash.Game.GameEntities
             return true;
         }
 
-        private void DeadState_OnOceanContact(
-            Ocean ocean)
+        private void DeadState_OnOceanContact(Ocean ocean)
         {
             _sinking = true;
         }
 
-        private void GroundedState_OnAttackedByEnemy(
-            Ninja enemy)
+        private void AirborneState_OnAttackedByEnemy(Ninja enemy)
         {
-            AliveState_OnAttackedByEnemy(enemy);
+            GroundedState_OnAttackedByEnemy(enemy);
         }
 
-        private void AirborneState_OnAttackedByEnemy(
-            Ninja enemy)
-        {
-            AliveState_OnAttackedByEnemy(enemy);
-        }
-
-        private void AliveState_OnAttackedByEnemy(
-            Ninja enemy)
+        private void GroundedState_OnAttackedByEnemy(Ninja enemy)
         {
             SetAttacker(enemy, null);
             if (!_respawning)
@@ -1631,29 +1537,22 @@ namespace NinjaCrash.Game.GameEntities
             Die(NinjaKilledEventArgs.FromAttack(enemy), enemy);
         }
 
-        private void GroundedState_OnAttackedByTengu(
-            TenguSpirit tengu)
+        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu)
         {
             Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner);
         }
 
-        private void AirborneState_OnAttackedByTengu(
-            TenguSpirit tengu)
+        private void AirborneState_OnAttackedByTengu(TenguSpirit tengu)
         {
-            Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner);
-        }
-
-        private void GroundedState_OnHitByArrow()
-        {
-            AliveState_OnHitByArrow();
+            GroundedState_OnAttackedByTengu(tengu);
         }
 
         private void AirborneState_OnHitByArrow()
         {
-            AliveState_OnHitByArrow();
+            GroundedState_OnHitByArrow();
         }
 
-        private void AliveState_OnHitByArrow()
+        private void GroundedState_OnHitByArrow()
         {
             if (_immuneToArrowStorm || _respawning)
                 return;
@@ -1663,8 +1562,7 @@ namespace NinjaCrash.Game.GameEntities
                 Die(NinjaKilledEventArgs.FromArrow(), null);
         }
 
-        private bool AliveState_OnHitByProjectile(
-            IProjectile projectile)
+        private bool AliveState_OnHitByProjectile(IProjectile projectile)
         {
             if (_respawning)
                 return false;
@@ -1676,8 +1574,7 @@ namespace NinjaCrash.Game.GameEntities
             return true;
         }
 
-        private bool AliveState_OnHazardContact(
-            IHazard hazard)
+        private bool AliveState_OnHazardContact(IHazard hazard)
         {
             var spike = hazard as DirectionalSpike;
             if (spike != null && Vector2.Dot(Velocity, spike.Normal) >= 0)
@@ -1712,58 +1609,43 @@ namespace NinjaCrash.Game.GameEntities
 
         private void AirborneState_DieUnconditionally()
         {
-            SetState_Dead(NinjaKilledEventArgs.Unconditional());
+            GroundedState_DieUnconditionally();
         }
 
-        private bool GroundedState_OnPlatformCollision(
-            Fixture f1,
-            Fixture f2,
-            Contact contact)
+        private bool GroundedState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
         {
             return true;
         }
 
-        private bool AirborneState_OnPlatformCollision(
-            Fixture f1,
-            Fixture f2,
-            Contact contact)
+        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
         {
             return Land(f1, contact, _inventory.KiteChute.State == KiteChuteState.NotInUse);
         }
 
-        private void AirborneState_OnOceanContact(
-            Ocean ocean)
+        private void AirborneState_OnOceanContact(Ocean ocean)
         {
             GroundedState_OnOceanContact(ocean);
         }
 
-        private void AirborneState_OnEnemyLanternContact(
-            Ninja enemy,
-            ILantern lantern)
+        private void AirborneState_OnEnemyLanternContact(Ninja enemy, ILantern lantern)
         {
             var abstractLantern = (AbstractLantern)lantern;
             if (Position.Y < abstractLantern.BodyPosition.Y && lantern.TryDestroy(this, null))
                 _body.ApplyLinearImpulse(new Vector2(0, _parameters.Motion.JumpImpulse.Y));
         }
 
-        private void AirborneState_OnEnemyContact(
-            Ninja enemy)
+        private void AirborneState_OnEnemyContact(Ninja enemy)
         {
             if ((Velocity - enemy.Velocity).Length() >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
                 PlaySound(_parameters.SoundEffects.Bounce);
         }
 
-        private void AirborneState_OnLanternDestroyed(
-            Ninja destroyedBy,
-            IProjectile destroyedWith)
+        private void AirborneState_OnLanternDestroyed(Ninja destroyedBy, IProjectile destroyedWith)
         {
             SetAttacker(destroyedBy, destroyedWith);
         }
 
-        private bool body_OnCollision(
-            Fixture f1,
-            Fixture f2,
-            Contact contact)
+        private bool body_OnCollision(Fixture f1, Fixture f2, Contact contact)
         {
             object other = f2.UserData ?? f2.Body.UserData;
 
@@ -1828,17 +1710,14 @@ namespace NinjaCrash.Game.GameEntities
             return !(other is IProjectile);
         }
 
-        private void body_OnSeparation(
-            Fixture f1,
-            Fixture f2)
+        private void body_OnSeparation(Fixture f1, Fixture f2)
         {
             var platform = (f2.UserData ?? f2.Body.UserData) as FloatingPlatform;
             if (platform != null && _platformContacts.Remove(f2) && _platformContacts.Count == 0)
                 _state.OnPlatformSeparation(this, platform);
         }
 
-        void IGameEntity.Initialize(
-            GameEntityManager gameEntityManager)
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
             _parameters = _context.Content.Load<NinjaParameters>("gameparameters#" + ParametersAssetName);
             var volume = _parameters.CollisionVolume;
@@ -1869,8 +1748,7 @@ namespace NinjaCrash.Game.GameEntities
                 CreateLantern();
         }
 
-        void IGameEntity.PreWorldStepUpdate(
-            float elapsedSeconds)
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds)
         {
             _previousState = _currentState;
             if (_speedBoostTimeRemaining > 0)
@@ -1885,8 +1763,7 @@ namespace NinjaCrash.Game.GameEntities
             _releaseLanterns = false;
         }
 
-        void IGameEntity.PostWorldStepUpdate(
-            float elapsedSeconds)
+        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
         {
             if (_sinking)
             {
@@ -1901,8 +1778,7 @@ namespace NinjaCrash.Game.GameEntities
             _currentState.LanternCount = _lanterns.Count;
         }
 
-        void IGameEntity.PreSceneDrawUpdate(
-            float elapsedSeconds)
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
         {
             float ppm = GameConstants.PixelsPerMeter;
             Vector2 position = _body.Position * ppm;
@@ -1942,26 +1818,9 @@ namespace NinjaCrash.Game.GameEntities
             Vector2 aim = _aimDirection.LengthSquared() > 0.01f ? _aimDirection : new Vector2(FacingSign, 0);
             _aimArrow.Position = position;
             _aimArrow.Rotation = (float)Math.Atan2(aim.Y, aim.X);
-
-            var speedBoost = _parameters.Powerups.SpeedBoost;
-            bool boosted = _speedBoostTimeRemaining > 0;
-            if (boosted && ++_ghostFrames >= speedBoost.GhostFrequency)
-            {
-                _ghostFrames = 0;
-                var ghost = _context.Scene.Add(_parameters.Characters[_characterIndex].PlayerSprite, SceneDepth.NinjaGhosts);
-                ghost.Play(_sprite.CurrentAnimation, false);
-                ghost.PlaybackRate = 0;
-                ghost.Position = position;
-                ghost.FlipHorizontally = flip;
-                ghost.Color = speedBoost.GhostTint;
-                _ghosts.Enqueue(ghost);
-            }
-            while (_ghosts.Count > (boosted ? speedBoost.GhostCount : 0))
-                _ghosts.Dequeue().Dispose();
         }
 
-        void IGameEntity.Dispose(
-            GameEntityManager gameEntityManager)
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             if (Disposing != null)
                 Disposing(this);
@@ -1971,13 +1830,10 @@ namespace NinjaCrash.Game.GameEntities
             _lanternBuildPrompt.Dispose();
             _inventory.KiteChute.Sprite.Dispose();
             _aimArrow.Dispose();
-            while (_ghosts.Count > 0)
-                _ghosts.Dequeue().Dispose();
             _disposed = true;
         }
 
-        void IWorldWrappingGameEntity.NotifySouthOfBorder(
-            bool verticalWrapEnabled)
+        void IWorldWrappingGameEntity.NotifySouthOfBorder(bool verticalWrapEnabled)
         {
             if (!IsDead && !verticalWrapEnabled)
                 SetState_Dead(NinjaKilledEventArgs.FromCrash(_attacker, _attackedWith));

@@ -28,6 +28,9 @@ namespace NinjaCrash.Game
         private float _wanderAngle;
         private float _movement;
         private float _facingRequest;
+        private float _stuckTime;
+        private float _escapeTimeLeft;
+        private float _escapeDirection;
         private AbstractLantern _strayLantern;
         private Vector2 _strayLanternPreviousPosition;
 
@@ -116,6 +119,12 @@ namespace NinjaCrash.Game
             }
         }
 
+        // A lesser aptitude shrinks an awareness radius, down to half of it.
+        private float GetAwareness(float radius)
+        {
+            return radius * (0.5f + 0.5f * MathHelper.Clamp(_aptitude, 0f, 1f));
+        }
+
         private Vector2 GetOffset(Vector2 from, Vector2 to)
         {
             return NavigationGraph.GetWrappedOffset(from, to, _context.LevelTemplate.VerticalWorldWrap);
@@ -124,7 +133,7 @@ namespace NinjaCrash.Game
         private Ninja FindEnemy()
         {
             Ninja nearest = null;
-            float nearestDistance = _parameters.EnemyAwarenessRadius * _aptitude;
+            float nearestDistance = GetAwareness(_parameters.EnemyAwarenessRadius);
             foreach (Ninja other in _context.GameEntities.GetEntities<Ninja>())
             {
                 if (other.IsDead || other.IsRespawning || other.IsWithdrawn || !_ninja.IsEnemy(other))
@@ -212,7 +221,7 @@ namespace NinjaCrash.Game
             if (_ninja.LanternCount >= _ninja.MaxLanternCount)
                 return false;
             AbstractLantern nearest = null;
-            float nearestDistance = _parameters.StrayLanternAwarenessRadius * _aptitude;
+            float nearestDistance = GetAwareness(_parameters.StrayLanternAwarenessRadius);
             foreach (AbstractLantern lantern in _context.GameEntities.GetEntities<AbstractLantern>())
             {
                 if (lantern.Owner != null)
@@ -339,7 +348,7 @@ namespace NinjaCrash.Game
                     continue;
                 float distance = fraction * length;
                 bool hazard = NavigationGraph.IsHazard(hit);
-                if (hazard && distance > _parameters.HazardAwarenessRadius * _aptitude)
+                if (hazard && distance > GetAwareness(_parameters.HazardAwarenessRadius))
                     continue;
                 float keep = hazard ? hazardKeepAway : keepAway;
                 if (distance < keep)
@@ -364,6 +373,25 @@ namespace NinjaCrash.Game
             if (heading != Vector2.Zero)
                 direction += GetAvoidance(position, heading);
 
+            // Hanging still short of the waypoint (e.g. lanterns caught over a platform's edge): back away for a second.
+            if (_ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f)
+                _stuckTime += elapsedSeconds;
+            else
+                _stuckTime = 0f;
+            if (_stuckTime > 1f)
+            {
+                _stuckTime = 0f;
+                _escapeTimeLeft = 1f;
+                _escapeDirection = direction.X > 0f ? -1f : 1f;
+            }
+            if (_escapeTimeLeft > 0f)
+            {
+                _escapeTimeLeft -= elapsedSeconds;
+                _movement = _escapeDirection;
+                _ninja.Move(_movement);
+                return;
+            }
+
             float movement = Math.Abs(direction.X) < 0.1f ? 0f : Math.Sign(direction.X);
             if (movement == 0f)
                 _movement = 0f;
@@ -385,8 +413,9 @@ namespace NinjaCrash.Game
                         TryNinjaJump();
                     break;
                 case NinjaState.Flying:
-                    float maxAscend = _ninjaParameters.Motion.MaxAscendFlightSpeed;
-                    if ((direction.Y < -0.2f && verticalSpeed > -maxAscend / 2f) || (direction.Y < 0.3f && verticalSpeed > 0.5f)
+                    NinjaParameters.MotionParameters motion = _ninjaParameters.Motion;
+                    if ((direction.Y < -0.3f && verticalSpeed > -motion.MaxAscendFlightSpeed * 0.2f)
+                        || (direction.Y < 0.3f && verticalSpeed > motion.MaxDescendFlightSpeed * 0.4f)
                         || (_ninja.LanternCount == 0 && verticalSpeed > 0f))
                         TryNinjaJump();
                     break;

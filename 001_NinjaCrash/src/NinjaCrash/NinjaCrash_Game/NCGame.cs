@@ -278,7 +278,7 @@ namespace NinjaCrash.Game
                     AddPlayer(match, playerIndex, _characterSelect.GetCharacterIndex(playerIndex), _characterSelect.GetTeam(playerIndex), _characterSelect.GetPlayerType(playerIndex));
                 }
             }
-            ShowMultiplayerMatch(match);
+            ShowLoadingScreen(match);
         }
 
         private void AddPlayer(MultiplayerMatch match, PlayerIndex playerIndex, int characterIndex, Team team, PlayerType playerType)
@@ -287,18 +287,13 @@ namespace NinjaCrash.Game
             else { match.AddPlayer(playerIndex, characterIndex, playerType); }
         }
 
-        private void ShowMultiplayerMatch(MultiplayerMatch match)
+        private void ShowLoadingScreen(Match match)
         {
             match.Exited += delegate
             {
                 GameProgressTracker.SaveAll();
                 ShowMenus(Menus.Page.MainMenu);
             };
-            ShowLoadingScreen(match);
-        }
-
-        private void ShowLoadingScreen(Match match)
-        {
             LoadingScreen loadingScreen = new LoadingScreen(this, _initiatingPlayer, match);
             loadingScreen.Continued += loadingScreen_Continued;
             SetScreen(loadingScreen, false);
@@ -343,11 +338,6 @@ namespace NinjaCrash.Game
         {
             CampaignMatch match = new CampaignMatch(this, _initiatingPlayer, contender2, GetLevelParameters(LevelSelectMode.Campaign, level).TemplateAssetName, _difficultyLevel);
             match.LevelCompleted += delegate { campaignMatch_LevelCompleted(level, match.Contender2PlayerIndex); };
-            match.Exited += delegate
-            {
-                GameProgressTracker.SaveAll();
-                ShowMenus(Menus.Page.MainMenu);
-            };
             ShowLoadingScreen(match);
         }
 
@@ -445,7 +435,7 @@ namespace NinjaCrash.Game
             {
                 AddPlayer(match, (PlayerIndex)i, i, (Team)(i % 2), i < players ? PlayerType.Local : PlayerType.AI);
             }
-            ShowMultiplayerMatch(match);
+            ShowLoadingScreen(match);
         }
 
         private static T ParseArgument<T>(string argumentName, string value) where T : struct

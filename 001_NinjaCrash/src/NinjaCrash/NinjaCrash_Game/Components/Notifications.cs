@@ -49,7 +49,6 @@ namespace NinjaCrash.Game.Components
         private void tracker_LevelUnlocked(GameProgressTracker sender, EventArgs e) { QueueNotification(sender.PlayerIndex, NotificationType.LevelUnlocked); }
         private void tracker_CharacterUnlocked(GameProgressTracker sender, EventArgs e) { QueueNotification(sender.PlayerIndex, NotificationType.CharacterUnlocked); }
 
-        // The scroll opens, shows the player's icon for OpenDuration, closes, then the next one opens.
         public override void Update(GameTime gameTime)
         {
             if (!_notificationInProgress) { return; }

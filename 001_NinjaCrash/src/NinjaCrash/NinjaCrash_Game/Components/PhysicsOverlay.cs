@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
 using FarseerPhysics.DebugView;
 using FarseerPhysics.Dynamics;
 using NinjaCrash.Circus;
@@ -33,13 +32,10 @@ namespace NinjaCrash.Game.Components
             _debugView.LoadContent(GraphicsDevice, _content);
         }
 
-        // Meters to virtual-screen pixels, then the 1280x720 virtual screen to the back buffer (as Scene draws).
         public override void Draw(GameTime gameTime)
         {
-            Viewport viewport = GraphicsDevice.Viewport;
-            Matrix projection = Matrix.CreateOrthographicOffCenter(0f, viewport.Width, viewport.Height, 0f, 0f, 1f);
-            Matrix view = Matrix.CreateScale(GameConstants.PixelsPerMeter)
-                * Matrix.CreateScale((float)viewport.Width / Scene.VirtualWidth, (float)viewport.Height / Scene.VirtualHeight, 1f);
+            Matrix projection = Matrix.CreateOrthographicOffCenter(0f, Scene.VirtualWidth, Scene.VirtualHeight, 0f, 0f, 1f);
+            Matrix view = Matrix.CreateScale(GameConstants.PixelsPerMeter);
             _debugView.RenderDebugData(ref projection, ref view);
         }
     }

@@ -23,7 +23,6 @@ namespace NinjaCrash.Game.Gui
             protected readonly T _template;
             protected bool _visible;
             private readonly Vector2 _position;
-            private bool _enabled = true;
             private Renderable _label;
 
             protected AbstractFocusableScreenItem(Screen screen, T template, Vector2 position)
@@ -31,13 +30,10 @@ namespace NinjaCrash.Game.Gui
                 _screen = screen;
                 _template = template;
                 _position = position;
+                Enabled = true;
             }
 
-            public bool Enabled
-            {
-                get { return _enabled; }
-                set { _enabled = value; }
-            }
+            public bool Enabled { get; set; }
 
             public abstract int Value { get; set; }
 
@@ -75,12 +71,6 @@ namespace NinjaCrash.Game.Gui
             {
                 Renderable renderable = _screen._scene.Add(template, Depth);
                 renderable.Position = _position + offset;
-
-                if (!_enabled)
-                {
-                    renderable.Color = _screen._template.DisabledScreenItemColor;
-                }
-
                 return renderable;
             }
         }
@@ -99,22 +89,16 @@ namespace NinjaCrash.Game.Gui
             protected override void ShowImpl()
             {
                 Vector2 offset = _template.FirstDigitOffset;
-
                 foreach (char c in _value.ToString(CultureInfo.InvariantCulture))
                 {
-                    int digit = c - '0';
-                    _digits.Add(Add(_template.Digits[digit], offset));
-                    offset += digit == 1 ? _template.SuccessiveDigitOffsetAfterOne : _template.SuccessiveDigitOffsetAfterOther;
+                    _digits.Add(Add(_template.Digits[c - '0'], offset));
+                    offset += c == '1' ? _template.SuccessiveDigitOffsetAfterOne : _template.SuccessiveDigitOffsetAfterOther;
                 }
             }
 
             protected override void HideImpl()
             {
-                foreach (Renderable digit in _digits)
-                {
-                    digit.Dispose();
-                }
-
+                _digits.ForEach(d => d.Dispose());
                 _digits.Clear();
             }
 
@@ -173,27 +157,21 @@ namespace NinjaCrash.Game.Gui
                 get { return _template.ListItems[_selectedIndex].Id; }
                 set
                 {
-                    for (int i = 0; i < _template.ListItems.Length; i++)
+                    int index = Array.FindIndex(_template.ListItems, item => item.Id == value);
+                    if (index >= 0)
                     {
-                        if (_template.ListItems[i].Id == value)
-                        {
-                            Select(i);
-                        }
+                        Select(index);
                     }
                 }
             }
 
             private void Select(int index)
             {
+                _selectedIndex = index;
                 if (_visible)
                 {
                     HideImpl();
-                    _selectedIndex = index;
                     ShowImpl();
-                }
-                else
-                {
-                    _selectedIndex = index;
                 }
             }
         }
