@@ -49,7 +49,7 @@ namespace NinjaCrash.Game.Components
         private readonly GameType _gameType;
         private readonly bool _friendlyFire;
         private readonly List<DrawableGameComponent> _overlays = new List<DrawableGameComponent>();
-        private readonly Dictionary<IProjectile, BombKills> _bombKills = new Dictionary<IProjectile, BombKills>();
+        private readonly HashSet<IProjectile> _suicideBombs = new HashSet<IProjectile>();
         private StaticImageTemplate _pauseOverlayTemplate;
         private Renderable _pauseOverlay;
         private PlayerIndex _pausingPlayer;
@@ -158,7 +158,7 @@ namespace NinjaCrash.Game.Components
             foreach (Contender contender in _contenders)
                 contender.Player.Dispose();
             _contenders.Clear();
-            _bombKills.Clear();
+            _suicideBombs.Clear();
             _context.GameEntities.Clear();
             _context.Timeline.Clear();
             _scene.Clear();
@@ -283,12 +283,11 @@ namespace NinjaCrash.Game.Components
             Contender victim = (Contender)sender.UserData;
             Contender killer = e.Attacker == null ? null : e.Attacker.UserData as Contender;
 
-            if (killer == victim && e.HazardType == HazardType.Explosion && e.Projectile != null)
+            if (killer == victim && e.HazardType == HazardType.Explosion)
             {
-                BombKills bombKills = GetBombKills(e.Projectile);
-                bombKills.OwnerKilled = true;
+                _suicideBombs.Add(e.Projectile);
                 GameProgressTracker tracker = GetProgressTracker(victim);
-                if (tracker != null && bombKills.EnemyKills > 0)
+                if (tracker != null && e.Projectile.KillCount > 1)
                     tracker.OnKamikazeKill();
             }
 
@@ -327,17 +326,6 @@ namespace NinjaCrash.Game.Components
                 tracker.OnLanternCollected();
         }
 
-        private BombKills GetBombKills(IProjectile bomb)
-        {
-            BombKills bombKills;
-            if (!_bombKills.TryGetValue(bomb, out bombKills))
-            {
-                bombKills = new BombKills();
-                _bombKills.Add(bomb, bombKills);
-            }
-            return bombKills;
-        }
-
         // Counts an enemy killed by a contender: towards its kill multiplier, which ends when no kill follows within the
         // expiry length, and the deeds its gamer's progress tracker counts.
         protected void CountKill(Contender killer, ref NinjaStateSnapshot victimPriorState, NinjaKilledEventArgs e)
@@ -360,19 +348,18 @@ namespace NinjaCrash.Game.Components
             if (tracker == null)
                 return;
             tracker.OnEnemyKilled();
-            NinjaStateSnapshot killerState = killer.Ninja.CreateStateSnapshot();
+            NinjaStateSnapshot killerState = e.Projectile != null ? e.Projectile.OwnerState : killer.Ninja.CreateStateSnapshot();
             if (killerState.Falling)
                 tracker.OnEnemyKilledWhilstFalling();
             else if (killerState.LanternCount == 0 && (killerState.State == NinjaState.Walking || killerState.State == NinjaState.BuildingLantern))
                 tracker.OnEnemyKilledWhilstGroundedWithNoLanterns();
             if (e.Cause == CauseOfDeath.Attack && victimPriorState.Falling)
                 tracker.OnFallingEnemyKicked();
-            if (e.HazardType == HazardType.Explosion && e.Projectile != null)
+            if (e.HazardType == HazardType.Explosion)
             {
-                BombKills bombKills = GetBombKills(e.Projectile);
-                bombKills.EnemyKills++;
-                tracker.OnEnemiesKilledByOneBomb(bombKills.EnemyKills);
-                if (bombKills.OwnerKilled)
+                bool ownerKilled = _suicideBombs.Contains(e.Projectile);
+                tracker.OnEnemiesKilledByOneBomb(ownerKilled ? e.Projectile.KillCount - 1 : e.Projectile.KillCount);
+                if (ownerKilled)
                     tracker.OnKamikazeKill();
             }
         }
@@ -437,12 +424,6 @@ namespace NinjaCrash.Game.Components
             // Lives left, counting the current ninja; negative for no limit.
             public int Lives { get; set; }
             public int KillMultiplierCount { get; set; }
-        }
-
-        private sealed class BombKills
-        {
-            public int EnemyKills;
-            public bool OwnerKilled;
         }
         #endregion
     }
