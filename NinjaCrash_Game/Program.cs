@@ -7,9 +7,11 @@ namespace NinjaCrash.Game
     {
         private static int Main(string[] args)
         {
+            NCGame game;
             try
             {
                 LaunchParameters.Initialize(new CommandLineArguments(args));
+                game = new NCGame();
             }
             catch (CommandLineArgumentsException e)
             {
@@ -17,7 +19,7 @@ namespace NinjaCrash.Game
                 return 1;
             }
 
-            using (var game = new NCGame())
+            using (game)
             {
                 game.Components.Add(new VirtualGamePads(game));
                 game.Run();
