@@ -17,6 +17,7 @@ namespace NinjaCrash.Game
         private static readonly Random _random;
         private readonly AIPlayerParameters _parameters;
         private readonly NinjaParameters _ninjaParameters;
+        private readonly LanternParameters _lanternParameters;
         private readonly float _aptitude;
         private readonly float _minTimeBetweenJumps;
         private readonly List<NavigationGraph.Node> _path = new List<NavigationGraph.Node>();
@@ -41,6 +42,7 @@ namespace NinjaCrash.Game
         {
             _parameters = context.Content.Load<AIPlayerParameters>("gameparameters#" + ParametersAssetName);
             _ninjaParameters = context.Content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
+            _lanternParameters = context.Content.Load<LanternParameters>(AbstractLantern.ParametersAssetName);
             _aptitude = aptitude;
             _minTimeBetweenJumps = _parameters.Movement.MinTimeBetweenJumps / MathHelper.Clamp(aptitude, 0.25f, 1f);
             _enabled = true;
@@ -87,7 +89,7 @@ namespace NinjaCrash.Game
             }
 
             bool grounded = _ninja.State == NinjaState.Walking || _ninja.State == NinjaState.BuildingLantern;
-            if (grounded && _ninja.LanternCount == 0)
+            if (grounded && (_ninja.LanternCount == 0 || (_ninja.State == NinjaState.BuildingLantern && _ninja.LanternCount < UsefulLanternCount)))
             {
                 BuildLanterns(elapsedSeconds);
                 return;
@@ -101,6 +103,16 @@ namespace NinjaCrash.Game
                 target = GetWanderTarget(elapsedSeconds);
             KeepWithinAltitudes(ref target);
             MoveTowards(ref target, elapsedSeconds);
+        }
+
+        // As many lanterns as keep the ninja from floating up by themselves: more would leave it stuck under the sky.
+        private int UsefulLanternCount
+        {
+            get
+            {
+                int count = (int)(_ninja.Mass * _context.World.Gravity.Y / _lanternParameters.AttachedFlotationForce);
+                return MathHelper.Clamp(count, 1, _ninja.MaxLanternCount);
+            }
         }
 
         // Stands still and presses in rhythm: as fast as the boost period asks, slowed by a lesser aptitude.
@@ -218,7 +230,7 @@ namespace NinjaCrash.Game
         private bool TryGetStrayLanternTarget(float elapsedSeconds, out Vector2 target)
         {
             target = Vector2.Zero;
-            if (_ninja.LanternCount >= _ninja.MaxLanternCount)
+            if (_ninja.LanternCount >= UsefulLanternCount)
                 return false;
             AbstractLantern nearest = null;
             float nearestDistance = GetAwareness(_parameters.StrayLanternAwarenessRadius);
