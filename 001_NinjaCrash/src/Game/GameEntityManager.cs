@@ -8,76 +8,50 @@ using NinjaCrash.Templates.GameEntities;
 namespace NinjaCrash.Game {
     public sealed class GameEntityManager {
         private bool _updating;
-        private readonly List<IGameEntity> _entities = new List<IGameEntity>();
-        private readonly List<IGameEntity> _added = new List<IGameEntity>();
-        private readonly List<IGameEntity> _removed = new List<IGameEntity>();
+        private readonly List<IGameEntity> _entities = new(), _added = new(), _removed = new();
 
         public const float WorldWidth = 1280 / GameConstants.PixelsPerMeter;
         public const float SouthBorder = 720 / GameConstants.PixelsPerMeter + 1;
 
         internal GameContext Context { get; set; }
 
+        // While updating, additions and removals wait for the end of the current phase.
         public void Add(IGameEntity entity) {
-            if (_updating) {
-                _added.Add(entity);
-                return;
-            }
-            _entities.Add(entity);
-            entity.Initialize(this);
+            _added.Add(entity);
+            if (!_updating)
+                Flush();
         }
 
-        public IGameEntity Add(IGameEntityTemplate template) {
-            var entity = (IGameEntity)Activator.CreateInstance(
-                template.GameEntityType,
-                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                null,
-                new object[] { Context, template },
-                null);
-            Add(entity);
-            return entity;
+        public void Add(IGameEntityTemplate template) {
+            Add((IGameEntity)Activator.CreateInstance(template.GameEntityType,
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { Context, template }, null));
         }
 
         public void Remove(IGameEntity entity) {
-            if (_updating)
-                _removed.Add(entity);
-            else if (!entity.IsDisposed)
-                entity.Dispose(this);
+            _removed.Add(entity);
+            if (!_updating)
+                Flush();
         }
 
         public IEnumerable<T> GetEntities<T>() {
-            for (int i = 0; i < _entities.Count; i++) {
-                var entity = _entities[i];
-                if (entity is T && !entity.IsDisposed)
-                    yield return (T)entity;
-            }
+            for (int i = 0; i < _entities.Count; i++)
+                if (_entities[i] is T && !_entities[i].IsDisposed)
+                    yield return (T)_entities[i];
         }
 
         public void Update(float elapsedSeconds) {
-            var context = Context;
             _updating = true;
-            context.UpdatePhase = UpdatePhase.Timeline;
-            context.Timeline.AddTime(elapsedSeconds);
+            Context.UpdatePhase = UpdatePhase.Timeline;
+            Context.Timeline.AddTime(elapsedSeconds);
+            Step(UpdatePhase.PreWorldStep, e => e.PreWorldStepUpdate(elapsedSeconds));
+            Step(UpdatePhase.WorldStep, null);
+            Context.World.Step(elapsedSeconds);
             Flush();
-            context.UpdatePhase = UpdatePhase.PreWorldStep;
-            for (int i = 0; i < _entities.Count; i++)
-                if (!_entities[i].IsDisposed)
-                    _entities[i].PreWorldStepUpdate(elapsedSeconds);
+            WrapEntities(Context.LevelTemplate.VerticalWorldWrap);
+            Step(UpdatePhase.PostWorldStep, e => e.PostWorldStepUpdate(elapsedSeconds));
+            Step(UpdatePhase.PreSceneDraw, e => e.PreSceneDrawUpdate(elapsedSeconds));
             Flush();
-            context.UpdatePhase = UpdatePhase.WorldStep;
-            context.World.Step(elapsedSeconds);
-            Flush();
-            WrapEntities(context.LevelTemplate.VerticalWorldWrap);
-            context.UpdatePhase = UpdatePhase.PostWorldStep;
-            for (int i = 0; i < _entities.Count; i++)
-                if (!_entities[i].IsDisposed)
-                    _entities[i].PostWorldStepUpdate(elapsedSeconds);
-            Flush();
-            context.UpdatePhase = UpdatePhase.PreSceneDraw;
-            for (int i = 0; i < _entities.Count; i++)
-                if (!_entities[i].IsDisposed)
-                    _entities[i].PreSceneDrawUpdate(elapsedSeconds);
-            Flush();
-            context.UpdatePhase = UpdatePhase.NotUpdating;
+            Context.UpdatePhase = UpdatePhase.NotUpdating;
             _updating = false;
             _entities.RemoveAll(e => e.IsDisposed);
         }
@@ -87,46 +61,44 @@ namespace NinjaCrash.Game {
                 if (!entity.IsDisposed)
                     entity.Dispose(this);
             _entities.Clear();
-            _added.Clear();
-            _removed.Clear();
+        }
+
+        // Applies the changes of the phase before, then enters the phase and updates each entity (if given an update).
+        private void Step(UpdatePhase phase, Action<IGameEntity> update) {
+            Flush();
+            Context.UpdatePhase = phase;
+            for (int i = 0; update != null && i < _entities.Count; i++)
+                if (!_entities[i].IsDisposed)
+                    update(_entities[i]);
         }
 
         private void Flush() {
-            while (_added.Count > 0 || _removed.Count > 0) {
-                var added = _added.ToArray();
-                _added.Clear();
-                foreach (var entity in added) {
+            while (_added.Count + _removed.Count > 0) {
+                var list = _added.Count > 0 ? _added : _removed;
+                var entity = list[0];
+                list.RemoveAt(0);
+                if (list == _added) {
                     _entities.Add(entity);
                     entity.Initialize(this);
-                }
-                var removed = _removed.ToArray();
-                _removed.Clear();
-                foreach (var entity in removed)
-                    if (!entity.IsDisposed)
-                        entity.Dispose(this);
+                } else if (!entity.IsDisposed)
+                    entity.Dispose(this);
             }
         }
 
         private void WrapEntities(bool verticalWrap) {
-            const float north = GameConstants.WorldBoundaries.North;
+            const float north = GameConstants.WorldBoundaries.North, height = SouthBorder - north;
             foreach (var entity in GetEntities<IWorldWrappingGameEntity>()) {
-                Vector2 position = entity.Position;
-                Vector2 wrapped = position;
-                if (wrapped.X < 0)
-                    wrapped.X += WorldWidth;
-                else if (wrapped.X >= WorldWidth)
-                    wrapped.X -= WorldWidth;
-                if (wrapped.Y > SouthBorder) {
+                Vector2 position = entity.Position, wrapped = position;
+                wrapped.X += wrapped.X < 0 ? WorldWidth : wrapped.X >= WorldWidth ? -WorldWidth : 0;
+                if (wrapped.Y > SouthBorder)
                     entity.NotifySouthOfBorder(verticalWrap);
-                    if (verticalWrap)
-                        wrapped.Y -= SouthBorder - north;
-                } else if (wrapped.Y < north) {
-                    wrapped.Y = verticalWrap ? wrapped.Y + SouthBorder - north : north;
-                }
+                if (verticalWrap)
+                    wrapped.Y += wrapped.Y > SouthBorder ? -height : wrapped.Y < north ? height : 0;
+                else
+                    wrapped.Y = Math.Max(wrapped.Y, north);
                 if (wrapped != position && !entity.IsDisposed)
                     entity.Position = wrapped;
             }
-            Flush();
         }
     }
 }

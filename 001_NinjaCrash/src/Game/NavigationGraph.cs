@@ -322,7 +322,7 @@ namespace NinjaCrash.Game {
 
         // Builds a grid over the free space of the play area (points off the platforms, the ocean and the hazards),
         // each node joined to its free neighbours; the world wraps left to right, and top to bottom if asked.
-        public static NavigationGraph Build(World world, bool verticalWorldWrap = false) {
+        public static NavigationGraph Build(World world, bool verticalWorldWrap) {
             int columns = (int)Math.Round(WorldWidth / NodeSpacing);
             int rows = (int)Math.Round(WorldHeight / NodeSpacing);
             var indices = new int[columns, rows];

@@ -60,7 +60,7 @@ namespace NinjaCrash
             private static bool IsDirectorySeparatorChar(char c)
             {
                 bool result = c == Path.DirectorySeparatorChar
-                    || c == Path.AltDirectorySeparatorChar;
+                    || c == Path.AltDirectorySeparatorChar || c == '\\';
                 return result;
             }
 

@@ -5,7 +5,6 @@ using NinjaCrash.Game;
 using NinjaCrash.Game.GameEntities;
 using System.Collections.Generic;
 using NinjaCrash.Templates.GameEntities;
-using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities {
@@ -43,12 +42,10 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
-            _running = false;
             _phaseTimeRemaining = _template.SleepDuration;
             _initialized = true;
         }
 
-        // The swarm sleeps, then runs: while running, bats spawn in the region and fly across, fluttering up and down.
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             _phaseTimeRemaining -= elapsedSeconds;
             if (_phaseTimeRemaining <= 0f) {
@@ -56,49 +53,40 @@ namespace NinjaCrash.Game.GameEntities {
                 _phaseTimeRemaining += _running ? _template.RunDuration : _template.SleepDuration;
                 _spawnCredit = 0f;
             }
-
-            if (_running) {
-                _spawnCredit += _template.Bats.SpawnRate * elapsedSeconds;
-                for (; _spawnCredit >= 1f; _spawnCredit -= 1f)
+            if (_running)
+                for (_spawnCredit += _template.Bats.SpawnRate * elapsedSeconds; _spawnCredit >= 1f; _spawnCredit -= 1f)
                     SpawnBat();
-            }
-
             for (int i = _bats.Count - 1; i >= 0; i--) {
                 Bat bat = _bats[i];
                 bat.Age += elapsedSeconds;
                 if (bat.Age >= _template.Bats.LifeTime) {
                     bat.Renderable.Dispose();
                     _bats.RemoveAt(i);
-                    continue;
                 }
-                bat.X += bat.Speed * elapsedSeconds;
-                float y = bat.Altitude + bat.OscillationAmplitude * (float)Math.Sin(MathHelper.TwoPi * bat.Age / bat.OscillationPeriod);
-                bat.Renderable.Position = new Vector2(bat.X, y);
+                else
+                    bat.Renderable.Position = new Vector2(bat.Renderable.Position.X + bat.Speed * elapsedSeconds, bat.Altitude + bat.OscillationAmplitude * (float)Math.Sin(MathHelper.TwoPi * bat.Age / bat.OscillationPeriod));
             }
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             foreach (Bat bat in _bats)
                 bat.Renderable.Dispose();
-            _bats.Clear();
             _initialized = false;
         }
 
         private void SpawnBat() {
             BatSwarmTemplate.BatParameters parameters = _template.Bats;
             Rectangle region = parameters.SpawnRegion;
-            IRenderableTemplate[] renderables = parameters.Renderables;
+            float x = _random.NextFloat(region.Left, region.Right);
             Bat bat = new Bat {
-                X = _random.NextFloat(region.Left, region.Right),
                 Altitude = _random.NextFloat(region.Top, region.Bottom),
                 Speed = _random.NextFloat(parameters.MinSpeed, parameters.MaxSpeed),
-                Age = 0f,
                 OscillationAmplitude = _random.NextFloat(parameters.Oscillation.MaxAmplitude),
                 OscillationPeriod = _random.NextFloat(parameters.Oscillation.MinPeriod, parameters.Oscillation.MaxPeriod),
-                Renderable = _context.Scene.Add(renderables[_random.Next(renderables.Length)], parameters.SceneDepth),
+                Renderable = _context.Scene.Add(parameters.Renderables[_random.Next(parameters.Renderables.Length)], parameters.SceneDepth),
             };
             bat.Renderable.FlipHorizontally = bat.Speed < 0f;
-            bat.Renderable.Position = new Vector2(bat.X, bat.Altitude);
+            bat.Renderable.Position = new Vector2(x, bat.Altitude);
             _bats.Add(bat);
         }
 
@@ -108,7 +96,6 @@ namespace NinjaCrash.Game.GameEntities {
             public float Age;
             public float OscillationAmplitude;
             public float OscillationPeriod;
-            public float X;
             public Renderable Renderable;
         }
     }

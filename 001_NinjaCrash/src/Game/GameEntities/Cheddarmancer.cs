@@ -95,7 +95,9 @@ namespace NinjaCrash.Game.GameEntities {
             _heightOnPlatform = _template.Platform.Altitude - _platform.Body.Position.Y;
             SpriteDirection = 1;
             _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Ninjas);
-            _ninja = new Ninja(_context, ninjaParameters.Characters.Length - 1, (int)Team.Undead, ninjaParameters.AttachedLanterns.MaxAttached, Position);
+            NinjaParameters.CollisionVolumeParameters volume = ninjaParameters.CollisionVolume;
+            int lanternCount = AIPlayer.GetUsefulLanternCount(_context, volume.Width * volume.Height * volume.Density, ninjaParameters.AttachedLanterns.MaxAttached);
+            _ninja = new Ninja(_context, ninjaParameters.Characters.Length - 1, (int)Team.Undead, lanternCount, Position);
             gameEntityManager.Add(_ninja);
             _ninja.Withdraw();
             SetState_Waiting();

@@ -40,37 +40,29 @@ namespace NinjaCrash.Game.GameEntities {
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _clouds = new Cloud[_template.Clouds.Length];
             for (int i = 0; i < _clouds.Length; i++) {
-                CloudySkyTemplate.Cloud cloud = _template.Clouds[i];
-                _clouds[i] = new Cloud {
-                    InverseDensity = 1f / cloud.Density,
-                    RespawnDelay = 0f,
-                    Renderable = _context.Scene.Add(cloud.Renderable, SceneDepth.Background),
-                };
-                _clouds[i].Width = _clouds[i].Renderable.Size.X * cloud.Renderable.Scale.X;
-                Place(_clouds[i], _random.NextFloat(-_clouds[i].Width, Scene.VirtualWidth));
+                Cloud cloud = _clouds[i] = new Cloud { InverseDensity = 1f / _template.Clouds[i].Density, Renderable = _context.Scene.Add(_template.Clouds[i].Renderable, SceneDepth.Background) };
+                cloud.Width = cloud.Renderable.Size.X * _template.Clouds[i].Renderable.Scale.X;
+                Place(cloud, _random.NextFloat(-cloud.Width, Scene.VirtualWidth));
             }
             _initialized = true;
         }
 
-        // Clouds drift with the wind, lighter ones faster; one that has left the screen comes back upwind after its delay.
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             float wind = _template.WindSpeed * GameConstants.PixelsPerMeter;
             for (int i = 0; i < _clouds.Length; i++) {
                 Cloud cloud = _clouds[i];
-                if (cloud.RespawnDelay > 0f) {
-                    cloud.RespawnDelay -= elapsedSeconds;
-                    if (cloud.RespawnDelay <= 0f)
-                        Place(cloud, wind >= 0f ? -cloud.Width : Scene.VirtualWidth);
-                    continue;
-                }
-                cloud.X += wind * cloud.InverseDensity * elapsedSeconds;
-                cloud.Renderable.Position = new Vector2(cloud.X, cloud.Renderable.Position.Y);
-                if (cloud.X > Scene.VirtualWidth || cloud.X < -cloud.Width) {
+                if (cloud.RespawnDelay <= 0f) {
+                    float x = cloud.Renderable.Position.X + wind * cloud.InverseDensity * elapsedSeconds;
+                    cloud.Renderable.Position = new Vector2(x, cloud.Renderable.Position.Y);
+                    if (x <= Scene.VirtualWidth && x >= -cloud.Width)
+                        continue;
                     cloud.Renderable.Visible = false;
                     cloud.RespawnDelay = _template.Clouds[i].RespawnDelay;
-                    if (cloud.RespawnDelay <= 0f)
-                        Place(cloud, wind >= 0f ? -cloud.Width : Scene.VirtualWidth);
                 }
+                else
+                    cloud.RespawnDelay -= elapsedSeconds;
+                if (cloud.RespawnDelay <= 0f)
+                    Place(cloud, wind >= 0f ? -cloud.Width : Scene.VirtualWidth);
             }
         }
 
@@ -81,10 +73,7 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         private void Place(Cloud cloud, float x) {
-            float altitude = _random.NextFloat(_template.MinimumAltitude, _template.MaximumAltitude);
-            cloud.X = x;
-            cloud.RespawnDelay = 0f;
-            cloud.Renderable.Position = new Vector2(x, altitude * GameConstants.PixelsPerMeter);
+            cloud.Renderable.Position = new Vector2(x, _random.NextFloat(_template.MinimumAltitude, _template.MaximumAltitude) * GameConstants.PixelsPerMeter);
             cloud.Renderable.Visible = true;
         }
 
@@ -93,7 +82,6 @@ namespace NinjaCrash.Game.GameEntities {
             public float RespawnDelay;
             public Renderable Renderable;
             public float Width;
-            public float X;
         }
     }
 }

@@ -5,7 +5,6 @@ using NinjaCrash.Game.GameEntities;
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.Dynamics.Contacts;
 using NinjaCrash.Game.GameEntities.Effects;
 using NinjaCrash.Templates.GameEntities;
 using NinjaCrash.Templates.Parameters;
@@ -38,35 +37,32 @@ namespace NinjaCrash.Game.GameEntities {
         private Body _body;
         private Renderable[][] _layers;
         private Oscillation[] _oscillations;
-        private float[] _scrollOffsets;
 
         public Ocean(GameContext context, OceanTemplate template) {
             _context = context;
             _template = template;
         }
 
-        public float Altitude {
-            get {
-                return _parameters.Altitude;
-            }
-        }
+        public float Altitude { get { return _parameters.Altitude; } }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _parameters = _context.Content.Load<OceanParameters>("gameparameters#" + ParametersAssetName);
-            float middle = Scene.VirtualWidth * 0.5f / GameConstants.PixelsPerMeter;
-            _body = _parameters.Body.CreateBody(_context.World, new Vector2(middle, _parameters.Altitude), this);
+            _body = _parameters.Body.CreateBody(_context.World, new Vector2(GameEntityManager.WorldWidth / 2, _parameters.Altitude), this);
             _body.BodyType = BodyType.Static;
-            _body.OnCollision += body_OnCollision;
-            _body.OnSeparation += body_OnSeparation;
-
+            _body.OnCollision += (fixtureA, fixtureB, contact) => {
+                if (!fixtureB.IsSensor && _splashed.Add(fixtureB.Body)) {
+                    OceanTemplate.SplashEffectTemplate splash = fixtureB.Body.UserData is Ninja ? _template.NinjaSplashEffect : _template.MiscSplashEffect;
+                    _context.GameEntities.Add(new StationaryEffect(_context, splash.SpriteInstance, SceneDepth.Effects, new Vector2(fixtureB.Body.Position.X, _parameters.Altitude)));
+                    _context.Audio.Play(splash.SoundEffect);
+                }
+                return true;
+            };
+            _body.OnSeparation += (fixtureA, fixtureB) => _splashed.Remove(fixtureB.Body);
             _layers = new Renderable[_template.Layers.Length][];
-            _oscillations = new Oscillation[_template.Layers.Length];
-            _scrollOffsets = new float[_template.Layers.Length];
+            _oscillations = new Oscillation[_layers.Length];
             for (int i = 0; i < _layers.Length; i++) {
                 OceanTemplate.LayerTemplate layer = _template.Layers[i];
-                _layers[i] = new Renderable[layer.RenderableCount];
-                for (int j = 0; j < layer.RenderableCount; j++)
-                    _layers[i][j] = _context.Scene.Add(layer.Renderable, layer.SceneDepth);
+                _layers[i] = Array.ConvertAll(new int[layer.RenderableCount], j => _context.Scene.Add(layer.Renderable, layer.SceneDepth));
                 _oscillations[i].MaximumDeviation = layer.VerticalOscillation.MaximumDeviation;
                 _oscillations[i].Frequency = layer.VerticalOscillation.Frequency;
             }
@@ -74,19 +70,15 @@ namespace NinjaCrash.Game.GameEntities {
             ((IGameEntity)this).PreWorldStepUpdate(0f);
         }
 
-        // Scrolls each layer of waves sideways (its tiles overlap by PixelHPosOffset) and bobs it up and down.
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             for (int i = 0; i < _layers.Length; i++) {
                 OceanTemplate.LayerTemplate layer = _template.Layers[i];
-                if (_layers[i].Length == 0)
-                    continue;
-                Renderable first = _layers[i][0];
-                float tileWidth = first.Size.X * layer.Renderable.Scale.X - PixelHPosOffset;
+                float tileWidth = _layers[i][0].Size.X * layer.Renderable.Scale.X - PixelHPosOffset;
                 _oscillations[i].ElapsedIntervals += elapsedSeconds * _oscillations[i].Frequency;
-                _scrollOffsets[i] = MathUtils.Wrap(_scrollOffsets[i] + layer.HorizontalSpeed * GameConstants.PixelsPerMeter * elapsedSeconds, 0f, tileWidth);
+                _oscillations[i].ScrollOffset = MathUtils.Wrap(_oscillations[i].ScrollOffset + layer.HorizontalSpeed * GameConstants.PixelsPerMeter * elapsedSeconds, 0f, tileWidth);
                 float y = (_parameters.Altitude + _oscillations[i].MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * _oscillations[i].ElapsedIntervals)) * GameConstants.PixelsPerMeter;
                 for (int j = 0; j < _layers[i].Length; j++)
-                    _layers[i][j].Position = new Vector2(_scrollOffsets[i] + (j - 1) * tileWidth, y);
+                    _layers[i][j].Position = new Vector2(_oscillations[i].ScrollOffset + (j - 1) * tileWidth, y);
             }
         }
 
@@ -98,24 +90,11 @@ namespace NinjaCrash.Game.GameEntities {
             _initialized = false;
         }
 
-        private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
-            if (!fixtureB.IsSensor && _splashed.Add(fixtureB.Body)) {
-                OceanTemplate.SplashEffectTemplate splash = fixtureB.Body.UserData is Ninja ? _template.NinjaSplashEffect : _template.MiscSplashEffect;
-                Vector2 position = new Vector2(fixtureB.Body.Position.X, _parameters.Altitude);
-                _context.GameEntities.Add(new StationaryEffect(_context, splash.SpriteInstance, SceneDepth.Effects, position));
-                _context.Audio.Play(splash.SoundEffect);
-            }
-            return true;
-        }
-
-        private void body_OnSeparation(Fixture fixtureA, Fixture fixtureB) {
-            _splashed.Remove(fixtureB.Body);
-        }
-
         private struct Oscillation {
             public float MaximumDeviation;
             public float Frequency;
             public float ElapsedIntervals;
+            public float ScrollOffset;
         }
     }
 }

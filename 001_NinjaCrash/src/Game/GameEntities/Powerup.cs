@@ -46,7 +46,6 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         private static readonly Random _random = new Random();
-        private readonly PowerupType _type;
         private readonly Vector2 _position;
         private readonly PowerupsParameters.PowerupParameters _parameters;
         private readonly PowerupsParameters.SpawnerParameters _spawnerParameters;
@@ -55,29 +54,23 @@ namespace NinjaCrash.Game.GameEntities {
 
         public Powerup(GameContext context, PowerupType type, Vector2 position, PowerupsParameters parameters) {
             _context = context;
-            _type = type;
+            Type = type;
             _position = position;
             _radius = parameters.Radius;
             _parameters = parameters.Powerups[type];
             _spawnerParameters = parameters.Spawner;
         }
 
-        public PowerupType Type {
-            get {
-                return _type;
-            }
-        }
+        public PowerupType Type { get; }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _sensor = BodyFactory.CreateBody(_context.World, _position, this);
-            _sensor.BodyType = BodyType.Static;
             FixtureFactory.AttachCircle(_radius, 0f, _sensor, Vector2.Zero, this);
             _sensor.IsSensor = true;
             _renderable = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
             _renderable.Position = _position * GameConstants.PixelsPerMeter;
-
             float expireDelay = _random.NextFloat(_spawnerParameters.MinExpireDelay, _spawnerParameters.MaxExpireDelay);
-            _context.Timeline.AddEvent(StartFlashing, Math.Max(0f, expireDelay - _spawnerParameters.ExpireFlashDuration));
+            _context.Timeline.AddEvent(StartFlashing, expireDelay - _spawnerParameters.ExpireFlashDuration);
             _context.Timeline.AddEvent(Expire, expireDelay);
             _initialized = true;
         }
@@ -91,12 +84,8 @@ namespace NinjaCrash.Game.GameEntities {
             _initialized = false;
         }
 
-        private void StartFlashing() {
-            _context.Timeline.AddEvent(ToggleVisibility, _spawnerParameters.ExpireFlashPeriod, true);
-        }
+        private void StartFlashing() { _context.Timeline.AddEvent(ToggleVisibility, _spawnerParameters.ExpireFlashPeriod, true); }
 
-        private void Expire() {
-            _context.GameEntities.Remove(this);
-        }
+        private void Expire() { _context.GameEntities.Remove(this); }
     }
 }

@@ -6,7 +6,6 @@ using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Video;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.Dynamics.Contacts;
 using NinjaCrash.Templates.GameEntities;
 
 namespace NinjaCrash.Game.GameEntities {
@@ -39,8 +38,7 @@ namespace NinjaCrash.Game.GameEntities {
         public Stalactites(GameContext context, StalactitesTemplate template) {
             _context = context;
             _template = template;
-            _rubble = new ParticleSystem(context, template.Rubble.ParticleSystem);
-            _rubble.Enabled = false;
+            _rubble = new ParticleSystem(context, template.Rubble.ParticleSystem) { Enabled = false };
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
@@ -50,35 +48,35 @@ namespace NinjaCrash.Game.GameEntities {
             _initialized = true;
         }
 
-        private void QueueRubble() {
-            _timeToRubble = _template.Period + _random.NextBinomial() * _template.MaxPeriodDeviation;
-        }
+        private void QueueRubble() { _timeToRubble = _template.Period + _random.NextBinomial() * _template.MaxPeriodDeviation; }
 
-        // Rubble falls from the ceiling for a while as a warning, then a stalactite drops from the same place.
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
             if (_timeToDrop >= 0f) {
                 _timeToDrop -= elapsedSeconds;
                 if (_timeToDrop < 0f) {
                     _rubble.Enabled = false;
-                    Drop();
+                    var template = _template.Stalactite;
+                    Stalactite stalactite = new Stalactite { Body = template.Body.CreateBody(_context.World, _position + template.SpawnPositionOffset, this) };
+                    stalactite.Body.LinearVelocity = template.InitialVelocity;
+                    stalactite.Body.OnCollision += (fixtureA, fixtureB, contact) => {
+                        stalactite.Broken |= fixtureB.Body.UserData is FloatingPlatform || fixtureB.Body.UserData is Ocean;
+                        return true;
+                    };
+                    stalactite.Renderable = _context.Scene.Add(template.Renderable, template.SceneDepth);
+                    _stalactites.Add(stalactite);
                     QueueRubble();
                 }
             }
-            else {
-                _timeToRubble -= elapsedSeconds;
-                if (_timeToRubble <= 0f) {
-                    _position = _template.Position + _template.MaxPositionDeviation * new Vector2(_random.NextBinomial(), _random.NextBinomial());
-                    _rubble.Position = _position + _template.Rubble.ParticleSystem.Position;
-                    _rubble.Enabled = true;
-                    _context.Audio.Play(_template.Rubble.SoundEffect);
-                    _timeToDrop = _template.Rubble.Duration;
-                }
+            else if ((_timeToRubble -= elapsedSeconds) <= 0f) {
+                _position = _template.Position + _template.MaxPositionDeviation * new Vector2(_random.NextBinomial(), _random.NextBinomial());
+                _rubble.Position = _position + _template.Rubble.ParticleSystem.Position;
+                _rubble.Enabled = true;
+                _context.Audio.Play(_template.Rubble.SoundEffect);
+                _timeToDrop = _template.Rubble.Duration;
             }
-
-            float bottom = Scene.VirtualHeight / GameConstants.PixelsPerMeter + 1f;
             for (int i = _stalactites.Count - 1; i >= 0; i--) {
                 Stalactite stalactite = _stalactites[i];
-                if (stalactite.Broken || stalactite.Body.Position.Y > bottom) {
+                if (stalactite.Broken || stalactite.Body.Position.Y > GameEntityManager.SouthBorder) {
                     if (stalactite.Broken)
                         _context.Audio.Play(_template.Stalactite.SoundEffect);
                     stalactite.Body.Dispose();
@@ -101,26 +99,7 @@ namespace NinjaCrash.Game.GameEntities {
                 stalactite.Body.Dispose();
                 stalactite.Renderable.Dispose();
             }
-            _stalactites.Clear();
             _initialized = false;
-        }
-
-        private void Drop() {
-            StalactitesTemplate.StalactiteTemplate template = _template.Stalactite;
-            Stalactite stalactite = new Stalactite();
-            stalactite.Body = template.Body.CreateBody(_context.World, _position + template.SpawnPositionOffset, this);
-            stalactite.Body.LinearVelocity = template.InitialVelocity;
-            stalactite.Body.OnCollision += (fixtureA, fixtureB, contact) => stalactite_OnCollision(stalactite, fixtureB);
-            stalactite.Renderable = _context.Scene.Add(template.Renderable, template.SceneDepth);
-            stalactite.Renderable.Position = stalactite.Body.Position * GameConstants.PixelsPerMeter;
-            _stalactites.Add(stalactite);
-        }
-
-        // A stalactite knocks whatever it meets and breaks on a platform or the ocean.
-        private bool stalactite_OnCollision(Stalactite stalactite, Fixture other) {
-            if (other.Body.UserData is FloatingPlatform || other.Body.UserData is Ocean)
-                stalactite.Broken = true;
-            return true;
         }
 
         private sealed class Stalactite {

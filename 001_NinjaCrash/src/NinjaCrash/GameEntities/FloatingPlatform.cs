@@ -34,101 +34,67 @@ namespace NinjaCrash.Game.GameEntities
             private Renderable[] _shineRenderables;
             private float _timeToNextSparkle;
 
-            public SpikeSet(
-                FloatingPlatform platform,
-                FloatingPlatformTemplate.SpikeSetTemplate template)
+            public SpikeSet(FloatingPlatform platform, FloatingPlatformTemplate.SpikeSetTemplate template)
             {
                 _platform = platform;
                 _template = template;
-                _spikes = new ISpike[template.Spikes.Length];
                 _prevSpikeIndex = -1;
-            }
-
-            public void Initialize()
-            {
-                for (int i = 0; i < _spikes.Length; i++)
-                {
-                    FloatingPlatformTemplate.SpikeTemplate spike = _template.Spikes[i];
-                    _spikes[i] = new DirectionalSpike(_platform.Context, _platform.Body, spike.Position, spike.Angle);
-                    _spikes[i].PiercedSomething += spike_PiercedSomething;
-                }
-                FloatingPlatformParameters.SpikesParameters parameters = _platform.Parameters.Spikes;
-                _sparkleRenderables = _platform.AddRenderables(parameters.SparkleEffect.RenderablePool, SceneDepth.Effects);
-                _shineRenderables = _platform.AddRenderables(_template.ShineRenderables, SceneDepth.Platforms);
+                _spikes = Array.ConvertAll(template.Spikes, s => (ISpike)new DirectionalSpike(platform.Context, platform.Body, s.Position, s.Angle));
+                foreach (ISpike spike in _spikes)
+                    spike.PiercedSomething += spike_PiercedSomething;
+                _sparkleRenderables = platform.AddRenderables(platform.Parameters.Spikes.SparkleEffect.RenderablePool, SceneDepth.Effects);
+                _shineRenderables = platform.AddRenderables(template.ShineRenderables, SceneDepth.Platforms);
                 foreach (Renderable renderable in _sparkleRenderables)
                     renderable.Visible = false;
-                _currentShineTime = parameters.ShineEffect.Duration;
+                _currentShineTime = platform.Parameters.Spikes.ShineEffect.Duration;
                 QueueSparkle();
             }
 
-            private void QueueSparkle()
-            {
-                _timeToNextSparkle = _template.SparklePeriod + _platform.Random.NextBinomial() * _template.SparklePeriod_MaxDeviation;
-            }
+            private void QueueSparkle() { _timeToNextSparkle = _template.SparklePeriod + _platform.Random.NextBinomial() * _template.SparklePeriod_MaxDeviation; }
 
-            public void Update(
-                float elapsedSeconds,
-                Vector2 platformPosition)
+            public void Update(float elapsedSeconds, Vector2 platformPosition)
             {
-                FloatingPlatformParameters.SpikesParameters parameters = _platform.Parameters.Spikes;
-
                 _timeToNextSparkle -= elapsedSeconds;
                 if (_timeToNextSparkle <= 0f)
                 {
                     CreateSparkle();
                     QueueSparkle();
                 }
-
-                FloatingPlatformParameters.SpikesParameters.SparkleEffectParameters sparkle = parameters.SparkleEffect;
+                var sparkle = _platform.Parameters.Spikes.SparkleEffect;
                 for (int i = _sparkles.Count - 1; i >= 0; i--)
                 {
                     SpikeSparkle s = _sparkles[i];
                     Renderable renderable = _sparkleRenderables[s.SparkleIndex];
-                    s.CurrentTime += elapsedSeconds;
-                    if (s.CurrentTime >= sparkle.Duration)
+                    float t = s.CurrentTime += elapsedSeconds;
+                    if (t >= sparkle.Duration)
                     {
                         renderable.Visible = false;
                         _sparkles.RemoveAt(i);
                         continue;
                     }
-                    float t = s.CurrentTime;
                     renderable.Position = ((DirectionalSpike)_spikes[s.SpikeIndex]).TipPosition * GameConstants.PixelsPerMeter;
                     renderable.Color = new Vector4(1f, 1f, 1f, sparkle.DurationCoefficientA * t * t + sparkle.DurationCoefficientB * t);
                 }
-
-                FloatingPlatformParameters.SpikesParameters.ShineEffectParameters shine = parameters.ShineEffect;
-                _currentShineTime = Math.Min(_currentShineTime + elapsedSeconds, shine.Duration);
-                float shineAlpha = shine.DurationCoefficientA * _currentShineTime * _currentShineTime + shine.DurationCoefficientB * _currentShineTime;
+                var shine = _platform.Parameters.Spikes.ShineEffect;
+                float time = _currentShineTime = Math.Min(_currentShineTime + elapsedSeconds, shine.Duration);
                 foreach (Renderable renderable in _shineRenderables)
                 {
                     renderable.Position = platformPosition;
-                    renderable.Color = new Vector4(1f, 1f, 1f, shineAlpha);
+                    renderable.Color = new Vector4(1f, 1f, 1f, shine.DurationCoefficientA * time * time + shine.DurationCoefficientB * time);
                 }
             }
 
             private void CreateSparkle()
             {
-                int sparkleIndex = 0;
-                while (sparkleIndex < _sparkleRenderables.Length && _sparkleRenderables[sparkleIndex].Visible)
-                    sparkleIndex++;
-                if (sparkleIndex == _sparkleRenderables.Length || _spikes.Length == 0)
+                int sparkleIndex = Array.FindIndex(_sparkleRenderables, r => !r.Visible);
+                if (sparkleIndex < 0 || _spikes.Length == 0)
                     return;
-
                 int spikeIndex = _platform.Random.Next(_spikes.Length);
                 if (spikeIndex == _prevSpikeIndex && _spikes.Length > 1)
                     spikeIndex = (spikeIndex + 1) % _spikes.Length;
                 _prevSpikeIndex = spikeIndex;
-
                 _sparkleRenderables[sparkleIndex].Visible = true;
-                _sparkles.Add(new SpikeSparkle { SpikeIndex = spikeIndex, SparkleIndex = sparkleIndex, CurrentTime = 0f });
-            }
-
-            public void Dispose()
-            {
-                foreach (ISpike spike in _spikes)
-                    spike.PiercedSomething -= spike_PiercedSomething;
-                DisposeRenderables(_sparkleRenderables);
-                DisposeRenderables(_shineRenderables);
+                _sparkles.Add(new SpikeSparkle { SpikeIndex = spikeIndex, SparkleIndex = sparkleIndex });
             }
 
             private class SpikeSparkle
@@ -200,6 +166,7 @@ namespace NinjaCrash.Game.GameEntities
         private static readonly Random _random;
         private readonly FloatingPlatformTemplate _template;
         private readonly FloatingPlatformParameters _parameters;
+        private readonly List<Renderable> _allRenderables = new List<Renderable>();
         private Body _body;
         private Renderable[] _renderables;
         private Renderable[] _glowRenderables;
@@ -208,9 +175,7 @@ namespace NinjaCrash.Game.GameEntities
         private float[] _debriPhases;
         private float _time;
 
-        public FloatingPlatform(
-            GameContext context,
-            FloatingPlatformTemplate template)
+        public FloatingPlatform(GameContext context, FloatingPlatformTemplate template)
         {
             _context = context;
             _template = template;
@@ -219,45 +184,23 @@ namespace NinjaCrash.Game.GameEntities
             _oscillationMaxDeviation = template.VerticalOscillation.MaximumDeviation;
             _oscillate = true;
             _elapsedIntervals = (float)_random.NextDouble();
-
-            FloatingPlatformTemplate.SpikeSetTemplate[] spikeSets = template.SpikeSets ?? new FloatingPlatformTemplate.SpikeSetTemplate[0];
-            _spikeSets = new SpikeSet[spikeSets.Length];
-            for (int i = 0; i < spikeSets.Length; i++)
-                _spikeSets[i] = new SpikeSet(this, spikeSets[i]);
-
-            ParticleSystemTemplate[] particleSystems = template.ParticleSystems ?? new ParticleSystemTemplate[0];
-            _particleSystems = new ParticleSystem[particleSystems.Length];
-            for (int i = 0; i < particleSystems.Length; i++)
-                _particleSystems[i] = new ParticleSystem(context, particleSystems[i]);
+            _spikeSets = new SpikeSet[template.SpikeSets == null ? 0 : template.SpikeSets.Length];
+            _particleSystems = Array.ConvertAll(template.ParticleSystems ?? new ParticleSystemTemplate[0], p => new ParticleSystem(context, p));
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
             _body = _template.Body.CreateBody(_context.World, _template.Position, this);
             _body.BodyType = BodyType.Kinematic;
-
             _renderables = AddRenderables(_template.Renderables, SceneDepth.Platforms);
-
-            FloatingPlatformTemplate.GlowParameters[] glows = _template.Glows ?? new FloatingPlatformTemplate.GlowParameters[0];
-            _glowRenderables = new Renderable[glows.Length];
-            for (int i = 0; i < glows.Length; i++)
-                _glowRenderables[i] = _context.Scene.Add(glows[i].Renderable, SceneDepth.Platforms);
-
-            _debriRenderables = new Renderable[_template.FloatingDebri.Length];
-            _debriPhases = new float[_debriRenderables.Length];
-            for (int i = 0; i < _debriRenderables.Length; i++)
-            {
-                _debriRenderables[i] = _context.Scene.Add(_template.FloatingDebri[i].Renderable, _template.FloatingDebri[i].SceneDepth);
-                _debriPhases[i] = (float)_random.NextDouble();
-            }
-
+            _glowRenderables = AddRenderables(Array.ConvertAll(_template.Glows ?? new FloatingPlatformTemplate.GlowParameters[0], g => g.Renderable), SceneDepth.Platforms);
+            _debriRenderables = Array.ConvertAll(_template.FloatingDebri, d => AddRenderables(new[] { d.Renderable }, d.SceneDepth)[0]);
+            _debriPhases = Array.ConvertAll(_debriRenderables, r => (float)_random.NextDouble());
             _lanternRenderables = AddRenderables(_template.Lanterns.Renderables, SceneDepth.Platforms);
-
-            foreach (SpikeSet spikeSet in _spikeSets)
-                spikeSet.Initialize();
+            for (int i = 0; i < _spikeSets.Length; i++)
+                _spikeSets[i] = new SpikeSet(this, _template.SpikeSets[i]);
             foreach (ParticleSystem particleSystem in _particleSystems)
                 gameEntityManager.Add(particleSystem);
-
             _initialized = true;
             ((IGameEntity)this).PreSceneDrawUpdate(0f);
         }
@@ -270,8 +213,6 @@ namespace NinjaCrash.Game.GameEntities
                 _body.LinearVelocity = Vector2.Zero;
                 return;
             }
-
-            // The body is kinematic: a velocity that reaches the next point of the oscillation carries what stands on it.
             _elapsedIntervals += elapsedSeconds * _oscillationFrequency;
             float y = _template.Position.Y + _oscillationMaxDeviation * (float)Math.Sin(MathHelper.TwoPi * _elapsedIntervals);
             _body.LinearVelocity = new Vector2(0f, (y - _body.Position.Y) / elapsedSeconds);
@@ -286,30 +227,23 @@ namespace NinjaCrash.Game.GameEntities
         {
             _time += elapsedSeconds;
             Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
-
             foreach (Renderable renderable in _renderables)
                 renderable.Position = position;
-
             for (int i = 0; i < _glowRenderables.Length; i++)
             {
-                float strength = 0.5f + 0.5f * (float)Math.Sin(MathHelper.TwoPi * _template.Glows[i].Frequency * _time);
                 _glowRenderables[i].Position = position;
-                _glowRenderables[i].Color = new Vector4(1f, 1f, 1f, strength);
+                _glowRenderables[i].Color = new Vector4(1f, 1f, 1f, 0.5f + 0.5f * (float)Math.Sin(MathHelper.TwoPi * _template.Glows[i].Frequency * _time));
             }
-
             for (int i = 0; i < _debriRenderables.Length; i++)
             {
-                FloatingPlatformTemplate.OscillationTemplate oscillation = _template.FloatingDebri[i].VerticalOscillation;
+                var oscillation = _template.FloatingDebri[i].VerticalOscillation;
                 float offset = oscillation.MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * (oscillation.Frequency * _time + _debriPhases[i]));
                 _debriRenderables[i].Position = position + new Vector2(0f, offset * GameConstants.PixelsPerMeter);
             }
-
             for (int i = 0; i < _lanternRenderables.Length; i++)
                 _lanternRenderables[i].Position = (_body.Position + _template.Lanterns.Anchors[i]) * GameConstants.PixelsPerMeter;
-
             foreach (SpikeSet spikeSet in _spikeSets)
                 spikeSet.Update(elapsedSeconds, position);
-
             for (int i = 0; i < _particleSystems.Length; i++)
                 _particleSystems[i].Position = _body.Position + _template.ParticleSystems[i].Position;
         }
@@ -318,33 +252,17 @@ namespace NinjaCrash.Game.GameEntities
         {
             foreach (ParticleSystem particleSystem in _particleSystems)
                 gameEntityManager.Remove(particleSystem);
-            foreach (SpikeSet spikeSet in _spikeSets)
-                spikeSet.Dispose();
-            DisposeRenderables(_renderables);
-            DisposeRenderables(_glowRenderables);
-            DisposeRenderables(_debriRenderables);
-            DisposeRenderables(_lanternRenderables);
+            foreach (Renderable renderable in _allRenderables)
+                renderable.Dispose();
             _body.Dispose();
             _initialized = false;
         }
 
-        private Renderable[] AddRenderables(
-            IRenderableTemplate[] templates,
-            SceneDepth depth)
+        private Renderable[] AddRenderables(IRenderableTemplate[] templates, SceneDepth depth)
         {
-            if (templates == null)
-                return new Renderable[0];
-            Renderable[] renderables = new Renderable[templates.Length];
-            for (int i = 0; i < templates.Length; i++)
-                renderables[i] = _context.Scene.Add(templates[i], depth);
+            Renderable[] renderables = Array.ConvertAll(templates ?? new IRenderableTemplate[0], t => _context.Scene.Add(t, depth));
+            _allRenderables.AddRange(renderables);
             return renderables;
-        }
-
-        private static void DisposeRenderables(
-            Renderable[] renderables)
-        {
-            foreach (Renderable renderable in renderables)
-                renderable.Dispose();
         }
     }
 }

@@ -4,7 +4,6 @@ using NinjaCrash.Video;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Templates.Parameters;
 using System.Collections.Generic;
-using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Factories;
 using NinjaCrash.Templates.GameEntities;
 
@@ -49,9 +48,7 @@ namespace NinjaCrash.Game.GameEntities
         private Renderable _fingerRenderable;
         private float _watchTime;
 
-        public GiantFinger(
-            GameContext context,
-            GiantFingerTemplate template)
+        public GiantFinger(GameContext context, GiantFingerTemplate template)
         {
             _context = context;
             _template = template;
@@ -60,31 +57,30 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
             _parameters = _context.Content.Load<GiantFingerParameters>(ParametersAssetName);
-            float width = Scene.VirtualWidth / GameConstants.PixelsPerMeter;
-            GiantFingerParameters.WatchRegionParameters watch = _parameters.WatchRegion;
-
-            _watchRegionBody = BodyFactory.CreateBody(_context.World, new Vector2(width * 0.5f, watch.Altitude + watch.Height * 0.5f), this);
-            _watchRegionBody.BodyType = BodyType.Static;
-            FixtureFactory.AttachRectangle(width, watch.Height, 0f, Vector2.Zero, _watchRegionBody, this);
+            var watch = _parameters.WatchRegion;
+            float middle = GameEntityManager.WorldWidth / 2;
+            _watchRegionBody = BodyFactory.CreateBody(_context.World, new Vector2(middle, watch.Altitude + watch.Height / 2), this);
+            FixtureFactory.AttachRectangle(middle * 2, watch.Height, 0f, Vector2.Zero, _watchRegionBody, this);
             _watchRegionBody.IsSensor = true;
-            _watchRegionBody.OnCollision += watchRegion_OnCollision;
-            _watchRegionBody.OnSeparation += watchRegion_OnSeparation;
-
-            _fingerBody = _parameters.Finger.Body.CreateBody(_context.World, new Vector2(width * 0.5f, _parameters.Finger.StartAltitude), this);
+            _watchRegionBody.OnCollision += (fixtureA, fixtureB, contact) =>
+            {
+                Ninja ninja = fixtureB.Body.UserData as Ninja;
+                if (ninja != null && !_watchedNinjas.Contains(ninja))
+                    _watchedNinjas.Add(ninja);
+                return true;
+            };
+            _watchRegionBody.OnSeparation += (fixtureA, fixtureB) => _watchedNinjas.Remove(fixtureB.Body.UserData as Ninja);
+            _fingerBody = _parameters.Finger.Body.CreateBody(_context.World, new Vector2(middle, _parameters.Finger.StartAltitude), this);
             _fingerBody.BodyType = BodyType.Kinematic;
             _fingerRenderable = _context.Scene.Add(_parameters.Finger.Renderable, SceneDepth.Foreground);
-
-            _state = FingerState.Waiting;
-            _watchTime = 0f;
             _initialized = true;
             ((IGameEntity)this).PreSceneDrawUpdate(0f);
         }
 
-        // A ninja that lingers in the watch region for the delay gets pushed by the finger, aimed where it will be.
         void IGameEntity.PreWorldStepUpdate(
             float elapsedSeconds)
         {
-            GiantFingerParameters.FingerParameters finger = _parameters.Finger;
+            var finger = _parameters.Finger;
             switch (_state)
             {
                 case FingerState.Waiting:
@@ -93,8 +89,7 @@ namespace NinjaCrash.Game.GameEntities
                     if (_watchTime >= _parameters.WatchRegion.DelayToPush)
                     {
                         Ninja target = _watchedNinjas[0];
-                        float x = target.Position.X + target.Velocity.X * finger.LookAheadTime;
-                        _fingerBody.Position = new Vector2(x, finger.StartAltitude);
+                        _fingerBody.Position = new Vector2(target.Position.X + target.Velocity.X * finger.LookAheadTime, finger.StartAltitude);
                         _fingerBody.LinearVelocity = new Vector2(0f, -finger.PushSpeed);
                         _watchTime = 0f;
                         _state = FingerState.Pushing;
@@ -122,26 +117,6 @@ namespace NinjaCrash.Game.GameEntities
             float elapsedSeconds)
         {
             _fingerRenderable.Position = _fingerBody.Position * GameConstants.PixelsPerMeter;
-        }
-
-        private bool watchRegion_OnCollision(
-            Fixture fixtureA,
-            Fixture fixtureB,
-            Contact contact)
-        {
-            Ninja ninja = fixtureB.Body.UserData as Ninja;
-            if (ninja != null && !_watchedNinjas.Contains(ninja))
-                _watchedNinjas.Add(ninja);
-            return true;
-        }
-
-        private void watchRegion_OnSeparation(
-            Fixture fixtureA,
-            Fixture fixtureB)
-        {
-            Ninja ninja = fixtureB.Body.UserData as Ninja;
-            if (ninja != null)
-                _watchedNinjas.Remove(ninja);
         }
     }
 }

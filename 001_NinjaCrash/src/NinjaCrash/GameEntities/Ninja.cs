@@ -465,19 +465,7 @@ namespace NinjaCrash.Game.GameEntities
                 return ninja.GroundedState_OnPlatformCollision(f1, f2, contact);
             }
 
-            public override bool OnHitByProjectile(
-                Ninja ninja,
-                IProjectile projectile)
-            {
-                return ninja.AliveState_OnHitByProjectile(projectile);
-            }
-
-            public override bool OnHazardContact(
-                Ninja ninja,
-                IHazard hazard)
-            {
-                return ninja.AliveState_OnHazardContact(hazard);
-            }
+            public override bool OnHitByProjectile(Ninja ninja, IProjectile projectile) { return ninja.AliveState_OnHitByProjectile(projectile); }
         }
 
         private abstract class AirborneState : AbstractState
@@ -553,19 +541,7 @@ namespace NinjaCrash.Game.GameEntities
                 ninja.AirborneState_DieUnconditionally();
             }
 
-            public override bool OnHitByProjectile(
-                Ninja ninja,
-                IProjectile projectile)
-            {
-                return ninja.AliveState_OnHitByProjectile(projectile);
-            }
-
-            public override bool OnHazardContact(
-                Ninja ninja,
-                IHazard hazard)
-            {
-                return ninja.AliveState_OnHazardContact(hazard);
-            }
+            public override bool OnHitByProjectile(Ninja ninja, IProjectile projectile) { return ninja.AliveState_OnHitByProjectile(projectile); }
         }
 
         private sealed class WalkingState : GroundedState
@@ -778,8 +754,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private struct StateRecord
         {
-            public Vector2 Position;
-            public Vector2 Velocity;
+            public Vector2 Position, Velocity;
             public FacingDirection FacingDirection;
             public NinjaState State;
             public int LanternCount;
@@ -794,44 +769,28 @@ namespace NinjaCrash.Game.GameEntities
 
         private sealed class Inventory
         {
-            public PowerupType? OnDemandPowerup;
-            public PowerupType? AutoActivatePowerup;
+            public PowerupType? OnDemandPowerup, AutoActivatePowerup;
             public readonly KiteChute KiteChute = new KiteChute();
         }
 
         private readonly Inventory _inventory = new Inventory();
         private readonly List<AbstractLantern> _lanterns = new List<AbstractLantern>();
+        private readonly Dictionary<Fixture, Contact> _platformContacts = new Dictionary<Fixture, Contact>();
         private NinjaParameters _parameters;
         private Body _body;
-        private StateRecord _currentState;
-        private StateRecord _previousState;
+        private StateRecord _currentState, _previousState;
         private SpriteInstance _sprite;
-        private SpriteInstance _lanternBuildPrompt;
-        private Renderable _aimArrow;
+        private Renderable _lanternBuildPrompt, _aimArrow;
         private Vector2 _aimDirection;
-        private Vector2 _spawnPosition;
-        private bool _usePowerup;
-        private bool _sinking;
-        private bool _withdrawn;
-        private readonly Dictionary<Fixture, Contact> _platformContacts = new Dictionary<Fixture, Contact>();
-        private Fixture _fixture;
-        private float _buildProgress;
-        private float _timeSinceBuildPress;
-        private float _crashTimeRemaining;
-        private float _speedBoostTimeRemaining;
-        private float _invincibilityTimeRemaining;
-        private float _flashTime;
+        private bool _usePowerup, _sinking, _withdrawn;
+        private float _buildProgress, _timeSinceBuildPress, _crashTimeRemaining, _speedBoostTimeRemaining, _invincibilityTimeRemaining, _flashTime;
 
         public event NinjaKilledEventHandler Killed;
-        public event Action<Ninja> HardImpact;
+        public event Action<Ninja> HardImpact, Disposing, LanternCollected, LanternBuilt;
         public event Action<Ninja, bool> FlappedArms;
         public event Action<Ninja, PowerupType, Ninja> DefensivePowerupUsed;
         public event Action<Ninja, NinjaState, NinjaState> StateChanged;
-        public event Action<Ninja> Disposing;
-        public event Action<Ninja, PowerupType> PowerupCollected;
-        public event Action<Ninja, PowerupType> PowerupUsed;
-        public event Action<Ninja> LanternCollected;
-        public event Action<Ninja> LanternBuilt;
+        public event Action<Ninja, PowerupType> PowerupCollected, PowerupUsed;
 
         static Ninja()
         {
@@ -849,7 +808,9 @@ namespace NinjaCrash.Game.GameEntities
             _characterIndex = characterIndex;
             _team = team;
             _initialLanternCount = initialLanternCount;
-            _spawnPosition = position;
+            _currentState.Position = position;
+            _currentState.FacingDirection = FacingDirection.Right;
+            _state = State_Flying;
             _canCollectPowerups = true;
         }
 
@@ -857,7 +818,7 @@ namespace NinjaCrash.Game.GameEntities
 
         public int MaxLanternCount { get { return _parameters.AttachedLanterns.MaxAttached; } }
 
-        public bool IsFalling { get { return _state.Classification != NinjaState.Dead && _state != State_Walking && _state != State_BuildingLantern && _lanterns.Count == 0; } }
+        public bool IsWithdrawn { get { return _withdrawn; } }
 
         internal Body Body { get { return _body; } }
 
@@ -869,89 +830,74 @@ namespace NinjaCrash.Game.GameEntities
 
         private int FacingSign { get { return _currentState.FacingDirection == FacingDirection.Left ? -1 : 1; } }
 
-        public void Move(float movement)
-        {
-            _movement = MathHelper.Clamp(movement, -1, 1);
-        }
+        private Vector2 Aim { get { return _aimDirection.LengthSquared() > 0.01f ? Vector2.Normalize(_aimDirection) : new Vector2(FacingSign, 0); } }
+
+        public void Move(float movement) { _movement = MathHelper.Clamp(movement, -1, 1); }
 
         public void UsePowerup() { _usePowerup = true; }
 
+        internal bool IsEnemy(Ninja other) { return other != this && (other._team != _team || _context.FriendlyFire); }
+
+        public bool TakeProjectileHit(IProjectile projectile) { return _state.OnHitByProjectile(this, projectile); }
+
         public NinjaStateSnapshot CreateStateSnapshot()
         {
-            return new NinjaStateSnapshot(State, _lanterns.Count, IsFalling);
-        }
-
-        internal bool IsEnemy(Ninja other)
-        {
-            return other != this && (other._team != _team || _context.FriendlyFire);
-        }
-
-        public bool TakeProjectileHit(IProjectile projectile)
-        {
-            return _state.OnHitByProjectile(this, projectile);
+            return new NinjaStateSnapshot(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0);
         }
 
         public void CollectPowerup(PowerupType powerup)
         {
+            if (PowerupCollected != null)
+                PowerupCollected(this, powerup);
             switch (powerup)
             {
                 case PowerupType.ExtraLife:
-                    break;
+                    return;
+                case PowerupType.KiteChute:
+                case PowerupType.SpiritShield:
+                    _inventory.AutoActivatePowerup = powerup;
+                    return;
                 case PowerupType.SpeedBoost:
                     _speedBoostTimeRemaining = _parameters.Powerups.SpeedBoost.Duration;
                     break;
                 case PowerupType.IronLanterns:
-                    int count = _lanterns.Count;
-                    RemoveLanterns();
-                    for (int i = 0; i < count; i++)
+                    for (int i = DetachLanterns(true); i > 0; i--)
                         CreateLantern(true);
                     break;
                 case PowerupType.TenguSpirit:
                     _context.GameEntities.Add(new TenguSpirit(_context, this));
                     break;
-                case PowerupType.KiteChute:
-                case PowerupType.SpiritShield:
-                    _inventory.AutoActivatePowerup = powerup;
-                    break;
                 default:
                     _inventory.OnDemandPowerup = powerup;
-                    break;
+                    return;
             }
-
-            if (PowerupCollected != null)
-                PowerupCollected(this, powerup);
-            if (powerup == PowerupType.SpeedBoost || powerup == PowerupType.IronLanterns || powerup == PowerupType.TenguSpirit)
-                OnPowerupUsed(powerup);
-        }
-
-        private void CollectPowerup(Powerup powerup)
-        {
-            var collect = _parameters.Powerups.Collect;
-            _context.GameEntities.Add(new StationaryEffect(_context, collect.EffectSprite, SceneDepth.Effects, powerup.Position));
-            _context.GameEntities.Add(new Marquee(_context, powerup.PickupMessage, Position, collect.Marquee));
-            CollectPowerup(powerup.Type);
+            OnPowerupUsed(powerup);
         }
 
         public void Respawn(Vector2 position)
         {
-            Pricked = false;
-            Burning = false;
-            _sinking = false;
-            _withdrawn = false;
+            Pricked = Burning = _sinking = _withdrawn = false;
             _platformContacts.Clear();
             ClearAttacker();
             _body.Enabled = true;
             _body.IsSensor = false;
-            _body.Position = position;
-            _body.LinearVelocity = Vector2.Zero;
-            _currentState.Position = position;
-            _currentState.Velocity = Vector2.Zero;
+            _body.Position = _currentState.Position = position;
+            _body.LinearVelocity = _currentState.Velocity = Vector2.Zero;
             _previousState = _currentState;
             Visible = true;
             SetState_Flying();
             for (int i = _lanterns.Count; i < _initialLanternCount; i++)
                 CreateLantern();
             StartInvincibility();
+        }
+
+        public void Withdraw()
+        {
+            DetachLanterns(true);
+            _respawning = false;
+            _withdrawn = true;
+            _body.Enabled = false;
+            Visible = _lanternBuildPrompt.Visible = false;
         }
 
         private void OnPowerupUsed(PowerupType powerup)
@@ -969,9 +915,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private void CreateLantern(bool iron)
         {
-            AbstractLantern lantern = iron
-                ? (AbstractLantern)new IronLantern(_context, this, Position)
-                : new PaperLantern(_context, this, Position);
+            AbstractLantern lantern = iron ? (AbstractLantern)new IronLantern(_context, this, Position) : new PaperLantern(_context, this, Position);
             _context.GameEntities.Add(lantern);
             AttachLantern(lantern);
         }
@@ -990,39 +934,22 @@ namespace NinjaCrash.Game.GameEntities
             _lanterns.Remove(lantern);
         }
 
-        private void RemoveLanterns()
+        private int DetachLanterns(bool destroy)
         {
+            int count = _lanterns.Count;
             foreach (var lantern in _lanterns.ToArray())
             {
                 RemoveLantern(lantern);
-                _context.GameEntities.Remove(lantern);
+                if (destroy)
+                    _context.GameEntities.Remove(lantern);
             }
-        }
-
-        public bool IsWithdrawn { get { return _withdrawn; } }
-
-        public void Withdraw()
-        {
-            RemoveLanterns();
-            _withdrawn = true;
-            _respawning = false;
-            _body.Enabled = false;
-            Visible = false;
-            ((Renderable)_lanternBuildPrompt).Visible = false;
-        }
-
-        private void DetachLanterns()
-        {
-            while (_lanterns.Count > 0)
-                RemoveLantern(_lanterns[_lanterns.Count - 1]);
+            return count;
         }
 
         private void lantern_LanternHit(AbstractLantern lantern, Ninja attackedBy, IProjectile attackedWith)
         {
             RemoveLantern(lantern);
-            Vector2 away = _body.Position - lantern.BodyPosition;
-            if (away != Vector2.Zero)
-                _body.ApplyLinearImpulse(Vector2.Normalize(away) * _parameters.AttachedLanterns.BurstMagnitude);
+            ApplyBlast(lantern.BodyPosition, _parameters.AttachedLanterns.BurstMagnitude);
             _state.OnLanternDestroyed(this, attackedBy, attackedWith);
         }
 
@@ -1044,10 +971,8 @@ namespace NinjaCrash.Game.GameEntities
 
         private void UpdateFacingDirection()
         {
-            if (_movement < 0)
-                _currentState.FacingDirection = FacingDirection.Left;
-            else if (_movement > 0)
-                _currentState.FacingDirection = FacingDirection.Right;
+            if (_movement != 0)
+                _currentState.FacingDirection = _movement < 0 ? FacingDirection.Left : FacingDirection.Right;
         }
 
         private void SetState(AbstractState state)
@@ -1088,7 +1013,7 @@ namespace NinjaCrash.Game.GameEntities
                 _inventory.AutoActivatePowerup = null;
                 chute.State = KiteChuteState.Expanding;
                 chute.Tilt = 0;
-                ((Renderable)chute.Sprite).Visible = true;
+                chute.Sprite.Visible = true;
                 chute.Sprite.Play(KiteChuteAnimations.Expand, false);
                 PlaySound(parameters.ExpandingSoundEffect);
                 _body.LinearDamping = parameters.LinearDamping;
@@ -1098,47 +1023,36 @@ namespace NinjaCrash.Game.GameEntities
             PlayAnimation(Animations.Glide, true);
         }
 
-        private void SetState_BuildingLantern()
-        {
-            _buildProgress = 0;
-            _timeSinceBuildPress = 0;
-            SetState(State_BuildingLantern);
-            _sprite.Play(Animations.Build, true);
-            ((Renderable)_lanternBuildPrompt).Visible = _showPrompts;
-        }
-
         private void SetState_Dead(NinjaKilledEventArgs e)
         {
             var priorState = CreateStateSnapshot();
-            DetachLanterns();
+            var sounds = _parameters.SoundEffects;
+            DetachLanterns(false);
             RetractKiteChute();
             _respawning = false;
             _speedBoostTimeRemaining = 0;
-            _inventory.OnDemandPowerup = null;
-            _inventory.AutoActivatePowerup = null;
+            _inventory.OnDemandPowerup = _inventory.AutoActivatePowerup = null;
             if (e.Projectile != null)
                 e.Projectile.KillCount++;
             SetState(State_Dead);
-
             if (Burning || Pricked)
             {
-                PlaySound(Burning ? _parameters.SoundEffects.Burning : _parameters.SoundEffects.Prick);
+                PlaySound(Burning ? sounds.Burning : sounds.Prick);
                 _sprite.Play(Burning ? Animations.Burn : Animations.Prick, true);
                 _body.IsSensor = true;
                 _body.LinearVelocity = new Vector2(0, -(Burning ? _parameters.Burn.VerticalSpeed : _parameters.Prick.VerticalSpeed));
             }
             else
             {
-                if (e.Cause == CauseOfDeath.Crash)
+                bool crash = e.Cause == CauseOfDeath.Crash, lying = crash || _platformContacts.Count > 0;
+                if (crash)
                 {
-                    PlaySound(_parameters.SoundEffects.Crash);
+                    PlaySound(sounds.Crash);
                     _body.LinearVelocity = Vector2.Zero;
                 }
-                bool lying = e.Cause == CauseOfDeath.Crash || _platformContacts.Count > 0;
                 _sprite.Play(lying ? Animations.Crash_Dead : Animations.Fall_Dead, !lying);
                 _sinking = e.HazardType == HazardType.Ocean;
             }
-
             if (Killed != null)
                 Killed(this, ref priorState, e);
         }
@@ -1201,71 +1115,64 @@ namespace NinjaCrash.Game.GameEntities
             OnFlappedArms(emergency);
         }
 
-        private void AttackEnemies()
+        private bool Act(bool airborne)
         {
-            var volume = _parameters.CollisionVolume;
-            Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
-            foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
-            {
-                if (IsEnemy(enemy) && !enemy.IsDead && !enemy._withdrawn
-                    && Math.Abs(enemy.Position.X - reach.X) <= volume.Width
-                    && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
-                    enemy.TakeEnemyAttack(this);
-            }
+            if (_attack)
+                Attack(airborne);
+            else if (_usePowerup && _inventory.OnDemandPowerup != null)
+                ThrowPowerup(airborne);
+            else
+                return false;
+            return true;
         }
 
         private void Attack(bool airborne)
         {
+            var volume = _parameters.CollisionVolume;
+            Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
+            PlaySound(airborne ? _parameters.SoundEffects.Slash : _parameters.SoundEffects.Kick);
             if (airborne)
-            {
-                PlaySound(_parameters.SoundEffects.Slash);
                 SetState_Attacking(Animations.Slash);
-            }
             else
-            {
-                PlaySound(_parameters.SoundEffects.Kick);
                 _sprite.Play(Animations.Kick, false);
-            }
-            AttackEnemies();
+            foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
+                if (IsEnemy(enemy) && !enemy.IsDead && !enemy._withdrawn
+                    && Math.Abs(enemy.Position.X - reach.X) <= volume.Width && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
+                    enemy.TakeEnemyAttack(this);
         }
 
         private void ThrowPowerup(bool airborne)
         {
             var projectiles = _parameters.Projectiles;
             var powerup = _inventory.OnDemandPowerup.Value;
-            Vector2 position = _body.Position + new Vector2(projectiles.SpawnPositionOffset.X * FacingSign, projectiles.SpawnPositionOffset.Y);
-            Vector2 aim = _aimDirection.LengthSquared() > 0.01f ? Vector2.Normalize(_aimDirection) : new Vector2(FacingSign, 0);
-            var bombAngles = airborne ? projectiles.AirborneBombs : projectiles.GroundedBombs;
             var entities = _context.GameEntities;
-            _inventory.OnDemandPowerup = null;
-
+            var bombs = airborne ? projectiles.AirborneBombs : projectiles.GroundedBombs;
+            Vector2 position = _body.Position + new Vector2(projectiles.SpawnPositionOffset.X * FacingSign, projectiles.SpawnPositionOffset.Y);
+            _inventory.OnDemandPowerup = powerup == PowerupType.DoubleKunai ? PowerupType.Kunai : (PowerupType?)null;
             switch (powerup)
             {
                 case PowerupType.DoubleKunai:
                 case PowerupType.Kunai:
                     PlaySound(_parameters.SoundEffects.KunaiThrow);
-                    entities.Add(new Kunai(_context, this, position, aim));
-                    if (powerup == PowerupType.DoubleKunai)
-                        _inventory.OnDemandPowerup = PowerupType.Kunai;
+                    entities.Add(new Kunai(_context, this, position, Aim));
                     break;
                 case PowerupType.Kama:
-                    entities.Add(new Kama(_context, this, position, aim));
+                    entities.Add(new Kama(_context, this, position, Aim));
                     break;
                 case PowerupType.Whirlriken:
                     entities.Add(new Whirlriken(_context, this));
                     break;
+                case PowerupType.Fireballs:
+                    entities.Add(new Fireball(_context, this, position, Aim));
+                    break;
                 case PowerupType.Bomb:
-                    ThrowBomb(position, bombAngles.BombAngle);
+                    ThrowBomb(position, bombs.BombAngle);
                     break;
                 case PowerupType.DoubleBomb:
-                    ThrowBomb(position, bombAngles.DoubleBombAngle1);
-                    ThrowBomb(position, bombAngles.DoubleBombAngle2);
-                    break;
-                case PowerupType.Fireballs:
-                    entities.Add(new Fireball(_context, this, position, aim));
+                    ThrowBomb(position, bombs.DoubleBombAngle1);
+                    ThrowBomb(position, bombs.DoubleBombAngle2);
                     break;
             }
-
             OnPowerupUsed(powerup);
             if (airborne)
                 SetState_Attacking(Animations.Throw_Air);
@@ -1279,21 +1186,18 @@ namespace NinjaCrash.Game.GameEntities
             _context.GameEntities.Add(new Bomb(_context, this, position, velocity + _body.LinearVelocity));
         }
 
-        private bool IsLanding(Fixture f1, Contact contact)
+        private bool IsLanding(Contact contact)
         {
             Vector2 normal;
             Vector2[] points;
             contact.GetWorldManifold(out normal, out points);
-            if (contact.FixtureA != f1)
-                normal = -normal;
-            return normal.Y > 0.5f;
+            return (contact.FixtureA.Body == _body ? normal.Y : -normal.Y) > 0.5f;
         }
 
-        private bool Land(Fixture f1, Contact contact, bool mayCrash)
+        private bool Land(Contact contact, bool mayCrash)
         {
-            if (!IsLanding(f1, contact))
+            if (!IsLanding(contact))
                 return true;
-
             Vector2 velocity = Velocity;
             float speed = velocity.Length();
             if (mayCrash && speed >= _parameters.MinFallingSpeedToKill
@@ -1303,87 +1207,64 @@ namespace NinjaCrash.Game.GameEntities
                 if (IsDead)
                     return true;
             }
-
             RetractKiteChute();
             ClearAttacker();
             SetState_Walking();
-            if (speed >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
+            if (speed < _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
             {
-                PlaySound(_parameters.SoundEffects.Bounce);
-                OnHardImpact();
-                if (_lanterns.Count == 0)
-                {
-                    _crashTimeRemaining = _parameters.CrashDuration;
-                    _sprite.Play(Animations.Crash_Alive, false);
-                }
-            }
-            else
                 PlaySound(_parameters.SoundEffects.Land);
+                return true;
+            }
+            PlaySound(_parameters.SoundEffects.Bounce);
+            OnHardImpact();
+            if (_lanterns.Count == 0)
+            {
+                _crashTimeRemaining = _parameters.CrashDuration;
+                _sprite.Play(Animations.Crash_Alive, false);
+            }
             return true;
         }
 
         private bool TryLandOnRestingPlatform()
         {
-            if (_body.LinearVelocity.Y < 0)
-                return false;
-            foreach (var contact in _platformContacts.Values)
-                if (IsLanding(_fixture, contact))
-                {
-                    Land(_fixture, contact, false);
-                    return true;
-                }
+            if (_body.LinearVelocity.Y >= 0)
+                foreach (var contact in _platformContacts.Values)
+                    if (IsLanding(contact))
+                        return Land(contact, false);
             return false;
-        }
-
-        private void ApplyFlightControls(float strength)
-        {
-            var motion = _parameters.Motion;
-            _body.ApplyForce(new Vector2(_movement * motion.HorizontalFlightAcceleration * _body.Mass * strength * SpeedFactor, 0));
-            Vector2 velocity = _body.LinearVelocity;
-            float maxSpeed = motion.MaxHorizontalFlightSpeed * SpeedFactor;
-            velocity.X = MathHelper.Clamp(velocity.X, -maxSpeed, maxSpeed);
-            velocity.Y = Math.Max(velocity.Y, -motion.MaxAscendFlightSpeed);
-            if (_lanterns.Count > 0)
-                velocity.Y = Math.Min(velocity.Y, motion.MaxDescendFlightSpeed);
-            _body.LinearVelocity = velocity;
-            UpdateFacingDirection();
         }
 
         private void WalkingState_Update(float elapsedSeconds)
         {
-            Vector2 velocity = _body.LinearVelocity;
-            ((Renderable)_lanternBuildPrompt).Visible = _showPrompts && _lanterns.Count == 0;
+            var motion = _parameters.Motion;
+            float fall = _body.LinearVelocity.Y;
+            _lanternBuildPrompt.Visible = _showPrompts && _lanterns.Count == 0;
             if (_crashTimeRemaining > 0)
             {
                 _crashTimeRemaining -= elapsedSeconds;
-                velocity.X = 0;
-                _body.LinearVelocity = velocity;
+                _body.LinearVelocity = new Vector2(0, fall);
                 return;
             }
-
-            velocity.X = _movement * _parameters.Motion.HorizontalWalkSpeed * SpeedFactor;
-            _body.LinearVelocity = velocity;
+            _body.LinearVelocity = new Vector2(_movement * motion.HorizontalWalkSpeed * SpeedFactor, fall);
             UpdateFacingDirection();
-
+            if (_jump && _lanterns.Count == 0)
+            {
+                _buildProgress = _timeSinceBuildPress = 0;
+                SetState(State_BuildingLantern);
+                _sprite.Play(Animations.Build, true);
+                _lanternBuildPrompt.Visible = _showPrompts;
+                return;
+            }
             if (_jump)
             {
-                if (_lanterns.Count == 0)
-                {
-                    SetState_BuildingLantern();
-                    return;
-                }
                 PlaySound(_parameters.SoundEffects.Jump);
-                _body.ApplyLinearImpulse(new Vector2(_parameters.Motion.JumpImpulse.X * _movement, _parameters.Motion.JumpImpulse.Y));
+                _body.ApplyLinearImpulse(new Vector2(motion.JumpImpulse.X * _movement, motion.JumpImpulse.Y));
                 _timeSinceLastFlap = 0;
                 SetState_Flying();
                 _sprite.Play(Animations.FlapStrong, false);
                 return;
             }
-            if (_attack)
-                Attack(false);
-            else if (_usePowerup && _inventory.OnDemandPowerup != null)
-                ThrowPowerup(false);
-
+            Act(false);
             if (!IsPlaying(Animations.Kick) && !IsPlaying(Animations.Throw_Ground) && !IsPlaying(Animations.Crash_Alive))
                 PlayAnimation(Winner ? Animations.Win : _movement != 0 ? Animations.Run : Animations.Stand, true);
         }
@@ -1391,36 +1272,39 @@ namespace NinjaCrash.Game.GameEntities
         private void WalkingState_ChangingTo(AbstractState state)
         {
             _crashTimeRemaining = 0;
-            ((Renderable)_lanternBuildPrompt).Visible = false;
+            _lanternBuildPrompt.Visible = false;
         }
 
         private void FlyingState_Update(float elapsedSeconds)
         {
+            var motion = _parameters.Motion;
+            bool falling = _lanterns.Count == 0;
             _timeSinceLastFlap += elapsedSeconds;
             if (TryLandOnRestingPlatform())
                 return;
-            bool falling = _lanterns.Count == 0;
             if (_jump)
                 Flap();
-            ApplyFlightControls(falling ? _parameters.Motion.NoLanternStrengthFactor.X : 1);
-            if (falling && _body.LinearVelocity.Y > 0)
+            _body.ApplyForce(new Vector2(_movement * motion.HorizontalFlightAcceleration * _body.Mass * (falling ? motion.NoLanternStrengthFactor.X : 1) * SpeedFactor, 0));
+            Vector2 velocity = _body.LinearVelocity;
+            float maxSpeed = motion.MaxHorizontalFlightSpeed * SpeedFactor;
+            velocity.X = MathHelper.Clamp(velocity.X, -maxSpeed, maxSpeed);
+            velocity.Y = Math.Max(velocity.Y, -motion.MaxAscendFlightSpeed);
+            if (!falling)
+                velocity.Y = Math.Min(velocity.Y, motion.MaxDescendFlightSpeed);
+            _body.LinearVelocity = velocity;
+            UpdateFacingDirection();
+            if (falling && velocity.Y > 0)
             {
                 if (!_fallingAlarmSounded)
-                {
                     PlaySound(_parameters.SoundEffects.Fall);
-                    _fallingAlarmSounded = true;
-                }
+                _fallingAlarmSounded = true;
                 if (_inventory.AutoActivatePowerup == PowerupType.KiteChute)
                 {
                     SetState_KiteChuting();
                     return;
                 }
             }
-            if (_attack)
-                Attack(true);
-            else if (_usePowerup && _inventory.OnDemandPowerup != null)
-                ThrowPowerup(true);
-            else if (!IsPlaying(Animations.FlapStrong) && !IsPlaying(Animations.FlapLight))
+            if (!Act(true) && !IsPlaying(Animations.FlapStrong) && !IsPlaying(Animations.FlapLight))
                 PlayAnimation(falling ? Animations.Fall_Alive : Animations.Glide, true);
         }
 
@@ -1430,10 +1314,7 @@ namespace NinjaCrash.Game.GameEntities
                 _fallingAlarmSounded = false;
         }
 
-        private bool FlyingState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
-        {
-            return Land(f1, contact, true);
-        }
+        private bool FlyingState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return Land(contact, true); }
 
         private void KiteChutingState_Update(float elapsedSeconds)
         {
@@ -1450,15 +1331,10 @@ namespace NinjaCrash.Game.GameEntities
             }
             if (chute.State == KiteChuteState.Deployed)
                 _body.ApplyForce(new Vector2(_movement * parameters.GlideForce, 0));
-
             float maxTiltChange = parameters.MaxTiltSpeed * elapsedSeconds;
             chute.Tilt += MathHelper.Clamp(_movement * parameters.MaxTiltAngle - chute.Tilt, -maxTiltChange, maxTiltChange);
             UpdateFacingDirection();
-
-            if (_attack)
-                Attack(true);
-            else if (_usePowerup && _inventory.OnDemandPowerup != null)
-                ThrowPowerup(true);
+            Act(true);
         }
 
         private void KiteChutingState_ChangingTo(AbstractState state)
@@ -1471,28 +1347,23 @@ namespace NinjaCrash.Game.GameEntities
         {
             var building = _parameters.LanternBuilding;
             _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
-            if (_jump)
-                _timeSinceBuildPress = 0;
-            else
-                _timeSinceBuildPress += elapsedSeconds;
+            _timeSinceBuildPress = _jump ? 0 : _timeSinceBuildPress + elapsedSeconds;
             if (_timeSinceBuildPress > building.FailPeriod || _movement != 0)
             {
                 SetState_Walking();
                 return;
             }
-
             float rate = _timeSinceBuildPress <= building.BoostPeriod ? building.BoostedRate : building.NormalRate;
             _sprite.PlaybackRate = rate / building.NormalRate;
             _buildProgress += rate * elapsedSeconds;
-            if (_buildProgress >= 1)
-            {
-                _buildProgress = 0;
-                CreateLantern();
-                if (LanternBuilt != null)
-                    LanternBuilt(this);
-                if (_lanterns.Count >= _parameters.AttachedLanterns.MaxAttached)
-                    SetState_Walking();
-            }
+            if (_buildProgress < 1)
+                return;
+            _buildProgress = 0;
+            CreateLantern();
+            if (LanternBuilt != null)
+                LanternBuilt(this);
+            if (_lanterns.Count >= MaxLanternCount)
+                SetState_Walking();
         }
 
         private void DeadState_Update(float elapsedSeconds)
@@ -1511,7 +1382,7 @@ namespace NinjaCrash.Game.GameEntities
         {
             if (Burning || Pricked)
                 return false;
-            if (IsLanding(f1, contact) && _sprite.CurrentAnimation != Animations.Crash_Dead)
+            if (IsLanding(contact) && _sprite.CurrentAnimation != Animations.Crash_Dead)
             {
                 PlaySound(_parameters.SoundEffects.Crash);
                 _sprite.Play(Animations.Crash_Dead, false);
@@ -1519,15 +1390,7 @@ namespace NinjaCrash.Game.GameEntities
             return true;
         }
 
-        private void DeadState_OnOceanContact(Ocean ocean)
-        {
-            _sinking = true;
-        }
-
-        private void AirborneState_OnAttackedByEnemy(Ninja enemy)
-        {
-            GroundedState_OnAttackedByEnemy(enemy);
-        }
+        private void DeadState_OnOceanContact(Ocean ocean) { _sinking = true; }
 
         private void GroundedState_OnAttackedByEnemy(Ninja enemy)
         {
@@ -1537,20 +1400,11 @@ namespace NinjaCrash.Game.GameEntities
             Die(NinjaKilledEventArgs.FromAttack(enemy), enemy);
         }
 
-        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu)
-        {
-            Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner);
-        }
+        private void AirborneState_OnAttackedByEnemy(Ninja enemy) { GroundedState_OnAttackedByEnemy(enemy); }
 
-        private void AirborneState_OnAttackedByTengu(TenguSpirit tengu)
-        {
-            GroundedState_OnAttackedByTengu(tengu);
-        }
+        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) { Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner); }
 
-        private void AirborneState_OnHitByArrow()
-        {
-            GroundedState_OnHitByArrow();
-        }
+        private void AirborneState_OnAttackedByTengu(TenguSpirit tengu) { GroundedState_OnAttackedByTengu(tengu); }
 
         private void GroundedState_OnHitByArrow()
         {
@@ -1562,14 +1416,42 @@ namespace NinjaCrash.Game.GameEntities
                 Die(NinjaKilledEventArgs.FromArrow(), null);
         }
 
+        private void AirborneState_OnHitByArrow() { GroundedState_OnHitByArrow(); }
+
+        private void GroundedState_DieUnconditionally() { SetState_Dead(NinjaKilledEventArgs.Unconditional()); }
+
+        private void AirborneState_DieUnconditionally() { GroundedState_DieUnconditionally(); }
+
+        private bool GroundedState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return true; }
+
+        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
+        {
+            return Land(contact, _inventory.KiteChute.State == KiteChuteState.NotInUse);
+        }
+
+        private void AirborneState_OnOceanContact(Ocean ocean) { GroundedState_OnOceanContact(ocean); }
+
+        private void AirborneState_OnEnemyLanternContact(Ninja enemy, ILantern lantern)
+        {
+            if (Position.Y < ((AbstractLantern)lantern).BodyPosition.Y && lantern.TryDestroy(this, null))
+                _body.ApplyLinearImpulse(new Vector2(0, _parameters.Motion.JumpImpulse.Y));
+        }
+
+        private void AirborneState_OnEnemyContact(Ninja enemy)
+        {
+            if ((Velocity - enemy.Velocity).Length() >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
+                PlaySound(_parameters.SoundEffects.Bounce);
+        }
+
+        private void AirborneState_OnLanternDestroyed(Ninja destroyedBy, IProjectile destroyedWith) { SetAttacker(destroyedBy, destroyedWith); }
+
         private bool AliveState_OnHitByProjectile(IProjectile projectile)
         {
             if (_respawning)
                 return false;
             PlaySound(_parameters.SoundEffects.KunaiHit);
-            var fireball = projectile as Fireball;
-            if (fireball != null)
-                ApplyBlast(fireball.Position, _parameters.FireballExplosion.MaxImpulse);
+            if (projectile is Fireball)
+                ApplyBlast(((Fireball)projectile).Position, _parameters.FireballExplosion.MaxImpulse);
             Die(NinjaKilledEventArgs.FromProjectile(projectile), projectile.Owner);
             return true;
         }
@@ -1581,7 +1463,6 @@ namespace NinjaCrash.Game.GameEntities
                 return true;
             if (_respawning)
                 return hazard is ISpike;
-
             var e = NinjaKilledEventArgs.FromHazard(hazard.Type, _attacker, _attackedWith);
             var explosion = hazard as Explosion;
             if (explosion != null)
@@ -1592,122 +1473,64 @@ namespace NinjaCrash.Game.GameEntities
             }
             if (UseSpiritShield(e.Attacker))
                 return false;
-
             Burning = hazard.Type == HazardType.LavaFlames;
             Pricked = hazard.Type == HazardType.Spikes;
-            var spikeHit = hazard as ISpike;
-            if (spikeHit != null)
-                spikeHit.CreateImpactEffect();
+            if (hazard is ISpike)
+                ((ISpike)hazard).CreateImpactEffect();
             SetState_Dead(e);
             return false;
-        }
-
-        private void GroundedState_DieUnconditionally()
-        {
-            SetState_Dead(NinjaKilledEventArgs.Unconditional());
-        }
-
-        private void AirborneState_DieUnconditionally()
-        {
-            GroundedState_DieUnconditionally();
-        }
-
-        private bool GroundedState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
-        {
-            return true;
-        }
-
-        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
-        {
-            return Land(f1, contact, _inventory.KiteChute.State == KiteChuteState.NotInUse);
-        }
-
-        private void AirborneState_OnOceanContact(Ocean ocean)
-        {
-            GroundedState_OnOceanContact(ocean);
-        }
-
-        private void AirborneState_OnEnemyLanternContact(Ninja enemy, ILantern lantern)
-        {
-            var abstractLantern = (AbstractLantern)lantern;
-            if (Position.Y < abstractLantern.BodyPosition.Y && lantern.TryDestroy(this, null))
-                _body.ApplyLinearImpulse(new Vector2(0, _parameters.Motion.JumpImpulse.Y));
-        }
-
-        private void AirborneState_OnEnemyContact(Ninja enemy)
-        {
-            if ((Velocity - enemy.Velocity).Length() >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
-                PlaySound(_parameters.SoundEffects.Bounce);
-        }
-
-        private void AirborneState_OnLanternDestroyed(Ninja destroyedBy, IProjectile destroyedWith)
-        {
-            SetAttacker(destroyedBy, destroyedWith);
         }
 
         private bool body_OnCollision(Fixture f1, Fixture f2, Contact contact)
         {
             object other = f2.UserData ?? f2.Body.UserData;
-
-            var platform = other as FloatingPlatform;
-            if (platform != null)
+            var lantern = other as AbstractLantern;
+            var ninja = other as Ninja;
+            var powerup = other as Powerup;
+            if (other is FloatingPlatform)
             {
                 _platformContacts[f2] = contact;
                 return _state.OnPlatformCollision(this, f1, f2, contact);
             }
-
-            var lantern = other as AbstractLantern;
+            if (lantern != null && lantern.Owner == null)
+            {
+                if (!IsDead && _lanterns.Count < MaxLanternCount)
+                {
+                    AttachLantern(lantern);
+                    _state.OnLanternCollected(this);
+                    if (LanternCollected != null)
+                        LanternCollected(this);
+                }
+                return false;
+            }
             if (lantern != null)
             {
-                if (lantern.Owner == this)
-                    return false;
-                if (lantern.Owner == null)
-                {
-                    if (!IsDead && _lanterns.Count < _parameters.AttachedLanterns.MaxAttached)
-                    {
-                        AttachLantern(lantern);
-                        _state.OnLanternCollected(this);
-                        if (LanternCollected != null)
-                            LanternCollected(this);
-                    }
-                    return false;
-                }
                 if (IsEnemy(lantern.Owner))
                     _state.OnEnemyLanternContact(this, lantern.Owner, lantern);
-                return true;
+                return lantern.Owner != this;
             }
-
-            var ninja = other as Ninja;
             if (ninja != null)
             {
                 if (IsEnemy(ninja))
                     _state.OnEnemyContact(this, ninja);
                 return !IsDead && !ninja.IsDead;
             }
-
-            var ocean = other as Ocean;
-            if (ocean != null)
+            if (other is Ocean)
             {
-                _state.OnOceanContact(this, ocean);
+                _state.OnOceanContact(this, (Ocean)other);
                 return _immuneToOcean && !IsDead;
             }
-
-            var hazard = other as IHazard;
-            if (hazard != null)
-                return _state.OnHazardContact(this, hazard);
-
-            var powerup = other as Powerup;
-            if (powerup != null)
+            if (other is IHazard)
+                return IsDead || AliveState_OnHazardContact((IHazard)other);
+            if (powerup != null && _canCollectPowerups && !IsDead && !powerup.IsCollected)
             {
-                if (_canCollectPowerups && !IsDead && !powerup.IsCollected)
-                {
-                    powerup.Collect();
-                    CollectPowerup(powerup);
-                }
-                return false;
+                var collect = _parameters.Powerups.Collect;
+                powerup.Collect();
+                _context.GameEntities.Add(new StationaryEffect(_context, collect.EffectSprite, SceneDepth.Effects, powerup.Position));
+                _context.GameEntities.Add(new Marquee(_context, powerup.PickupMessage, Position, collect.Marquee));
+                CollectPowerup(powerup.Type);
             }
-
-            return !(other is IProjectile);
+            return powerup == null && !(other is IProjectile);
         }
 
         private void body_OnSeparation(Fixture f1, Fixture f2)
@@ -1721,28 +1544,19 @@ namespace NinjaCrash.Game.GameEntities
         {
             _parameters = _context.Content.Load<NinjaParameters>("gameparameters#" + ParametersAssetName);
             var volume = _parameters.CollisionVolume;
-            _body = BodyFactory.CreateBody(_context.World, _spawnPosition, this);
+            var scene = _context.Scene;
+            _body = BodyFactory.CreateBody(_context.World, Position, this);
             _body.BodyType = BodyType.Dynamic;
             _body.FixedRotation = true;
             _body.LinearDamping = volume.LinearDamping;
-            _fixture = FixtureFactory.AttachRectangle(volume.Width, volume.Height, volume.Density, Vector2.Zero, _body, this);
-            _fixture.Restitution = volume.Restitution;
+            FixtureFactory.AttachRectangle(volume.Width, volume.Height, volume.Density, Vector2.Zero, _body, this).Restitution = volume.Restitution;
             _body.OnCollision += body_OnCollision;
             _body.OnSeparation += body_OnSeparation;
-
-            var scene = _context.Scene;
             _sprite = scene.Add(_parameters.Characters[_characterIndex].PlayerSprite, SceneDepth.Ninjas);
             _lanternBuildPrompt = scene.Add(_parameters.LanternBuilding.ButtonPrompt.Sprite, SceneDepth.HUD);
-            ((Renderable)_lanternBuildPrompt).Visible = false;
             _inventory.KiteChute.Sprite = scene.Add(_parameters.Powerups.KiteChute.Sprite, SceneDepth.Ninjas);
-            ((Renderable)_inventory.KiteChute.Sprite).Visible = false;
             _aimArrow = scene.Add(_parameters.Projectiles.AimArrow, SceneDepth.Effects);
-            _aimArrow.Visible = false;
-
-            _currentState.Position = _spawnPosition;
-            _currentState.FacingDirection = FacingDirection.Right;
-            _previousState = _currentState;
-            _state = State_Flying;
+            _lanternBuildPrompt.Visible = _inventory.KiteChute.Sprite.Visible = _aimArrow.Visible = false;
             SetState_Flying();
             for (int i = 0; i < _initialLanternCount; i++)
                 CreateLantern();
@@ -1751,28 +1565,17 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds)
         {
             _previousState = _currentState;
-            if (_speedBoostTimeRemaining > 0)
-                _speedBoostTimeRemaining -= elapsedSeconds;
+            _speedBoostTimeRemaining -= elapsedSeconds;
             if (_releaseLanterns && !IsDead)
-                DetachLanterns();
-
+                DetachLanterns(false);
             _state.Update(this, elapsedSeconds);
-            _jump = false;
-            _attack = false;
-            _usePowerup = false;
-            _releaseLanterns = false;
+            _jump = _attack = _usePowerup = _releaseLanterns = false;
         }
 
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
         {
             if (_sinking)
-            {
-                _sinking = false;
-                Burning = false;
-                Pricked = false;
-                _body.Enabled = false;
-                Visible = false;
-            }
+                _sinking = Burning = Pricked = _body.Enabled = Visible = false;
             _currentState.Position = _body.Position;
             _currentState.Velocity = _body.LinearVelocity;
             _currentState.LanternCount = _lanterns.Count;
@@ -1780,12 +1583,12 @@ namespace NinjaCrash.Game.GameEntities
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
         {
-            float ppm = GameConstants.PixelsPerMeter;
-            Vector2 position = _body.Position * ppm;
-            bool flip = _currentState.FacingDirection == FacingDirection.Left;
-            _sprite.Position = position;
-            _sprite.FlipHorizontally = flip;
-
+            var chute = _inventory.KiteChute;
+            var powerup = _inventory.OnDemandPowerup;
+            Vector2 position = _body.Position * GameConstants.PixelsPerMeter, aim = Aim;
+            _sprite.Position = _aimArrow.Position = chute.Sprite.Position = position;
+            _sprite.FlipHorizontally = _currentState.FacingDirection == FacingDirection.Left;
+            _lanternBuildPrompt.Position = position + _parameters.LanternBuilding.ButtonPrompt.PositionOffset;
             if (_respawning)
             {
                 _invincibilityTimeRemaining -= elapsedSeconds;
@@ -1801,22 +1604,13 @@ namespace NinjaCrash.Game.GameEntities
                     ToggleVisibility();
                 }
             }
-
-            ((Renderable)_lanternBuildPrompt).Position = position + _parameters.LanternBuilding.ButtonPrompt.PositionOffset;
-
-            var chute = _inventory.KiteChute;
             if (chute.State == KiteChuteState.Retracting && chute.Sprite.IsAnimationFinished())
             {
                 chute.State = KiteChuteState.NotInUse;
-                ((Renderable)chute.Sprite).Visible = false;
+                chute.Sprite.Visible = false;
             }
-            chute.Sprite.Position = position;
             chute.Sprite.Rotation = chute.Tilt;
-
-            var powerup = _inventory.OnDemandPowerup;
             _aimArrow.Visible = !IsDead && powerup != null && powerup != PowerupType.Whirlriken;
-            Vector2 aim = _aimDirection.LengthSquared() > 0.01f ? _aimDirection : new Vector2(FacingSign, 0);
-            _aimArrow.Position = position;
             _aimArrow.Rotation = (float)Math.Atan2(aim.Y, aim.X);
         }
 
@@ -1824,7 +1618,7 @@ namespace NinjaCrash.Game.GameEntities
         {
             if (Disposing != null)
                 Disposing(this);
-            DetachLanterns();
+            DetachLanterns(false);
             _body.Dispose();
             _sprite.Dispose();
             _lanternBuildPrompt.Dispose();
@@ -1853,9 +1647,6 @@ namespace NinjaCrash.Game.GameEntities
             }
         }
 
-        Vector2 IWorldWrappingGameEntity.Velocity
-        {
-            set { _body.LinearVelocity = value; }
-        }
+        Vector2 IWorldWrappingGameEntity.Velocity { set { _body.LinearVelocity = value; } }
     }
 }

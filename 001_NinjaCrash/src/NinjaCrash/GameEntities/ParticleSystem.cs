@@ -2,8 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.GameEntities;
-using NinjaCrash.Templates.Video;
-using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities
 {
@@ -71,38 +69,21 @@ namespace NinjaCrash.Game.GameEntities
         private Vector2 _position;
         private float _spawnCredit;
 
-        public ParticleSystem(
-            GameContext context,
-            ParticleSystemTemplate template)
+        public ParticleSystem(GameContext context, ParticleSystemTemplate template)
         {
             _context = context;
             _template = template.Particles;
             _position = template.Position;
             _enabled = true;
-            switch (template.Emitter.Type)
-            {
-                case ParticleSystemTemplate.EmitterType.Ring:
-                    _emitter = new RingEmitter((ParticleSystemTemplate.RingEmitterTemplate)template.Emitter);
-                    break;
-                case ParticleSystemTemplate.EmitterType.LineSegment:
-                    _emitter = new LineSegmentEmitter((ParticleSystemTemplate.LineSegmentEmitterTemplate)template.Emitter);
-                    break;
-                default:
-                    _emitter = new BoxEmitter((ParticleSystemTemplate.BoxEmitterTemplate)template.Emitter);
-                    break;
-            }
+            var ring = template.Emitter as ParticleSystemTemplate.RingEmitterTemplate;
+            var line = template.Emitter as ParticleSystemTemplate.LineSegmentEmitterTemplate;
+            _emitter = ring != null ? new RingEmitter(ring) : line != null ? new LineSegmentEmitter(line) : (IEmitter)new BoxEmitter((ParticleSystemTemplate.BoxEmitterTemplate)template.Emitter);
             _particles = new Particles((int)Math.Ceiling(_template.SpawnRate * _template.LifeTime) + 1);
         }
 
-        private void Start()
-        {
-            _spawnCredit = 1f;
-        }
+        private void Start() { _spawnCredit = 1f; }
 
-        private void Stop()
-        {
-            _spawnCredit = 0f;
-        }
+        private void Stop() { _spawnCredit = 0f; }
 
         void IGameEntity.PreWorldStepUpdate(
             float elapsedSeconds)
@@ -113,7 +94,6 @@ namespace NinjaCrash.Game.GameEntities
         {
             while (_particles.Count > 0 && _particles.Ages[_particles.First] + elapsedSeconds >= _template.LifeTime)
                 DisposeParticle();
-
             for (int n = 0; n < _particles.Count; n++)
             {
                 int i = (_particles.First + n) % _particles.Capacity;
@@ -122,13 +102,9 @@ namespace NinjaCrash.Game.GameEntities
                 _particles.Positions[i] += _particles.Velocities[i] * elapsedSeconds;
                 UpdateRenderable(i);
             }
-
             if (_enabled)
-            {
-                _spawnCredit += _template.SpawnRate * elapsedSeconds;
-                for (; _spawnCredit >= 1f; _spawnCredit -= 1f)
+                for (_spawnCredit += _template.SpawnRate * elapsedSeconds; _spawnCredit >= 1f; _spawnCredit -= 1f)
                     SpawnParticle();
-            }
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
@@ -142,43 +118,29 @@ namespace NinjaCrash.Game.GameEntities
         {
             if (_particles.Count == _particles.Capacity)
                 DisposeParticle();
-
-            int i = (_particles.First + _particles.Count) % _particles.Capacity;
+            int i = (_particles.First + _particles.Count++) % _particles.Capacity;
             Vector2 offset;
             _emitter.Emit(out offset, out _particles.Velocities[i]);
             _particles.Positions[i] = _position + offset;
             _particles.Ages[i] = 0f;
-            IRenderableTemplate[] renderables = _template.Renderables;
-            _particles.Renderables[i] = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.SceneDepth);
-            _particles.Count++;
+            _particles.Renderables[i] = _context.Scene.Add(_template.Renderables[_random.Next(_template.Renderables.Length)], _template.SceneDepth);
             UpdateRenderable(i);
         }
 
         private void UpdateRenderable(int i)
         {
-            Renderable renderable = _particles.Renderables[i];
-            renderable.Position = _particles.Positions[i] * GameConstants.PixelsPerMeter;
+            _particles.Renderables[i].Position = _particles.Positions[i] * GameConstants.PixelsPerMeter;
             if (_template.FadeDuration > 0f)
-            {
-                float alpha = MathHelper.Clamp((_template.LifeTime - _particles.Ages[i]) / _template.FadeDuration, 0f, 1f);
-                renderable.Color = new Vector4(1f, 1f, 1f, alpha);
-            }
+                _particles.Renderables[i].Color = new Vector4(1f, 1f, 1f, MathHelper.Clamp((_template.LifeTime - _particles.Ages[i]) / _template.FadeDuration, 0f, 1f));
         }
 
-        private interface IEmitter
-        {
-            void Emit(out Vector2 position, out Vector2 velocity);
-        }
+        private interface IEmitter { void Emit(out Vector2 position, out Vector2 velocity); }
 
         private abstract class AbstractEmitter<TTemplate> : IEmitter
-            where TTemplate : ParticleSystemTemplate.IEmitterTemplate
         {
             protected readonly TTemplate _template;
 
-            protected AbstractEmitter(TTemplate template)
-            {
-                _template = template;
-            }
+            protected AbstractEmitter(TTemplate template) { _template = template; }
 
             public abstract void Emit(out Vector2 position, out Vector2 velocity);
 

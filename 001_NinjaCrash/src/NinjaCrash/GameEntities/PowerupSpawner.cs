@@ -44,22 +44,15 @@ namespace NinjaCrash.Game.GameEntities
         private readonly PowerupSpawnerTemplate _template;
         private readonly PowerupsParameters _parameters;
 
-        public PowerupSpawner(
-            GameContext context,
-            PowerupSpawnerTemplate template)
+        public PowerupSpawner(GameContext context, PowerupSpawnerTemplate template)
         {
             _context = context;
             _template = template;
             _parameters = context.Content.Load<PowerupsParameters>("gameparameters#" + ParametersAssetName);
         }
 
-        private void QueueSpawnPowerup()
-        {
-            PowerupsParameters.SpawnerParameters spawner = _parameters.Spawner;
-            _context.Timeline.AddEvent(SpawnPowerup, _random.NextFloat(spawner.MinRespawnDelay, spawner.MaxRespawnDelay));
-        }
+        private void QueueSpawnPowerup() { _context.Timeline.AddEvent(SpawnPowerup, _random.NextFloat(_parameters.Spawner.MinRespawnDelay, _parameters.Spawner.MaxRespawnDelay)); }
 
-        // One powerup at a time: a collected one leaves the world, and the next is queued once the current one is collected or has expired.
         void IGameEntity.PreWorldStepUpdate(
             float elapsedSeconds)
         {
@@ -73,21 +66,35 @@ namespace NinjaCrash.Game.GameEntities
                 _currentPowerup = null;
                 QueueSpawnPowerup();
             }
-
             if (!_spawnPowerup)
                 return;
             _spawnPowerup = false;
-
-            Vector2? position = ChooseSpawnPosition();
-            PowerupType? type = ChoosePowerupType();
-            if (position == null || type == null)
+            List<Vector2> positions = new List<Vector2>(_template.SpawnPositions);
+            foreach (Body body in _context.World.BodyList)
             {
-                QueueSpawnPowerup();
-                return;
+                Ninja ninja = body.UserData as Ninja;
+                if (ninja != null && !ninja.IsDead)
+                    positions.RemoveAll(p => Vector2.Distance(ninja.Position, p) < _parameters.Spawner.MinSpawnDistance);
             }
-            _currentPowerup = new Powerup(_context, type.Value, position.Value, _parameters);
-            _context.GameEntities.Add(_currentPowerup);
-            _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Spawner.SpawnEffect, SceneDepth.Effects, position.Value));
+            if (positions.Count > 0)
+            {
+                Vector2 position = positions[_random.Next(positions.Count)];
+                bool trial = Guide.IsTrialMode;
+                float choice = 0f;
+                foreach (var entry in _parameters.Powerups)
+                    if (!trial || entry.Value.AvailableInTrial)
+                        choice += entry.Value.SpawnProbability;
+                choice = _random.NextFloat(choice);
+                foreach (var entry in _parameters.Powerups)
+                    if ((!trial || entry.Value.AvailableInTrial) && (choice -= entry.Value.SpawnProbability) < 0f)
+                    {
+                        _currentPowerup = new Powerup(_context, entry.Key, position, _parameters);
+                        _context.GameEntities.Add(_currentPowerup);
+                        _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Spawner.SpawnEffect, SceneDepth.Effects, position));
+                        return;
+                    }
+            }
+            QueueSpawnPowerup();
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
@@ -95,51 +102,7 @@ namespace NinjaCrash.Game.GameEntities
             _context.Timeline.CancelAll(SpawnPowerup);
             if (_currentPowerup != null)
                 gameEntityManager.Remove(_currentPowerup);
-            _currentPowerup = null;
             _initialized = false;
-        }
-
-        // A spawn position far enough from every living ninja.
-        private Vector2? ChooseSpawnPosition()
-        {
-            List<Vector2> candidates = new List<Vector2>();
-            foreach (Vector2 position in _template.SpawnPositions)
-            {
-                bool farEnough = true;
-                foreach (Body body in _context.World.BodyList)
-                {
-                    Ninja ninja = body.UserData as Ninja;
-                    if (ninja != null && !ninja.IsDead && Vector2.Distance(ninja.Position, position) < _parameters.Spawner.MinSpawnDistance)
-                        farEnough = false;
-                }
-                if (farEnough)
-                    candidates.Add(position);
-            }
-            if (candidates.Count == 0)
-                return null;
-            return candidates[_random.Next(candidates.Count)];
-        }
-
-        // Picks a powerup by its spawn probability among those available (only the trial ones in trial mode).
-        private PowerupType? ChoosePowerupType()
-        {
-            bool trial = Guide.IsTrialMode;
-            float total = 0f;
-            foreach (KeyValuePair<PowerupType, PowerupsParameters.PowerupParameters> entry in _parameters.Powerups)
-            {
-                if (!trial || entry.Value.AvailableInTrial)
-                    total += entry.Value.SpawnProbability;
-            }
-            float choice = _random.NextFloat(total);
-            foreach (KeyValuePair<PowerupType, PowerupsParameters.PowerupParameters> entry in _parameters.Powerups)
-            {
-                if (trial && !entry.Value.AvailableInTrial)
-                    continue;
-                choice -= entry.Value.SpawnProbability;
-                if (choice < 0f)
-                    return entry.Key;
-            }
-            return null;
         }
     }
 }

@@ -43,26 +43,17 @@ namespace NinjaCrash.Game.GameEntities
         private readonly StarrySkyTemplate _template;
         private readonly List<Star> _stars = new List<Star>();
 
-        public StarrySky(
-            GameContext context,
-            StarrySkyTemplate template)
+        public StarrySky(GameContext context, StarrySkyTemplate template)
         {
             _context = context;
             _template = template;
         }
 
-        // A star blinks once at a random place, and the next one comes after a random pause.
         private void CreateStar()
         {
             IRenderableTemplate[] renderables = _template.StarSprites.Renderables;
-            Star star = new Star
-            {
-                BlinkTime = 0f,
-                Renderable = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.StarSprites.SceneDepth),
-            };
-            star.Renderable.Position = new Vector2(
-                _random.NextFloat(Scene.VirtualWidth),
-                _random.NextFloat(_template.StartAltitude, _template.EndAltitude) * GameConstants.PixelsPerMeter);
+            Star star = new Star { Renderable = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.StarSprites.SceneDepth) };
+            star.Renderable.Position = new Vector2(_random.NextFloat(Scene.VirtualWidth), _random.NextFloat(_template.StartAltitude, _template.EndAltitude) * GameConstants.PixelsPerMeter);
             star.Renderable.Color = new Vector4(1f, 1f, 1f, 0f);
             _stars.Add(star);
             _context.Timeline.AddEvent(CreateStar, _random.NextFloat(_template.MinPause, _template.MaxPause));
@@ -79,14 +70,12 @@ namespace NinjaCrash.Game.GameEntities
             {
                 Star star = _stars[i];
                 star.BlinkTime += elapsedSeconds;
+                star.Renderable.Color = new Vector4(1f, 1f, 1f, (float)Math.Sin(MathHelper.Pi * star.BlinkTime / _template.BlinkDuration));
                 if (star.BlinkTime >= _template.BlinkDuration)
                 {
                     star.Renderable.Dispose();
                     _stars.RemoveAt(i);
-                    continue;
                 }
-                float alpha = (float)Math.Sin(MathHelper.Pi * star.BlinkTime / _template.BlinkDuration);
-                star.Renderable.Color = new Vector4(1f, 1f, 1f, alpha);
             }
         }
 
@@ -95,7 +84,6 @@ namespace NinjaCrash.Game.GameEntities
             _context.Timeline.CancelAll(CreateStar);
             foreach (Star star in _stars)
                 star.Renderable.Dispose();
-            _stars.Clear();
             _initialized = false;
         }
     }

@@ -17,7 +17,6 @@ namespace NinjaCrash.Game
         private static readonly Random _random;
         private readonly AIPlayerParameters _parameters;
         private readonly NinjaParameters _ninjaParameters;
-        private readonly LanternParameters _lanternParameters;
         private readonly float _aptitude;
         private readonly float _minTimeBetweenJumps;
         private readonly List<NavigationGraph.Node> _path = new List<NavigationGraph.Node>();
@@ -42,7 +41,6 @@ namespace NinjaCrash.Game
         {
             _parameters = context.Content.Load<AIPlayerParameters>("gameparameters#" + ParametersAssetName);
             _ninjaParameters = context.Content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
-            _lanternParameters = context.Content.Load<LanternParameters>(AbstractLantern.ParametersAssetName);
             _aptitude = aptitude;
             _minTimeBetweenJumps = _parameters.Movement.MinTimeBetweenJumps / MathHelper.Clamp(aptitude, 0.25f, 1f);
             _enabled = true;
@@ -105,14 +103,16 @@ namespace NinjaCrash.Game
             MoveTowards(ref target, elapsedSeconds);
         }
 
-        // As many lanterns as keep the ninja from floating up by themselves: more would leave it stuck under the sky.
         private int UsefulLanternCount
         {
-            get
-            {
-                int count = (int)(_ninja.Mass * _context.World.Gravity.Y / _lanternParameters.AttachedFlotationForce);
-                return MathHelper.Clamp(count, 1, _ninja.MaxLanternCount);
-            }
+            get { return GetUsefulLanternCount(_context, _ninja.Mass, _ninja.MaxLanternCount); }
+        }
+
+        // As many lanterns as keep a ninja of this mass from floating up by themselves: more would leave it stuck under the sky.
+        internal static int GetUsefulLanternCount(GameContext context, float mass, int maxLanternCount)
+        {
+            LanternParameters lanterns = context.Content.Load<LanternParameters>(AbstractLantern.ParametersAssetName);
+            return MathHelper.Clamp((int)(mass * context.World.Gravity.Y / lanterns.AttachedFlotationForce), 1, maxLanternCount);
         }
 
         // Stands still and presses in rhythm: as fast as the boost period asks, slowed by a lesser aptitude.

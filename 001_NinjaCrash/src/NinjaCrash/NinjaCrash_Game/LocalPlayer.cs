@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -6,6 +5,7 @@ using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Game.GameEntities.Hazards;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
+using Vibration = NinjaCrash.Templates.Parameters.LocalPlayerParameters.ControllerVibrationParameters;
 
 namespace NinjaCrash.Game
 {
@@ -16,7 +16,10 @@ namespace NinjaCrash.Game
         public const string ParametersAssetName = "gameparameters#parameters\\localplayer";
         private readonly PlayerIndex _playerIndex;
         private readonly GamePadInputSource _input;
-        private readonly ControllerVibration _vibration;
+        private readonly Vibration _vibration;
+        private Vibration.TimedVibrationParameters _timedVibration;
+        private float _vibrationTimeRemaining;
+        private Vector2 _motorSpeeds;
         private Ninja _subscribedNinja;
 
         public LocalPlayer(GameContext context, PlayerIndex playerIndex)
@@ -24,7 +27,7 @@ namespace NinjaCrash.Game
         {
             _playerIndex = playerIndex;
             _input = GamePadInputSource.FromPlayerIndex(playerIndex);
-            _vibration = new ControllerVibration(playerIndex, context.Content.Load<LocalPlayerParameters>(ParametersAssetName).ControllerVibration);
+            _vibration = context.Content.Load<LocalPlayerParameters>(ParametersAssetName).ControllerVibration;
         }
 
         public PlayerIndex PlayerIndex
@@ -35,11 +38,18 @@ namespace NinjaCrash.Game
         public override void PreWorldStepUpdate(float elapsedSeconds)
         {
             var ninja = Ninja;
-            if (ninja != _subscribedNinja)
-                Subscribe(ninja);
             if (ninja == null)
                 return;
-
+            if (ninja != _subscribedNinja)
+            {
+                _subscribedNinja = ninja;
+                ninja.ShowPrompts = true;
+                ninja.FlappedArms += (sender, emergency) => Vibrate(emergency ? _vibration.FlappedArmsInEmergency : _vibration.FlappedArms);
+                ninja.HardImpact += sender => Vibrate(_vibration.HardImpact);
+                ninja.DefensivePowerupUsed += (sender, powerup, by) => { if (powerup == PowerupType.SpiritShield) Vibrate(_vibration.SpiritShieldUsed); };
+                ninja.StateChanged += (sender, from, to) => { if (to == NinjaState.Attacking) Vibrate(_vibration.Attack); };
+                ninja.Killed += ninja_Killed;
+            }
             Vector2 stick = _input.LeftThumbstick;
             ninja.Move(stick.X);
             ninja.AimDirection = new Vector2(stick.X, -stick.Y);
@@ -53,161 +63,61 @@ namespace NinjaCrash.Game
                 ninja.ReleaseLanterns();
         }
 
+        // Timed vibrations (events) over the basic one of the ninja's state.
         public override void PostWorldStepUpdate(float elapsedSeconds)
         {
-            _vibration.Update(Ninja, elapsedSeconds);
+            var ninja = Ninja;
+            var timed = _timedVibration;
+            _vibrationTimeRemaining -= elapsedSeconds;
+            Vector2 speeds = _vibrationTimeRemaining > 0 ? new Vector2(timed.LowFrequencyMotorSpeed, timed.HighFrequencyMotorSpeed) : Vector2.Zero;
+            if (ninja != null && !ninja.IsDisposed)
+            {
+                var state = ninja.State;
+                var basic = ninja.Burning ? _vibration.Burning : ninja.Pricked ? _vibration.Pricked
+                    : state == NinjaState.Flying ? (ninja.LanternCount > 0 ? _vibration.Flying : _vibration.Falling)
+                    : state == NinjaState.KiteChuting ? _vibration.KiteChuting
+                    : state == NinjaState.BuildingLantern ? _vibration.BuildingLantern : new Vibration.BasicVibrationParameters();
+                speeds = Vector2.Max(speeds, new Vector2(basic.LowFrequencyMotorSpeed, basic.HighFrequencyMotorSpeed));
+            }
+            SetMotorSpeeds(speeds);
         }
 
         public void StopVibration()
         {
-            _vibration.Stop();
+            _vibrationTimeRemaining = 0;
+            SetMotorSpeeds(Vector2.Zero);
         }
 
         protected override void Dispose(bool disposing)
         {
-            Subscribe(null);
-            _vibration.Stop();
+            StopVibration();
         }
 
-        private void Subscribe(Ninja ninja)
+        private void Vibrate(Vibration.TimedVibrationParameters vibration)
         {
-            if (_subscribedNinja != null)
-            {
-                _subscribedNinja.FlappedArms -= ninja_FlappedArms;
-                _subscribedNinja.HardImpact -= ninja_HardImpact;
-                _subscribedNinja.Killed -= ninja_Killed;
-                _subscribedNinja.DefensivePowerupUsed -= ninja_DefensivePowerupUsed;
-                _subscribedNinja.StateChanged -= ninja_StateChanged;
-            }
-            _subscribedNinja = ninja;
-            if (ninja != null)
-            {
-                ninja.ShowPrompts = true;
-                ninja.FlappedArms += ninja_FlappedArms;
-                ninja.HardImpact += ninja_HardImpact;
-                ninja.Killed += ninja_Killed;
-                ninja.DefensivePowerupUsed += ninja_DefensivePowerupUsed;
-                ninja.StateChanged += ninja_StateChanged;
-            }
+            _timedVibration = vibration;
+            _vibrationTimeRemaining = vibration.Duration;
         }
 
-        private void ninja_FlappedArms(Ninja ninja, bool emergency)
+        private void SetMotorSpeeds(Vector2 speeds)
         {
-            _vibration.Start(emergency ? _vibration.Parameters.FlappedArmsInEmergency : _vibration.Parameters.FlappedArms);
-        }
-
-        private void ninja_HardImpact(Ninja ninja)
-        {
-            _vibration.Start(_vibration.Parameters.HardImpact);
-        }
-
-        private void ninja_DefensivePowerupUsed(Ninja ninja, PowerupType powerup, Ninja triggeredBy)
-        {
-            if (powerup == PowerupType.SpiritShield)
-                _vibration.Start(_vibration.Parameters.SpiritShieldUsed);
-        }
-
-        private void ninja_StateChanged(Ninja ninja, NinjaState oldState, NinjaState newState)
-        {
-            if (newState == NinjaState.Attacking)
-                _vibration.Start(_vibration.Parameters.Attack);
+            if (speeds != _motorSpeeds)
+                GamePad.SetVibration(_playerIndex, speeds.X, speeds.Y);
+            _motorSpeeds = speeds;
         }
 
         private void ninja_Killed(Ninja ninja, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e)
         {
-            var parameters = _vibration.Parameters;
-            switch (e.Cause)
-            {
-                case CauseOfDeath.Crash:
-                    _vibration.Start(parameters.Crashed);
-                    break;
-                case CauseOfDeath.Attack:
-                    _vibration.Start(parameters.Kicked);
-                    break;
-                case CauseOfDeath.Projectile:
-                    _vibration.Start(parameters.HitByProjectile);
-                    break;
-                case CauseOfDeath.TenguSpirit:
-                    _vibration.Start(parameters.HitByTenguSpirit);
-                    break;
-                default:
-                    _vibration.Start(e.HazardType == HazardType.Ocean ? parameters.Splash : parameters.HardImpact);
-                    break;
-            }
+            var cause = e.Cause;
+            Vibrate(cause == CauseOfDeath.Crash ? _vibration.Crashed : cause == CauseOfDeath.Attack ? _vibration.Kicked
+                : cause == CauseOfDeath.Projectile ? _vibration.HitByProjectile : cause == CauseOfDeath.TenguSpirit ? _vibration.HitByTenguSpirit
+                : e.HazardType == HazardType.Ocean ? _vibration.Splash : _vibration.HardImpact);
         }
 
         #region Nested Types
 
         private sealed class ControllerVibration
         {
-            private readonly PlayerIndex _playerIndex;
-            private readonly LocalPlayerParameters.ControllerVibrationParameters _parameters;
-            private LocalPlayerParameters.ControllerVibrationParameters.TimedVibrationParameters _timed;
-            private float _timeRemaining;
-            private Vector2 _motorSpeeds;
-
-            public ControllerVibration(PlayerIndex playerIndex, LocalPlayerParameters.ControllerVibrationParameters parameters)
-            {
-                _playerIndex = playerIndex;
-                _parameters = parameters;
-            }
-
-            public LocalPlayerParameters.ControllerVibrationParameters Parameters
-            {
-                get { return _parameters; }
-            }
-
-            public void Start(LocalPlayerParameters.ControllerVibrationParameters.TimedVibrationParameters vibration)
-            {
-                _timed = vibration;
-                _timeRemaining = vibration.Duration;
-            }
-
-            public void Update(Ninja ninja, float elapsedSeconds)
-            {
-                _timeRemaining -= elapsedSeconds;
-                Vector2 speeds = _timeRemaining > 0
-                    ? new Vector2(_timed.LowFrequencyMotorSpeed, _timed.HighFrequencyMotorSpeed)
-                    : Vector2.Zero;
-                if (ninja != null && !ninja.IsDisposed)
-                {
-                    var basic = GetBasicVibration(ninja);
-                    speeds = Vector2.Max(speeds, new Vector2(basic.LowFrequencyMotorSpeed, basic.HighFrequencyMotorSpeed));
-                }
-                SetMotorSpeeds(speeds);
-            }
-
-            public void Stop()
-            {
-                _timeRemaining = 0;
-                SetMotorSpeeds(Vector2.Zero);
-            }
-
-            private LocalPlayerParameters.ControllerVibrationParameters.BasicVibrationParameters GetBasicVibration(Ninja ninja)
-            {
-                if (ninja.Burning)
-                    return _parameters.Burning;
-                if (ninja.Pricked)
-                    return _parameters.Pricked;
-                switch (ninja.State)
-                {
-                    case NinjaState.Flying:
-                        return ninja.LanternCount > 0 ? _parameters.Flying : _parameters.Falling;
-                    case NinjaState.KiteChuting:
-                        return _parameters.KiteChuting;
-                    case NinjaState.BuildingLantern:
-                        return _parameters.BuildingLantern;
-                }
-                return new LocalPlayerParameters.ControllerVibrationParameters.BasicVibrationParameters();
-            }
-
-            private void SetMotorSpeeds(Vector2 speeds)
-            {
-                if (speeds == _motorSpeeds)
-                    return;
-                _motorSpeeds = speeds;
-                GamePad.SetVibration(_playerIndex, speeds.X, speeds.Y);
-            }
         }
         #endregion
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -13,50 +12,41 @@ using Launch = NinjaCrash.Game.LaunchParameters;
 
 namespace NinjaCrash.Game
 {
-    // Holds the shared services and leads the player from one screen to the next: logo, title screen, sign-in,
-    // menus, multiplayer setup (character and level select, loading screen, match) and the campaign's levels and cutscenes.
+    // Leads the player from one screen to the next; a screen change waits for the next frame.
     public sealed partial class NCGame : Microsoft.Xna.Framework.Game
     {
-        private const int VirtualWidth = 1280;
-        private const int VirtualHeight = 720;
-        private const int MaxPlayers = 4;
-        private const string LogoParametersAssetName = "parameters\\logo";
-        private const string MenusMusicAssetName = "music\\menus";
-        private const int DefaultTargetScore = 10;
-
-        private readonly GraphicsDeviceManager _graphics;
         private Audio _audio;
         private GridOverlay _gridOverlay;
-        private DrawableGameComponent _screen;
-        private DrawableGameComponent _nextScreen;
-        private bool _screenChangePending;
-        private bool _nextScreenHasMenusMusic;
+        private DrawableGameComponent _screen, _nextScreen;
         private bool _menusMusicPlaying;
-        private bool _started;
+        private Action _goTo;
         private PlayerIndex _initiatingPlayer;
         private GameType _gameType;
-        private int _targetScore;
-        private int _aiPlayers;
+        private LevelId _goToLevel;
+        private int _targetScore, _aiPlayers, _difficultyLevel;
         private float _aiAptitude;
         private bool _friendlyFire;
-        private int _difficultyLevel;
         private CharacterSelect _characterSelect;
-        private LevelId _goToLevel;
 
         public NCGame()
         {
-            _graphics = new GraphicsDeviceManager(this);
-            int height = Launch.ScreenHeight > 0 ? Launch.ScreenHeight : VirtualHeight;
-            _graphics.PreferredBackBufferHeight = height;
-            _graphics.PreferredBackBufferWidth = height * VirtualWidth / VirtualHeight;
-            _graphics.IsFullScreen = Launch.FullScreen;
-            _graphics.PreparingDeviceSettings += graphics_PreparingDeviceSettings;
-            ParseLaunchParameters();
-        }
-
-        private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
-        {
-            e.GraphicsDeviceInformation.Adapter = GraphicsAdapter.Adapters[Launch.GraphicsAdapter];
+            GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
+            int height = Launch.ScreenHeight > 0 ? Launch.ScreenHeight : 720;
+            graphics.PreferredBackBufferHeight = height;
+            graphics.PreferredBackBufferWidth = height * 16 / 9;
+            graphics.IsFullScreen = Launch.FullScreen;
+            graphics.PreparingDeviceSettings += delegate(object sender, PreparingDeviceSettingsEventArgs e)
+            {
+                e.GraphicsDeviceInformation.Adapter = GraphicsAdapter.Adapters[Launch.GraphicsAdapter];
+            };
+            // A bad -goto, -gametype or -level is reported before the window opens.
+            if (Launch.GoTo != null) { _goTo = GoToTarget(Launch.GoTo); }
+            _gameType = Parse("gametype", Launch.GameType, GameType.CrashMatch);
+            _goToLevel = Parse("level", Launch.Level, LevelId.BrightLake);
+            _targetScore = Launch.TargetScore > 0 ? Launch.TargetScore : 10;
+            _aiPlayers = Launch.AIPlayers;
+            _aiAptitude = Launch.AIAptitude;
+            _friendlyFire = Launch.FriendlyFire;
         }
 
         protected override void Initialize()
@@ -65,16 +55,13 @@ namespace NinjaCrash.Game
             Components.Add(new GamerServicesComponent(this));
             Content = new ArchiveContentManager(Services, "Content");
             Services.AddService(typeof(ContentManager), Content);
-            _audio = new Audio(Content);
-            Services.AddService(typeof(Audio), _audio);
-
+            Services.AddService(typeof(Audio), _audio = new Audio(Content));
             if (Launch.ClearOptions) { GameOptions.Clear(); }
             else { GameOptions.Load(); }
             _audio.MusicLevel = Launch.MusicLevel >= 0 ? Launch.MusicLevel : GameOptions.MusicLevel;
             _audio.EffectsLevel = GameOptions.EffectsLevel;
             Guide.SimulateTrialMode = Launch.SimulateTrial;
             GameProgressTracker.Initialize(Content, Launch.ClearProgress);
-
             Notifications notifications = new Notifications(this);
             Services.AddService(typeof(Notifications), notifications);
             Components.Add(notifications);
@@ -89,14 +76,27 @@ namespace NinjaCrash.Game
         // The first screen is chosen at the first update, when the pads are connected (for the sign-in of -goto).
         protected override void Update(GameTime gameTime)
         {
-            if (!_started)
+            if (_screen == null && _nextScreen == null)
             {
-                _started = true;
-                if (Launch.GoTo != null) { GoTo(Launch.GoTo); }
+                if (_goTo != null)
+                {
+                    EnsureUserIsSignedIn();
+                    _goTo();
+                }
                 else if (Launch.SkipLogos) { ShowTitleScreen(); }
                 else { ShowLogo(); }
             }
-            if (_screenChangePending) { ApplyScreenChange(); }
+            if (_nextScreen != null)
+            {
+                if (_screen != null)
+                {
+                    Components.Remove(_screen);
+                    _screen.Dispose();
+                }
+                _screen = _nextScreen;
+                _nextScreen = null;
+                if (!Components.Contains(_screen)) { Components.Add(_screen); }
+            }
             base.Update(gameTime);
         }
 
@@ -113,104 +113,72 @@ namespace NinjaCrash.Game
             base.OnExiting(sender, args);
         }
 
-        // Screens are changed between frames, so that the one that asked for the change is not updated after it;
-        // the menus music goes on from one menu screen to the next, and stops for the others once the old screen is gone.
+        // The menus music goes on from one menu screen to the next.
         private void SetScreen(DrawableGameComponent screen, bool menusMusic)
         {
             _nextScreen = screen;
-            _nextScreenHasMenusMusic = menusMusic;
-            _screenChangePending = true;
-        }
-
-        private void ApplyScreenChange()
-        {
-            if (_screen != null)
-            {
-                Components.Remove(_screen);
-                _screen.Dispose();
-            }
-            if (_nextScreenHasMenusMusic && !_menusMusicPlaying)
-            {
-                _audio.PlayMusic(Launch.MenusMusic ?? MenusMusicAssetName);
-            }
-            else if (!_nextScreenHasMenusMusic && _menusMusicPlaying)
-            {
-                _audio.StopMusic();
-            }
-            _menusMusicPlaying = _nextScreenHasMenusMusic;
-            _screen = _nextScreen;
-            _nextScreen = null;
-            _screenChangePending = false;
-            if (!Components.Contains(_screen)) { Components.Add(_screen); }
+            if (menusMusic && !_menusMusicPlaying) { _audio.PlayMusic(Launch.MenusMusic ?? "music\\menus"); }
+            else if (!menusMusic && _menusMusicPlaying) { _audio.StopMusic(); }
+            _menusMusicPlaying = menusMusic;
         }
 
         private void ShowSignIn(bool singlePane)
         {
-            if (!Guide.IsVisible) { Guide.ShowSignIn(singlePane ? 1 : MaxPlayers, false); }
+            if (!Guide.IsVisible) { Guide.ShowSignIn(singlePane ? 1 : 4, false); }
         }
 
         private void EnsureUserIsSignedIn() { ShowSignIn(true); }
 
-        #region Screens
-
         private void ShowLogo()
         {
-            Logo logo = new Logo(this, LogoParametersAssetName);
+            Logo logo = new Logo(this, "parameters\\logo");
             logo.Finished += delegate { ShowTitleScreen(); };
             SetScreen(logo, false);
         }
 
+        // The pad that pressed Start leads the menus.
         private void ShowTitleScreen()
         {
             TitleScreen titleScreen = new TitleScreen(this);
-            titleScreen.StartPressed += titleScreen_StartPressed;
+            titleScreen.StartPressed += delegate(TitleScreen sender, EventArgs e)
+            {
+                _initiatingPlayer = sender.PlayerIndex;
+                if (Gamer.SignedInGamers[_initiatingPlayer] == null) { EnsureUserIsSignedIn(); }
+                ShowMenus(Menus.Page.MainMenu);
+            };
             SetScreen(titleScreen, true);
-        }
-
-        // The pad that pressed Start leads the menus; a gamer that cannot be signed in plays as a guest.
-        private void titleScreen_StartPressed(TitleScreen sender, EventArgs e)
-        {
-            _initiatingPlayer = sender.PlayerIndex;
-            if (Gamer.SignedInGamers[_initiatingPlayer] == null) { EnsureUserIsSignedIn(); }
-            ShowMenus(Menus.Page.MainMenu);
         }
 
         private void ShowMenus(Menus.Page page)
         {
             Menus menus = new Menus(this, _initiatingPlayer, page, _gameType);
-            menus.CampaignSelected += menus_CampaignSelected;
-            menus.MultiplayerSelected += menus_MultiplayerSelected;
+            menus.CampaignSelected += delegate(Menus sender, EventArgs e)
+            {
+                _gameType = GameType.Campaign;
+                _difficultyLevel = sender.DifficultyLevel;
+                ShowLevelSelect(LevelSelectMode.Campaign);
+            };
+            menus.MultiplayerSelected += delegate(Menus sender, EventArgs e)
+            {
+                _gameType = sender.GameType;
+                _targetScore = sender.TargetScore;
+                _aiPlayers = sender.AIPlayers;
+                _aiAptitude = sender.AIAptitude;
+                _friendlyFire = sender.FriendlyFire;
+                ShowCharacterSelect();
+            };
             menus.NinjaSkillsSelected += delegate { ShowNinjaSkills(); };
             menus.HowToPlaySelected += delegate { ShowHowToPlay(); };
-            menus.OptionsChanged += menus_OptionsChanged;
+            menus.OptionsChanged += delegate(Menus sender, OptionsChangedEventArgs e)
+            {
+                GameOptions.MusicLevel = _audio.MusicLevel = e.MusicLevel;
+                GameOptions.EffectsLevel = _audio.EffectsLevel = e.EffectsLevel;
+                GameOptions.Save();
+            };
             SetScreen(menus, true);
         }
 
-        private void menus_CampaignSelected(Menus sender, EventArgs e)
-        {
-            _gameType = GameType.Campaign;
-            _difficultyLevel = sender.DifficultyLevel;
-            ShowLevelSelect(LevelSelectMode.Campaign);
-        }
-
-        private void menus_MultiplayerSelected(Menus sender, EventArgs e)
-        {
-            _gameType = sender.GameType;
-            _targetScore = sender.TargetScore;
-            _aiPlayers = sender.AIPlayers;
-            _aiAptitude = sender.AIAptitude;
-            _friendlyFire = sender.FriendlyFire;
-            ShowCharacterSelect();
-        }
-
-        private void menus_OptionsChanged(Menus sender, OptionsChangedEventArgs e)
-        {
-            _audio.MusicLevel = e.MusicLevel;
-            _audio.EffectsLevel = e.EffectsLevel;
-            GameOptions.MusicLevel = e.MusicLevel;
-            GameOptions.EffectsLevel = e.EffectsLevel;
-            GameOptions.Save();
-        }
+        private void ShowMainMenu() { ShowMenus(Menus.Page.MainMenu); }
 
         private void ShowNinjaSkills()
         {
@@ -218,7 +186,7 @@ namespace NinjaCrash.Game
             ninjaSkills.Closed += delegate
             {
                 GameProgressTracker.SaveAll();
-                ShowMenus(Menus.Page.MainMenu);
+                ShowMainMenu();
             };
             SetScreen(ninjaSkills, true);
         }
@@ -226,16 +194,16 @@ namespace NinjaCrash.Game
         private void ShowHowToPlay()
         {
             HowToPlayScreen howToPlay = new HowToPlayScreen(this, _initiatingPlayer);
-            howToPlay.Closed += delegate { ShowMenus(Menus.Page.MainMenu); };
+            howToPlay.Closed += delegate { ShowMainMenu(); };
             SetScreen(howToPlay, true);
         }
 
         private void ShowCharacterSelect()
         {
             CharacterSelect characterSelect = new CharacterSelect(this, _initiatingPlayer, _gameType, _aiPlayers);
-            characterSelect.Finished += delegate(CharacterSelect sender, EventArgs e)
+            characterSelect.Finished += delegate
             {
-                _characterSelect = sender;
+                _characterSelect = characterSelect;
                 ShowLevelSelect(LevelSelectMode.Multiplayer);
             };
             characterSelect.Cancelled += delegate { ShowMenus(Menus.Page.MultiplayerSetup); };
@@ -245,7 +213,21 @@ namespace NinjaCrash.Game
         private void ShowLevelSelect(LevelSelectMode mode)
         {
             LevelSelect levelSelect = new LevelSelect(this, _initiatingPlayer, mode);
-            levelSelect.LevelSelected += levelSelect_LevelSelected;
+            levelSelect.LevelSelected += delegate
+            {
+                LevelId level = levelSelect.SelectedLevel;
+                if (mode == LevelSelectMode.Multiplayer)
+                {
+                    MultiplayerMatch match = CreateMultiplayerMatch(level);
+                    for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
+                    {
+                        if (_characterSelect.IsPlaying(p)) { AddPlayer(match, p, _characterSelect.GetCharacterIndex(p), _characterSelect.GetTeam(p), _characterSelect.GetPlayerType(p)); }
+                    }
+                    ShowLoadingScreen(match);
+                }
+                else if (level == Campaign.Levels[0]) { ShowCutscene(new CampaignIntro(this, _initiatingPlayer), () => StartCampaignLevel(level, null)); }
+                else { StartCampaignLevel(level, null); }
+            };
             levelSelect.Cancelled += delegate
             {
                 if (mode == LevelSelectMode.Multiplayer) { ShowCharacterSelect(); }
@@ -254,31 +236,9 @@ namespace NinjaCrash.Game
             SetScreen(levelSelect, true);
         }
 
-        private void levelSelect_LevelSelected(LevelSelect sender, EventArgs e)
+        private MultiplayerMatch CreateMultiplayerMatch(LevelId level)
         {
-            if (sender.Mode == LevelSelectMode.Multiplayer)
-            {
-                StartMultiplayerMatch(sender.SelectedLevelTemplateAssetName);
-            }
-            else
-            {
-                LevelId level = sender.SelectedLevel;
-                if (level == CampaignLevels[0]) { ShowCutscene(new CampaignIntro(this, _initiatingPlayer), delegate { StartCampaignLevel(level, null); }); }
-                else { StartCampaignLevel(level, null); }
-            }
-        }
-
-        private void StartMultiplayerMatch(string levelTemplateAssetName)
-        {
-            MultiplayerMatch match = new MultiplayerMatch(this, _initiatingPlayer, levelTemplateAssetName, _gameType, _targetScore, _friendlyFire, _aiAptitude);
-            for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
-            {
-                if (_characterSelect.IsPlaying(playerIndex))
-                {
-                    AddPlayer(match, playerIndex, _characterSelect.GetCharacterIndex(playerIndex), _characterSelect.GetTeam(playerIndex), _characterSelect.GetPlayerType(playerIndex));
-                }
-            }
-            ShowLoadingScreen(match);
+            return new MultiplayerMatch(this, _initiatingPlayer, GetLevelParameters(LevelSelectMode.Multiplayer, level).TemplateAssetName, _gameType, _targetScore, _friendlyFire, _aiAptitude);
         }
 
         private void AddPlayer(MultiplayerMatch match, PlayerIndex playerIndex, int characterIndex, Team team, PlayerType playerType)
@@ -292,18 +252,15 @@ namespace NinjaCrash.Game
             match.Exited += delegate
             {
                 GameProgressTracker.SaveAll();
-                ShowMenus(Menus.Page.MainMenu);
+                ShowMainMenu();
             };
             LoadingScreen loadingScreen = new LoadingScreen(this, _initiatingPlayer, match);
-            loadingScreen.Continued += loadingScreen_Continued;
+            loadingScreen.Continued += delegate
+            {
+                match.Enabled = match.Visible = true;
+                SetScreen(match, false);
+            };
             SetScreen(loadingScreen, false);
-        }
-
-        private void loadingScreen_Continued(LoadingScreen sender, EventArgs e)
-        {
-            sender.Match.Enabled = true;
-            sender.Match.Visible = true;
-            SetScreen(sender.Match, false);
         }
 
         private void ShowCutscene(Cutscene cutscene, Action next)
@@ -319,13 +276,9 @@ namespace NinjaCrash.Game
             SetScreen(trialScreen, true);
         }
 
-        #endregion
-
-        #region Campaign
-
-        private LevelId[] CampaignLevels
+        private MatchParameters.CampaignParameters Campaign
         {
-            get { return Content.Load<MatchParameters>("gameparameters#" + Match.ParametersAssetName).Campaign.Levels; }
+            get { return Content.Load<MatchParameters>("gameparameters#" + Match.ParametersAssetName).Campaign; }
         }
 
         private LevelSelectParameters.LevelParameters GetLevelParameters(LevelSelectMode mode, LevelId level)
@@ -334,120 +287,73 @@ namespace NinjaCrash.Game
             return (mode == LevelSelectMode.Multiplayer ? parameters.MultiplayerLevels : parameters.CampaignLevels).Parameters[level];
         }
 
+        // Next comes the next level (through the trial screen in trial mode, and the midpoint cutscene), after the last the ending.
         private void StartCampaignLevel(LevelId level, PlayerIndex? contender2)
         {
             CampaignMatch match = new CampaignMatch(this, _initiatingPlayer, contender2, GetLevelParameters(LevelSelectMode.Campaign, level).TemplateAssetName, _difficultyLevel);
-            match.LevelCompleted += delegate { campaignMatch_LevelCompleted(level, match.Contender2PlayerIndex); };
+            match.LevelCompleted += delegate
+            {
+                GameProgressTracker.SaveAll();
+                MatchParameters.CampaignParameters campaign = Campaign;
+                int next = Array.IndexOf(campaign.Levels, level) + 1;
+                if (next == campaign.Levels.Length)
+                {
+                    ShowCutscene(new CampaignEnding(this, _initiatingPlayer), ShowMainMenu);
+                    return;
+                }
+                Action playLevel = () => StartCampaignLevel(campaign.Levels[next], match.Contender2PlayerIndex);
+                Action play = next == campaign.MidPointCutscene.IndexOfLevelBeforePlay ? () => ShowCutscene(new CampaignMidPoint(this, _initiatingPlayer), playLevel) : playLevel;
+                if (!Guide.IsTrialMode) { play(); }
+                else if (GetLevelParameters(LevelSelectMode.Campaign, campaign.Levels[next]).AvailableInTrial) { ShowTrialScreen(TrialScreenMode.NextLevel, play); }
+                else { ShowTrialScreen(TrialScreenMode.ContinueTrial, ShowMainMenu); }
+            };
             ShowLoadingScreen(match);
         }
 
-        // Goes on to the next campaign level, through the trial screen in trial mode and the midpoint cutscene
-        // at its place; after the last level comes the ending.
-        private void campaignMatch_LevelCompleted(LevelId level, PlayerIndex? contender2)
+        // -goto: a screen (the level select is the campaign's), or a match set up by -level, -gametype, -players,
+        // -aiplayers, -aiaptitude, -targetscore and -friendlyfire: pads One to -players play, then AI players.
+        private Action GoToTarget(string name)
         {
-            GameProgressTracker.SaveAll();
-            LevelId[] levels = CampaignLevels;
-            int next = Array.IndexOf(levels, level) + 1;
-            if (next == levels.Length)
+            switch (name.ToLowerInvariant())
             {
-                ShowCutscene(new CampaignEnding(this, _initiatingPlayer), delegate { ShowMenus(Menus.Page.MainMenu); });
-                return;
+                case "titlescreen": return ShowTitleScreen;
+                case "mainmenu": return ShowMainMenu;
+                case "options": return () => ShowMenus(Menus.Page.Options);
+                case "campaignsetup": return () => ShowMenus(Menus.Page.CampaignSetup);
+                case "multiplayersetup": return () => ShowMenus(_gameType == GameType.Campaign ? Menus.Page.CampaignSetup : Menus.Page.MultiplayerSetup);
+                case "howtoplay": return ShowHowToPlay;
+                case "ninjaskills": return ShowNinjaSkills;
+                case "characterselect": return ShowCharacterSelect;
+                case "levelselect": return () => ShowLevelSelect(LevelSelectMode.Campaign);
+                case "match": return delegate
+                {
+                    int players = Math.Max(1, Launch.Players);
+                    if (_gameType == GameType.Campaign)
+                    {
+                        StartCampaignLevel(_goToLevel, players > 1 ? (PlayerIndex?)PlayerIndex.Two : null);
+                        return;
+                    }
+                    MultiplayerMatch match = CreateMultiplayerMatch(_goToLevel);
+                    for (int i = 0; i < Math.Min(4, players + _aiPlayers); i++)
+                    {
+                        AddPlayer(match, (PlayerIndex)i, i, (Team)(i % 2), i < players ? PlayerType.Local : PlayerType.AI);
+                    }
+                    ShowLoadingScreen(match);
+                };
             }
-
-            Action play = delegate { StartCampaignLevel(levels[next], contender2); };
-            MatchParameters parameters = Content.Load<MatchParameters>("gameparameters#" + Match.ParametersAssetName);
-            Action playNext = next == parameters.Campaign.MidPointCutscene.IndexOfLevelBeforePlay
-                ? delegate { ShowCutscene(new CampaignMidPoint(this, _initiatingPlayer), play); }
-                : play;
-            if (!Guide.IsTrialMode)
-            {
-                playNext();
-            }
-            else if (GetLevelParameters(LevelSelectMode.Campaign, levels[next]).AvailableInTrial)
-            {
-                ShowTrialScreen(TrialScreenMode.NextLevel, playNext);
-            }
-            else
-            {
-                ShowTrialScreen(TrialScreenMode.ContinueTrial, delegate { ShowMenus(Menus.Page.MainMenu); });
-            }
+            throw BadArgument("goto", name);
         }
 
-        #endregion
-
-        #region Launch shortcuts
-
-        // -goto: straight to a screen (the level select is the campaign's: the multiplayer one follows the character select),
-        // or to a match ("match") set up by -level, -gametype, -players, -aiplayers, -aiaptitude, -targetscore and -friendlyfire, led by pad One.
-        private Dictionary<string, Action> GoToTargets
+        private static T Parse<T>(string argumentName, string value, T defaultValue) where T : struct
         {
-            get
-            {
-                Dictionary<string, Action> targets = new Dictionary<string, Action>();
-                targets.Add("titlescreen", ShowTitleScreen);
-                targets.Add("mainmenu", delegate { ShowMenus(Menus.Page.MainMenu); });
-                targets.Add("options", delegate { ShowMenus(Menus.Page.Options); });
-                targets.Add("campaignsetup", delegate { ShowMenus(Menus.Page.CampaignSetup); });
-                targets.Add("multiplayersetup", delegate { ShowMenus(_gameType == GameType.Campaign ? Menus.Page.CampaignSetup : Menus.Page.MultiplayerSetup); });
-                targets.Add("howtoplay", ShowHowToPlay);
-                targets.Add("ninjaskills", ShowNinjaSkills);
-                targets.Add("characterselect", ShowCharacterSelect);
-                targets.Add("levelselect", delegate { ShowLevelSelect(LevelSelectMode.Campaign); });
-                targets.Add("match", GoToMatch);
-                return targets;
-            }
-        }
-
-        // A bad -goto, -gametype or -level is reported before the game window opens.
-        private void ParseLaunchParameters()
-        {
-            if (Launch.GoTo != null && !GoToTargets.ContainsKey(Launch.GoTo.ToLowerInvariant()))
-            {
-                throw new CommandLineArgumentsException(string.Format("Argument \"goto\" has an unknown value \"{0}\".", Launch.GoTo));
-            }
-            _gameType = Launch.GameType != null ? ParseArgument<GameType>("gametype", Launch.GameType) : GameType.CrashMatch;
-            _goToLevel = Launch.Level != null ? ParseArgument<LevelId>("level", Launch.Level) : LevelId.BrightLake;
-        }
-
-        private void GoTo(string name)
-        {
-            _initiatingPlayer = PlayerIndex.One;
-            EnsureUserIsSignedIn();
-            _aiPlayers = Launch.AIPlayers;
-            GoToTargets[name.ToLowerInvariant()]();
-        }
-
-        // Pads One to -players are local players, the next ones AI players; each plays the character of its index.
-        private void GoToMatch()
-        {
-            LevelId level = _goToLevel;
-            int players = Math.Max(1, Launch.Players);
-            if (_gameType == GameType.Campaign)
-            {
-                StartCampaignLevel(level, players > 1 ? (PlayerIndex?)PlayerIndex.Two : null);
-                return;
-            }
-
-            MultiplayerMatch match = new MultiplayerMatch(this, _initiatingPlayer, GetLevelParameters(LevelSelectMode.Multiplayer, level).TemplateAssetName,
-                _gameType, Launch.TargetScore > 0 ? Launch.TargetScore : DefaultTargetScore, Launch.FriendlyFire, Launch.AIAptitude);
-            int contenders = Math.Min(MaxPlayers, players + Launch.AIPlayers);
-            for (int i = 0; i < contenders; i++)
-            {
-                AddPlayer(match, (PlayerIndex)i, i, (Team)(i % 2), i < players ? PlayerType.Local : PlayerType.AI);
-            }
-            ShowLoadingScreen(match);
-        }
-
-        private static T ParseArgument<T>(string argumentName, string value) where T : struct
-        {
-            T result;
-            if (!Enum.TryParse<T>(value, true, out result) || !Enum.IsDefined(typeof(T), result))
-            {
-                throw new CommandLineArgumentsException(string.Format("Argument \"{0}\" has an unknown value \"{1}\".", argumentName, value));
-            }
+            T result = defaultValue;
+            if (value != null && (!Enum.TryParse<T>(value, true, out result) || !Enum.IsDefined(typeof(T), result))) { throw BadArgument(argumentName, value); }
             return result;
         }
 
-        #endregion
+        private static CommandLineArgumentsException BadArgument(string argumentName, string value)
+        {
+            return new CommandLineArgumentsException(string.Format("Argument \"{0}\" has an unknown value \"{1}\".", argumentName, value));
+        }
     }
 }

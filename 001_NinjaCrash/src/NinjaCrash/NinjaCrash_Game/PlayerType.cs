@@ -1,8 +1,4 @@
 namespace NinjaCrash.Game
 {
-    internal enum PlayerType
-    {
-        Local,
-        AI
-    }
+    internal enum PlayerType { Local, AI }
 }

@@ -41,18 +41,16 @@ namespace NinjaCrash.Game.GameEntities.Effects {
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _text = _context.Scene.Add(_parameters.Text, SceneDepth.Effects);
             _text.Text = _message;
-            _text.Position = _position;
             _timeRemaining = _duration;
             _disposed = false;
         }
 
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
-            _timeRemaining -= elapsedSeconds;
-            if (_timeRemaining <= 0f)
-                _context.GameEntities.Remove(this);
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
+            if ((_timeRemaining -= elapsedSeconds) <= 0f)
+                _context.GameEntities.Remove(this);
             _position += _parameters.ScrollVelocity * elapsedSeconds;
             _text.Position = _position;
             _text.Color = new Vector4(1f, 1f, 1f, MathHelper.Clamp(_timeRemaining / _duration, 0f, 1f));

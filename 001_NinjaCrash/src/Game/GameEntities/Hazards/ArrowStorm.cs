@@ -34,32 +34,24 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _warning = _context.Scene.Add(_template.Warning.Renderable, SceneDepth.Effects);
             _warning.Visible = false;
-            _warningTimeRemaining = 0f;
             _timeToStorm = _template.AdditionalDelayToFirstSpawn + NextSpawnPeriod();
             _initialized = true;
         }
 
-        private float NextSpawnPeriod() {
-            return _random.NextFloat(_template.SpawnPeriodRange.X, _template.SpawnPeriodRange.Y);
-        }
+        private float NextSpawnPeriod() { return _random.NextFloat(_template.SpawnPeriodRange.X, _template.SpawnPeriodRange.Y); }
 
-        // A blinking warning comes first, then the arrows rain from the spawn region.
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             if (_warningTimeRemaining > 0f) {
                 _warningTimeRemaining -= elapsedSeconds;
                 _blinker.Update(elapsedSeconds);
                 if (_warningTimeRemaining <= 0f) {
-                    _blinker.Stop();
                     _warning.Visible = false;
                     for (int i = 0; i < _template.ArrowCount; i++)
                         SpawnArrow();
                     _timeToStorm = NextSpawnPeriod();
                 }
-                return;
             }
-
-            _timeToStorm -= elapsedSeconds;
-            if (_timeToStorm <= 0f) {
+            else if ((_timeToStorm -= elapsedSeconds) <= 0f) {
                 _warningTimeRemaining = _template.Warning.Duration;
                 _warning.Visible = true;
                 _blinker = new Blinker(_warning, 0.5f / _template.Warning.BlinkRate);
@@ -68,18 +60,18 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         }
 
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
-            float bottom = Scene.VirtualHeight / GameConstants.PixelsPerMeter + 1f;
             for (int i = _arrows.Count - 1; i >= 0; i--) {
                 Arrow arrow = _arrows[i];
-                if (arrow.Victim != null) {
-                    arrow.Victim.TakeArrowHit();
-                    Break(arrow);
+                if (!arrow.Breaking && (arrow.Victim != null || arrow.HitSolid)) {
+                    if (arrow.Victim != null)
+                        arrow.Victim.TakeArrowHit();
+                    else
+                        _context.Audio.Play(_template.ImpactSolid.SoundEffect);
+                    arrow.Breaking = true;
+                    arrow.Body.Enabled = false;
+                    arrow.Sprite.Play(Animations.Breaking, false);
                 }
-                else if (arrow.HitSolid) {
-                    _context.Audio.Play(_template.ImpactSolid.SoundEffect);
-                    Break(arrow);
-                }
-                if ((arrow.Breaking && arrow.Sprite.IsAnimationFinished()) || arrow.Body.Position.Y > bottom) {
+                if ((arrow.Breaking && arrow.Sprite.IsAnimationFinished()) || arrow.Body.Position.Y > GameEntityManager.SouthBorder) {
                     arrow.Body.Dispose();
                     arrow.Sprite.Dispose();
                     _arrows.RemoveAt(i);
@@ -97,46 +89,26 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
                 arrow.Body.Dispose();
                 arrow.Sprite.Dispose();
             }
-            _arrows.Clear();
             _warning.Dispose();
             _initialized = false;
         }
 
         private void SpawnArrow() {
             Vector4 region = _template.SpawnRegion;
-            Vector2 position = new Vector2(_random.NextFloat(region.X, region.Z), _random.NextFloat(region.Y, region.W));
-            Arrow arrow = new Arrow();
-            arrow.Body = _template.ArrowBody.CreateBody(_context.World, position, this);
+            Arrow arrow = new Arrow { Body = _template.ArrowBody.CreateBody(_context.World, new Vector2(_random.NextFloat(region.X, region.Z), _random.NextFloat(region.Y, region.W)), this) };
             arrow.Body.IgnoreGravity = true;
             arrow.Body.IsSensor = true;
             arrow.Body.LinearVelocity = new Vector2(0f, _template.FallSpeed);
-            arrow.Body.OnCollision += (fixtureA, fixtureB, contact) => arrow_OnCollision(arrow, fixtureB);
+            arrow.Body.OnCollision += (fixtureA, fixtureB, contact) => {
+                Ninja ninja = fixtureB.Body.UserData as Ninja;
+                if (ninja != null && !ninja.IsImmuneToArrowStorm && !ninja.IsDead)
+                    arrow.Victim = ninja;
+                arrow.HitSolid |= fixtureB.Body.UserData is FloatingPlatform || fixtureB.Body.UserData is Ocean;
+                return false;
+            };
             arrow.Sprite = _context.Scene.Add(_template.ArrowSprite, SceneDepth.Effects);
             arrow.Sprite.Play(Animations.Default, true);
-            arrow.Sprite.Position = position * GameConstants.PixelsPerMeter;
             _arrows.Add(arrow);
-        }
-
-        // Arrows hit ninjas that are not immune and break on platforms and the ocean; the effects come after the world step.
-        private bool arrow_OnCollision(Arrow arrow, Fixture other) {
-            if (arrow.Breaking)
-                return false;
-            Ninja ninja = other.Body.UserData as Ninja;
-            if (ninja != null) {
-                if (!ninja.IsImmuneToArrowStorm && !ninja.IsDead)
-                    arrow.Victim = ninja;
-            }
-            else if (other.Body.UserData is FloatingPlatform || other.Body.UserData is Ocean)
-                arrow.HitSolid = true;
-            return false;
-        }
-
-        private void Break(Arrow arrow) {
-            arrow.Victim = null;
-            arrow.HitSolid = false;
-            arrow.Breaking = true;
-            arrow.Body.Enabled = false;
-            arrow.Sprite.Play(Animations.Breaking, false);
         }
 
         private sealed class Arrow {
@@ -148,8 +120,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         }
 
         private static partial class Animations {
-            public static readonly StringId Default;
-            public static readonly StringId Breaking;
+            public static readonly StringId Default, Breaking;
 
             static Animations() {
                 Default = new StringId("default");

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game.GameEntities;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Factories;
 using NinjaCrash.Game.GameEntities.Effects;
 using NinjaCrash.Templates.Parameters;
@@ -64,29 +63,20 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             _parameters = context.Content.Load<DirectionalSpikeParameters>("gameparameters#" + ParametersAssetName);
             _body = body;
             _localPosition = localPosition;
-            _normal = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
-            // Offsets along the normal of the spike's base line and of its tip line, in the body's frame.
+            _normal = angle.ToUnitVector();
             _coefficient1 = Vector2.Dot(_normal, localPosition);
             _coefficient2 = _coefficient1 + _parameters.CollisionVolumeRadius;
-            Fixture fixture = FixtureFactory.AttachCircle(_parameters.CollisionVolumeRadius, 0f, body, localPosition, this);
-            fixture.OnCollision += fixture_OnCollision;
+            FixtureFactory.AttachCircle(_parameters.CollisionVolumeRadius, 0f, body, localPosition, this).OnCollision += (fixtureA, fixtureB, contact) => {
+                if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1 && PiercedSomething != null)
+                    PiercedSomething(this, EventArgs.Empty);
+                return true;
+            };
         }
 
-        public Vector2 TipPosition {
-            get {
-                return _body.GetWorldPoint(_localPosition + _normal * (_coefficient2 - _coefficient1));
-            }
-        }
+        public Vector2 TipPosition { get { return _body.GetWorldPoint(_localPosition + _normal * (_coefficient2 - _coefficient1)); } }
 
         public void CreateImpactEffect() {
             _context.GameEntities.Add(new StationaryEffect(_context, _parameters.SpikeImpactEffect, SceneDepth.Effects, TipPosition));
-        }
-
-        private bool fixture_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
-            // Only solid things coming from the sharp side of the base line are pierced.
-            if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1 && PiercedSomething != null)
-                PiercedSomething(this, EventArgs.Empty);
-            return true;
         }
     }
 }

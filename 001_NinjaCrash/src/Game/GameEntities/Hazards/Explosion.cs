@@ -49,8 +49,6 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
 
         public const string ParametersAssetName = "parameters\\explosion";
         private readonly Vector2 _position;
-        private readonly Ninja _owner;
-        private readonly IProjectile _projectile;
         private ExplosionParameters _parameters;
         private Body _body;
         private SpriteInstance _sprite;
@@ -58,27 +56,15 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         public Explosion(GameContext context, Vector2 position, Ninja owner, IProjectile projectile) {
             _context = context;
             _position = position;
-            _owner = owner;
-            _projectile = projectile;
+            Owner = owner;
+            Projectile = projectile;
         }
 
-        public Ninja Owner {
-            get {
-                return _owner;
-            }
-        }
+        public Ninja Owner { get; }
 
-        public IProjectile Projectile {
-            get {
-                return _projectile;
-            }
-        }
+        public IProjectile Projectile { get; }
 
-        public float Radius {
-            get {
-                return _parameters.Radius;
-            }
-        }
+        public float Radius { get { return _parameters.Radius; } }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _parameters = _context.Content.Load<ExplosionParameters>("gameparameters#" + ParametersAssetName);

@@ -50,7 +50,6 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _body = BodyFactory.CreateBody(_context.World, _template.Position, this);
-            _body.BodyType = BodyType.Static;
             foreach (Vector2 point in _template.SharpPoints)
                 FixtureFactory.AttachCircle(_template.CollisionVolumeRadius, 0f, _body, point, this);
             _renderable = _context.Scene.Add(_template.Renderable, _template.SceneDepth);

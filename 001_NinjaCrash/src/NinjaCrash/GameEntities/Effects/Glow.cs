@@ -36,9 +36,7 @@ namespace NinjaCrash.Game.GameEntities.Effects
         private readonly GlowTemplate _template;
         private Renderable _renderable;
 
-        public Glow(
-            GameContext context,
-            GlowTemplate template)
+        public Glow(GameContext context, GlowTemplate template)
         {
             _context = context;
             _template = template;
@@ -48,23 +46,17 @@ namespace NinjaCrash.Game.GameEntities.Effects
         {
             _renderable = _context.Scene.Add(_template.Renderable, _template.SceneDepth);
             _renderable.Position = _template.Position * GameConstants.PixelsPerMeter;
-            _renderable.Color = new Vector4(1f, 1f, 1f, _template.MinStrength);
             _initialized = true;
+            ((IGameEntity)this).PreSceneDrawUpdate(0f);
         }
 
-        // Glows brighter as an active hazard (e.g. an erupting flame) comes within its radius.
         void IGameEntity.PreSceneDrawUpdate(
             float elapsedSeconds)
         {
             float strength = _template.MinStrength;
             foreach (Body body in _context.World.BodyList)
-            {
                 if (body.Enabled && body.UserData is IHazard)
-                {
-                    float distance = Vector2.Distance(body.Position, _template.Position);
-                    strength = MathHelper.Max(strength, 1f - distance / _template.Radius);
-                }
-            }
+                    strength = MathHelper.Max(strength, 1f - Vector2.Distance(body.Position, _template.Position) / _template.Radius);
             _renderable.Color = new Vector4(1f, 1f, 1f, strength);
         }
     }

@@ -52,17 +52,12 @@ namespace NinjaCrash.Game.GameEntities.Hazards
         private SpriteInstance _flameSprite;
         private Body _flameBody;
 
-        public LavaFlames(
-            GameContext context,
-            LavaFlamesTemplate template)
+        public LavaFlames(GameContext context, LavaFlamesTemplate template)
         {
             _context = context;
             _template = template;
             if (template.Embers.HasValue)
-            {
-                _embers = new ParticleSystem(context, template.Embers.Value.ParticleSystem);
-                _embers.Enabled = false;
-            }
+                _embers = new ParticleSystem(context, template.Embers.Value.ParticleSystem) { Enabled = false };
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
@@ -71,7 +66,6 @@ namespace NinjaCrash.Game.GameEntities.Hazards
             _flameBody.BodyType = BodyType.Static;
             _flameBody.Enabled = false;
             _flameSprite = _context.Scene.Add(_template.FlameSprite, SceneDepth.Effects);
-            _flameSprite.Play(_flameSprite.CurrentAnimation, false);
             ((Renderable)_flameSprite).Visible = false;
             if (_embers != null)
                 gameEntityManager.Add(_embers);
@@ -90,10 +84,9 @@ namespace NinjaCrash.Game.GameEntities.Hazards
             _initialized = false;
         }
 
-        private void QueueEruption()
-        {
-            _context.Timeline.AddEvent(Erupt, _random.NextFloat(_template.MinSpawnTime, _template.MaxSpawnTime));
-        }
+        private void QueueEruption() { _context.Timeline.AddEvent(Erupt, _random.NextFloat(_template.MinSpawnTime, _template.MaxSpawnTime)); }
+
+        private void StopEmbers() { _embers.Enabled = false; }
 
         private void Erupt()
         {
@@ -114,11 +107,6 @@ namespace NinjaCrash.Game.GameEntities.Hazards
                 _context.Timeline.AddEvent(StopEmbers, _template.Embers.Value.Duration);
             }
             QueueEruption();
-        }
-
-        private void StopEmbers()
-        {
-            _embers.Enabled = false;
         }
     }
 }

@@ -275,6 +275,7 @@ namespace NinjaCrash.Game.Components
             if (!playersLeft)
             {
                 _levelLost = true;
+                _secondPlayerJoinPrompt.Visible = false;
                 ShowMessage(Campaign.FailureMessage, ShowMatchLostMenu);
                 return;
             }

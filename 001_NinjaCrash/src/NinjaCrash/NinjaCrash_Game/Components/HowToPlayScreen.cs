@@ -13,8 +13,6 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class HowToPlayScreen : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\howtoplay";
-
         private readonly PlayerIndex _playerIndex;
         private ContentManager _content;
         private Scene _scene;
@@ -33,10 +31,7 @@ namespace NinjaCrash.Game.Components
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
             _scene = new Scene(GraphicsDevice, _content);
-            foreach (IRenderableTemplate template in _content.Load<IRenderableTemplate[]>(ParametersAssetName))
-            {
-                _scene.Add(template, SceneDepth.HUD);
-            }
+            Array.ForEach(_content.Load<IRenderableTemplate[]>("gameparameters#parameters\\howtoplay"), template => _scene.Add(template, SceneDepth.HUD));
             GameOptions.MarkHowToPlayViewed();
             GameOptions.Save();
         }
@@ -45,9 +40,9 @@ namespace NinjaCrash.Game.Components
         {
             _scene.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
             GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
-            if (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back) || input.IsButtonPressed(Buttons.A))
+            if ((input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back) || input.IsButtonPressed(Buttons.A)) && Closed != null)
             {
-                if (Closed != null) { Closed(this, EventArgs.Empty); }
+                Closed(this, EventArgs.Empty);
             }
         }
 

@@ -27,9 +27,7 @@ namespace NinjaCrash.Game.Components
         private Timeline _timeline;
         private LevelSelectParameters.Levels _levels;
         private Renderable _selector;
-        private int _row;
-        private int _column;
-        private LevelId _selectedLevel;
+        private int _row, _column;
 
         public LevelSelect(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex, LevelSelectMode mode)
             : base(game)
@@ -38,11 +36,9 @@ namespace NinjaCrash.Game.Components
             _mode = mode;
         }
 
-        public event EventHandler<LevelSelect, EventArgs> LevelSelected;
-        public event EventHandler<LevelSelect, EventArgs> Cancelled;
+        public event EventHandler<LevelSelect, EventArgs> LevelSelected, Cancelled;
 
-        public LevelId SelectedLevel { get { return _selectedLevel; } }
-        public string SelectedLevelTemplateAssetName { get { return _levels.Parameters[_selectedLevel].TemplateAssetName; } }
+        public LevelId SelectedLevel { get; private set; }
 
         protected override void LoadContent()
         {
@@ -50,28 +46,17 @@ namespace NinjaCrash.Game.Components
             LevelSelectParameters parameters = _content.Load<LevelSelectParameters>(ParametersAssetName);
             _levels = _mode == LevelSelectMode.Multiplayer ? parameters.MultiplayerLevels : parameters.CampaignLevels;
             _scene = new Scene(GraphicsDevice, _content);
-            foreach (IRenderableTemplate background in parameters.Backgrounds)
-            {
-                _scene.Add(background, SceneDepth.Background);
-            }
-            foreach (IRenderableTemplate foreground in parameters.Foregrounds)
-            {
-                _scene.Add(foreground, SceneDepth.HUD);
-            }
+            Array.ForEach(parameters.Backgrounds, background => _scene.Add(background, SceneDepth.Background));
+            Array.ForEach(parameters.Foregrounds, foreground => _scene.Add(foreground, SceneDepth.HUD));
             _scene.Add(parameters.PlayerIcons[(int)_playerIndex], SceneDepth.HUD).Position = parameters.PlayerIconPosition;
-
             foreach (LevelId[] row in _levels.Positions)
             {
                 foreach (LevelId level in row)
                 {
                     LevelSelectParameters.LevelParameters levelParameters = _levels.Parameters[level];
                     Renderable renderable = _scene.Add(levelParameters.Renderable, SceneDepth.HUD);
-                    bool unlocked = IsUnlocked(level);
-                    if (!unlocked || !IsAvailableInTrial(level))
-                    {
-                        renderable.Color = parameters.LockedColor;
-                    }
-                    if (!unlocked && levelParameters.LockedIcon != null)
+                    if (!IsPlayable(level)) { renderable.Color = parameters.LockedColor; }
+                    if (!IsUnlocked(level) && levelParameters.LockedIcon != null)
                     {
                         _scene.Add(levelParameters.LockedIcon, SceneDepth.HUD).Position = levelParameters.Renderable.Position;
                     }
@@ -80,83 +65,43 @@ namespace NinjaCrash.Game.Components
             _selector = _scene.Add(parameters.Selector.Renderable, SceneDepth.HUD);
             _timeline = new Timeline();
             _timeline.AddEvent(ToggleSelectorVisibility, parameters.Selector.FlashPeriod, true);
-            Select(0, 0);
         }
 
         private bool IsUnlocked(LevelId level)
         {
-            LevelSelectParameters.LevelParameters levelParameters = _levels.Parameters[level];
             GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
-            return tracker != null ? tracker.IsLevelUnlocked(level, levelParameters) : levelParameters.UnlockedAtStart;
-        }
-
-        private bool IsAvailableInTrial(LevelId level)
-        {
-            return !Guide.IsTrialMode || _levels.Parameters[level].AvailableInTrial;
+            return tracker != null ? tracker.IsLevelUnlocked(level, _levels.Parameters[level]) : _levels.Parameters[level].UnlockedAtStart;
         }
 
         private bool IsPlayable(LevelId level)
         {
-            return IsUnlocked(level) && IsAvailableInTrial(level);
+            return IsUnlocked(level) && (!Guide.IsTrialMode || _levels.Parameters[level].AvailableInTrial);
         }
 
-        private void Select(int row, int column)
-        {
-            _row = row;
-            _column = column;
-            _selector.Position = _levels.Parameters[_levels.Positions[row][column]].Renderable.Position;
-        }
-
+        // Random picks one of the playable levels.
         public override void Update(GameTime gameTime)
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _timeline.AddTime(elapsedSeconds);
             _scene.Update(elapsedSeconds);
-
             GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             LevelId[][] positions = _levels.Positions;
-            if (input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start))
+            LevelId level = positions[_row][_column];
+            if ((input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) && IsPlayable(level))
             {
-                LevelId level = positions[_row][_column];
-                if (IsPlayable(level))
-                {
-                    _selectedLevel = level == LevelId.Random ? PickRandomLevel() : level;
-                    if (LevelSelected != null) { LevelSelected(this, EventArgs.Empty); }
-                }
+                List<LevelId> levels = new List<LevelId>();
+                Array.ForEach(positions, row => levels.AddRange(Array.FindAll(row, l => l != LevelId.Random && IsPlayable(l))));
+                SelectedLevel = level == LevelId.Random ? levels[_random.Next(levels.Count)] : level;
+                if (LevelSelected != null) { LevelSelected(this, EventArgs.Empty); }
             }
-            else if (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back))
+            else if ((input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back)) && Cancelled != null)
             {
-                if (Cancelled != null) { Cancelled(this, EventArgs.Empty); }
+                Cancelled(this, EventArgs.Empty);
             }
-            else if (input.IsUpPressed && _row > 0)
-            {
-                Select(_row - 1, Math.Min(_column, positions[_row - 1].Length - 1));
-            }
-            else if (input.IsDownPressed && _row < positions.Length - 1)
-            {
-                Select(_row + 1, Math.Min(_column, positions[_row + 1].Length - 1));
-            }
-            else if (input.IsLeftPressed && _column > 0)
-            {
-                Select(_row, _column - 1);
-            }
-            else if (input.IsRightPressed && _column < positions[_row].Length - 1)
-            {
-                Select(_row, _column + 1);
-            }
-        }
-
-        private LevelId PickRandomLevel()
-        {
-            List<LevelId> levels = new List<LevelId>();
-            foreach (LevelId[] row in _levels.Positions)
-            {
-                foreach (LevelId level in row)
-                {
-                    if (level != LevelId.Random && IsPlayable(level)) { levels.Add(level); }
-                }
-            }
-            return levels[_random.Next(levels.Count)];
+            bool upOrDown = input.IsUpPressed || input.IsDownPressed;
+            _row = MathHelper.Clamp(_row + (input.IsUpPressed ? -1 : input.IsDownPressed ? 1 : 0), 0, positions.Length - 1);
+            _column = MathHelper.Clamp(_column + (upOrDown ? 0 : input.IsLeftPressed ? -1 : input.IsRightPressed ? 1 : 0), 0, positions[_row].Length - 1);
+            _selector.Position = _levels.Parameters[positions[_row][_column]].Renderable.Position;
         }
 
         public override void Draw(GameTime gameTime) { _scene.Draw(); }

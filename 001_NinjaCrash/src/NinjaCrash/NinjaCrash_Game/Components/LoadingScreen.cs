@@ -10,12 +10,9 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // Shows a tip while the match loads (the match is added to the game's components, hidden and disabled),
-    // then waits for the player to continue.
+    // Shows a tip while the match loads (added to the game's components, hidden and disabled), then waits for the player.
     public sealed partial class LoadingScreen : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\loadingscreen";
-
         private static readonly Random _random;
 
         private readonly PlayerIndex _playerIndex;
@@ -24,10 +21,8 @@ namespace NinjaCrash.Game.Components
         private LoadingScreenParameters _parameters;
         private Scene _scene;
         private Renderable _loadingMessage;
-        private Renderable _continuePrompt;
         private Blinker _continuePromptBlinker;
         private bool _drawn;
-        private bool _loaded;
 
         public LoadingScreen(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex, DrawableGameComponent match)
             : base(game)
@@ -38,12 +33,10 @@ namespace NinjaCrash.Game.Components
 
         public event EventHandler<LoadingScreen, EventArgs> Continued;
 
-        public DrawableGameComponent Match { get { return _match; } }
-
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            _parameters = _content.Load<LoadingScreenParameters>(ParametersAssetName);
+            _parameters = _content.Load<LoadingScreenParameters>("gameparameters#parameters\\loadingscreen");
             _scene = new Scene(GraphicsDevice, _content);
             _scene.Add(_parameters.Tips[_random.Next(_parameters.Tips.Length)], SceneDepth.HUD);
             _loadingMessage = _scene.Add(_parameters.LoadingMessage.Renderable, SceneDepth.HUD);
@@ -53,33 +46,23 @@ namespace NinjaCrash.Game.Components
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _scene.Update(elapsedSeconds);
-            if (!_loaded)
-            {
-                if (_drawn)
-                {
-                    _match.Enabled = false;
-                    _match.Visible = false;
-                    Game.Components.Add(_match);
-                    _loaded = true;
-                    _loadingMessage.Visible = false;
-                    _continuePrompt = _scene.Add(_parameters.ContinuePrompt.Renderable, SceneDepth.HUD);
-                    _continuePromptBlinker = new Blinker(_continuePrompt, _parameters.ContinuePrompt.FlashPeriod);
-                }
-            }
-            else
+            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            if (_continuePromptBlinker != null)
             {
                 _continuePromptBlinker.Update(elapsedSeconds);
-                GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
-                if ((input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) && Continued != null)
-                {
-                    Continued(this, EventArgs.Empty);
-                }
+                if ((input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) && Continued != null) { Continued(this, EventArgs.Empty); }
+            }
+            else if (_drawn)
+            {
+                _match.Enabled = _match.Visible = _loadingMessage.Visible = false;
+                Game.Components.Add(_match);
+                _continuePromptBlinker = new Blinker(_scene.Add(_parameters.ContinuePrompt.Renderable, SceneDepth.HUD), _parameters.ContinuePrompt.FlashPeriod);
             }
         }
 
         public override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(new Color(_loaded ? _parameters.TipsBackgroundColor : _parameters.WaitBackgroundColor));
+            GraphicsDevice.Clear(new Color(_continuePromptBlinker != null ? _parameters.TipsBackgroundColor : _parameters.WaitBackgroundColor));
             _scene.Draw();
             _drawn = true;
         }

@@ -8,17 +8,15 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
+    // The logo fades in, stays, then fades out.
     public sealed partial class Logo : DrawableGameComponent
     {
-        private static readonly Vector4 Transparent = new Vector4(1f, 1f, 1f, 0f);
-
         private readonly string _parametersAssetName;
         private ContentManager _content;
         private LogoParameters _parameters;
         private Scene _scene;
         private Renderable _sprite;
-        private ColorTween _fade;
-        private int _stage;
+        private float _time;
 
         public Logo(Microsoft.Xna.Framework.Game game, string parametersAssetName)
             : base(game)
@@ -34,24 +32,19 @@ namespace NinjaCrash.Game.Components
             _parameters = _content.Load<LogoParameters>("gameparameters#" + _parametersAssetName);
             _scene = new Scene(GraphicsDevice, _content);
             _sprite = _scene.Add(_parameters.Sprite, SceneDepth.Foreground);
-            _fade = new ColorTween(Transparent, Vector4.One, _parameters.FadeInDuration);
-            _sprite.Color = _fade.Value;
         }
 
         public override void Update(GameTime gameTime)
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _scene.Update(elapsedSeconds);
-            _fade.Update(elapsedSeconds);
-            _sprite.Color = _fade.Value;
-            if (_fade.IsFinished)
+            _time += elapsedSeconds;
+            float fadeOut = (_time - _parameters.FadeInDuration - _parameters.PauseDuration) / _parameters.FadeOutDuration;
+            _sprite.Color = new Vector4(1f, 1f, 1f, MathHelper.Clamp(Math.Min(_time / _parameters.FadeInDuration, 1f - fadeOut), 0f, 1f));
+            if (fadeOut >= 1f && Finished != null)
             {
-                switch (_stage++)
-                {
-                    case 0: _fade = new ColorTween(Vector4.One, Vector4.One, _parameters.PauseDuration); break;
-                    case 1: _fade = new ColorTween(Vector4.One, Transparent, _parameters.FadeOutDuration); break;
-                    case 2: if (Finished != null) { Finished(this, EventArgs.Empty); } break;
-                }
+                Finished(this, EventArgs.Empty);
+                Finished = null;
             }
         }
 

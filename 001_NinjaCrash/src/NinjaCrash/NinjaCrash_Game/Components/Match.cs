@@ -7,10 +7,8 @@ using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Game.GameEntities.Effects;
 using NinjaCrash.Game.GameEntities.Hazards;
-using NinjaCrash.Game.GameEntities.Projectiles;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.GameEntities;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
@@ -42,15 +40,14 @@ namespace NinjaCrash.Game.Components
         protected NinjaParameters _ninjaParameters;
         protected LevelTemplate _level;
         protected Menu _pauseMenu;
-        protected readonly List<Contender> _contenders = new List<Contender>();
+        protected readonly List<Contender> _contenders = new();
         protected bool _playersEnabled;
 
         private readonly string _levelTemplateAssetName;
         private readonly GameType _gameType;
         private readonly bool _friendlyFire;
-        private readonly List<DrawableGameComponent> _overlays = new List<DrawableGameComponent>();
-        private readonly HashSet<IProjectile> _suicideBombs = new HashSet<IProjectile>();
-        private StaticImageTemplate _pauseOverlayTemplate;
+        private readonly List<DrawableGameComponent> _overlays = new();
+        private readonly HashSet<object> _suicideBombs = new();
         private Renderable _pauseOverlay;
         private PlayerIndex _pausingPlayer;
         private bool _paused;
@@ -66,12 +63,10 @@ namespace NinjaCrash.Game.Components
             _friendlyFire = friendlyFire;
         }
 
-        // Called once the world, scene and level entities exist (at load and at each restart).
         protected abstract void OnBegin();
 
         protected virtual void OnContenderKilled(Contender victim, Contender killer, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e) { }
 
-        // Called after each unpaused update of the world.
         protected virtual void OnMatchUpdate(float elapsedSeconds) { }
 
         protected virtual bool CanPause { get { return true; } }
@@ -83,37 +78,20 @@ namespace NinjaCrash.Game.Components
             _parameters = _content.Load<MatchParameters>("gameparameters#" + ParametersAssetName);
             _ninjaParameters = _content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
             _level = _content.Load<LevelTemplate>(_levelTemplateAssetName);
-            _pauseOverlayTemplate = new StaticImageTemplate
-            {
-                Region = new Rectangle(0, 0, Scene.VirtualWidth, Scene.VirtualHeight),
-                Color = _parameters.Pause.OverlayColor
-            };
-
             _scene = new Scene(GraphicsDevice, _content);
             _context = new GameContext(_content, GraphicsDevice, new World(_parameters.GravitationalAcceleration), _scene, _audio,
-                new GameEntityManager(), new Timeline(), _gameType, _friendlyFire);
-            _context.LevelTemplate = _level;
+                new GameEntityManager(), new Timeline(), _gameType, _friendlyFire) { LevelTemplate = _level };
             Begin();
-
             if (LaunchParameters.DrawFixtures)
                 _overlays.Add(new PhysicsOverlay(Game, _context.World));
             if (LaunchParameters.DrawNavGraph)
                 _overlays.Add(new NavGraphOverlay(Game, _context.NavigationGraph, Color.Yellow));
-            foreach (DrawableGameComponent overlay in _overlays)
-            {
-                overlay.DrawOrder = DrawOrder + 1;
-                overlay.Visible = Visible;
-                Game.Components.Add(overlay);
-            }
+            _overlays.ForEach(overlay => overlay.Initialize());
         }
 
         protected override void UnloadContent()
         {
-            foreach (DrawableGameComponent overlay in _overlays)
-            {
-                Game.Components.Remove(overlay);
-                overlay.Dispose();
-            }
+            _overlays.ForEach(overlay => overlay.Dispose());
             End();
             _audio.StopMusic();
             _audio.MusicVolumeFactor = 1f;
@@ -130,33 +108,22 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        protected override void OnVisibleChanged(object sender, EventArgs args)
-        {
-            base.OnVisibleChanged(sender, args);
-            foreach (DrawableGameComponent overlay in _overlays)
-                overlay.Visible = Visible;
-        }
-
-        // Builds the level in the scene and world, then lets the match add its contenders.
         private void Begin()
         {
-            foreach (IRenderableTemplate background in _level.Backgrounds)
+            foreach (var background in _level.Backgrounds)
                 _scene.Add(background, SceneDepth.Background);
-            foreach (IRenderableTemplate foreground in _level.Foregrounds)
+            foreach (var foreground in _level.Foregrounds)
                 _scene.Add(foreground, SceneDepth.Foreground);
-            foreach (IGameEntityTemplate template in _level.GameEntities)
+            foreach (var template in _level.GameEntities)
                 _context.GameEntities.Add(template);
             _context.NavigationGraph = NavigationGraph.Build(_context.World, _level.VerticalWorldWrap);
-
-            _paused = false;
             _playersEnabled = false;
             OnBegin();
         }
 
         private void End()
         {
-            foreach (Contender contender in _contenders)
-                contender.Player.Dispose();
+            _contenders.ForEach(contender => contender.Player.Dispose());
             _contenders.Clear();
             _suicideBombs.Clear();
             _context.GameEntities.Clear();
@@ -176,44 +143,29 @@ namespace NinjaCrash.Game.Components
         {
             if (_paused)
                 Resume();
-            if (Exited != null)
-                Exited(this, EventArgs.Empty);
+            Exited?.Invoke(this, EventArgs.Empty);
         }
 
         public override void Update(GameTime gameTime)
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
-
             if (_paused)
             {
                 _pauseMenu.Update(GamePadInputSource.FromPlayerIndex(_pausingPlayer), elapsedSeconds);
                 return;
             }
-
-            if (CanPause)
+            var pausing = _contenders.Find(contender => CanPause && contender.Player is LocalPlayer
+                && GamePadInputSource.FromPlayerIndex(contender.PlayerIndex).IsButtonPressed(Buttons.Start));
+            if (pausing != null)
             {
-                foreach (Contender contender in _contenders)
-                {
-                    if (contender.Player is LocalPlayer && GamePadInputSource.FromPlayerIndex(contender.PlayerIndex).IsButtonPressed(Buttons.Start))
-                    {
-                        Pause(contender.PlayerIndex);
-                        return;
-                    }
-                }
+                Pause(pausing.PlayerIndex);
+                return;
             }
-
             if (_playersEnabled)
-            {
-                foreach (Contender contender in _contenders)
-                    contender.Player.PreWorldStepUpdate(elapsedSeconds);
-            }
+                _contenders.ForEach(contender => contender.Player.PreWorldStepUpdate(elapsedSeconds));
             _context.GameEntities.Update(elapsedSeconds);
             if (_playersEnabled)
-            {
-                foreach (Contender contender in _contenders)
-                    contender.Player.PostWorldStepUpdate(elapsedSeconds);
-            }
-
+                _contenders.ForEach(contender => contender.Player.PostWorldStepUpdate(elapsedSeconds));
             OnMatchUpdate(elapsedSeconds);
             _scene.Update(elapsedSeconds);
         }
@@ -221,21 +173,21 @@ namespace NinjaCrash.Game.Components
         public override void Draw(GameTime gameTime)
         {
             _scene.Draw();
+            _overlays.ForEach(overlay => overlay.Draw(gameTime));
         }
 
         protected virtual void Pause(PlayerIndex playerIndex)
         {
             _paused = true;
             _pausingPlayer = playerIndex;
-            foreach (Contender contender in _contenders)
-            {
-                LocalPlayer localPlayer = contender.Player as LocalPlayer;
-                if (localPlayer != null)
-                    localPlayer.StopVibration();
-            }
+            _contenders.ForEach(contender => (contender.Player as LocalPlayer)?.StopVibration());
             _audio.Pause();
             _audio.MusicVolumeFactor = _level.MusicVolume * _parameters.Pause.VolumeFactor;
-            _pauseOverlay = _scene.Add(_pauseOverlayTemplate, SceneDepth.HUD);
+            _pauseOverlay = _scene.Add(new StaticImageTemplate
+            {
+                Region = new Rectangle(0, 0, Scene.VirtualWidth, Scene.VirtualHeight),
+                Color = _parameters.Pause.OverlayColor
+            }, SceneDepth.HUD);
             _pauseMenu.Show();
         }
 
@@ -248,23 +200,60 @@ namespace NinjaCrash.Game.Components
             _paused = false;
         }
 
+        protected Menu CreateMenu(MenuTemplate template)
+        {
+            var menu = new Menu(_content, _scene, _audio, template);
+            menu.SelectionMade += menu_SelectionMade;
+            return menu;
+        }
+
+        // Item ids of the pause and match over/lost menus: 0 resume, 1 restart, 2 quit.
+        private void menu_SelectionMade(Menu sender, EventArgs e)
+        {
+            if (sender.SelectedId == 0)
+                Resume();
+            else if (sender.SelectedId == 1)
+                Restart();
+            else
+                Quit();
+        }
+
+        protected Renderable AddHudRenderable(IRenderableTemplate template, Vector2 position)
+        {
+            var renderable = _scene.Add(template, SceneDepth.HUD);
+            renderable.Position = position;
+            return renderable;
+        }
+
         protected Contender AddContender(PlayerIndex playerIndex, int characterIndex, int team, int lives, int lanternCount)
         {
-            Contender contender = new Contender(playerIndex, characterIndex, team, lives, lanternCount);
+            var contender = new Contender { PlayerIndex = playerIndex, CharacterIndex = characterIndex, Team = team, Lives = lives, LanternCount = lanternCount };
             _contenders.Add(contender);
             return contender;
         }
 
-        // Gives the contender its ninja at the position (meters); its player, if any, takes control of it.
         protected Ninja SpawnNinja(Contender contender, Vector2 position)
         {
-            Ninja ninja = new Ninja(_context, contender.CharacterIndex, contender.Team, contender.LanternCount, position);
-            ninja.UserData = contender;
-            ninja.Killed += ninja_Killed;
-            ninja.PowerupCollected += ninja_PowerupCollected;
-            ninja.PowerupUsed += ninja_PowerupUsed;
-            ninja.LanternBuilt += ninja_LanternBuilt;
-            ninja.LanternCollected += ninja_LanternCollected;
+            var ninja = new Ninja(_context, contender.CharacterIndex, contender.Team, contender.LanternCount, position) { UserData = contender };
+            ninja.Killed += (Ninja sender, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e) =>
+            {
+                var killer = e.Attacker?.UserData as Contender;
+                if (killer == contender && e.HazardType == HazardType.Explosion)
+                {
+                    _suicideBombs.Add(e.Projectile);
+                    if (e.Projectile.KillCount > 1)
+                        GetProgressTracker(contender)?.OnKamikazeKill();
+                }
+                if (contender.Lives > 0)
+                    contender.Lives--;
+                OnContenderKilled(contender, killer, ref priorState, e);
+                if (contender.Lives != 0)
+                    QueueRespawn(contender);
+            };
+            ninja.PowerupCollected += (sender, powerup) => { if (powerup == PowerupType.ExtraLife && contender.Lives > 0) contender.Lives++; };
+            ninja.PowerupUsed += (sender, powerup) => GetProgressTracker(contender)?.OnPowerupUsed(powerup);
+            ninja.LanternBuilt += sender => GetProgressTracker(contender)?.OnLanternBuilt();
+            ninja.LanternCollected += sender => GetProgressTracker(contender)?.OnLanternCollected();
             _context.GameEntities.Add(ninja);
             contender.Ninja = ninja;
             if (contender.Player != null)
@@ -278,77 +267,24 @@ namespace NinjaCrash.Game.Components
                 _ninjaParameters.Respawn.WaitPeriod);
         }
 
-        private void ninja_Killed(Ninja sender, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e)
-        {
-            Contender victim = (Contender)sender.UserData;
-            Contender killer = e.Attacker == null ? null : e.Attacker.UserData as Contender;
-
-            if (killer == victim && e.HazardType == HazardType.Explosion)
-            {
-                _suicideBombs.Add(e.Projectile);
-                GameProgressTracker tracker = GetProgressTracker(victim);
-                if (tracker != null && e.Projectile.KillCount > 1)
-                    tracker.OnKamikazeKill();
-            }
-
-            if (victim.Lives > 0)
-                victim.Lives--;
-            OnContenderKilled(victim, killer, ref priorState, e);
-            if (victim.Lives != 0)
-                QueueRespawn(victim);
-        }
-
-        private void ninja_PowerupCollected(Ninja ninja, PowerupType powerup)
-        {
-            Contender contender = (Contender)ninja.UserData;
-            if (powerup == PowerupType.ExtraLife && contender.Lives > 0)
-                contender.Lives++;
-        }
-
-        private void ninja_PowerupUsed(Ninja ninja, PowerupType powerup)
-        {
-            GameProgressTracker tracker = GetProgressTracker((Contender)ninja.UserData);
-            if (tracker != null)
-                tracker.OnPowerupUsed(powerup);
-        }
-
-        private void ninja_LanternBuilt(Ninja ninja)
-        {
-            GameProgressTracker tracker = GetProgressTracker((Contender)ninja.UserData);
-            if (tracker != null)
-                tracker.OnLanternBuilt();
-        }
-
-        private void ninja_LanternCollected(Ninja ninja)
-        {
-            GameProgressTracker tracker = GetProgressTracker((Contender)ninja.UserData);
-            if (tracker != null)
-                tracker.OnLanternCollected();
-        }
-
-        // Counts an enemy killed by a contender: towards its kill multiplier, which ends when no kill follows within the
-        // expiry length, and the deeds its gamer's progress tracker counts.
+        // Counts a kill of an enemy towards the killer's kill multiplier and its gamer's deeds.
         protected void CountKill(Contender killer, ref NinjaStateSnapshot victimPriorState, NinjaKilledEventArgs e)
         {
-            MatchParameters.OverheadMessageParameters[] multipliers = _parameters.KillMultipliers.Multipliers;
-            GameProgressTracker tracker = GetProgressTracker(killer);
-
+            var multipliers = _parameters.KillMultipliers.Multipliers;
+            var tracker = GetProgressTracker(killer);
             _context.Timeline.CancelEvent(killer.EndKillMultiplier);
             _context.Timeline.AddEvent(killer.EndKillMultiplier, _parameters.KillMultipliers.ExpiryLength);
-            killer.KillMultiplierCount++;
-
-            int index = Math.Min(killer.KillMultiplierCount - 2, multipliers.Length - 1);
+            int index = Math.Min(++killer.KillMultiplierCount - 2, multipliers.Length - 1);
             if (index >= 0)
             {
                 ShowOverheadMessage(multipliers[index], killer.Ninja.Position);
-                if (tracker != null && index == multipliers.Length - 1)
-                    tracker.OnGreatestKillMultiplierAchieved();
+                if (index == multipliers.Length - 1)
+                    tracker?.OnGreatestKillMultiplierAchieved();
             }
-
             if (tracker == null)
                 return;
             tracker.OnEnemyKilled();
-            NinjaStateSnapshot killerState = e.Projectile != null ? e.Projectile.OwnerState : killer.Ninja.CreateStateSnapshot();
+            var killerState = e.Projectile != null ? e.Projectile.OwnerState : killer.Ninja.CreateStateSnapshot();
             if (killerState.Falling)
                 tracker.OnEnemyKilledWhilstFalling();
             else if (killerState.LanternCount == 0 && (killerState.State == NinjaState.Walking || killerState.State == NinjaState.BuildingLantern))
@@ -372,27 +308,23 @@ namespace NinjaCrash.Game.Components
         // Shows a message for its duration, then closes it (playing its close animation, if any) and calls onClosed.
         protected void ShowMessage(MatchParameters.SpriteMessageParameters message, Action onClosed)
         {
-            Renderable renderable = _scene.Add(message.Renderable, SceneDepth.HUD);
+            var renderable = _scene.Add(message.Renderable, SceneDepth.HUD);
+            var sprite = renderable as SpriteInstance;
             _audio.Play(message.SoundEffect);
             _context.Timeline.AddEvent(() => _audio.Play(message.SoundEffect2), message.SoundEffect2Delay);
             _context.Timeline.AddEvent(() =>
             {
-                SpriteInstance sprite = renderable as SpriteInstance;
                 if (sprite != null && message.CloseAnimationName != null)
                 {
                     sprite.Play(new StringId(message.CloseAnimationName), false);
                     _context.Timeline.AddEvent(sprite.Dispose, sprite.AnimationDuration / sprite.PlaybackRate);
                 }
                 else
-                {
                     renderable.Dispose();
-                }
-                if (onClosed != null)
-                    onClosed();
+                onClosed?.Invoke();
             }, message.Duration);
         }
 
-        // Shows a message over a point of the world (meters).
         protected void ShowOverheadMessage(MatchParameters.OverheadMessageParameters message, Vector2 position)
         {
             _context.GameEntities.Add(new StationaryEffect(_context, message.Sprite, SceneDepth.Effects, position));
@@ -405,25 +337,12 @@ namespace NinjaCrash.Game.Components
         {
             public void EndKillMultiplier() { KillMultiplierCount = 0; }
 
-            public Contender(PlayerIndex playerIndex, int characterIndex, int team, int lives, int lanternCount)
-            {
-                PlayerIndex = playerIndex;
-                CharacterIndex = characterIndex;
-                Team = team;
-                Lives = lives;
-                LanternCount = lanternCount;
-            }
-
-            public PlayerIndex PlayerIndex { get; private set; }
-            public int CharacterIndex { get; private set; }
-            public int Team { get; private set; }
-            public int LanternCount { get; private set; }
-            public Player Player { get; set; }
-            public Ninja Ninja { get; set; }
-            public int Score { get; set; }
+            public PlayerIndex PlayerIndex;
+            public int CharacterIndex, Team, LanternCount, Score, KillMultiplierCount;
             // Lives left, counting the current ninja; negative for no limit.
-            public int Lives { get; set; }
-            public int KillMultiplierCount { get; set; }
+            public int Lives;
+            public Player Player;
+            public Ninja Ninja;
         }
         #endregion
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -17,24 +18,17 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class NinjaSkillsScreen : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\ninjaskillsscreen";
-
+        private readonly List<Renderable> _playerRenderables = new List<Renderable>();
+        private readonly List<GameProgressTracker> _viewed = new List<GameProgressTracker>();
         private PlayerIndex _playerIndex;
         private ContentManager _content;
         private Scene _scene;
         private Audio _audio;
         private Timeline _timeline;
         private NinjaSkillsScreenParameters _parameters;
-        private Renderable[][] _icons;
-        private Renderable[][] _recentlyUnlockedIcons;
-        private Renderable _selector;
-        private Renderable _description;
-        private Renderable _progressBar;
-        private Renderable _playerIcon;
+        private Renderable _selector, _description;
         private BitmapText _skillProgress;
-        private int _row;
-        private int _column;
-        private readonly bool[] _viewed = new bool[4];
+        private int _row, _column;
 
         public NinjaSkillsScreen(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex)
             : base(game)
@@ -48,19 +42,9 @@ namespace NinjaCrash.Game.Components
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
             _audio = (Audio)Game.Services.GetService(typeof(Audio));
-            _parameters = _content.Load<NinjaSkillsScreenParameters>(ParametersAssetName);
+            _parameters = _content.Load<NinjaSkillsScreenParameters>("gameparameters#parameters\\ninjaskillsscreen");
             _scene = new Scene(GraphicsDevice, _content);
-            foreach (IRenderableTemplate background in _parameters.Backgrounds)
-            {
-                _scene.Add(background, SceneDepth.Background);
-            }
-            _icons = new Renderable[_parameters.Skills.Length][];
-            _recentlyUnlockedIcons = new Renderable[_parameters.Skills.Length][];
-            for (int row = 0; row < _icons.Length; row++)
-            {
-                _icons[row] = new Renderable[_parameters.Skills[row].Length];
-                _recentlyUnlockedIcons[row] = new Renderable[_parameters.Skills[row].Length];
-            }
+            Array.ForEach(_parameters.Backgrounds, background => _scene.Add(background, SceneDepth.Background));
             _skillProgress = _scene.Add(_parameters.SkillProgressFont, SceneDepth.HUD);
             _selector = _scene.Add(_parameters.Selector.Renderable, SceneDepth.HUD);
             _timeline = new Timeline();
@@ -76,30 +60,25 @@ namespace NinjaCrash.Game.Components
             ShowPlayer(_playerIndex);
         }
 
+        // The recently unlocked skills of each player shown lose their "new" mark when the screen closes.
         private void ShowPlayer(PlayerIndex playerIndex)
         {
             GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(playerIndex);
             _playerIndex = playerIndex;
-            _viewed[(int)playerIndex] = tracker != null;
-            for (int row = 0; row < _icons.Length; row++)
+            if (tracker != null) { _viewed.Add(tracker); }
+            _playerRenderables.ForEach(renderable => renderable.Dispose());
+            _playerRenderables.Clear();
+            foreach (NinjaSkillsScreenParameters.SkillParameters[] row in _parameters.Skills)
             {
-                for (int column = 0; column < _icons[row].Length; column++)
+                foreach (NinjaSkillsScreenParameters.SkillParameters skill in row)
                 {
-                    NinjaSkillsScreenParameters.SkillParameters skill = _parameters.Skills[row][column];
-                    bool unlocked = tracker != null && tracker.IsNinjaSkillUnlocked(skill.Key);
-                    DisposeRenderable(_icons[row][column]);
-                    _icons[row][column] = Add(unlocked ? skill.UnlockedIcon : skill.LockedIcon, skill.Position);
-                    DisposeRenderable(_recentlyUnlockedIcons[row][column]);
-                    _recentlyUnlockedIcons[row][column] = tracker != null && tracker.IsNinjaSkillRecentlyUnlocked(skill.Key)
-                        ? Add(_parameters.RecentlyUnlockedIcon, skill.Position) : null;
+                    Add(tracker != null && tracker.IsNinjaSkillUnlocked(skill.Key) ? skill.UnlockedIcon : skill.LockedIcon, skill.Position);
+                    if (tracker != null && tracker.IsNinjaSkillRecentlyUnlocked(skill.Key)) { Add(_parameters.RecentlyUnlockedIcon, skill.Position); }
                 }
             }
-            int unlockedCount = tracker != null ? tracker.UnlockedNinjaSkillCount : 0;
             IRenderableTemplate[] progressBars = _parameters.ProgressBar.Renderables;
-            DisposeRenderable(_progressBar);
-            _progressBar = Add(progressBars[unlockedCount * (progressBars.Length - 1) / (int)NinjaSkill.Count], _parameters.ProgressBar.Position);
-            DisposeRenderable(_playerIcon);
-            _playerIcon = Add(_parameters.PlayerIcons.Renderables[(int)playerIndex], _parameters.PlayerIcons.Position);
+            Add(progressBars[(tracker != null ? tracker.UnlockedNinjaSkillCount : 0) * (progressBars.Length - 1) / (int)NinjaSkill.Count], _parameters.ProgressBar.Position);
+            Add(_parameters.PlayerIcons.Renderables[(int)playerIndex], _parameters.PlayerIcons.Position);
             Select(_row, _column);
         }
 
@@ -109,33 +88,28 @@ namespace NinjaCrash.Game.Components
             _column = column;
             NinjaSkillsScreenParameters.SkillParameters skill = _parameters.Skills[row][column];
             _selector.Position = skill.Position;
-            DisposeRenderable(_description);
-            _description = Add(skill.Description, _parameters.DescriptionsPosition);
-
+            if (_description != null) { _description.Dispose(); }
+            _description = _scene.Add(skill.Description, SceneDepth.HUD);
+            _description.Position = _parameters.DescriptionsPosition;
             GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
             int target = 0;
             int progress = tracker != null ? tracker.GetNinjaSkillProgress(skill.Key, out target) : 0;
-            _skillProgress.Text = target > 1 ? string.Format("{0}/{1}", Math.Min(progress, target), target) : string.Empty;
+            _skillProgress.Text = target > 1 ? Math.Min(progress, target) + "/" + target : string.Empty;
         }
 
-        private Renderable Add(IRenderableTemplate template, Vector2 position)
+        private void Add(IRenderableTemplate template, Vector2 position)
         {
             Renderable renderable = _scene.Add(template, SceneDepth.HUD);
             renderable.Position = position;
-            return renderable;
+            _playerRenderables.Add(renderable);
         }
 
-        private static void DisposeRenderable(Renderable renderable)
-        {
-            if (renderable != null) { renderable.Dispose(); }
-        }
-
+        // Any signed-in player's pad shows its own skills.
         public override void Update(GameTime gameTime)
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _timeline.AddTime(elapsedSeconds);
             _scene.Update(elapsedSeconds);
-
             foreach (GamePadInputSource input in GamePadInputSource.All)
             {
                 bool cancel = input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back);
@@ -145,35 +119,20 @@ namespace NinjaCrash.Game.Components
                 {
                     continue;
                 }
-                if (input.PlayerIndex != _playerIndex)
-                {
-                    ShowPlayer(input.PlayerIndex);
-                }
-
-                NinjaSkillsScreenParameters.SelectorParameters.MovementSoundsParameters sounds = _parameters.Selector.MovementSounds;
+                if (input.PlayerIndex != _playerIndex) { ShowPlayer(input.PlayerIndex); }
                 if (cancel)
                 {
                     if (Closed != null) { Closed(this, EventArgs.Empty); }
+                    break;
                 }
-                else if (up && _row > 0)
+                NinjaSkillsScreenParameters.SkillParameters[][] skills = _parameters.Skills;
+                int row = MathHelper.Clamp(_row + (up ? -1 : down ? 1 : 0), 0, skills.Length - 1);
+                int column = MathHelper.Clamp(_column + (up || down ? 0 : left ? -1 : right ? 1 : 0), 0, skills[row].Length - 1);
+                if (row != _row || column != _column)
                 {
-                    Select(_row - 1, Math.Min(_column, _parameters.Skills[_row - 1].Length - 1));
-                    _audio.Play(sounds.Up);
-                }
-                else if (down && _row < _parameters.Skills.Length - 1)
-                {
-                    Select(_row + 1, Math.Min(_column, _parameters.Skills[_row + 1].Length - 1));
-                    _audio.Play(sounds.Down);
-                }
-                else if (left && _column > 0)
-                {
-                    Select(_row, _column - 1);
-                    _audio.Play(sounds.Left);
-                }
-                else if (right && _column < _parameters.Skills[_row].Length - 1)
-                {
-                    Select(_row, _column + 1);
-                    _audio.Play(sounds.Right);
+                    Select(row, column);
+                    NinjaSkillsScreenParameters.SelectorParameters.MovementSoundsParameters sounds = _parameters.Selector.MovementSounds;
+                    _audio.Play(up ? sounds.Up : down ? sounds.Down : left ? sounds.Left : sounds.Right);
                 }
                 break;
             }
@@ -183,11 +142,7 @@ namespace NinjaCrash.Game.Components
 
         protected override void UnloadContent()
         {
-            for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
-            {
-                GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(playerIndex);
-                if (_viewed[(int)playerIndex] && tracker != null) { tracker.ClearRecentlyUnlockedNinjaSkills(); }
-            }
+            _viewed.ForEach(tracker => tracker.ClearRecentlyUnlockedNinjaSkills());
             _scene.Clear();
             _content.Dispose();
         }

@@ -12,29 +12,23 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class TitleScreen : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\titlescreen";
-
         private ContentManager _content;
         private Scene _scene;
         private Timeline _timeline;
-        private Renderable _ninja;
-        private Renderable _crash;
-        private Renderable _pressStart;
-        private KeyFrameTween _ninjaAnimation;
-        private KeyFrameTween _crashAnimation;
-        private bool _drawPressStart;
-        private PlayerIndex _playerIndex;
+        private Renderable _ninja, _crash, _pressStart;
+        private KeyFrameTween _ninjaAnimation, _crashAnimation;
+        private bool _drawPressStart = true;
 
         public TitleScreen(Microsoft.Xna.Framework.Game game) : base(game) { }
 
         public event EventHandler<TitleScreen, EventArgs> StartPressed;
 
-        public PlayerIndex PlayerIndex { get { return _playerIndex; } }
+        public PlayerIndex PlayerIndex { get; private set; }
 
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            TitleScreenParameters parameters = _content.Load<TitleScreenParameters>(ParametersAssetName);
+            TitleScreenParameters parameters = _content.Load<TitleScreenParameters>("gameparameters#parameters\\titlescreen");
             _scene = new Scene(GraphicsDevice, _content);
             AddImage(parameters.Background.Image, Vector2.Zero, Vector2.Zero, 0);
             AddImage(parameters.Sword.Image, parameters.Sword.Position, Vector2.Zero, 1);
@@ -43,19 +37,13 @@ namespace NinjaCrash.Game.Components
             _pressStart = AddImage(parameters.PressStart.Image, parameters.PressStart.Position, Vector2.Zero, 3);
             _ninjaAnimation = new KeyFrameTween(parameters.Ninja.Animation.KeyFrames);
             _crashAnimation = new KeyFrameTween(parameters.Crash.Animation.KeyFrames);
-            Animate(_ninja, _ninjaAnimation, 0f);
-            Animate(_crash, _crashAnimation, 0f);
             _timeline = new Timeline();
             _timeline.AddEvent(ToggleDrawPressStart, parameters.PressStart.BlinkPeriod, true);
-            _drawPressStart = true;
         }
 
         private Renderable AddImage(string image, Vector2 position, Vector2 origin, int relativeDepth)
         {
-            StaticImageTemplate template = new StaticImageTemplate();
-            template.ImageAssetName = image;
-            template.Origin = origin;
-            template.RelativeDepth = relativeDepth;
+            StaticImageTemplate template = new StaticImageTemplate { ImageAssetName = image, Origin = origin, RelativeDepth = relativeDepth };
             Renderable renderable = _scene.Add(template, SceneDepth.HUD);
             renderable.Position = position;
             return renderable;
@@ -75,12 +63,11 @@ namespace NinjaCrash.Game.Components
             Animate(_ninja, _ninjaAnimation, elapsedSeconds);
             Animate(_crash, _crashAnimation, elapsedSeconds);
             _pressStart.Visible = _drawPressStart;
-
             foreach (GamePadInputSource input in GamePadInputSource.All)
             {
                 if (input.IsButtonPressed(Buttons.Start))
                 {
-                    _playerIndex = input.PlayerIndex;
+                    PlayerIndex = input.PlayerIndex;
                     if (StartPressed != null) { StartPressed(this, EventArgs.Empty); }
                     break;
                 }

@@ -14,11 +14,9 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // Offers the full game (A) between trial levels; B or Start goes on with the trial.
+    // A offers the full game, B or Start goes on.
     internal sealed partial class TrialScreen : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\trialscreen";
-
         private readonly PlayerIndex _playerIndex;
         private readonly TrialScreenMode _mode;
         private ContentManager _content;
@@ -33,17 +31,12 @@ namespace NinjaCrash.Game.Components
 
         public event EventHandler<TrialScreen, EventArgs> Closed;
 
-        public TrialScreenMode Mode { get { return _mode; } }
-
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            TrialScreenParameters parameters = _content.Load<TrialScreenParameters>(ParametersAssetName);
+            TrialScreenParameters parameters = _content.Load<TrialScreenParameters>("gameparameters#parameters\\trialscreen");
             _scene = new Scene(GraphicsDevice, _content);
-            foreach (IRenderableTemplate template in _mode == TrialScreenMode.NextLevel ? parameters.NextLevelRenderables : parameters.ContinueTrialRenderables)
-            {
-                _scene.Add(template, SceneDepth.HUD);
-            }
+            Array.ForEach(_mode == TrialScreenMode.NextLevel ? parameters.NextLevelRenderables : parameters.ContinueTrialRenderables, template => _scene.Add(template, SceneDepth.HUD));
         }
 
         public override void Update(GameTime gameTime)
@@ -54,9 +47,9 @@ namespace NinjaCrash.Game.Components
             {
                 Guide.ShowMarketplace(_playerIndex);
             }
-            if (!Guide.IsTrialMode || input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Start))
+            if ((!Guide.IsTrialMode || input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Start)) && Closed != null)
             {
-                if (Closed != null) { Closed(this, EventArgs.Empty); }
+                Closed(this, EventArgs.Empty);
             }
         }
 

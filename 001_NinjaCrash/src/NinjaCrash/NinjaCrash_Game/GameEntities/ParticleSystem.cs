@@ -1,6 +1,5 @@
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.GameEntities;
-using System;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Video;
 
@@ -12,12 +11,10 @@ namespace NinjaCrash.Game.GameEntities
         {
             public int Capacity { get { return Positions.Length; } }
 
-            public Vector2[] Positions;
-            public Vector2[] Velocities;
+            public Vector2[] Positions, Velocities;
             public float[] Ages;
             public Renderable[] Renderables;
-            public int First;
-            public int Count;
+            public int First, Count;
 
             public Particles(int capacity)
             {
@@ -25,8 +22,6 @@ namespace NinjaCrash.Game.GameEntities
                 Velocities = new Vector2[capacity];
                 Ages = new float[capacity];
                 Renderables = new Renderable[capacity];
-                First = 0;
-                Count = 0;
             }
         }
 

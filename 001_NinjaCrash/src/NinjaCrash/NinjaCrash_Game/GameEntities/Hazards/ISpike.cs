@@ -6,7 +6,6 @@ namespace NinjaCrash.Game.GameEntities.Hazards
         /// Create an impact spark.
         /// </summary>
         void CreateImpactEffect();
-
         event NinjaCrash.EventHandler<ISpike, System.EventArgs> PiercedSomething;
     }
 }

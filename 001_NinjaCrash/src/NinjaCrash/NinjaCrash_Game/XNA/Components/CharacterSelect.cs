@@ -16,44 +16,28 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // Each pad joins and picks a character (avatar select); in team game types the players then pick their team.
-    // The empty places go to the AI players that the setup screen asked for.
+    // Each pad joins and picks a character, then in team game types its team; AI players fill empty places.
     internal sealed partial class CharacterSelect : DrawableGameComponent
     {
-        private const string ParametersAssetName = "gameparameters#parameters\\characterselect";
-        private const int MaxPlayers = 4;
+        private enum PlayerState { Absent, Choosing, Ready, AI }
 
         private static readonly Random _random = new Random();
-
-        private enum PlayerState
-        {
-            Absent,
-            Choosing,
-            Ready,
-            AI
-        }
 
         private readonly PlayerIndex _initiatingPlayer;
         private readonly bool _teams;
         private readonly int _aiPlayers;
-        private readonly PlayerState[] _states = new PlayerState[MaxPlayers];
-        private readonly int[] _characterIndices = new int[MaxPlayers];
-        private readonly Team[] _playerTeams = new Team[MaxPlayers];
-        private readonly List<Renderable>[] _playerRenderables = new List<Renderable>[MaxPlayers];
+        private readonly PlayerState[] _states = new PlayerState[4];
+        private readonly int[] _characterIndices = new int[4];
+        private readonly Team[] _playerTeams = new Team[4];
+        private readonly List<Renderable> _renderables = new List<Renderable>();
         private readonly List<Renderable> _arrows = new List<Renderable>();
-        private readonly List<Renderable> _avatarSelectRenderables = new List<Renderable>();
-        private readonly List<Renderable> _teamSelectRenderables = new List<Renderable>();
         private ContentManager _content;
         private Scene _scene;
         private Timeline _timeline;
         private CharacterSelectParameters _parameters;
         private NinjaParameters.CharacterParameters[] _characters;
-        private Renderable _pressStartPrompt;
-        private Renderable _insufficientPlayersPrompt;
-        private Renderable _promptRenderable;
-        private bool _teamSelect;
-        private bool _arrowsVisible = true;
-        private bool _finished;
+        private Renderable _pressStartPrompt, _insufficientPlayersPrompt, _promptRenderable;
+        private bool _teamSelect, _arrowsVisible = true, _finished;
 
         public CharacterSelect(Microsoft.Xna.Framework.Game game, PlayerIndex initiatingPlayer, GameType gameType, int aiPlayers)
             : base(game)
@@ -61,10 +45,6 @@ namespace NinjaCrash.Game.Components
             _initiatingPlayer = initiatingPlayer;
             _teams = gameType.IsTeamGameType();
             _aiPlayers = aiPlayers;
-            for (int i = 0; i < MaxPlayers; i++)
-            {
-                _playerRenderables[i] = new List<Renderable>();
-            }
             _states[(int)initiatingPlayer] = PlayerState.Choosing;
         }
 
@@ -73,10 +53,7 @@ namespace NinjaCrash.Game.Components
 
         public bool IsPlaying(PlayerIndex playerIndex) { return _states[(int)playerIndex] >= PlayerState.Ready; }
 
-        public PlayerType GetPlayerType(PlayerIndex playerIndex)
-        {
-            return _states[(int)playerIndex] == PlayerState.AI ? PlayerType.AI : PlayerType.Local;
-        }
+        public PlayerType GetPlayerType(PlayerIndex playerIndex) { return _states[(int)playerIndex] == PlayerState.AI ? PlayerType.AI : PlayerType.Local; }
 
         public int GetCharacterIndex(PlayerIndex playerIndex) { return _characterIndices[(int)playerIndex]; }
 
@@ -85,122 +62,62 @@ namespace NinjaCrash.Game.Components
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            _parameters = _content.Load<CharacterSelectParameters>(ParametersAssetName);
+            _parameters = _content.Load<CharacterSelectParameters>("gameparameters#parameters\\characterselect");
             _characters = _content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName).Characters;
             _scene = new Scene(GraphicsDevice, _content);
-            AddAll(_avatarSelectRenderables, _parameters.AvatarSelect.Backgrounds, _parameters.AvatarSelect.Foregrounds);
-            AddAll(_teamSelectRenderables, _parameters.TeamSelect.Backgrounds, _parameters.TeamSelect.Foregrounds);
             _pressStartPrompt = _scene.Add(_parameters.PressStartPrompt.Renderable, SceneDepth.HUD);
             _insufficientPlayersPrompt = _scene.Add(_parameters.InsufficientPlayersPrompt.Renderable, SceneDepth.HUD);
-            _pressStartPrompt.Visible = false;
-            _insufficientPlayersPrompt.Visible = false;
+            _pressStartPrompt.Visible = _insufficientPlayersPrompt.Visible = false;
             _timeline = new Timeline();
             _timeline.AddEvent(ToggleArrowsVisibility, 1f / _parameters.TeamSelect.Arrows.BlinkRate, true);
             _characterIndices[(int)_initiatingPlayer] = NextSelectableCharacter((int)_initiatingPlayer, 0);
-            ShowTeamSelect(false);
+            Refresh();
         }
 
-        private void AddAll(List<Renderable> renderables, IRenderableTemplate[] backgrounds, IRenderableTemplate[] foregrounds)
-        {
-            foreach (IRenderableTemplate background in backgrounds)
-            {
-                renderables.Add(_scene.Add(background, SceneDepth.Background));
-            }
-            foreach (IRenderableTemplate foreground in foregrounds)
-            {
-                renderables.Add(_scene.Add(foreground, SceneDepth.Foreground));
-            }
-        }
-
-        private void ShowTeamSelect(bool teamSelect)
-        {
-            _teamSelect = teamSelect;
-            _avatarSelectRenderables.ForEach(renderable => renderable.Visible = !teamSelect);
-            _teamSelectRenderables.ForEach(renderable => renderable.Visible = teamSelect);
-            RefreshPlayers();
-        }
-
-        private int Count(Predicate<int> predicate)
-        {
-            int count = 0;
-            for (int i = 0; i < MaxPlayers; i++)
-            {
-                count += predicate(i) ? 1 : 0;
-            }
-            return count;
-        }
+        private int Count(Predicate<int> predicate) { return Array.FindAll(new[] { 0, 1, 2, 3 }, predicate).Length; }
 
         // Once every player that joined is ready, a blinking prompt says whether the players may go on.
-        private void RefreshPlayers()
+        private void Refresh()
         {
-            for (int i = 0; i < MaxPlayers; i++)
+            _renderables.ForEach(renderable => renderable.Dispose());
+            _renderables.Clear();
+            _arrows.Clear();
+            CharacterSelectParameters.AvatarSelectParameters avatarSelect = _parameters.AvatarSelect;
+            CharacterSelectParameters.TeamSelectParameters teamSelect = _parameters.TeamSelect;
+            Array.ForEach(_teamSelect ? teamSelect.Backgrounds : avatarSelect.Backgrounds, template => Add(template, Vector2.Zero, SceneDepth.Background));
+            Array.ForEach(_teamSelect ? teamSelect.Foregrounds : avatarSelect.Foregrounds, template => Add(template, Vector2.Zero, SceneDepth.Foreground));
+            for (int player = 0; player < 4; player++)
             {
-                RefreshPlayer(i);
-            }
-            int joined = Count(i => _states[i] != PlayerState.Absent);
-            if (Count(i => _states[i] == PlayerState.Choosing) > 0) { ShowPrompt(null, 0f); }
-            else if (_teamSelect ? AreTeamsValid() : joined + AIPlayerCount(joined) >= 2) { ShowPrompt(_pressStartPrompt, _parameters.PressStartPrompt.BlinkRate); }
-            else { ShowPrompt(_insufficientPlayersPrompt, _parameters.InsufficientPlayersPrompt.BlinkRate); }
-        }
-
-        private void RefreshPlayer(int player)
-        {
-            foreach (Renderable renderable in _playerRenderables[player])
-            {
-                renderable.Dispose();
-                _arrows.Remove(renderable);
-            }
-            _playerRenderables[player].Clear();
-
-            PlayerState state = _states[player];
-            if (_teamSelect)
-            {
-                if (state == PlayerState.Ready)
+                PlayerState state = _states[player];
+                if (_teamSelect)
                 {
-                    CharacterSelectParameters.TeamSelectPlayerParameters parameters = _parameters.TeamSelect.Players[player];
+                    if (state != PlayerState.Ready) { continue; }
                     bool ninja = _playerTeams[player] == Team.Ninja;
-                    Vector2 position = new Vector2(Scene.VirtualWidth * (ninja ? 1 : 3) / 4f, parameters.Height);
-                    Add(player, parameters.Icon, position);
-                    Renderable arrow = Add(player, ninja ? _parameters.TeamSelect.Arrows.RightArrowIcon : _parameters.TeamSelect.Arrows.LeftArrowIcon, position);
+                    Vector2 position = new Vector2(Scene.VirtualWidth * (ninja ? 1 : 3) / 4f, teamSelect.Players[player].Height);
+                    Add(teamSelect.Players[player].Icon, position);
+                    Renderable arrow = Add(ninja ? teamSelect.Arrows.RightArrowIcon : teamSelect.Arrows.LeftArrowIcon, position);
                     arrow.Visible = _arrowsVisible;
                     _arrows.Add(arrow);
+                    continue;
                 }
-                return;
+                Vector2 anchor = avatarSelect.PlayerIcons[player].Position;
+                Add(avatarSelect.PlayerIcons[player], Vector2.Zero);
+                if (state == PlayerState.Absent)
+                {
+                    Add(avatarSelect.SelectPrompt, anchor);
+                    continue;
+                }
+                int characterIndex = _characterIndices[player];
+                Vector4 color = state == PlayerState.Choosing && !IsSelectable(player, characterIndex) ? avatarSelect.CharaterUnavailableColor : Vector4.One;
+                Add(_characters[characterIndex].CharacterSelectBackdrop, anchor).Color = color;
+                Add(_characters[characterIndex].CharacterSelectSprite, anchor).Color = color;
+                if (IsLocked(player, characterIndex)) { Add(avatarSelect.CharacterLockedIcon, anchor); }
+                Add(state == PlayerState.Choosing ? avatarSelect.ArrowsRenderable : avatarSelect.ReadySprite, anchor);
             }
 
-            CharacterSelectParameters.AvatarSelectParameters avatarSelect = _parameters.AvatarSelect;
-            Vector2 anchor = avatarSelect.PlayerIcons[player].Position;
-            Add(player, avatarSelect.PlayerIcons[player], Vector2.Zero);
-            if (state == PlayerState.Absent)
-            {
-                Add(player, avatarSelect.SelectPrompt, anchor);
-                return;
-            }
-            int characterIndex = _characterIndices[player];
-            Renderable backdrop = Add(player, _characters[characterIndex].CharacterSelectBackdrop, anchor);
-            Renderable sprite = Add(player, _characters[characterIndex].CharacterSelectSprite, anchor);
-            if (state == PlayerState.Choosing && !IsSelectable(player, characterIndex))
-            {
-                backdrop.Color = avatarSelect.CharaterUnavailableColor;
-                sprite.Color = avatarSelect.CharaterUnavailableColor;
-            }
-            if (IsLocked(player, characterIndex))
-            {
-                Add(player, avatarSelect.CharacterLockedIcon, anchor);
-            }
-            Add(player, state == PlayerState.Choosing ? avatarSelect.ArrowsRenderable : avatarSelect.ReadySprite, anchor);
-        }
-
-        private Renderable Add(int player, IRenderableTemplate template, Vector2 position)
-        {
-            Renderable renderable = _scene.Add(template, SceneDepth.HUD);
-            renderable.Position = position;
-            _playerRenderables[player].Add(renderable);
-            return renderable;
-        }
-
-        private void ShowPrompt(Renderable prompt, float blinkRate)
-        {
+            int joined = Count(i => _states[i] != PlayerState.Absent);
+            Renderable prompt = Count(i => _states[i] == PlayerState.Choosing) > 0 ? null
+                : (_teamSelect ? FillWithAIPlayers(false) : joined + AIPlayerCount(joined) >= 2) ? _pressStartPrompt : _insufficientPlayersPrompt;
             if (prompt == _promptRenderable) { return; }
             if (_promptRenderable != null) { _promptRenderable.Visible = false; }
             _timeline.CancelAll(TogglePromptVisibility);
@@ -208,8 +125,16 @@ namespace NinjaCrash.Game.Components
             if (prompt != null)
             {
                 prompt.Visible = true;
-                _timeline.AddEvent(TogglePromptVisibility, 1f / blinkRate, true);
+                _timeline.AddEvent(TogglePromptVisibility, 1f / (prompt == _pressStartPrompt ? _parameters.PressStartPrompt : _parameters.InsufficientPlayersPrompt).BlinkRate, true);
             }
+        }
+
+        private Renderable Add(IRenderableTemplate template, Vector2 position, SceneDepth depth = SceneDepth.HUD)
+        {
+            Renderable renderable = _scene.Add(template, depth);
+            renderable.Position = position;
+            _renderables.Add(renderable);
+            return renderable;
         }
 
         private bool IsLocked(int player, int characterIndex)
@@ -220,11 +145,9 @@ namespace NinjaCrash.Game.Components
 
         private bool IsSelectable(int player, int characterIndex)
         {
-            return !IsLocked(player, characterIndex) &&
-                Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0;
+            return !IsLocked(player, characterIndex) && Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0;
         }
 
-        // The first selectable character from start on, or start if none is.
         private int NextSelectableCharacter(int player, int start)
         {
             for (int i = 0; i < _characters.Length; i++)
@@ -234,16 +157,25 @@ namespace NinjaCrash.Game.Components
             return start;
         }
 
-        private int AIPlayerCount(int joined) { return Math.Min(_aiPlayers, MaxPlayers - joined); }
+        private int AIPlayerCount(int joined) { return Math.Min(_aiPlayers, 4 - joined); }
 
-        // The AI players go to the smaller team one by one; a team has at most half of the players.
-        private bool AreTeamsValid()
+        // Each AI player goes to the smaller team (apply false: only counted); says whether both teams have players.
+        private bool FillWithAIPlayers(bool apply)
         {
             int ninjas = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Ninja);
             int undead = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Undead);
-            for (int i = AIPlayerCount(ninjas + undead); i > 0; i--)
+            int aiPlayers = AIPlayerCount(ninjas + undead);
+            for (int i = 0; i < 4; i++)
             {
-                if (ninjas <= undead) { ninjas++; } else { undead++; }
+                if (_states[i] == PlayerState.Ready || aiPlayers-- <= 0) { continue; }
+                Team team = ninjas <= undead ? Team.Ninja : Team.Undead;
+                if (team == Team.Ninja) { ninjas++; } else { undead++; }
+                if (apply)
+                {
+                    _characterIndices[i] = NextSelectableCharacter(i, _random.Next(_characters.Length));
+                    _playerTeams[i] = team;
+                    _states[i] = PlayerState.AI;
+                }
             }
             return ninjas > 0 && undead > 0;
         }
@@ -253,118 +185,61 @@ namespace NinjaCrash.Game.Components
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _timeline.AddTime(elapsedSeconds);
             _scene.Update(elapsedSeconds);
-            for (int player = 0; player < MaxPlayers && !_finished; player++)
+            bool teamSelect = _teamSelect;
+            for (int player = 0; player < 4 && !_finished && teamSelect == _teamSelect; player++)
             {
-                GamePadInputSource input = GamePadInputSource.FromPlayerIndex((PlayerIndex)player);
-                bool teamSelect = _teamSelect;
-                if (_teamSelect) { UpdateTeamSelect(player, input); }
-                else { UpdateAvatarSelect(player, input); }
-                if (teamSelect != _teamSelect) { break; }
+                UpdatePlayer(player, GamePadInputSource.FromPlayerIndex((PlayerIndex)player));
             }
         }
 
-        private void UpdateAvatarSelect(int player, GamePadInputSource input)
+        // B steps back (the initiating player's cancels the screen); the initiating player goes on with Start.
+        private void UpdatePlayer(int player, GamePadInputSource input)
         {
-            switch (_states[player])
-            {
-                case PlayerState.Absent:
-                    if (input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start))
-                    {
-                        _states[player] = PlayerState.Choosing;
-                        _characterIndices[player] = NextSelectableCharacter(player, player);
-                        RefreshPlayers();
-                    }
-                    break;
-                case PlayerState.Choosing:
-                    if (input.IsButtonPressed(Buttons.A) && IsSelectable(player, _characterIndices[player]))
-                    {
-                        _states[player] = PlayerState.Ready;
-                        RefreshPlayers();
-                    }
-                    else if (input.IsButtonPressed(Buttons.B) && player == (int)_initiatingPlayer)
-                    {
-                        _finished = true;
-                        if (Cancelled != null) { Cancelled(this, EventArgs.Empty); }
-                    }
-                    else if (input.IsButtonPressed(Buttons.B))
-                    {
-                        _states[player] = PlayerState.Absent;
-                        RefreshPlayers();
-                    }
-                    else if (input.IsLeftPressed || input.IsRightPressed)
-                    {
-                        _characterIndices[player] = (_characterIndices[player] + (input.IsLeftPressed ? _characters.Length - 1 : 1)) % _characters.Length;
-                        RefreshPlayer(player);
-                    }
-                    break;
-                case PlayerState.Ready:
-                    if (input.IsButtonPressed(Buttons.B))
-                    {
-                        _states[player] = PlayerState.Choosing;
-                        RefreshPlayers();
-                    }
-                    else if (player == (int)_initiatingPlayer && input.IsButtonPressed(Buttons.Start) && _promptRenderable == _pressStartPrompt)
-                    {
-                        if (!_teams)
-                        {
-                            Finish();
-                            return;
-                        }
-                        int joined = 0;
-                        for (int i = 0; i < MaxPlayers; i++)
-                        {
-                            _playerTeams[i] = _states[i] == PlayerState.Ready && joined++ % 2 == 1 ? Team.Undead : Team.Ninja;
-                        }
-                        ShowTeamSelect(true);
-                    }
-                    break;
-            }
-        }
-
-        private void UpdateTeamSelect(int player, GamePadInputSource input)
-        {
-            if (_states[player] != PlayerState.Ready) { return; }
+            PlayerState state = _states[player];
+            bool a = input.IsButtonPressed(Buttons.A), b = input.IsButtonPressed(Buttons.B), leftOrRight = input.IsLeftPressed || input.IsRightPressed;
+            bool leader = player == (int)_initiatingPlayer, go = leader && input.IsButtonPressed(Buttons.Start) && _promptRenderable == _pressStartPrompt;
             Team team = input.IsLeftPressed ? Team.Ninja : Team.Undead;
-            if (player == (int)_initiatingPlayer && input.IsButtonPressed(Buttons.B))
+            if (go && (_teamSelect || !_teams))
             {
-                ShowTeamSelect(false);
+                FillWithAIPlayers(true);
+                _finished = true;
+                if (Finished != null) { Finished(this, EventArgs.Empty); }
+                return;
             }
-            else if (player == (int)_initiatingPlayer && input.IsButtonPressed(Buttons.Start) && _promptRenderable == _pressStartPrompt)
+            if (_teamSelect && leader && b) { _teamSelect = false; }
+            else if (_teamSelect)
             {
-                Finish();
-            }
-            else if ((input.IsLeftPressed || input.IsRightPressed) && _playerTeams[player] != team &&
-                Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == team) < MaxPlayers / 2)
-            {
+                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team || Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == team) >= 2) { return; }
                 _playerTeams[player] = team;
-                RefreshPlayers();
             }
-        }
-
-        // Gives the empty places to the AI players: a random selectable character each, and the smaller team.
-        private void Finish()
-        {
-            int joined = Count(i => _states[i] == PlayerState.Ready);
-            int ninjas = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Ninja);
-            int aiPlayers = AIPlayerCount(joined);
-            for (int i = 0; i < MaxPlayers; i++)
+            else if (go)
             {
-                if (_states[i] == PlayerState.Ready) { continue; }
-                _states[i] = PlayerState.Absent;
-                if (aiPlayers-- <= 0) { continue; }
-                List<int> characters = new List<int>();
-                for (int c = 0; c < _characters.Length; c++)
+                int joined = 0;
+                for (int i = 0; i < 4; i++)
                 {
-                    if (IsSelectable(i, c)) { characters.Add(c); }
+                    _playerTeams[i] = _states[i] == PlayerState.Ready && joined++ % 2 == 1 ? Team.Undead : Team.Ninja;
                 }
-                _characterIndices[i] = characters[_random.Next(characters.Count)];
-                _playerTeams[i] = ninjas <= joined - ninjas ? Team.Ninja : Team.Undead;
-                ninjas += _playerTeams[i] == Team.Ninja ? 1 : 0;
-                joined++;
-                _states[i] = PlayerState.AI;
+                _teamSelect = true;
             }
-            _finished = true;
-            if (Finished != null) { Finished(this, EventArgs.Empty); }
+            else if (state == PlayerState.Absent && (a || input.IsButtonPressed(Buttons.Start)))
+            {
+                _states[player] = PlayerState.Choosing;
+                _characterIndices[player] = NextSelectableCharacter(player, player);
+            }
+            else if (state == PlayerState.Choosing && a && IsSelectable(player, _characterIndices[player])) { _states[player] = PlayerState.Ready; }
+            else if (state == PlayerState.Choosing && b && leader)
+            {
+                _finished = true;
+                if (Cancelled != null) { Cancelled(this, EventArgs.Empty); }
+                return;
+            }
+            else if (state != PlayerState.Absent && b) { _states[player]--; }
+            else if (state == PlayerState.Choosing && leftOrRight)
+            {
+                _characterIndices[player] = (_characterIndices[player] + (input.IsLeftPressed ? _characters.Length - 1 : 1)) % _characters.Length;
+            }
+            else { return; }
+            Refresh();
         }
 
         private void ToggleArrowsVisibility()
