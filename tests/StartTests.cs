@@ -5,6 +5,7 @@ using Xunit;
 
 namespace NinjaCrash.Game.Tests
 {
+    [Collection("game")]
     public class StartTests
     {
         [Fact]

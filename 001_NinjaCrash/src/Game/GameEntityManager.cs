@@ -63,7 +63,6 @@ namespace NinjaCrash.Game {
             _entities.Clear();
         }
 
-        // Applies the changes of the phase before, then enters the phase and updates each entity (if given an update).
         private void Step(UpdatePhase phase, Action<IGameEntity> update) {
             Flush();
             Context.UpdatePhase = phase;

@@ -28,14 +28,13 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         public override bool TryDestroy(Ninja attacker, IProjectile attackedWith) {
-            if (--_hitPoints > 0) {
-                _context.Audio.Play(_parameters.IronLantern.DamagedSound);
+            bool destroyed = --_hitPoints <= 0;
+            _context.Audio.Play(destroyed ? _parameters.IronLantern.DestroyedSound : _parameters.IronLantern.DamagedSound);
+            if (destroyed)
+                Burst(attacker, attackedWith);
+            else
                 ChangeRenderable();
-                return false;
-            }
-            _context.Audio.Play(_parameters.IronLantern.DestroyedSound);
-            Burst(attacker, attackedWith);
-            return true;
+            return destroyed;
         }
     }
 }

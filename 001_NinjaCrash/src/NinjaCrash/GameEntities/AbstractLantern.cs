@@ -1,7 +1,6 @@
 using System;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
-using FarseerPhysics.Dynamics.Contacts;
 using NinjaCrash.Game.GameEntities.Effects;
 using NinjaCrash.Game.GameEntities.Projectiles;
 using NinjaCrash.Templates.Parameters;
@@ -50,17 +49,12 @@ namespace NinjaCrash.Game.GameEntities
         private static readonly Random _random;
         protected LanternParameters _parameters;
         private Body _body;
-        private Renderable _renderable;
-        private Renderable _tether;
+        private Renderable _renderable, _tether;
         private Ninja _owner;
         private Vector2 _spawnPosition;
-        private bool _noClip;
-        private bool _burst;
+        private bool _noClip, _burst;
 
-        protected AbstractLantern(
-            GameContext context,
-            Ninja owner,
-            Vector2 position)
+        protected AbstractLantern(GameContext context, Ninja owner, Vector2 position)
         {
             _context = context;
             _owner = owner;
@@ -69,15 +63,9 @@ namespace NinjaCrash.Game.GameEntities
 
         public event Action<AbstractLantern, Ninja, IProjectile> LanternHit;
 
-        public Ninja Owner
-        {
-            get { return _owner; }
-        }
+        public Ninja Owner { get { return _owner; } }
 
-        public Vector2 BodyPosition
-        {
-            get { return _body.Position; }
-        }
+        public Vector2 BodyPosition { get { return _body.Position; } }
 
         public bool Visible
         {
@@ -87,28 +75,17 @@ namespace NinjaCrash.Game.GameEntities
 
         protected abstract IRenderableTemplate RenderableTemplate { get; }
 
-        internal void Attach(
-            Ninja owner)
-        {
-            _owner = owner;
-        }
+        internal void Attach(Ninja owner) { _owner = owner; }
 
-        public void Detach()
-        {
-            _owner = null;
-        }
+        public void Detach() { _owner = null; }
 
         protected void ChangeRenderable()
         {
-            bool visible = _renderable.Visible;
             _renderable.Dispose();
             _renderable = _context.Scene.Add(RenderableTemplate, SceneDepth.Lanterns);
-            _renderable.Visible = visible;
         }
 
-        protected void Burst(
-            Ninja attackedBy,
-            IProjectile attackedWith)
+        protected void Burst(Ninja attackedBy, IProjectile attackedWith)
         {
             if (_burst)
                 return;
@@ -119,38 +96,38 @@ namespace NinjaCrash.Game.GameEntities
             _context.GameEntities.Remove(this);
         }
 
-        public virtual void Initialize(
-            GameEntityManager gameEntityManager)
+        public void Initialize(GameEntityManager gameEntityManager)
         {
             _parameters = _context.Content.Load<LanternParameters>(ParametersAssetName);
             if (_owner != null)
                 _spawnPosition = _owner.LanternAnchor + new Vector2(_random.NextFloat(-0.5f, 0.5f), -_parameters.Tether.Length);
             _body = _parameters.Body.CreateBody(_context.World, _spawnPosition, this);
-            _body.OnCollision += body_OnCollision;
+            _body.OnCollision += (fixtureA, fixtureB, contact) => !_noClip && (_owner == null || (fixtureB.UserData ?? fixtureB.Body.UserData) != _owner);
             _renderable = _context.Scene.Add(RenderableTemplate, SceneDepth.Lanterns);
             _tether = _context.Scene.Add(_parameters.Tether.Renderable, SceneDepth.LanternTethers);
             _initialized = true;
         }
 
-        public void PreWorldStepUpdate(
-            float elapsedSeconds)
+        // Floats up; an attached lantern lifts its owner and is held by the tether, going through things when stretched.
+        public void PreWorldStepUpdate(float elapsedSeconds)
         {
+            var tetherParameters = _parameters.Tether;
+            Vector2 position = _body.Position;
             _body.ApplyForce(new Vector2(0, -_parameters.UnattachedFlotationForce));
             if (_owner == null)
             {
-                Vector2 position = _body.Position;
-                if (position.Y < GameConstants.WorldBoundaries.North - _parameters.Tether.Length)
+                if (position.Y < GameConstants.WorldBoundaries.North - tetherParameters.Length)
                     _context.GameEntities.Remove(this);
                 else if (position.X < 0 || position.X >= GameEntityManager.WorldWidth)
                     _body.Position = new Vector2(MathUtils.Wrap(position.X, 0, GameEntityManager.WorldWidth), position.Y);
                 return;
             }
-
             _owner.Body.ApplyForce(new Vector2(0, -_parameters.AttachedFlotationForce));
-            Vector2 tether = _body.Position - _owner.LanternAnchor;
-            float length = tether.Length();
-            float maxLength = _parameters.Tether.Length;
-            SetNoClip(length > maxLength * _parameters.Tether.MaxStretchFactorBeforeLanternNoClip || (_noClip && length > maxLength));
+            Vector2 tether = position - _owner.LanternAnchor;
+            float length = tether.Length(), maxLength = tetherParameters.Length;
+            bool noClip = length > maxLength * tetherParameters.MaxStretchFactorBeforeLanternNoClip || (_noClip && length > maxLength);
+            if (noClip != _noClip)
+                _body.IsSensor = _noClip = noClip;
             if (length > maxLength && elapsedSeconds > 0)
             {
                 tether /= length;
@@ -159,48 +136,27 @@ namespace NinjaCrash.Game.GameEntities
             }
         }
 
-        private void SetNoClip(
-            bool noClip)
-        {
-            if (noClip != _noClip)
-                _body.IsSensor = _noClip = noClip;
-        }
+        public void PostWorldStepUpdate(float elapsedSeconds) { }
 
-        public void PostWorldStepUpdate(
-            float elapsedSeconds)
-        { }
-
-        public void PreSceneDrawUpdate(
-            float elapsedSeconds)
+        public void PreSceneDrawUpdate(float elapsedSeconds)
         {
             Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
             _renderable.Position = position;
             _tether.Visible = _owner != null && _renderable.Visible;
             if (_owner == null)
                 return;
-            Vector2 anchor = _owner.LanternAnchor * GameConstants.PixelsPerMeter;
-            Vector2 tether = position - anchor;
+            Vector2 anchor = _owner.LanternAnchor * GameConstants.PixelsPerMeter, tether = position - anchor;
             _tether.Position = (position + anchor) / 2;
             _tether.Rotation = (float)Math.Atan2(-tether.X, tether.Y);
             _tether.Scale = new Vector2(1, tether.Length() / _tether.Size.Y);
         }
 
-        public void Dispose(
-            GameEntityManager gameEntityManager)
+        public void Dispose(GameEntityManager gameEntityManager)
         {
             _body.Dispose();
             _renderable.Dispose();
             _tether.Dispose();
             _initialized = false;
-        }
-
-        private bool body_OnCollision(
-            Fixture fixtureA,
-            Fixture fixtureB,
-            Contact contact)
-        {
-            object other = fixtureB.UserData ?? fixtureB.Body.UserData;
-            return !_noClip && (_owner == null || other != _owner);
         }
     }
 }

@@ -1203,7 +1203,7 @@ namespace NinjaCrash.Game.GameEntities
             if (mayCrash && speed >= _parameters.MinFallingSpeedToKill
                 && Math.Acos(MathHelper.Clamp(-velocity.Y / speed, -1, 1)) >= _parameters.MinFallingAngleFromUpToKill)
             {
-                Die(NinjaKilledEventArgs.FromCrash(_attacker, _attackedWith), _attacker);
+                Die(NinjaKilledEventArgs.Create(CauseOfDeath.Crash, _attacker, null, _attackedWith), _attacker);
                 if (IsDead)
                     return true;
             }
@@ -1397,12 +1397,12 @@ namespace NinjaCrash.Game.GameEntities
             SetAttacker(enemy, null);
             if (!_respawning)
                 ApplyBlast(enemy.Position, -_parameters.Motion.JumpImpulse.Y);
-            Die(NinjaKilledEventArgs.FromAttack(enemy), enemy);
+            Die(NinjaKilledEventArgs.Create(CauseOfDeath.Attack, enemy, null, null), enemy);
         }
 
         private void AirborneState_OnAttackedByEnemy(Ninja enemy) { GroundedState_OnAttackedByEnemy(enemy); }
 
-        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) { Die(NinjaKilledEventArgs.FromTenguSpirit(tengu.Owner), tengu.Owner); }
+        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) { Die(NinjaKilledEventArgs.Create(CauseOfDeath.TenguSpirit, tengu.Owner, null, null), tengu.Owner); }
 
         private void AirborneState_OnAttackedByTengu(TenguSpirit tengu) { GroundedState_OnAttackedByTengu(tengu); }
 
@@ -1413,12 +1413,12 @@ namespace NinjaCrash.Game.GameEntities
             if (_lanterns.Count > 0)
                 _lanterns[_lanterns.Count - 1].TryDestroy(null, null);
             else
-                Die(NinjaKilledEventArgs.FromArrow(), null);
+                Die(NinjaKilledEventArgs.Create(CauseOfDeath.Arrow, null, null, null), null);
         }
 
         private void AirborneState_OnHitByArrow() { GroundedState_OnHitByArrow(); }
 
-        private void GroundedState_DieUnconditionally() { SetState_Dead(NinjaKilledEventArgs.Unconditional()); }
+        private void GroundedState_DieUnconditionally() { SetState_Dead(NinjaKilledEventArgs.Create(CauseOfDeath.Unconditional, null, null, null)); }
 
         private void AirborneState_DieUnconditionally() { GroundedState_DieUnconditionally(); }
 
@@ -1452,7 +1452,7 @@ namespace NinjaCrash.Game.GameEntities
             PlaySound(_parameters.SoundEffects.KunaiHit);
             if (projectile is Fireball)
                 ApplyBlast(((Fireball)projectile).Position, _parameters.FireballExplosion.MaxImpulse);
-            Die(NinjaKilledEventArgs.FromProjectile(projectile), projectile.Owner);
+            Die(NinjaKilledEventArgs.Create(CauseOfDeath.Projectile, projectile.Owner, null, projectile), projectile.Owner);
             return true;
         }
 
@@ -1630,7 +1630,7 @@ namespace NinjaCrash.Game.GameEntities
         void IWorldWrappingGameEntity.NotifySouthOfBorder(bool verticalWrapEnabled)
         {
             if (!IsDead && !verticalWrapEnabled)
-                SetState_Dead(NinjaKilledEventArgs.FromCrash(_attacker, _attackedWith));
+                SetState_Dead(NinjaKilledEventArgs.Create(CauseOfDeath.Crash, _attacker, null, _attackedWith));
             if (IsDead)
                 _sinking = true;
         }

@@ -8,10 +8,7 @@ namespace NinjaCrash.Game.GameEntities
     {
         private readonly int _lanternIndex;
 
-        public PaperLantern(
-            GameContext context,
-            Ninja owner,
-            Vector2 position)
+        public PaperLantern(GameContext context, Ninja owner, Vector2 position)
             : base(context, owner, position)
         {
             _lanternIndex = owner.LanternIndex;
@@ -22,9 +19,7 @@ namespace NinjaCrash.Game.GameEntities
             get { return _parameters.Renderables[_lanternIndex]; }
         }
 
-        public override bool TryDestroy(
-            Ninja attacker,
-            IProjectile attackedWith)
+        public override bool TryDestroy(Ninja attacker, IProjectile attackedWith)
         {
             Burst(attacker, attackedWith);
             return true;

@@ -49,58 +49,28 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         }
 
         private abstract class LethalState : Whirlriken.IState {
-            public abstract void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds);
-
-            public bool OnCollision(Whirlriken whirlriken, object other, Fixture fixture) {
-                return whirlriken.LethalState_OnCollision(other, fixture);
-            }
         }
 
         private sealed class LaunchingState : Whirlriken.LethalState {
-            public override void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds) {
-                whirlriken.Orbit(elapsedSeconds);
-            }
         }
 
         private sealed class OrbitingState : Whirlriken.LethalState {
-            public override void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds) {
-                whirlriken.Orbit(elapsedSeconds);
-            }
         }
 
         private sealed class ReleasedState : Whirlriken.LethalState {
-            public override void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds) {
-                whirlriken.RemoveIfOutsideWorld();
-            }
         }
 
         private sealed class InertState : Whirlriken.IState {
-            public void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds) {
-                whirlriken.RemoveIfOutsideWorld();
-            }
-
-            public bool OnCollision(Whirlriken whirlriken, object other, Fixture fixture) {
-                return whirlriken.InertState_OnCollision(other, fixture);
-            }
         }
 
         private sealed class CollectedState : Whirlriken.IState {
-            public void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds) {
-            }
-
-            public bool OnCollision(Whirlriken whirlriken, object other, Fixture fixture) {
-                return false;
-            }
         }
 
         private interface IState {
-            void PreWorldStepUpdate(Whirlriken whirlriken, float elapsedSeconds);
-
-            bool OnCollision(Whirlriken whirlriken, object other, Fixture fixture);
         }
 
+        // Orbits its owner while launching, flies off when released, falls inert at its first solid hit.
         private static readonly IState State_Launching = new LaunchingState();
-        private static readonly IState State_Orbiting = new OrbitingState();
         private static readonly IState State_Released = new ReleasedState();
         private static readonly IState State_Inert = new InertState();
         private static readonly IState State_Collected = new CollectedState();
@@ -109,8 +79,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         private Body _body;
         private SpriteInstance _sprite;
         private SoundEffectInstance _soundEffect;
-        private IState _state;
-        private bool _collected;
+        private IState _state = State_Launching;
 
         public Whirlriken(GameContext context, Ninja owner)
             : base(context, owner) {
@@ -118,37 +87,48 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         }
 
         public void Collect() {
-            _collected = true;
             _state = State_Collected;
         }
 
         public bool IsCollected {
             get {
-                return _collected;
+                return _state == State_Collected;
             }
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _parameters = _context.Content.Load<WhirlrikenParameters>("gameparameters#" + ParametersAssetName);
-            CreateBody(_parameters.Physics.LethalFixture, _owner.Position, Vector2.Zero);
+            CreateBody(_parameters.Physics.LethalFixture, _owner.Position);
             _body.IgnoreGravity = true;
             _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
             _soundEffect = _context.Audio.CreateInstance(_parameters.SoundEffects.Lethal, true);
             _soundEffect.Play();
-            _state = State_Launching;
             _initialized = true;
         }
 
-        private void CreateBody(FixtureSetTemplate fixtures, Vector2 position, Vector2 velocity) {
+        private void CreateBody(FixtureSetTemplate fixtures, Vector2 position) {
             _body = BodyFactory.CreateBody(_context.World, position, this);
             _body.BodyType = BodyType.Dynamic;
             fixtures.CreateFixtures(_body, this);
-            _body.LinearVelocity = velocity;
             _body.OnCollision += body_OnCollision;
         }
 
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
-            _state.PreWorldStepUpdate(this, elapsedSeconds);
+            var orbit = _parameters.Orbit;
+            float angle = orbit.Speed * (_time += elapsedSeconds);
+            if (_state == State_Launching && (angle >= orbit.Revolutions * MathHelper.TwoPi || _owner.IsDead))
+                _state = State_Released;
+            if (_state != State_Launching) {
+                if (_state != State_Collected && IsOutsideWorld(_body.Position))
+                    _context.GameEntities.Remove(this);
+                return;
+            }
+            Vector2 target = _owner.Position + orbit.Distance * Math.Min(1f, angle / MathHelper.PiOver2)
+                * new Vector2((float)Math.Cos(angle * _direction), (float)Math.Sin(angle * _direction));
+            if (Vector2.Distance(target, _body.Position) > 2 * orbit.Distance)
+                _body.Position = target;
+            else if (elapsedSeconds > 0)
+                _body.LinearVelocity = (target - _body.Position) / elapsedSeconds;
         }
 
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
@@ -158,70 +138,33 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
             _sprite.Position = _body.Position * GameConstants.PixelsPerMeter;
         }
 
-        private void Orbit(float elapsedSeconds) {
-            var orbit = _parameters.Orbit;
-            _time += elapsedSeconds;
-            float angle = orbit.Speed * _time;
-            float radius = orbit.Distance * Math.Min(1f, angle / MathHelper.PiOver2);
-            if (angle >= MathHelper.PiOver2)
-                _state = State_Orbiting;
-            if (angle >= orbit.Revolutions * MathHelper.TwoPi || _owner.IsDead) {
-                _state = State_Released;
-                return;
-            }
-            Vector2 target = _owner.Position + radius * new Vector2((float)Math.Cos(angle * _direction), (float)Math.Sin(angle * _direction));
-            if (Vector2.Distance(target, _body.Position) > 2 * orbit.Distance)
-                _body.Position = target;
-            else if (elapsedSeconds > 0)
-                _body.LinearVelocity = (target - _body.Position) / elapsedSeconds;
-        }
-
-        private void RemoveIfOutsideWorld() {
-            if (IsOutsideWorld(_body.Position))
-                _context.GameEntities.Remove(this);
-        }
-
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
-            return _state.OnCollision(this, GetUserData(fixtureB), fixtureB);
-        }
-
-        private bool LethalState_OnCollision(object other, Fixture fixture) {
+            object other = GetUserData(fixtureB);
             var ninja = other as Ninja;
-            if (ninja != null) {
-                if (CanHurt(ninja, false))
-                    ninja.TakeProjectileHit(this);
-                return false;
-            }
             var lantern = other as AbstractLantern;
-            if (lantern != null) {
-                if (CanHurt(lantern.Owner, false))
-                    lantern.TryDestroy(_owner, this);
+            bool inert = _state == State_Inert;
+            if (_state == State_Collected)
                 return false;
-            }
+            if (ninja != null && inert)
+                TryPickUp(ninja, PowerupType.Whirlriken);
+            else if (ninja != null && CanHurt(ninja, false))
+                ninja.TakeProjectileHit(this);
+            else if (lantern != null && !inert && CanHurt(lantern.Owner, false))
+                lantern.TryDestroy(_owner, this);
             if (other is Ocean)
                 _context.GameEntities.Remove(this);
-            if (_state != State_Released || fixture.IsSensor || other is Ocean || other is IProjectile || other is IHazard)
+            if (ninja != null || lantern != null || fixtureB.IsSensor || other is Ocean || other is IProjectile || (other is IHazard && !inert))
                 return false;
-
+            if (_state != State_Released)
+                return inert;
             _context.Audio.Play(_parameters.SoundEffects.ImpactMisc);
             _soundEffect.Stop();
             _sprite.PlaybackRate = 0;
             Vector2 position = _body.Position;
             _body.Dispose();
-            CreateBody(_parameters.Physics.InertFixture, position, Vector2.Zero);
+            CreateBody(_parameters.Physics.InertFixture, position);
             _state = State_Inert;
             return false;
-        }
-
-        private bool InertState_OnCollision(object other, Fixture fixture) {
-            var ninja = other as Ninja;
-            if (ninja != null) {
-                TryPickUp(ninja, PowerupType.Whirlriken);
-                return false;
-            }
-            if (other is Ocean)
-                _context.GameEntities.Remove(this);
-            return !(fixture.IsSensor || other is Ocean || other is IProjectile || other is AbstractLantern);
         }
     }
 }

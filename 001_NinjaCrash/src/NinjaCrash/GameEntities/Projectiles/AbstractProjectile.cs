@@ -1,5 +1,7 @@
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
+using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities.Projectiles
 {
@@ -30,36 +32,47 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             get { return _ownerState; }
         }
 
-        protected static object GetUserData(
-            Fixture fixture)
+        protected static object GetUserData(Fixture fixture)
         {
             return fixture.UserData ?? fixture.Body.UserData;
         }
 
-        protected static bool IsOutsideWorld(
-            Vector2 position)
+        protected static bool IsOutsideWorld(Vector2 position)
         {
             return position.X < -1 || position.X > GameEntityManager.WorldWidth + 1
                 || position.Y > GameEntityManager.SouthBorder || position.Y < GameConstants.WorldBoundaries.North - 1;
         }
 
-        protected bool CanHurt(
-            Ninja ninja,
-            bool lethalToOwner)
+        // Places the renderable; removes the projectile once it has left the world.
+        protected void Follow(Body body, Renderable renderable)
+        {
+            if (IsOutsideWorld(body.Position))
+                _context.GameEntities.Remove((IGameEntity)this);
+            renderable.Position = body.Position * GameConstants.PixelsPerMeter;
+            renderable.Rotation = body.Rotation;
+        }
+
+        // A hit on anything but a ninja or a lantern: sinks in the ocean; true if solid.
+        protected bool HitsSolid(Fixture fixture)
+        {
+            object other = GetUserData(fixture);
+            if (other is Ocean)
+                _context.GameEntities.Remove((IGameEntity)this);
+            return !(fixture.IsSensor || other is Ocean || other is IProjectile || other is IHazard);
+        }
+
+        protected bool CanHurt(Ninja ninja, bool lethalToOwner)
         {
             return ninja == null || (ninja == _owner ? lethalToOwner : _owner.IsEnemy(ninja));
         }
 
-        protected bool TryPickUp(
-            Ninja ninja,
-            PowerupType powerup)
+        protected void TryPickUp(Ninja ninja, PowerupType powerup)
         {
             if (ninja.IsDead || !ninja.CanCollectPowerups)
-                return false;
+                return;
             ((IProjectile)this).Collect();
             ninja.CollectPowerup(powerup);
             _context.GameEntities.Remove((IGameEntity)this);
-            return true;
         }
     }
 }

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.Parameters;
-using NinjaCrash.Templates.Video;
 using NinjaCrash.Time;
 using NinjaCrash.Video;
 

@@ -65,9 +65,9 @@ namespace NinjaCrash.Game.Components
 
         protected abstract void OnBegin();
 
-        protected virtual void OnContenderKilled(Contender victim, Contender killer, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e) { }
+        protected abstract void OnContenderKilled(Contender victim, Contender killer, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e);
 
-        protected virtual void OnMatchUpdate(float elapsedSeconds) { }
+        protected abstract void OnMatchUpdate(float elapsedSeconds);
 
         protected virtual bool CanPause { get { return true; } }
 
@@ -267,7 +267,6 @@ namespace NinjaCrash.Game.Components
                 _ninjaParameters.Respawn.WaitPeriod);
         }
 
-        // Counts a kill of an enemy towards the killer's kill multiplier and its gamer's deeds.
         protected void CountKill(Contender killer, ref NinjaStateSnapshot victimPriorState, NinjaKilledEventArgs e)
         {
             var multipliers = _parameters.KillMultipliers.Multipliers;
@@ -305,7 +304,6 @@ namespace NinjaCrash.Game.Components
             return contender.Player is LocalPlayer ? GameProgressTracker.FromPlayerIndex(contender.PlayerIndex) : null;
         }
 
-        // Shows a message for its duration, then closes it (playing its close animation, if any) and calls onClosed.
         protected void ShowMessage(MatchParameters.SpriteMessageParameters message, Action onClosed)
         {
             var renderable = _scene.Add(message.Renderable, SceneDepth.HUD);

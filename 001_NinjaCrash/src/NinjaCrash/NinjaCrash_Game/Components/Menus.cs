@@ -8,7 +8,6 @@ using NinjaCrash.Circus.Tweening;
 using NinjaCrash.Game.Gui;
 using NinjaCrash.Templates;
 using NinjaCrash.Templates.Parameters;
-using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components

@@ -83,7 +83,7 @@ namespace NinjaCrash.Game.Components
             _targetScore = _initialTargetScore;
             _matchOver = _matchOverMenuEnabled = _suddenDeath = false;
 
-            // Teams start at their own start points; in free-for-all types players alternate between the two sides.
+            // In free-for-all types players alternate between the two sides.
             var start = _level.Multiplayer;
             int[][] sides = { new[] { start.NinjaStartPoint1Index, start.NinjaStartPoint2Index }, new[] { start.UndeadStartPoint1Index, start.UndeadStartPoint2Index } };
             int[] sideCounts = new int[2];
@@ -265,7 +265,6 @@ namespace NinjaCrash.Game.Components
 
         private sealed class JoinedPlayerComparer
         {
-            // Team mates side by side, then by player index.
             public int Compare(JoinedPlayer x, JoinedPlayer y)
             {
                 return x.Team != y.Team ? x.Team - y.Team : x.PlayerIndex - y.PlayerIndex;

@@ -29,34 +29,9 @@ namespace NinjaCrash.Game.GameEntities
             return new NinjaKilledEventArgs(CauseOfDeath.Hazard, attacker, hazardType, projectile);
         }
 
-        public static NinjaKilledEventArgs FromCrash(Ninja attacker, IProjectile projectile)
+        public static NinjaKilledEventArgs Create(CauseOfDeath cause, Ninja attacker, HazardType? hazardType, IProjectile projectile)
         {
-            return new NinjaKilledEventArgs(CauseOfDeath.Crash, attacker, null, projectile);
-        }
-
-        public static NinjaKilledEventArgs FromAttack(Ninja attacker)
-        {
-            return new NinjaKilledEventArgs(CauseOfDeath.Attack, attacker, null, null);
-        }
-
-        public static NinjaKilledEventArgs FromProjectile(IProjectile projectile)
-        {
-            return new NinjaKilledEventArgs(CauseOfDeath.Projectile, projectile.Owner, null, projectile);
-        }
-
-        public static NinjaKilledEventArgs FromTenguSpirit(Ninja tenguOwner)
-        {
-            return new NinjaKilledEventArgs(CauseOfDeath.TenguSpirit, tenguOwner, null, null);
-        }
-
-        public static NinjaKilledEventArgs FromArrow()
-        {
-            return new NinjaKilledEventArgs(CauseOfDeath.Arrow, null, null, null);
-        }
-
-        public static NinjaKilledEventArgs Unconditional()
-        {
-            return new NinjaKilledEventArgs(CauseOfDeath.Unconditional, null, null, null);
+            return new NinjaKilledEventArgs(cause, attacker, hazardType, projectile);
         }
     }
 }

@@ -35,14 +35,12 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         public bool IsCollected { get { return false; } }
 
         public const string ParametersAssetName = "parameters\\bomb";
-        private readonly Vector2 _position;
-        private readonly Vector2 _velocity;
+        private readonly Vector2 _position, _velocity;
         private BombParameters _parameters;
         private Body _body;
         private Renderable _renderable;
         private SoundEffectInstance _soundEffect;
-        private bool _initialized;
-        private bool _exploded;
+        private bool _initialized, _exploded;
 
         public Bomb(GameContext context, Ninja owner, Vector2 position, Vector2 velocity)
             : base(context, owner)
@@ -63,17 +61,9 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             _initialized = true;
         }
 
-        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
-        {
-            if (IsOutsideWorld(_body.Position))
-                _context.GameEntities.Remove(this);
-        }
+        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) { }
 
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
-        {
-            _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
-            _renderable.Rotation = _body.Rotation;
-        }
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) { Follow(_body, _renderable); }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {

@@ -40,13 +40,11 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         bool IProjectile.IsCollected { get { return false; } }
 
         public const string ParametersAssetName = "parameters\\fireball";
-        private readonly Vector2 _position;
-        private readonly Vector2 _direction;
+        private readonly Vector2 _position, _direction;
         private FireballParameters _parameters;
         private Body _body;
         private Renderable _renderable;
-        private bool _initialized;
-        private bool _exploded;
+        private bool _initialized, _exploded;
 
         public Fireball(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
             : base(context, owner)
@@ -66,17 +64,9 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             _initialized = true;
         }
 
-        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds)
-        {
-            if (IsOutsideWorld(_body.Position))
-                _context.GameEntities.Remove(this);
-        }
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) { }
 
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
-        {
-            _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
-            _renderable.Rotation = _body.Rotation;
-        }
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) { Follow(_body, _renderable); }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {

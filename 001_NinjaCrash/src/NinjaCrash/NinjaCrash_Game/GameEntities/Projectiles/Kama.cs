@@ -2,7 +2,6 @@ using System;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
-using NinjaCrash.Game.GameEntities.Hazards;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
 
@@ -34,15 +33,11 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         #endregion
 
         public const string ParametersAssetName = "parameters\\kama";
-        private readonly Vector2 _position;
-        private readonly Vector2 _direction;
+        private readonly Vector2 _position, _direction;
         private KamaParameters _parameters;
         private Body _body;
-        private Renderable _renderable;
-        private SpriteInstance _deadlyEffect;
-        private bool _lethalToOwner;
-        private bool _collected;
-        private bool _initialized;
+        private Renderable _renderable, _deadlyEffect;
+        private bool _lethalToOwner, _collected, _initialized;
 
         public Kama(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
             : base(context, owner)
@@ -71,18 +66,12 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             _initialized = true;
         }
 
-        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
-        {
-            if (IsOutsideWorld(_body.Position))
-                _context.GameEntities.Remove(this);
-        }
+        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) { }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
         {
-            Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
-            _renderable.Position = position;
-            _renderable.Rotation = _body.Rotation;
-            _deadlyEffect.Position = position;
+            Follow(_body, _renderable);
+            _deadlyEffect.Position = _renderable.Position;
             _deadlyEffect.Visible = IsLethal;
         }
 
@@ -96,8 +85,8 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            object other = GetUserData(fixtureB);
-            var ninja = other as Ninja;
+            var ninja = GetUserData(fixtureB) as Ninja;
+            var lantern = GetUserData(fixtureB) as AbstractLantern;
             if (ninja != null)
             {
                 if (!IsLethal)
@@ -106,14 +95,9 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
                     ninja.TakeProjectileHit(this);
                 return false;
             }
-
-            var lantern = other as AbstractLantern;
             if (lantern != null)
                 return !(IsLethal && CanHurt(lantern.Owner, _lethalToOwner) && lantern.TryDestroy(_owner, this)) && lantern.Owner != _owner;
-
-            if (other is Ocean)
-                _context.GameEntities.Remove(this);
-            if (fixtureB.IsSensor || other is Ocean || other is IProjectile || other is IHazard)
+            if (!HitsSolid(fixtureB))
                 return false;
             _context.Audio.Play(_parameters.SoundEffects.ImpactMisc);
             return true;

@@ -2,7 +2,6 @@ using System;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
-using NinjaCrash.Game.GameEntities.Hazards;
 using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Game.Components;
 using NinjaCrash.Templates.GameEntities;
@@ -43,15 +42,11 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         #endregion
 
         public const string ParametersAssetName = "parameters\\kunai";
-        private readonly Vector2 _position;
-        private readonly Vector2 _direction;
+        private readonly Vector2 _position, _direction;
         private KunaiParameters _parameters;
         private Body _body;
         private Renderable _renderable;
-        private bool _disposed;
-        private bool _collected;
-        private bool _lethalToOwner;
-        private bool _inert;
+        private bool _disposed, _collected, _lethalToOwner, _inert;
 
         public Kunai(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
             : base(context, owner)
@@ -71,18 +66,12 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             _context.Timeline.AddEvent(SetAsLethalToOwner, _parameters.MinAgeToKillOwner);
         }
 
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
-        {
-            if (IsOutsideWorld(_body.Position))
-                _context.GameEntities.Remove(this);
-            _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
-            _renderable.Rotation = _body.Rotation;
-        }
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) { Follow(_body, _renderable); }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            object other = GetUserData(fixtureB);
-            var ninja = other as Ninja;
+            var ninja = GetUserData(fixtureB) as Ninja;
+            var lantern = GetUserData(fixtureB) as AbstractLantern;
             if (ninja != null)
             {
                 if (_inert)
@@ -91,27 +80,12 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
                     _context.GameEntities.Remove(this);
                 return false;
             }
-
-            var lantern = other as AbstractLantern;
-            if (lantern != null)
-            {
-                if (_inert || !CanHurt(lantern.Owner, _lethalToOwner) || lantern.TryDestroy(_owner, this))
-                    return false;
-                _inert = true;
-                _body.IgnoreGravity = false;
-                return true;
-            }
-
-            if (other is Ocean)
-                _context.GameEntities.Remove(this);
-            if (fixtureB.IsSensor || other is Ocean || other is IProjectile || other is IHazard)
+            if (lantern != null ? _inert || !CanHurt(lantern.Owner, _lethalToOwner) || lantern.TryDestroy(_owner, this) : !HitsSolid(fixtureB))
                 return false;
-            if (!_inert)
-            {
+            if (!_inert && lantern == null)
                 _context.Audio.Play(_parameters.ImpactSolid.SoundEffect);
-                _inert = true;
-                _body.IgnoreGravity = false;
-            }
+            _inert = true;
+            _body.IgnoreGravity = false;
             return true;
         }
     }
