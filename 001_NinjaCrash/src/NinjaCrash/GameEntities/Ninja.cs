@@ -840,38 +840,25 @@ namespace NinjaCrash.Game.GameEntities
 
         public bool TakeProjectileHit(IProjectile projectile) { return _state.OnHitByProjectile(this, projectile); }
 
-        public NinjaStateSnapshot CreateStateSnapshot()
-        {
-            return new NinjaStateSnapshot(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0);
-        }
+        public NinjaStateSnapshot CreateStateSnapshot() { return new NinjaStateSnapshot(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0); }
 
         public void CollectPowerup(PowerupType powerup)
         {
             if (PowerupCollected != null)
                 PowerupCollected(this, powerup);
-            switch (powerup)
-            {
-                case PowerupType.ExtraLife:
-                    return;
-                case PowerupType.KiteChute:
-                case PowerupType.SpiritShield:
-                    _inventory.AutoActivatePowerup = powerup;
-                    return;
-                case PowerupType.SpeedBoost:
-                    _speedBoostTimeRemaining = _parameters.Powerups.SpeedBoost.Duration;
-                    break;
-                case PowerupType.IronLanterns:
-                    for (int i = DetachLanterns(true); i > 0; i--)
-                        CreateLantern(true);
-                    break;
-                case PowerupType.TenguSpirit:
-                    _context.GameEntities.Add(new TenguSpirit(_context, this));
-                    break;
-                default:
-                    _inventory.OnDemandPowerup = powerup;
-                    return;
-            }
-            OnPowerupUsed(powerup);
+            if (powerup == PowerupType.KiteChute || powerup == PowerupType.SpiritShield)
+                _inventory.AutoActivatePowerup = powerup;
+            else if (powerup == PowerupType.SpeedBoost)
+                _speedBoostTimeRemaining = _parameters.Powerups.SpeedBoost.Duration;
+            else if (powerup == PowerupType.IronLanterns)
+                for (int i = DetachLanterns(true); i > 0; i--)
+                    CreateLantern(true);
+            else if (powerup == PowerupType.TenguSpirit)
+                _context.GameEntities.Add(new TenguSpirit(_context, this));
+            else if (powerup != PowerupType.ExtraLife)
+                _inventory.OnDemandPowerup = powerup;
+            if (powerup == PowerupType.SpeedBoost || powerup == PowerupType.IronLanterns || powerup == PowerupType.TenguSpirit)
+                OnPowerupUsed(powerup);
         }
 
         public void Respawn(Vector2 position)
@@ -953,10 +940,10 @@ namespace NinjaCrash.Game.GameEntities
             _state.OnLanternDestroyed(this, attackedBy, attackedWith);
         }
 
-        private void PlayAnimation(StringId animation, bool loop)
+        private void PlayAnimation(StringId animation)
         {
-            if (_sprite.CurrentAnimation != animation || (!loop && _sprite.IsAnimationFinished()))
-                _sprite.Play(animation, loop);
+            if (_sprite.CurrentAnimation != animation)
+                _sprite.Play(animation, true);
         }
 
         private bool IsPlaying(StringId animation)
@@ -989,19 +976,13 @@ namespace NinjaCrash.Game.GameEntities
         {
             _fallingAlarmSounded = false;
             SetState(State_Walking);
-            PlayAnimation(Animations.Stand, true);
+            PlayAnimation(Animations.Stand);
         }
 
         private void SetState_Flying()
         {
             SetState(State_Flying);
-            PlayAnimation(_lanterns.Count > 0 ? Animations.Glide : Animations.Fall_Alive, true);
-        }
-
-        private void SetState_Attacking(StringId animation)
-        {
-            SetState(State_Attacking);
-            _sprite.Play(animation, false);
+            PlayAnimation(_lanterns.Count > 0 ? Animations.Glide : Animations.Fall_Alive);
         }
 
         private void SetState_KiteChuting()
@@ -1020,7 +1001,7 @@ namespace NinjaCrash.Game.GameEntities
                 OnDefensivePowerupUsed(PowerupType.KiteChute, _attacker);
             }
             SetState(State_KiteChuting);
-            PlayAnimation(Animations.Glide, true);
+            PlayAnimation(Animations.Glide);
         }
 
         private void SetState_Dead(NinjaKilledEventArgs e)
@@ -1115,30 +1096,27 @@ namespace NinjaCrash.Game.GameEntities
             OnFlappedArms(emergency);
         }
 
+        // Kicks or slashes, else throws the on-demand powerup, if asked to.
         private bool Act(bool airborne)
         {
+            var volume = _parameters.CollisionVolume;
+            Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
             if (_attack)
-                Attack(airborne);
+            {
+                PlaySound(airborne ? _parameters.SoundEffects.Slash : _parameters.SoundEffects.Kick);
+                foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
+                    if (IsEnemy(enemy) && !enemy.IsDead && !enemy._withdrawn
+                        && Math.Abs(enemy.Position.X - reach.X) <= volume.Width && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
+                        enemy.TakeEnemyAttack(this);
+            }
             else if (_usePowerup && _inventory.OnDemandPowerup != null)
                 ThrowPowerup(airborne);
             else
                 return false;
-            return true;
-        }
-
-        private void Attack(bool airborne)
-        {
-            var volume = _parameters.CollisionVolume;
-            Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
-            PlaySound(airborne ? _parameters.SoundEffects.Slash : _parameters.SoundEffects.Kick);
             if (airborne)
-                SetState_Attacking(Animations.Slash);
-            else
-                _sprite.Play(Animations.Kick, false);
-            foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
-                if (IsEnemy(enemy) && !enemy.IsDead && !enemy._withdrawn
-                    && Math.Abs(enemy.Position.X - reach.X) <= volume.Width && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
-                    enemy.TakeEnemyAttack(this);
+                SetState(State_Attacking);
+            _sprite.Play(_attack ? (airborne ? Animations.Slash : Animations.Kick) : airborne ? Animations.Throw_Air : Animations.Throw_Ground, false);
+            return true;
         }
 
         private void ThrowPowerup(bool airborne)
@@ -1149,35 +1127,22 @@ namespace NinjaCrash.Game.GameEntities
             var bombs = airborne ? projectiles.AirborneBombs : projectiles.GroundedBombs;
             Vector2 position = _body.Position + new Vector2(projectiles.SpawnPositionOffset.X * FacingSign, projectiles.SpawnPositionOffset.Y);
             _inventory.OnDemandPowerup = powerup == PowerupType.DoubleKunai ? PowerupType.Kunai : (PowerupType?)null;
-            switch (powerup)
+            if (powerup == PowerupType.Kunai || powerup == PowerupType.DoubleKunai)
             {
-                case PowerupType.DoubleKunai:
-                case PowerupType.Kunai:
-                    PlaySound(_parameters.SoundEffects.KunaiThrow);
-                    entities.Add(new Kunai(_context, this, position, Aim));
-                    break;
-                case PowerupType.Kama:
-                    entities.Add(new Kama(_context, this, position, Aim));
-                    break;
-                case PowerupType.Whirlriken:
-                    entities.Add(new Whirlriken(_context, this));
-                    break;
-                case PowerupType.Fireballs:
-                    entities.Add(new Fireball(_context, this, position, Aim));
-                    break;
-                case PowerupType.Bomb:
-                    ThrowBomb(position, bombs.BombAngle);
-                    break;
-                case PowerupType.DoubleBomb:
-                    ThrowBomb(position, bombs.DoubleBombAngle1);
-                    ThrowBomb(position, bombs.DoubleBombAngle2);
-                    break;
+                PlaySound(_parameters.SoundEffects.KunaiThrow);
+                entities.Add(new Kunai(_context, this, position, Aim));
             }
-            OnPowerupUsed(powerup);
-            if (airborne)
-                SetState_Attacking(Animations.Throw_Air);
+            else if (powerup == PowerupType.Kama)
+                entities.Add(new Kama(_context, this, position, Aim));
+            else if (powerup == PowerupType.Whirlriken)
+                entities.Add(new Whirlriken(_context, this));
+            else if (powerup == PowerupType.Fireballs)
+                entities.Add(new Fireball(_context, this, position, Aim));
             else
-                _sprite.Play(Animations.Throw_Ground, false);
+                ThrowBomb(position, powerup == PowerupType.Bomb ? bombs.BombAngle : bombs.DoubleBombAngle1);
+            if (powerup == PowerupType.DoubleBomb)
+                ThrowBomb(position, bombs.DoubleBombAngle2);
+            OnPowerupUsed(powerup);
         }
 
         private void ThrowBomb(Vector2 position, float angle)
@@ -1266,7 +1231,7 @@ namespace NinjaCrash.Game.GameEntities
             }
             Act(false);
             if (!IsPlaying(Animations.Kick) && !IsPlaying(Animations.Throw_Ground) && !IsPlaying(Animations.Crash_Alive))
-                PlayAnimation(Winner ? Animations.Win : _movement != 0 ? Animations.Run : Animations.Stand, true);
+                PlayAnimation(Winner ? Animations.Win : _movement != 0 ? Animations.Run : Animations.Stand);
         }
 
         private void WalkingState_ChangingTo(AbstractState state)
@@ -1305,7 +1270,7 @@ namespace NinjaCrash.Game.GameEntities
                 }
             }
             if (!Act(true) && !IsPlaying(Animations.FlapStrong) && !IsPlaying(Animations.FlapLight))
-                PlayAnimation(falling ? Animations.Fall_Alive : Animations.Glide, true);
+                PlayAnimation(falling ? Animations.Fall_Alive : Animations.Glide);
         }
 
         private void FlyingState_ChangingTo(AbstractState state)
