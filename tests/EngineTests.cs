@@ -34,7 +34,7 @@ namespace NinjaCrash.Game.Tests
         {
             var menu = new Menu(_fixture.Game.Content, _scene, _audio, _menus.MainMenu);
             var input = GamePadInputSource.FromPlayerIndex(PlayerIndex.One);
-            VirtualPad pad = VirtualPad.One(_fixture);
+            VirtualPad pad = _fixture.Pad;
             int chosen = -1, cancelled = 0;
             menu.SelectionMade += (sender, e) => chosen = sender.SelectedId;
             menu.SelectionCancelled += (sender, e) => cancelled++;
@@ -61,7 +61,7 @@ namespace NinjaCrash.Game.Tests
             var numeric = template.ScreenItems.OfType<ScreenTemplate.NumericTemplate>().First();
             var screen = new Screen(_fixture.Game.Content, _scene, _audio, template);
             var input = GamePadInputSource.FromPlayerIndex(PlayerIndex.One);
-            VirtualPad pad = VirtualPad.One(_fixture);
+            VirtualPad pad = _fixture.Pad;
             var changes = new System.Collections.Generic.List<ScreenItemValueChangedEventArgs>();
             screen.ScreenItemValueChanged += (sender, e) => changes.Add(e);
             screen.Show();

@@ -11,17 +11,31 @@ namespace NinjaCrash.Game.Tests
     // One NCGame for all tests (a window under Xvfb), its saves in a fresh folder.
     public sealed class GameFixture : IDisposable
     {
-        internal readonly NCGame Game;
+        internal NCGame Game { get; private set; }
+
+        internal VirtualPad Pad;
 
         public GameFixture()
         {
             Environment.SetEnvironmentVariable("NINJACRASH_SAVE_DIR", Path.Combine(Path.GetTempPath(), "ninjacrash-tests-" + Guid.NewGuid()));
-            LaunchParameters.Initialize(new CommandLineArguments(new[] { "-skiplogos" }));
-            Game = new NCGame();
-            Game.RunOneFrame();
+            Restart("-skiplogos");
         }
 
         public void Dispose() { Game.Dispose(); }
+
+        // The game started anew with these launch parameters (one game at a time: SDL is shared), after its first
+        // two frames, the second showing its first screen.
+        internal NCGame Restart(params string[] args)
+        {
+            if (Game != null)
+                Game.Dispose();
+            LaunchParameters.Initialize(new CommandLineArguments(args));
+            Game = new NCGame();
+            Game.RunOneFrame();
+            Pad = new VirtualPad(Game);
+            Game.RunOneFrame();
+            return Game;
+        }
     }
 
     [CollectionDefinition("game")]
@@ -35,27 +49,16 @@ namespace NinjaCrash.Game.Tests
         [DllImport("libSDL2-2.0.so.0")] private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport("libSDL2-2.0.so.0")] private static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 
-        private static VirtualPad _one;
         private readonly IntPtr _joystick;
         private readonly Action _pumpEvents;
 
         // MonoGame learns of pads in its platform's SDL event loop, which a test runs itself.
-        private VirtualPad(Microsoft.Xna.Framework.Game game)
+        internal VirtualPad(Microsoft.Xna.Framework.Game game)
         {
             _joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
             object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
             _pumpEvents = (Action)Delegate.CreateDelegate(typeof(Action), platform, "SdlRunLoop");
             _pumpEvents();
-        }
-
-        // The first pad attached is PlayerIndex.One.
-        public static VirtualPad One(GameFixture fixture)
-        {
-            if (_one == null)
-            {
-                _one = new VirtualPad(fixture.Game);
-            }
-            return _one;
         }
 
         public void Set(Buttons button, bool down)

@@ -1038,10 +1038,10 @@ namespace NinjaCrash.Game.GameEntities
                 Killed(this, ref priorState, e);
         }
 
-        private void Die(NinjaKilledEventArgs e, Ninja triggeredBy)
+        private void Die(CauseOfDeath cause, Ninja attacker, IProjectile projectile)
         {
-            if (!_respawning && !_withdrawn && !UseSpiritShield(triggeredBy))
-                SetState_Dead(e);
+            if (!_respawning && !_withdrawn && !UseSpiritShield(attacker))
+                SetState_Dead(NinjaKilledEventArgs.Create(cause, attacker, null, projectile));
         }
 
         private bool UseSpiritShield(Ninja triggeredBy)
@@ -1168,7 +1168,7 @@ namespace NinjaCrash.Game.GameEntities
             if (mayCrash && speed >= _parameters.MinFallingSpeedToKill
                 && Math.Acos(MathHelper.Clamp(-velocity.Y / speed, -1, 1)) >= _parameters.MinFallingAngleFromUpToKill)
             {
-                Die(NinjaKilledEventArgs.Create(CauseOfDeath.Crash, _attacker, null, _attackedWith), _attacker);
+                Die(CauseOfDeath.Crash, _attacker, _attackedWith);
                 if (IsDead)
                     return true;
             }
@@ -1362,12 +1362,12 @@ namespace NinjaCrash.Game.GameEntities
             SetAttacker(enemy, null);
             if (!_respawning)
                 ApplyBlast(enemy.Position, -_parameters.Motion.JumpImpulse.Y);
-            Die(NinjaKilledEventArgs.Create(CauseOfDeath.Attack, enemy, null, null), enemy);
+            Die(CauseOfDeath.Attack, enemy, null);
         }
 
         private void AirborneState_OnAttackedByEnemy(Ninja enemy) { GroundedState_OnAttackedByEnemy(enemy); }
 
-        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) { Die(NinjaKilledEventArgs.Create(CauseOfDeath.TenguSpirit, tengu.Owner, null, null), tengu.Owner); }
+        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) { Die(CauseOfDeath.TenguSpirit, tengu.Owner, null); }
 
         private void AirborneState_OnAttackedByTengu(TenguSpirit tengu) { GroundedState_OnAttackedByTengu(tengu); }
 
@@ -1378,7 +1378,7 @@ namespace NinjaCrash.Game.GameEntities
             if (_lanterns.Count > 0)
                 _lanterns[_lanterns.Count - 1].TryDestroy(null, null);
             else
-                Die(NinjaKilledEventArgs.Create(CauseOfDeath.Arrow, null, null, null), null);
+                Die(CauseOfDeath.Arrow, null, null);
         }
 
         private void AirborneState_OnHitByArrow() { GroundedState_OnHitByArrow(); }
@@ -1389,10 +1389,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private bool GroundedState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return true; }
 
-        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact)
-        {
-            return Land(contact, _inventory.KiteChute.State == KiteChuteState.NotInUse);
-        }
+        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return Land(contact, _inventory.KiteChute.State == KiteChuteState.NotInUse); }
 
         private void AirborneState_OnOceanContact(Ocean ocean) { GroundedState_OnOceanContact(ocean); }
 
@@ -1417,7 +1414,7 @@ namespace NinjaCrash.Game.GameEntities
             PlaySound(_parameters.SoundEffects.KunaiHit);
             if (projectile is Fireball)
                 ApplyBlast(((Fireball)projectile).Position, _parameters.FireballExplosion.MaxImpulse);
-            Die(NinjaKilledEventArgs.Create(CauseOfDeath.Projectile, projectile.Owner, null, projectile), projectile.Owner);
+            Die(CauseOfDeath.Projectile, projectile.Owner, projectile);
             return true;
         }
 
