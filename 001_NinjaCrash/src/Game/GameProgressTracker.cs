@@ -83,7 +83,7 @@ namespace NinjaCrash.Game {
             SignedInGamer.SignedIn += (sender, e) => Add(e.Gamer.PlayerIndex);
             SignedInGamer.SignedOut += (sender, e) => {
                 SaveAll();
-                _trackers[(int)e.Gamer.PlayerIndex].Dispose();
+                _trackers[(int)e.Gamer.PlayerIndex]?.Dispose();
                 _trackers[(int)e.Gamer.PlayerIndex] = null;
             };
             foreach (SignedInGamer gamer in Gamer.SignedInGamers) {

@@ -19,93 +19,62 @@ namespace NinjaCrash.Game.Components
         private readonly List<Renderable>[] _creditMessages = { new List<Renderable>(), new List<Renderable>() };
         private readonly List<Renderable> _slidingRenderables = new List<Renderable>();
         private Renderable _cheese;
-        private Vector2 _cheeseOrbitOffset;
-        private bool _cheeseOrbiting;
-        private float _cheeseOrbitTime;
+        private float? _cheeseOrbitTime;
 
         public CampaignEnding(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex)
             : base(game, "parameters/cutscenes/campaignending", playerIndex) { }
 
-        // The cheese back on its altar, the celebration and its messages sliding away, the credits entering,
-        // waiting and leaving one entry after another, then a pirate drops in, knocks the altar over and
-        // runs off with the cheese: to be continued.
+        // The cheese back on its altar, the celebration messages sliding away, the credits one entry after another,
+        // then a pirate drops in, knocks the altar over and runs off with the cheese: to be continued.
         protected override void LoadContent()
         {
             base.LoadContent();
-            _creditsScene = new Scene(GraphicsDevice, Content);
-            var parameters = (CampaignEndingParameters)Parameters;
-
-            Renderable altar = Scene.Add(parameters.Altar.Altar, SceneDepth.Platforms);
-            _cheese = Scene.Add(parameters.Altar.Cheese, SceneDepth.Effects);
-
-            foreach (IRenderableTemplate template in parameters.Celebration.Renderables)
-                _slidingRenderables.Add(Scene.Add(template, SceneDepth.Foreground));
-            AddMessage(parameters.Celebration.Congratulations, true);
-            AddMessage(parameters.Celebration.RetrievedCheese, true);
-            AddMessage(parameters.Celebration.AMelbeLiaGame, true);
-            Timeline.AddEvent(() =>
-            {
-                foreach (Renderable renderable in _slidingRenderables)
-                    SetMotion(renderable, parameters.Celebration.SlideSpeed);
-            }, parameters.Celebration.SlideStartTime);
-            Timeline.AddEvent(() =>
-            {
-                foreach (Renderable renderable in _slidingRenderables)
-                    StopMotion(renderable);
-            }, parameters.Celebration.SlideEndTime);
-
+            _creditsScene = new Scene(GraphicsDevice, _content);
+            var parameters = (CampaignEndingParameters)_parameters;
+            CampaignEndingParameters.CelebrationParameters celebration = parameters.Celebration;
             CampaignEndingParameters.CreditsParameters credits = parameters.Credits;
-            float entryTime = credits.StartTime;
+            CampaignEndingParameters.PirateAttackParameters pirateAttack = parameters.PirateAttack;
+            Renderable altar = _scene.Add(parameters.Altar.Altar, SceneDepth.Platforms);
+            _cheese = _scene.Add(parameters.Altar.Cheese, SceneDepth.Effects);
+            foreach (IRenderableTemplate template in celebration.Renderables)
+                _slidingRenderables.Add(_scene.Add(template, SceneDepth.Foreground));
+            AddMessage(celebration.Congratulations, true);
+            AddMessage(celebration.RetrievedCheese, true);
+            AddMessage(celebration.AMelbeLiaGame, true);
+            _timeline.AddEvent(() => _slidingRenderables.ForEach(renderable => SetMotion(renderable, celebration.SlideSpeed, 0f)), celebration.SlideStartTime);
+            _timeline.AddEvent(() => _slidingRenderables.ForEach(StopMotion), celebration.SlideEndTime);
+
+            float entryTime = credits.StartTime, duration = credits.EnterDuration + credits.WaitDuration + credits.ExitDuration;
             foreach (CampaignEndingParameters.CreditsParameters.EntryTemplate entry in credits.Entries)
             {
-                CampaignEndingParameters.CreditsParameters.EntryTemplate e = entry;
-                Timeline.AddEvent(() =>
+                _timeline.AddEvent(() =>
                 {
-                    StartCreditMessage(0, e.Headings);
-                    StartCreditMessage(1, e.Details);
+                    StartCreditMessage(0, entry.Headings);
+                    StartCreditMessage(1, entry.Details);
                 }, entryTime);
-                Timeline.AddEvent(StopCreditMessages, entryTime + credits.EnterDuration + credits.WaitDuration + credits.ExitDuration);
-                entryTime += credits.EnterDuration + credits.WaitDuration + credits.ExitDuration + credits.DelayToNext;
+                _timeline.AddEvent(StopCreditMessages, entryTime + duration);
+                entryTime += duration + credits.DelayToNext;
             }
 
-            CampaignEndingParameters.PirateAttackParameters pirateAttack = parameters.PirateAttack;
-            Renderable pirate = Scene.Add(pirateAttack.PirateSprite, SceneDepth.Ninjas);
-            pirate.Visible = false;
-            Timeline.AddEvent(() =>
-            {
-                pirate.Visible = true;
-                pirate.Color = new Vector4(1f, 1f, 1f, 0f);
-                SetMotion(pirate, pirateAttack.DropVelocity, pirateAttack.OpacityDerivative);
-            }, pirateAttack.SpawnTime);
-            Timeline.AddEvent(() =>
-            {
-                pirate.Color = Vector4.One;
-                StopMotion(pirate);
-                Play(pirate, pirateAttack.LandAnimationName, pirateAttack.LoopLandAnimation);
-                PlaySound(pirateAttack.LandSoundEffect);
-            }, pirateAttack.LandTime);
-            Timeline.AddEvent(() =>
+            Renderable pirate = _scene.Add(pirateAttack.PirateSprite, SceneDepth.Ninjas);
+            DropIn(pirate, pirateAttack.SpawnTime, pirateAttack.DropVelocity, pirateAttack.OpacityDerivative, pirateAttack.LandTime,
+                pirateAttack.LandAnimationName, pirateAttack.LoopLandAnimation, pirateAttack.LandSoundEffect);
+            _timeline.AddEvent(() =>
             {
                 Play(pirate, pirateAttack.AttackAnimationName, false);
-                PlaySound(pirateAttack.AttackSoundEffect);
+                _audio.Play(pirateAttack.AttackSoundEffect);
             }, pirateAttack.AttackTime);
-            Timeline.AddEvent(() =>
+            _timeline.AddEvent(() =>
             {
                 Play(altar, pirateAttack.AltarFallAnimationName, false);
-                _cheeseOrbitOffset = parameters.Altar.Cheese.Position + _cheese.Position - pirateAttack.CheeseOrbitCenter;
-                _cheeseOrbiting = true;
+                _cheeseOrbitTime = 0f;
             }, pirateAttack.AltarFallTime);
-            Timeline.AddEvent(() => Play(pirate, pirateAttack.StandAnimationName, true), pirateAttack.StandTime);
-            Timeline.AddEvent(() => PlaySound(pirateAttack.AltarCrashSoundEffect), pirateAttack.AltarCrashTime);
-            Timeline.AddEvent(() =>
+            _timeline.AddEvent(() => Play(pirate, pirateAttack.StandAnimationName, true), pirateAttack.StandTime);
+            _timeline.AddEvent(() => _audio.Play(pirateAttack.AltarCrashSoundEffect), pirateAttack.AltarCrashTime);
+            _timeline.AddEvent(() => Run(pirate, pirateAttack.RunAnimationName, pirateAttack.RunVelocity, pirateAttack.RunSoundEffect), pirateAttack.RunTime);
+            _timeline.AddEvent(() =>
             {
-                Play(pirate, pirateAttack.RunAnimationName, true);
-                SetMotion(pirate, pirateAttack.RunVelocity);
-                PlaySound(pirateAttack.RunSoundEffect);
-            }, pirateAttack.RunTime);
-            Timeline.AddEvent(() =>
-            {
-                _cheeseOrbiting = false;
+                _cheeseOrbitTime = null;
                 _cheese.Visible = false;
                 Play(pirate, pirateAttack.RunWithCheeseAnimationName, true);
             }, pirateAttack.CheesePickupTime);
@@ -118,54 +87,47 @@ namespace NinjaCrash.Game.Components
             if (IsDisposed || _unloaded)
                 return;
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            if (_cheeseOrbiting)
+            if (_cheeseOrbitTime.HasValue)
             {
-                var parameters = (CampaignEndingParameters)Parameters;
+                // The cheese flies around the orbit centre from where it lay.
+                var parameters = (CampaignEndingParameters)_parameters;
+                Vector2 centre = parameters.PirateAttack.CheeseOrbitCenter - parameters.Altar.Cheese.Position;
                 _cheeseOrbitTime += elapsedSeconds;
-                _cheese.Position = parameters.PirateAttack.CheeseOrbitCenter - parameters.Altar.Cheese.Position
-                    + Vector2.Transform(_cheeseOrbitOffset, Matrix.CreateRotationZ(parameters.PirateAttack.CheeseOrbitRotation * _cheeseOrbitTime));
+                _cheese.Position = centre + Vector2.Transform(-centre, Matrix.CreateRotationZ(parameters.PirateAttack.CheeseOrbitRotation * _cheeseOrbitTime.Value));
             }
             _creditsScene.Update(elapsedSeconds);
         }
 
         private void AddMessage(CampaignEndingParameters.MessageParameters message, bool slides)
         {
-            Renderable renderable = Scene.Add(message.Renderable, SceneDepth.HUD);
+            Renderable renderable = _scene.Add(message.Renderable, SceneDepth.HUD);
             renderable.Visible = false;
             if (slides)
                 _slidingRenderables.Add(renderable);
-            Timeline.AddEvent(() => renderable.Visible = true, message.AppearTime);
+            _timeline.AddEvent(() => renderable.Visible = true, message.AppearTime);
         }
 
-        // Index 0 holds the headings, 1 the details: they slide from their start to their end position while
-        // fading in, wait, then fade out.
+        // Index 0 holds the headings, 1 the details: they slide to their end position fading in, wait, then fade out.
         private void StartCreditMessage(int index, CampaignEndingParameters.CreditsParameters.EntryTemplate.ContentTemplate content)
         {
             StopCreditMessage(index);
-            var credits = ((CampaignEndingParameters)Parameters).Credits;
-            Vector2 velocity = credits.EnterDuration > 0f ? (content.EndPosition - content.StartPosition) / credits.EnterDuration : Vector2.Zero;
+            CampaignEndingParameters.CreditsParameters credits = ((CampaignEndingParameters)_parameters).Credits;
+            List<Renderable> renderables = _creditMessages[index];
             foreach (IRenderableTemplate template in content.Renderables)
             {
                 Renderable renderable = _creditsScene.Add(template, SceneDepth.HUD);
-                renderable.Position = credits.EnterDuration > 0f ? content.StartPosition : content.EndPosition;
-                renderable.Color = new Vector4(1f, 1f, 1f, credits.EnterDuration > 0f ? 0f : 1f);
-                _creditMessages[index].Add(renderable);
-                SetMotion(renderable, velocity, credits.EnterDuration > 0f ? 1f / credits.EnterDuration : 0f);
+                renderable.Position = content.StartPosition;
+                renderable.Color = new Vector4(1f, 1f, 1f, 0f);
+                renderables.Add(renderable);
+                SetMotion(renderable, (content.EndPosition - content.StartPosition) / credits.EnterDuration, 1f / credits.EnterDuration);
             }
-            List<Renderable> renderables = _creditMessages[index];
-            Timeline.AddEvent(() =>
+            _timeline.AddEvent(() => renderables.ForEach(renderable =>
             {
-                foreach (Renderable renderable in renderables)
-                {
-                    renderable.Position = content.EndPosition;
-                    StopMotion(renderable);
-                }
-            }, credits.EnterDuration);
-            Timeline.AddEvent(() =>
-            {
-                foreach (Renderable renderable in renderables)
-                    SetMotion(renderable, Vector2.Zero, credits.ExitDuration > 0f ? -1f / credits.ExitDuration : -1000f);
-            }, credits.EnterDuration + credits.WaitDuration);
+                renderable.Position = content.EndPosition;
+                StopMotion(renderable);
+            }), credits.EnterDuration);
+            _timeline.AddEvent(() => renderables.ForEach(renderable => SetMotion(renderable, Vector2.Zero, -1f / credits.ExitDuration)),
+                credits.EnterDuration + credits.WaitDuration);
         }
 
         private void StopCreditMessage(int index)

@@ -18,19 +18,18 @@ namespace NinjaCrash.Game.Components
     {
         private readonly string _parametersAssetName;
         private readonly PlayerIndex _playerIndex;
-        private readonly Dictionary<Renderable, Motion> _motions = new Dictionary<Renderable, Motion>();
-        private ContentManager _content;
-        private Scene _scene;
-        private Timeline _timeline;
-        private Audio _audio;
-        private CutsceneParameters _parameters;
+        // Per renderable: velocity (pixels/s) in x, y and opacity change per second in z.
+        private readonly Dictionary<Renderable, Vector3> _motions = new Dictionary<Renderable, Vector3>();
+        protected ContentManager _content;
+        protected Scene _scene;
+        protected Timeline _timeline;
+        protected Audio _audio;
+        protected CutsceneParameters _parameters;
         private ColorTween _fade;
         private Renderable _fadeOverlay;
-        private bool _musicStarted;
-        private bool _finished;
-        private bool _disposed;
+        private bool _musicStarted, _finished, _disposed;
 
-        // Raised once, when the cutscene reaches its finish time or the player skips it; the owner then removes and disposes it.
+        // Raised once, at the finish time or when skipped; the owner then removes and disposes the cutscene.
         public event NinjaCrash.EventHandler<Cutscene, EventArgs> Finished;
 
         protected Cutscene(Microsoft.Xna.Framework.Game game, string parametersAssetName, PlayerIndex playerIndex)
@@ -39,14 +38,6 @@ namespace NinjaCrash.Game.Components
             _parametersAssetName = parametersAssetName;
             _playerIndex = playerIndex;
         }
-
-        public PlayerIndex PlayerIndex { get { return _playerIndex; } }
-
-        protected Scene Scene { get { return _scene; } }
-        protected Timeline Timeline { get { return _timeline; } }
-        protected Audio Audio { get { return _audio; } }
-        protected ContentManager Content { get { return _content; } }
-        protected CutsceneParameters Parameters { get { return _parameters; } }
 
         protected override void LoadContent()
         {
@@ -59,19 +50,12 @@ namespace NinjaCrash.Game.Components
                 _scene.Add(background, SceneDepth.Background);
             foreach (IRenderableTemplate foreground in _parameters.Foregrounds)
                 _scene.Add(foreground, SceneDepth.Foreground);
-
-            var overlay = new StaticImageTemplate();
-            overlay.Region = new Rectangle(0, 0, Scene.VirtualWidth, Scene.VirtualHeight);
-            overlay.RelativeDepth = int.MaxValue;
-            _fadeOverlay = _scene.Add(overlay, SceneDepth.HUD);
-            Vector4 startColor = _parameters.Fades.Length > 0 ? _parameters.Fades[0].FromColor : Vector4.Zero;
-            _fade = new ColorTween(startColor, startColor, 0f);
-            _fadeOverlay.Color = _fade.Value;
+            _fadeOverlay = _scene.Add(new StaticImageTemplate { Region = new Rectangle(0, 0, Scene.VirtualWidth, Scene.VirtualHeight), RelativeDepth = int.MaxValue }, SceneDepth.HUD);
+            Vector4 color = _parameters.Fades.Length > 0 ? _parameters.Fades[0].FromColor : Vector4.Zero;
+            _fade = new ColorTween(color, color, 0f);
+            _fadeOverlay.Color = color;
             foreach (CutsceneParameters.FadeParameters fade in _parameters.Fades)
-            {
-                CutsceneParameters.FadeParameters f = fade;
-                _timeline.AddEvent(() => StartFade(f), f.StartTime);
-            }
+                _timeline.AddEvent(() => _fade = new ColorTween(fade.FromColor, fade.ToColor, fade.Duration), fade.StartTime);
             _timeline.AddEvent(Finish, _parameters.FinishTime);
         }
 
@@ -80,55 +64,36 @@ namespace NinjaCrash.Game.Components
             if (_finished)
                 return;
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            if (!_musicStarted)
-            {
-                _musicStarted = true;
-                if (!string.IsNullOrEmpty(_parameters.MusicAssetName))
-                    _audio.PlayMusic(_parameters.MusicAssetName);
-            }
+            if (!_musicStarted && _parameters.MusicAssetName != null)
+                _audio.PlayMusic(_parameters.MusicAssetName);
+            _musicStarted = true;
             GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             if (input.IsButtonPressed(Buttons.Start) || input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.B))
-            {
                 Finish();
-                return;
-            }
-            _timeline.AddTime(elapsedSeconds);
+            else
+                _timeline.AddTime(elapsedSeconds);
             if (_finished)
                 return;
-            foreach (KeyValuePair<Renderable, Motion> pair in _motions)
+            foreach (KeyValuePair<Renderable, Vector3> motion in _motions)
             {
-                Renderable renderable = pair.Key;
-                renderable.Position += pair.Value.Velocity * elapsedSeconds;
-                if (pair.Value.OpacityDerivative != 0f)
-                {
-                    Vector4 color = renderable.Color;
-                    color.W = MathHelper.Clamp(color.W + pair.Value.OpacityDerivative * elapsedSeconds, 0f, 1f);
-                    renderable.Color = color;
-                }
+                Vector4 color = motion.Key.Color;
+                color.W = MathHelper.Clamp(color.W + motion.Value.Z * elapsedSeconds, 0f, 1f);
+                motion.Key.Color = color;
+                motion.Key.Position += new Vector2(motion.Value.X, motion.Value.Y) * elapsedSeconds;
             }
             _fade.Update(elapsedSeconds);
-            if (_fade.IsFinished)
-                HoldFadeColor();
             _fadeOverlay.Color = _fade.Value;
             _scene.Update(elapsedSeconds);
-            base.Update(gameTime);
         }
 
         public override void Draw(GameTime gameTime)
         {
             _scene.Draw();
-            base.Draw(gameTime);
         }
 
-        // Moves the renderable each frame by velocity (pixels per second) and changes its opacity by opacityDerivative (per second).
         protected void SetMotion(Renderable renderable, Vector2 velocity, float opacityDerivative)
         {
-            _motions[renderable] = new Motion { Velocity = velocity, OpacityDerivative = opacityDerivative };
-        }
-
-        protected void SetMotion(Renderable renderable, Vector2 velocity)
-        {
-            SetMotion(renderable, velocity, 0f);
+            _motions[renderable] = new Vector3(velocity, opacityDerivative);
         }
 
         protected void StopMotion(Renderable renderable)
@@ -141,17 +106,30 @@ namespace NinjaCrash.Game.Components
             ((SpriteInstance)sprite).Play(new StringId(animation), loop);
         }
 
-        protected void PlaySound(SoundEffectTemplate soundEffect)
+        // Hidden until spawnTime, then drops in, fading in, and lands at landTime.
+        protected void DropIn(Renderable sprite, float spawnTime, Vector2 velocity, float opacityDerivative, float landTime, string landAnimation, bool loop, SoundEffectTemplate landSound)
         {
-            _audio.Play(soundEffect);
+            sprite.Visible = false;
+            _timeline.AddEvent(() =>
+            {
+                sprite.Visible = true;
+                sprite.Color = new Vector4(1f, 1f, 1f, 0f);
+                SetMotion(sprite, velocity, opacityDerivative);
+            }, spawnTime);
+            _timeline.AddEvent(() =>
+            {
+                sprite.Color = Vector4.One;
+                StopMotion(sprite);
+                Play(sprite, landAnimation, loop);
+                _audio.Play(landSound);
+            }, landTime);
         }
 
-        private void StartFade(CutsceneParameters.FadeParameters fade)
+        protected void Run(Renderable sprite, string animation, Vector2 velocity, SoundEffectTemplate sound)
         {
-            _fade.FromColor = fade.FromColor;
-            _fade.ToColor = fade.ToColor;
-            _fade.Duration = fade.Duration;
-            _fade.Start();
+            Play(sprite, animation, true);
+            SetMotion(sprite, velocity, 0f);
+            _audio.Play(sound);
         }
 
         private void Finish()
@@ -159,8 +137,7 @@ namespace NinjaCrash.Game.Components
             if (_finished)
                 return;
             _finished = true;
-            if (Finished != null)
-                Finished(this, EventArgs.Empty);
+            Finished?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void Dispose(bool disposing)
@@ -183,11 +160,5 @@ namespace NinjaCrash.Game.Components
         private void HoldFadeColor() { _fade.FromColor = _fade.ToColor; }
 
         #endregion
-
-        private struct Motion
-        {
-            public Vector2 Velocity;
-            public float OpacityDerivative;
-        }
     }
 }
