@@ -305,31 +305,17 @@ namespace NinjaCrash.Game {
             }
         }
 
-        private const float NodeSpacing = 0.625f;
-        private const float NodeClearance = 0.3f;
+        private const float NodeSpacing = 0.625f, NodeClearance = 0.3f;
+        public const float WorldWidth = Video.Scene.VirtualWidth / GameConstants.PixelsPerMeter, WorldHeight = Video.Scene.VirtualHeight / GameConstants.PixelsPerMeter;
 
-        public static float WorldWidth {
-            get {
-                return Video.Scene.VirtualWidth / GameConstants.PixelsPerMeter;
-            }
-        }
-
-        public static float WorldHeight {
-            get {
-                return Video.Scene.VirtualHeight / GameConstants.PixelsPerMeter;
-            }
-        }
-
-        // Builds a grid over the free space of the play area (points off the platforms, the ocean and the hazards),
-        // each node joined to its free neighbours; the world wraps left to right, and top to bottom if asked.
+        // A grid of the points off obstacles, each joined to its free neighbours (across wrapping borders too).
         public static NavigationGraph Build(World world, bool verticalWorldWrap) {
-            int columns = (int)Math.Round(WorldWidth / NodeSpacing);
-            int rows = (int)Math.Round(WorldHeight / NodeSpacing);
+            int columns = (int)Math.Round(WorldWidth / NodeSpacing), rows = (int)Math.Round(WorldHeight / NodeSpacing);
             var indices = new int[columns, rows];
             var positions = new List<Vector2>();
             for (int y = 0; y < rows; ++y) {
                 for (int x = 0; x < columns; ++x) {
-                    var position = new Vector2((x + 0.5f) * NodeSpacing, (y + 0.5f) * NodeSpacing);
+                    var position = new Vector2(x + 0.5f, y + 0.5f) * NodeSpacing;
                     indices[x, y] = IsFree(world, position) ? positions.Count : -1;
                     if (indices[x, y] != -1) {
                         positions.Add(position);
@@ -338,27 +324,16 @@ namespace NinjaCrash.Game {
             }
             var neighbours = new IList<int>[positions.Count];
             var offsets = new List<Vector2>();
-            for (int i = 0; i < neighbours.Length; ++i) {
-                neighbours[i] = new List<int>();
-            }
             for (int y = 0; y < rows; ++y) {
                 for (int x = 0; x < columns; ++x) {
                     int from = indices[x, y];
-                    if (from == -1) {
-                        continue;
-                    }
-                    for (int dy = -1; dy <= 1; ++dy) {
-                        for (int dx = -1; dx <= 1; ++dx) {
-                            int ny = y + dy;
-                            if ((dx == 0 && dy == 0) || (!verticalWorldWrap && (ny < 0 || ny >= rows))) {
-                                continue;
-                            }
-                            int to = indices[(x + dx + columns) % columns, (ny + rows) % rows];
-                            var offset = new Vector2(dx, dy) * NodeSpacing;
-                            if (to != -1 && IsFree(world, positions[from] + offset / 2f)) {
-                                neighbours[from].Add(to);
-                                offsets.Add(offset);
-                            }
+                    for (int d = 0; d < 9 && from != -1; ++d) {
+                        int ny = y + d / 3 - 1, to = indices[(x + d % 3 - 1 + columns) % columns, (ny + rows) % rows];
+                        var offset = new Vector2(d % 3 - 1, d / 3 - 1) * NodeSpacing;
+                        neighbours[from] = neighbours[from] ?? new List<int>();
+                        if (d != 4 && to != -1 && (verticalWorldWrap || ny >= 0 && ny < rows) && IsFree(world, positions[from] + offset / 2f)) {
+                            neighbours[from].Add(to);
+                            offsets.Add(offset);
                         }
                     }
                 }
@@ -370,7 +345,6 @@ namespace NinjaCrash.Game {
             return graph;
         }
 
-        // The shortest offset from one point to another, across the borders where the world wraps.
         public static Vector2 GetWrappedOffset(Vector2 from, Vector2 to, bool verticalWorldWrap) {
             Vector2 offset = to - from;
             offset.X = MathUtils.Wrap(offset.X, -WorldWidth / 2f, WorldWidth / 2f);
@@ -381,26 +355,20 @@ namespace NinjaCrash.Game {
         }
 
         private static bool IsFree(World world, Vector2 point) {
-            return !IsBlocked(world, point)
-                && !IsBlocked(world, point + new Vector2(NodeClearance, 0f))
-                && !IsBlocked(world, point - new Vector2(NodeClearance, 0f))
-                && !IsBlocked(world, point + new Vector2(0f, NodeClearance))
-                && !IsBlocked(world, point - new Vector2(0f, NodeClearance));
-        }
-
-        private static bool IsBlocked(World world, Vector2 point) {
             foreach (Body body in world.BodyList) {
                 foreach (Fixture fixture in body.FixtureList) {
-                    if (IsObstacle(fixture) && fixture.TestPoint(ref point)) {
-                        return true;
+                    for (int i = 0; i < 5; ++i) {
+                        Vector2 p = point + new Vector2(i == 1 ? 1 : i == 2 ? -1 : 0, i == 3 ? 1 : i == 4 ? -1 : 0) * NodeClearance;
+                        if (IsObstacle(fixture) && fixture.TestPoint(ref p)) {
+                            return false;
+                        }
                     }
                 }
             }
-            return false;
+            return true;
         }
 
-        // Casts a ray against the obstacles: the fixture nearest to the start (null if none), how far along the ray it is
-        // (0..1) and its normal.
+        // The nearest obstacle on the ray (or null), its fraction along the ray and normal.
         public static Fixture CastRay(World world, Vector2 from, Vector2 to, out float fraction, out Vector2 normal) {
             Fixture nearest = null;
             float nearestFraction = 1f;
@@ -423,8 +391,7 @@ namespace NinjaCrash.Game {
             return fixture.UserData is IHazard || fixture.Body.UserData is IHazard;
         }
 
-        // Platforms, the ocean and other fixed solids, and anything that hurts.
-        public static bool IsObstacle(Fixture fixture) {
+        private static bool IsObstacle(Fixture fixture) {
             return IsHazard(fixture) || (!fixture.IsSensor && fixture.Body.BodyType != BodyType.Dynamic);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game;
 using NinjaCrash.Game.GameEntities;
@@ -8,13 +9,9 @@ using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities {
-    // The boss of his level (campaign only; elsewhere he does nothing). On his platform he waits, panics (running to
-    // and fro) and throws fireballs at the ninjas he can aim at; when the campaign match tells him his army is beaten he
-    // builds lanterns while his platform shakes, the platform drops away and he takes to the air as a ninja with the
-    // holy cheese in tow, throwing fireballs (and, on some difficulties, with a tengu spirit). Once his ninja dies and
-    // the cheese is back at the centre, he is defeated.
+    // Campaign only: on his platform he waits, panics and throws fireballs; when his army is beaten he builds lanterns,
+    // the platform drops and he fights in the air as a ninja with the cheese in tow.
     internal sealed partial class Cheddarmancer : IGameEntity {
-        private const string ParametersAssetName = "parameters\\cheddarmancer";
         private static readonly Random _random = new Random();
 
         private readonly GameContext _context;
@@ -29,11 +26,7 @@ namespace NinjaCrash.Game.GameEntities {
         private CheddarmancerParameters _parameters;
         private SpriteInstance _sprite;
         private State _state;
-        private float _x;
-        private float _heightOnPlatform;
-        private float _stateTimeLeft;
-        private float _throwTimeLeft;
-        private float _dropTimeLeft;
+        private float _x, _heightOnPlatform, _stateTimeLeft, _throwTimeLeft, _dropTimeLeft;
         private AIPlayer _player;
         private HolyCheese _cheese;
 
@@ -48,7 +41,6 @@ namespace NinjaCrash.Game.GameEntities {
             }
         }
 
-        // True once he has begun building lanterns: from then on the fight is in the air.
         public bool IsFighting {
             get {
                 return _state is BuildingLanternsState || _state is AerialFightingState;
@@ -63,14 +55,8 @@ namespace NinjaCrash.Game.GameEntities {
 
         private int SpriteDirection { get; set; }
 
-        private int Difficulty {
-            get {
-                return _context.CampaignDifficultyLevel;
-            }
-        }
-
-        private static T ForDifficulty<T>(T[] difficulties, int difficulty) {
-            return difficulties[Math.Min(difficulty, difficulties.Length - 1)];
+        private T ForDifficulty<T>(T[] difficulties) {
+            return difficulties[Math.Min(_context.CampaignDifficultyLevel, difficulties.Length - 1)];
         }
 
         private Vector2 Position {
@@ -84,33 +70,59 @@ namespace NinjaCrash.Game.GameEntities {
             _active = _context.GameType == GameType.Campaign;
             if (!_active)
                 return;
-            _parameters = _context.Content.Load<CheddarmancerParameters>("gameparameters#" + ParametersAssetName);
-            NinjaParameters ninjaParameters = _context.Content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
-            int index = 0;
-            foreach (FloatingPlatform platform in gameEntityManager.GetEntities<FloatingPlatform>()) {
-                if (index++ == _template.Platform.Index)
-                    _platform = platform;
-            }
+            _parameters = _context.Content.Load<CheddarmancerParameters>("gameparameters#parameters\\cheddarmancer");
+            var ninjaParameters = _context.Content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
+            _platform = gameEntityManager.GetEntities<FloatingPlatform>().ElementAt(_template.Platform.Index);
             _x = _template.Platform.StartX;
             _heightOnPlatform = _template.Platform.Altitude - _platform.Body.Position.Y;
             SpriteDirection = 1;
             _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Ninjas);
-            NinjaParameters.CollisionVolumeParameters volume = ninjaParameters.CollisionVolume;
+            // His flying form (withdrawn until then), owner of his fireballs.
+            var volume = ninjaParameters.CollisionVolume;
             int lanternCount = AIPlayer.GetUsefulLanternCount(_context, volume.Width * volume.Height * volume.Density, ninjaParameters.AttachedLanterns.MaxAttached);
             _ninja = new Ninja(_context, ninjaParameters.Characters.Length - 1, (int)Team.Undead, lanternCount, Position);
             gameEntityManager.Add(_ninja);
             _ninja.Withdraw();
-            SetState_Waiting();
+            _state = new WaitingState();
+            Play(_parameters.Waiting.Animation, true);
+            _stateTimeLeft = _parameters.Waiting.Duration;
         }
 
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
-            if (_active)
-                _state.PreWorldStepUpdate(this, elapsedSeconds);
+            if (!_active)
+                return;
+            if (_state is PanickingState) {
+                _x += _runSpeed * elapsedSeconds;
+                if ((_x <= _template.Platform.StartX && _runSpeed < 0f) || (_x >= _template.Platform.EndX && _runSpeed > 0f)) {
+                    _x = MathHelper.Clamp(_x, _template.Platform.StartX, _template.Platform.EndX);
+                    _runSpeed = -_runSpeed;
+                }
+                SpriteDirection = Math.Sign(_runSpeed);
+                if ((_stateTimeLeft -= elapsedSeconds) <= 0f)
+                    PanickingState_TryThrowFireball();
+            } else if (_state is ThrowingFireballsState) {
+                if (!_endShooting) {
+                    _throwTimeLeft -= elapsedSeconds;
+                    if ((_stateTimeLeft -= elapsedSeconds) <= 0f)
+                        _endShooting = true;
+                    else if (_throwTimeLeft <= 0f) {
+                        _throwTimeLeft = ForDifficulty(_parameters.ThrowingFireballs.Difficulties).DelayBetweenThrows;
+                        ThrowingFireballsState_TryThrowFireball();
+                        return;
+                    }
+                }
+                ThrowingFireballsState_PreWorldStepUpdate(elapsedSeconds);
+            } else if (_state is AerialFightingState)
+                AerialFightingState_PreWorldStepUpdate(elapsedSeconds);
+            else if ((_stateTimeLeft -= elapsedSeconds) <= 0f) {
+                if (_state is WaitingState)
+                    SetState_Panicking();
+                else
+                    SetState_AerialFighting();
+            }
         }
 
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
-            if (_active && _player != null)
-                _player.PostWorldStepUpdate(elapsedSeconds);
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
@@ -121,28 +133,13 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
-            if (_active) {
-                _sprite.Dispose();
-                if (_player != null)
-                    _player.Dispose();
-            }
+            _sprite?.Dispose();
+            _player?.Dispose();
             _initialized = false;
         }
 
         private void Play(string animation, bool loop) {
             _sprite.Play(new StringId(animation), loop);
-        }
-
-        private void SetState_Waiting() {
-            _state = new WaitingState();
-            Play(_parameters.Waiting.Animation, true);
-            _stateTimeLeft = _parameters.Waiting.Duration;
-        }
-
-        private void WaitingState_PreWorldStepUpdate(float elapsedSeconds) {
-            _stateTimeLeft -= elapsedSeconds;
-            if (_stateTimeLeft <= 0f)
-                SetState_Panicking();
         }
 
         private void SetState_Panicking() {
@@ -152,22 +149,9 @@ namespace NinjaCrash.Game.GameEntities {
             PanickingState_Panic();
         }
 
-        // Keeps running for another while before he looks for someone to throw at.
         private void PanickingState_Panic() {
-            CheddarmancerParameters.PanickingParameters.DifficultyParameters difficulty = ForDifficulty(_parameters.Panicking.Difficulties, Difficulty);
+            var difficulty = ForDifficulty(_parameters.Panicking.Difficulties);
             _stateTimeLeft = _random.NextFloat(difficulty.MinDuration, difficulty.MaxDuration);
-        }
-
-        private void PanickingState_PreWorldStepUpdate(float elapsedSeconds) {
-            _x += _runSpeed * elapsedSeconds;
-            if ((_x <= _template.Platform.StartX && _runSpeed < 0f) || (_x >= _template.Platform.EndX && _runSpeed > 0f)) {
-                _x = MathHelper.Clamp(_x, _template.Platform.StartX, _template.Platform.EndX);
-                _runSpeed = -_runSpeed;
-            }
-            SpriteDirection = Math.Sign(_runSpeed);
-            _stateTimeLeft -= elapsedSeconds;
-            if (_stateTimeLeft <= 0f)
-                PanickingState_TryThrowFireball();
         }
 
         private void PanickingState_TryThrowFireball() {
@@ -180,26 +164,11 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         private void SetState_ThrowingFireballs() {
-            CheddarmancerParameters.ThrowingFireballsParameters.DifficultyParameters difficulty = ForDifficulty(_parameters.ThrowingFireballs.Difficulties, Difficulty);
+            var difficulty = ForDifficulty(_parameters.ThrowingFireballs.Difficulties);
             _state = new ThrowingFireballsState();
             _endShooting = false;
             _stateTimeLeft = _random.NextFloat(difficulty.MinDuration, difficulty.MaxDuration);
             _throwTimeLeft = difficulty.DelayBetweenThrows;
-        }
-
-        private void ThrowingFireballsState_Update(float elapsedSeconds) {
-            if (!_endShooting) {
-                _stateTimeLeft -= elapsedSeconds;
-                _throwTimeLeft -= elapsedSeconds;
-                if (_stateTimeLeft <= 0f) {
-                    _endShooting = true;
-                } else if (_throwTimeLeft <= 0f) {
-                    _throwTimeLeft = ForDifficulty(_parameters.ThrowingFireballs.Difficulties, Difficulty).DelayBetweenThrows;
-                    ThrowingFireballsState_TryThrowFireball();
-                    return;
-                }
-            }
-            ThrowingFireballsState_PreWorldStepUpdate(elapsedSeconds);
         }
 
         private void ThrowingFireballsState_PreWorldStepUpdate(float elapsedSeconds) {
@@ -213,45 +182,33 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         private Ninja FindTarget(Vector2 from) {
-            Ninja nearest = null;
-            float nearestDistance = float.MaxValue;
-            foreach (Ninja ninja in _context.GameEntities.GetEntities<Ninja>()) {
-                if (ninja.IsDead || ninja.IsWithdrawn || !_ninja.IsEnemy(ninja))
-                    continue;
-                float distance = Vector2.Distance(from, ninja.Position);
-                if (distance < nearestDistance) {
-                    nearest = ninja;
-                    nearestDistance = distance;
-                }
-            }
-            return nearest;
+            return _context.GameEntities.GetEntities<Ninja>().Where(ninja => !ninja.IsDead && !ninja.IsWithdrawn && _ninja.IsEnemy(ninja))
+                .OrderBy(ninja => Vector2.Distance(from, ninja.Position)).FirstOrDefault();
         }
 
-        // Throws at the nearest enemy if it is high enough above him (MinThrowAngle up from the horizontal), a little
-        // off by up to MaxAngleDeviation; a steep throw uses the vertical animation, a lower one the diagonal.
+        private void Throw(Vector2 from, Vector2 direction) {
+            _context.Audio.Play(_parameters.ThrowingFireballs.SoundEffect);
+            _context.GameEntities.Add(new Fireball(_context, _ninja, from + direction * _parameters.ThrowingFireballs.SpawnDistance, direction));
+        }
+
         private bool TryThrowFireball() {
-            CheddarmancerParameters.ThrowingFireballsParameters throwing = _parameters.ThrowingFireballs;
-            Vector2 position = Position;
-            Ninja target = FindTarget(position);
+            var throwing = _parameters.ThrowingFireballs;
+            Ninja target = FindTarget(Position);
             if (target == null)
                 return false;
-            Vector2 offset = target.Position - position;
+            Vector2 offset = target.Position - Position;
             float elevation = (float)Math.Atan2(-offset.Y, Math.Abs(offset.X));
             if (elevation < throwing.MinThrowAngle)
                 return false;
-            int side = offset.X < 0f ? -1 : 1;
-            SpriteDirection = side;
+            SpriteDirection = offset.X < 0f ? -1 : 1;
             Play(elevation >= throwing.EndDiagonalAngle ? throwing.VerticalThrowAnimation : throwing.DiagonalThrowAnimation, false);
-            _context.Audio.Play(throwing.SoundEffect);
             float angle = elevation + _random.NextFloat(-throwing.MaxAngleDeviation, throwing.MaxAngleDeviation);
-            Vector2 direction = new Vector2((float)Math.Cos(angle) * side, -(float)Math.Sin(angle));
-            _context.GameEntities.Add(new Fireball(_context, _ninja, position + direction * throwing.SpawnDistance, direction));
+            Throw(Position, new Vector2((float)Math.Cos(angle) * SpriteDirection, -(float)Math.Sin(angle)));
             return true;
         }
 
-        // Called by the campaign match once his army is beaten.
         public void BuildLanterns() {
-            CheddarmancerParameters.BuildingLanternsParameters building = _parameters.BuildingLanterns;
+            var building = _parameters.BuildingLanterns;
             _state = new BuildingLanternsState();
             Play(building.Animation, true);
             _stateTimeLeft = building.BuildDuration;
@@ -260,87 +217,56 @@ namespace NinjaCrash.Game.GameEntities {
             _platform.Oscillate = true;
         }
 
-        private void BuildingLanternsState_PreWorldStepUpdate(float elapsedSeconds) {
-            _stateTimeLeft -= elapsedSeconds;
-            if (_stateTimeLeft <= 0f)
-                SetState_AerialFighting();
-        }
-
-        // His platform drops away, and he appears in the air as a ninja with the cheese in tow.
         private void SetState_AerialFighting() {
-            CheddarmancerParameters.AerialFightingParameters aerial = _parameters.AerialFighting;
+            var aerial = _parameters.AerialFighting;
             _state = new AerialFightingState();
             _sprite.Visible = false;
             _platform.Oscillate = false;
             _dropTimeLeft = _parameters.BuildingLanterns.DropDuration;
             _ninja.Respawn(new Vector2(_random.NextFloat(aerial.MinSpawnPositionX, aerial.MaxSpawnPositionX), aerial.SpawnAltitude));
             _player = new AIPlayer(_context, _ninja, 1f);
-            _cheese = new HolyCheese(_context, _ninja.Position);
-            _cheese.Target = _ninja;
+            _cheese = new HolyCheese(_context, _ninja.Position) { Target = _ninja };
             _context.GameEntities.Add(_cheese);
-            if (ForDifficulty(aerial.Difficulties, Difficulty).TenguSpirit)
+            if (ForDifficulty(aerial.Difficulties).TenguSpirit)
                 _context.GameEntities.Add(new TenguSpirit(_context, _ninja));
             _throwTimeLeft = aerial.DelayBeforeFirstFireball;
         }
 
         private void AerialFightingState_PreWorldStepUpdate(float elapsedSeconds) {
             if (_dropTimeLeft > 0f) {
-                _dropTimeLeft -= elapsedSeconds;
                 _platform.Body.Position += new Vector2(0f, _parameters.BuildingLanterns.DropSpeed * elapsedSeconds);
-                if (_dropTimeLeft <= 0f)
+                if ((_dropTimeLeft -= elapsedSeconds) <= 0f)
                     _context.GameEntities.Remove(_platform);
             }
             if (_ninja.IsDead || _ninja.IsDisposed)
                 return;
             _player.PreWorldStepUpdate(elapsedSeconds);
-            _throwTimeLeft -= elapsedSeconds;
-            if (_throwTimeLeft > 0f)
+            if ((_throwTimeLeft -= elapsedSeconds) > 0f)
                 return;
-            CheddarmancerParameters.AerialFightingParameters.DifficultyParameters difficulty = ForDifficulty(_parameters.AerialFighting.Difficulties, Difficulty);
+            var difficulty = ForDifficulty(_parameters.AerialFighting.Difficulties);
             _throwTimeLeft = _random.NextFloat(difficulty.MinDelayBetweenFireballs, difficulty.MaxDelayBetweenFireballs);
             Ninja target = FindTarget(_ninja.Position);
-            if (target == null)
-                return;
-            Vector2 direction = NavigationGraph.GetWrappedOffset(_ninja.Position, target.Position, _context.LevelTemplate.VerticalWorldWrap);
-            if (direction == Vector2.Zero)
-                return;
-            direction.Normalize();
-            _context.Audio.Play(_parameters.ThrowingFireballs.SoundEffect);
-            _context.GameEntities.Add(new Fireball(_context, _ninja, _ninja.Position + direction * _parameters.ThrowingFireballs.SpawnDistance, direction));
+            Vector2 direction = target == null ? Vector2.Zero : NavigationGraph.GetWrappedOffset(_ninja.Position, target.Position, _context.LevelTemplate.VerticalWorldWrap);
+            if (direction != Vector2.Zero)
+                Throw(_ninja.Position, Vector2.Normalize(direction));
         }
 
         private abstract class State {
-            public abstract void PreWorldStepUpdate(Cheddarmancer cheddarmancer, float elapsedSeconds);
         }
 
         private sealed class WaitingState : Cheddarmancer.State {
-            public override void PreWorldStepUpdate(Cheddarmancer cheddarmancer, float elapsedSeconds) {
-                cheddarmancer.WaitingState_PreWorldStepUpdate(elapsedSeconds);
-            }
         }
 
         private sealed class PanickingState : Cheddarmancer.State {
-            public override void PreWorldStepUpdate(Cheddarmancer cheddarmancer, float elapsedSeconds) {
-                cheddarmancer.PanickingState_PreWorldStepUpdate(elapsedSeconds);
-            }
         }
 
         private sealed class BuildingLanternsState : Cheddarmancer.State {
-            public override void PreWorldStepUpdate(Cheddarmancer cheddarmancer, float elapsedSeconds) {
-                cheddarmancer.BuildingLanternsState_PreWorldStepUpdate(elapsedSeconds);
-            }
         }
 
         private sealed class ThrowingFireballsState : Cheddarmancer.State {
-            public override void PreWorldStepUpdate(Cheddarmancer cheddarmancer, float elapsedSeconds) {
-                cheddarmancer.ThrowingFireballsState_Update(elapsedSeconds);
-            }
         }
 
         private class AerialFightingState : Cheddarmancer.State {
-            public override void PreWorldStepUpdate(Cheddarmancer cheddarmancer, float elapsedSeconds) {
-                cheddarmancer.AerialFightingState_PreWorldStepUpdate(elapsedSeconds);
-            }
         }
     }
 }

@@ -7,8 +7,6 @@ using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities {
-    // Appears at the owner's side, follows it, chases the enemies near it or its owner, slashes the first it catches
-    // and fades away; it also fades when its lifetime ends or its owner dies.
     internal sealed partial class TenguSpirit : IWorldWrappingGameEntity, IGameEntity {
         private const string ParametersAssetName = "parameters\\tenguspirit";
         private readonly GameContext _context;
@@ -129,10 +127,8 @@ namespace NinjaCrash.Game.GameEntities {
             _sprite.Play(Animations.Hover, true);
         }
 
-        // Each second a chase of an enemy within a watch's radius (around the spirit, then its owner) begins with the
-        // watch's probability; else it keeps near the owner, faster the further it is.
         private void FollowingOwnerState_PreWorldStepUpdate(float elapsedSeconds) {
-            TenguSpiritParameters.FollowingOwnerParameters following = _parameters.FollowingOwner;
+            var following = _parameters.FollowingOwner;
             for (int i = 0; i < 2; i++) {
                 var watch = i == 0 ? following.PersonalWatch : following.OwnerWatch;
                 Vector2 centre = i == 0 ? _body.Position : _owner.Position;
@@ -159,7 +155,7 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         private void ChasingState_PreWorldStepUpdate(float elapsedSeconds) {
-            TenguSpiritParameters.ChasingParameters chasing = _parameters.Chasing;
+            var chasing = _parameters.Chasing;
             if ((_chaseTimeLeft -= elapsedSeconds) <= 0f || !IsEnemy(_chaseEnemy))
                 FollowOwner();
             else if (_touchedNinjas.Contains(_chaseEnemy)) {
@@ -185,15 +181,12 @@ namespace NinjaCrash.Game.GameEntities {
             _body.LinearVelocity = Vector2.Zero;
         }
 
-        // Where the ninja will be by the time the spirit gets there, looking no further ahead than maxPredictionTime.
         private Vector2 Predict(Ninja ninja, float maxPredictionTime, float speed) {
             return ninja.Position + ninja.Velocity * Math.Min(maxPredictionTime, GetOffset(ninja.Position).Length() / speed);
         }
 
-        // Changes the velocity towards the desired one, no faster than maxAcceleration, turning away from the
-        // platforms that the look-ahead rays find near.
         private void Steer(Vector2 desiredVelocity, float maxAcceleration, float elapsedSeconds) {
-            TenguSpiritParameters.PlatformNavigationParameters navigation = _parameters.PlatformNavigation;
+            var navigation = _parameters.PlatformNavigation;
             Vector2 velocity = _body.LinearVelocity;
             if (velocity.LengthSquared() > 0.01f) {
                 float heading = (float)Math.Atan2(velocity.Y, velocity.X);

@@ -108,7 +108,6 @@ namespace NinjaCrash.Game.GameEntities
             _initialized = true;
         }
 
-        // Floats up; an attached lantern lifts its owner and is held by the tether, going through things when stretched.
         public void PreWorldStepUpdate(float elapsedSeconds)
         {
             var tetherParameters = _parameters.Tether;

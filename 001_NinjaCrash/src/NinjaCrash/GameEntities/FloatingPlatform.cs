@@ -54,10 +54,18 @@ namespace NinjaCrash.Game.GameEntities
 
             public void Update(float elapsedSeconds, Vector2 platformPosition)
             {
-                _timeToNextSparkle -= elapsedSeconds;
-                if (_timeToNextSparkle <= 0f)
+                if ((_timeToNextSparkle -= elapsedSeconds) <= 0f)
                 {
-                    CreateSparkle();
+                    int sparkleIndex = Array.FindIndex(_sparkleRenderables, r => !r.Visible);
+                    if (sparkleIndex >= 0 && _spikes.Length > 0)
+                    {
+                        int spikeIndex = _platform.Random.Next(_spikes.Length);
+                        if (spikeIndex == _prevSpikeIndex && _spikes.Length > 1)
+                            spikeIndex = (spikeIndex + 1) % _spikes.Length;
+                        _prevSpikeIndex = spikeIndex;
+                        _sparkleRenderables[sparkleIndex].Visible = true;
+                        _sparkles.Add(new SpikeSparkle { SpikeIndex = spikeIndex, SparkleIndex = sparkleIndex });
+                    }
                     QueueSparkle();
                 }
                 var sparkle = _platform.Parameters.Spikes.SparkleEffect;
@@ -82,19 +90,6 @@ namespace NinjaCrash.Game.GameEntities
                     renderable.Position = platformPosition;
                     renderable.Color = new Vector4(1f, 1f, 1f, shine.DurationCoefficientA * time * time + shine.DurationCoefficientB * time);
                 }
-            }
-
-            private void CreateSparkle()
-            {
-                int sparkleIndex = Array.FindIndex(_sparkleRenderables, r => !r.Visible);
-                if (sparkleIndex < 0 || _spikes.Length == 0)
-                    return;
-                int spikeIndex = _platform.Random.Next(_spikes.Length);
-                if (spikeIndex == _prevSpikeIndex && _spikes.Length > 1)
-                    spikeIndex = (spikeIndex + 1) % _spikes.Length;
-                _prevSpikeIndex = spikeIndex;
-                _sparkleRenderables[sparkleIndex].Visible = true;
-                _sparkles.Add(new SpikeSparkle { SpikeIndex = spikeIndex, SparkleIndex = sparkleIndex });
             }
 
             private class SpikeSparkle

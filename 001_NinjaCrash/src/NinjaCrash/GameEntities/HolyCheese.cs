@@ -16,19 +16,21 @@ namespace NinjaCrash.Game.GameEntities
         private HolyCheeseParameters _parameters;
         private Renderable _renderable;
         private Vector2 _position;
-        private bool _atCentre;
 
-        // The cheese keeps near its target (the Cheddarmancer's ninja); once it has none it drifts back to the
-        // centre of the play area.
         public HolyCheese(GameContext context, Vector2 position)
         {
             _context = context;
             _position = position;
         }
 
+        private static Vector2 Centre
+        {
+            get { return new Vector2(NavigationGraph.WorldWidth, NavigationGraph.WorldHeight) / 2f; }
+        }
+
         public bool IsAtCentre
         {
-            get { return _atCentre; }
+            get { return _target == null && Vector2.Distance(_position, Centre) <= _parameters.MoveToCenter.SatisfactoryDistance; }
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
@@ -40,21 +42,12 @@ namespace NinjaCrash.Game.GameEntities
 
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds)
         {
-            if (_target != null)
-            {
-                _atCentre = false;
-                Vector2 offset = _position - _target.Position;
-                float distance = offset.Length();
-                if (distance > _parameters.FollowTarget.MaxDistance)
-                    _position = _target.Position + offset / distance * _parameters.FollowTarget.MaxDistance;
-                return;
-            }
-            Vector2 centre = new Vector2(NavigationGraph.WorldWidth, NavigationGraph.WorldHeight) / 2f;
-            Vector2 toCentre = centre - _position;
-            float distanceToCentre = toCentre.Length();
-            _atCentre = distanceToCentre <= _parameters.MoveToCenter.SatisfactoryDistance;
-            if (!_atCentre)
-                _position += toCentre / distanceToCentre * Math.Min(distanceToCentre, _parameters.MoveToCenter.Speed * elapsedSeconds);
+            Vector2 offset = _target != null ? _position - _target.Position : Centre - _position;
+            float distance = offset.Length();
+            if (_target != null && distance > _parameters.FollowTarget.MaxDistance)
+                _position = _target.Position + offset / distance * _parameters.FollowTarget.MaxDistance;
+            else if (_target == null && distance > 0f)
+                _position += offset / distance * Math.Min(distance, _parameters.MoveToCenter.Speed * elapsedSeconds);
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)

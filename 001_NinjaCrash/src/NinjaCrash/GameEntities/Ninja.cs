@@ -844,8 +844,7 @@ namespace NinjaCrash.Game.GameEntities
 
         public void CollectPowerup(PowerupType powerup)
         {
-            if (PowerupCollected != null)
-                PowerupCollected(this, powerup);
+            PowerupCollected?.Invoke(this, powerup);
             if (powerup == PowerupType.KiteChute || powerup == PowerupType.SpiritShield)
                 _inventory.AutoActivatePowerup = powerup;
             else if (powerup == PowerupType.SpeedBoost)
@@ -870,7 +869,6 @@ namespace NinjaCrash.Game.GameEntities
             _body.IsSensor = false;
             _body.Position = _currentState.Position = position;
             _body.LinearVelocity = _currentState.Velocity = Vector2.Zero;
-            _previousState = _currentState;
             Visible = true;
             SetState_Flying();
             for (int i = _lanterns.Count; i < _initialLanternCount; i++)
@@ -887,11 +885,7 @@ namespace NinjaCrash.Game.GameEntities
             Visible = _lanternBuildPrompt.Visible = false;
         }
 
-        private void OnPowerupUsed(PowerupType powerup)
-        {
-            if (PowerupUsed != null)
-                PowerupUsed(this, powerup);
-        }
+        private void OnPowerupUsed(PowerupType powerup) { PowerupUsed?.Invoke(this, powerup); }
 
         private void StartInvincibility()
         {
@@ -946,15 +940,9 @@ namespace NinjaCrash.Game.GameEntities
                 _sprite.Play(animation, true);
         }
 
-        private bool IsPlaying(StringId animation)
-        {
-            return _sprite.CurrentAnimation == animation && !_sprite.IsAnimationFinished();
-        }
+        private bool IsPlaying(StringId animation) { return _sprite.CurrentAnimation == animation && !_sprite.IsAnimationFinished(); }
 
-        private void PlaySound(SoundEffectTemplate sound)
-        {
-            _context.Audio.Play(sound);
-        }
+        private void PlaySound(SoundEffectTemplate sound) { _context.Audio.Play(sound); }
 
         private void UpdateFacingDirection()
         {
@@ -968,8 +956,7 @@ namespace NinjaCrash.Game.GameEntities
             _state.ChangingTo(this, state);
             _state = state;
             _currentState.State = state.Classification;
-            if (StateChanged != null)
-                StateChanged(this, oldState, state.Classification);
+            StateChanged?.Invoke(this, oldState, state.Classification);
         }
 
         private void SetState_Walking()
@@ -1034,8 +1021,7 @@ namespace NinjaCrash.Game.GameEntities
                 _sprite.Play(lying ? Animations.Crash_Dead : Animations.Fall_Dead, !lying);
                 _sinking = e.HazardType == HazardType.Ocean;
             }
-            if (Killed != null)
-                Killed(this, ref priorState, e);
+            Killed?.Invoke(this, ref priorState, e);
         }
 
         private void Die(CauseOfDeath cause, Ninja attacker, IProjectile projectile)
@@ -1153,9 +1139,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private bool IsLanding(Contact contact)
         {
-            Vector2 normal;
-            Vector2[] points;
-            contact.GetWorldManifold(out normal, out points);
+            contact.GetWorldManifold(out Vector2 normal, out _);
             return (contact.FixtureA.Body == _body ? normal.Y : -normal.Y) > 0.5f;
         }
 
@@ -1202,15 +1186,12 @@ namespace NinjaCrash.Game.GameEntities
         private void WalkingState_Update(float elapsedSeconds)
         {
             var motion = _parameters.Motion;
-            float fall = _body.LinearVelocity.Y;
+            bool crashed = _crashTimeRemaining > 0;
             _lanternBuildPrompt.Visible = _showPrompts && _lanterns.Count == 0;
-            if (_crashTimeRemaining > 0)
-            {
-                _crashTimeRemaining -= elapsedSeconds;
-                _body.LinearVelocity = new Vector2(0, fall);
+            _body.LinearVelocity = new Vector2(crashed ? 0 : _movement * motion.HorizontalWalkSpeed * SpeedFactor, _body.LinearVelocity.Y);
+            _crashTimeRemaining -= elapsedSeconds;
+            if (crashed)
                 return;
-            }
-            _body.LinearVelocity = new Vector2(_movement * motion.HorizontalWalkSpeed * SpeedFactor, fall);
             UpdateFacingDirection();
             if (_jump && _lanterns.Count == 0)
             {
@@ -1250,13 +1231,8 @@ namespace NinjaCrash.Game.GameEntities
             if (_jump)
                 Flap();
             _body.ApplyForce(new Vector2(_movement * motion.HorizontalFlightAcceleration * _body.Mass * (falling ? motion.NoLanternStrengthFactor.X : 1) * SpeedFactor, 0));
-            Vector2 velocity = _body.LinearVelocity;
-            float maxSpeed = motion.MaxHorizontalFlightSpeed * SpeedFactor;
-            velocity.X = MathHelper.Clamp(velocity.X, -maxSpeed, maxSpeed);
-            velocity.Y = Math.Max(velocity.Y, -motion.MaxAscendFlightSpeed);
-            if (!falling)
-                velocity.Y = Math.Min(velocity.Y, motion.MaxDescendFlightSpeed);
-            _body.LinearVelocity = velocity;
+            Vector2 max = new Vector2(motion.MaxHorizontalFlightSpeed * SpeedFactor, falling ? float.MaxValue : motion.MaxDescendFlightSpeed);
+            Vector2 velocity = _body.LinearVelocity = Vector2.Clamp(_body.LinearVelocity, new Vector2(-max.X, -motion.MaxAscendFlightSpeed), max);
             UpdateFacingDirection();
             if (falling && velocity.Y > 0)
             {
@@ -1311,7 +1287,7 @@ namespace NinjaCrash.Game.GameEntities
         private void BuildingLanternState_Update(float elapsedSeconds)
         {
             var building = _parameters.LanternBuilding;
-            _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
+            _body.LinearVelocity *= Vector2.UnitY;
             _timeSinceBuildPress = _jump ? 0 : _timeSinceBuildPress + elapsedSeconds;
             if (_timeSinceBuildPress > building.FailPeriod || _movement != 0)
             {
@@ -1325,8 +1301,7 @@ namespace NinjaCrash.Game.GameEntities
                 return;
             _buildProgress = 0;
             CreateLantern();
-            if (LanternBuilt != null)
-                LanternBuilt(this);
+            LanternBuilt?.Invoke(this);
             if (_lanterns.Count >= MaxLanternCount)
                 SetState_Walking();
         }
@@ -1334,7 +1309,7 @@ namespace NinjaCrash.Game.GameEntities
         private void DeadState_Update(float elapsedSeconds)
         {
             if (_platformContacts.Count > 0)
-                _body.LinearVelocity = new Vector2(0, _body.LinearVelocity.Y);
+                _body.LinearVelocity *= Vector2.UnitY;
         }
 
         private void DeadState_OnPlatformSeparation(FloatingPlatform platform)
@@ -1460,8 +1435,7 @@ namespace NinjaCrash.Game.GameEntities
                 {
                     AttachLantern(lantern);
                     _state.OnLanternCollected(this);
-                    if (LanternCollected != null)
-                        LanternCollected(this);
+                    LanternCollected?.Invoke(this);
                 }
                 return false;
             }
@@ -1578,8 +1552,7 @@ namespace NinjaCrash.Game.GameEntities
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
-            if (Disposing != null)
-                Disposing(this);
+            Disposing?.Invoke(this);
             DetachLanterns(false);
             _body.Dispose();
             _sprite.Dispose();

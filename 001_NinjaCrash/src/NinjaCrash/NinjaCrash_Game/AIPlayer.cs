@@ -16,11 +16,11 @@ namespace NinjaCrash.Game
         private readonly float _minTimeBetweenJumps;
         private readonly List<NavigationGraph.Node> _path = new List<NavigationGraph.Node>();
         private bool _enabled = true;
-        private float _timeSinceLastJump, _timeSinceDirectionChange, _timeSinceBuildPress, _timeSincePathSearch, _wanderAngle, _movement, _facingRequest, _stuckTime, _escapeTimeLeft, _escapeDirection;
+        private float _timeSinceLastJump, _timeSinceDirectionChange, _timeSinceBuildPress, _timeSincePathSearch, _wanderAngle, _movement, _facingRequest, _stuckTime, _escapeDirection, _ceiling, _floor;
         private AbstractLantern _strayLantern;
         private Vector2 _strayLanternPreviousPosition;
 
-        // The aptitude (1 = full) scales awareness, prediction, jump rate and lantern building speed.
+        // The aptitude (0..1) scales awareness, prediction, jump rate and building speed.
         public AIPlayer(GameContext context, Ninja ninja, float aptitude)
             : base(context)
         {
@@ -69,8 +69,7 @@ namespace NinjaCrash.Game
             bool building = _ninja.State == NinjaState.BuildingLantern;
             if ((building || _ninja.State == NinjaState.Walking) && (_ninja.LanternCount == 0 || building && _ninja.LanternCount < UsefulLanternCount))
             {
-                // Presses in rhythm, as fast as the boost period asks, slowed by a lesser aptitude.
-                NinjaParameters.LanternBuildingParameters parameters = _ninjaParameters.LanternBuilding;
+                var parameters = _ninjaParameters.LanternBuilding;
                 _movement = 0f;
                 _timeSinceBuildPress += elapsedSeconds;
                 if (!building || _timeSinceBuildPress >= Math.Min(parameters.BoostPeriod / Math.Max(_parameters.LanternBuildSpeedFactor * _aptitude, 0.01f), parameters.FailPeriod * 0.9f))
@@ -80,10 +79,15 @@ namespace NinjaCrash.Game
                 }
                 return;
             }
+            // Keeps MinSkyDistance below the sky and MinOceanDistance above the ocean, within the level's AI altitudes.
+            float ceiling = GameConstants.WorldBoundaries.North + _parameters.Wondering.MinSkyDistance, floor = NavigationGraph.WorldHeight;
+            foreach (Ocean ocean in _context.GameEntities.GetEntities<Ocean>())
+                floor = Math.Min(floor, ocean.Altitude - _parameters.Wondering.MinOceanDistance);
+            _ceiling = Math.Max(ceiling, _context.LevelTemplate.Campaign.MinAiAltitude ?? ceiling);
+            _floor = Math.Min(floor, _context.LevelTemplate.Campaign.MaxAiAltitude ?? floor);
             Ninja enemy = FindNearest<Ninja>(_ninja.Position, GetAwareness(_parameters.EnemyAwarenessRadius), n => !n.IsDead && !n.IsRespawning && !n.IsWithdrawn && _ninja.IsEnemy(n), n => n.Position);
             Vector2 target = enemy != null ? GetChaseTarget(enemy) : GetStrayLanternTarget(elapsedSeconds) ?? GetWanderTarget(elapsedSeconds);
-            float top = Ceiling, bottom = Floor;
-            target.Y = top < bottom ? MathHelper.Clamp(target.Y, top, bottom) : (top + bottom) / 2f;
+            target.Y = _ceiling < _floor ? MathHelper.Clamp(target.Y, _ceiling, _floor) : (_ceiling + _floor) / 2f;
             MoveTowards(ref target, elapsedSeconds);
         }
 
@@ -92,10 +96,10 @@ namespace NinjaCrash.Game
             get { return GetUsefulLanternCount(_context, _ninja.Mass, _ninja.MaxLanternCount); }
         }
 
-        // As many lanterns as keep a ninja of this mass from floating up by themselves (more pin it under the sky).
+        // More lanterns would lift the ninja to the sky by themselves.
         internal static int GetUsefulLanternCount(GameContext context, float mass, int maxLanternCount)
         {
-            LanternParameters lanterns = context.Content.Load<LanternParameters>(AbstractLantern.ParametersAssetName);
+            var lanterns = context.Content.Load<LanternParameters>(AbstractLantern.ParametersAssetName);
             return MathHelper.Clamp((int)(mass * context.World.Gravity.Y / lanterns.AttachedFlotationForce), 1, maxLanternCount);
         }
 
@@ -129,16 +133,15 @@ namespace NinjaCrash.Game
             return nearest;
         }
 
-        // Goes for the enemy's nearest lantern from above (landing bursts it), or for the enemy once it has none;
-        // turns to it and strikes when it is within the fan ahead, and throws what it holds when the way is clear.
+        // Aims above the enemy's nearest lantern (landing bursts it), else beside the enemy.
         private Vector2 GetChaseTarget(Ninja enemy)
         {
             Vector2 position = _ninja.Position;
             Vector2 lookAhead = enemy.Velocity * _parameters.EnemyLookAheadTime * _aptitude;
             Vector2 toEnemy = GetOffset(position, enemy.Position + lookAhead);
-            NinjaParameters.CollisionVolumeParameters volume = _ninjaParameters.CollisionVolume;
+            var volume = _ninjaParameters.CollisionVolume;
             Vector2 target = enemy.Position + lookAhead - new Vector2((toEnemy.X < 0f ? -1f : 1f) * volume.Width * 1.5f, 0f);
-            AbstractLantern lantern = FindNearest<AbstractLantern>(position, float.MaxValue, l => l.Owner == enemy, l => l.BodyPosition);
+            var lantern = FindNearest<AbstractLantern>(position, float.MaxValue, l => l.Owner == enemy, l => l.BodyPosition);
             if (lantern != null)
             {
                 target = lantern.BodyPosition + lookAhead;
@@ -165,7 +168,7 @@ namespace NinjaCrash.Game
 
         private Vector2? GetStrayLanternTarget(float elapsedSeconds)
         {
-            AbstractLantern lantern = _ninja.LanternCount >= UsefulLanternCount ? null
+            var lantern = _ninja.LanternCount >= UsefulLanternCount ? null
                 : FindNearest<AbstractLantern>(_ninja.Position, GetAwareness(_parameters.StrayLanternAwarenessRadius), l => l.Owner == null, l => l.BodyPosition);
             Vector2 velocity = lantern != null && lantern == _strayLantern && elapsedSeconds > 0f
                 ? GetOffset(_strayLanternPreviousPosition, lantern.BodyPosition) / elapsedSeconds : Vector2.Zero;
@@ -176,46 +179,23 @@ namespace NinjaCrash.Game
             return lantern.BodyPosition + velocity * _parameters.StrayLanternLookAheadTime * _aptitude;
         }
 
-        // A heading that wanders a little each second, turned down near the sky and up near the ocean.
         private Vector2 GetWanderTarget(float elapsedSeconds)
         {
-            AIPlayerParameters.WonderingParameters wandering = _parameters.Wondering;
+            var wandering = _parameters.Wondering;
             Vector2 position = _ninja.Position;
             _wanderAngle += _random.NextFloat(-1f, 1f) * wandering.MaxAngleDeviationPerSecond * elapsedSeconds;
             float sin = (float)Math.Sin(_wanderAngle);
-            if (position.Y < Ceiling && sin < 0f)
+            if (position.Y < _ceiling && sin < 0f)
                 _wanderAngle = _random.NextFloat(wandering.MinAngleOnSkyContact, wandering.MaxAngleOnSkyContact);
-            else if (position.Y > Floor && sin > 0f)
+            else if (position.Y > _floor && sin > 0f)
                 _wanderAngle = _random.NextFloat(wandering.MinAngleOnOceanContact, wandering.MaxAngleOnOceanContact);
             return position + new Vector2((float)Math.Cos(_wanderAngle), (float)Math.Sin(_wanderAngle)) * _parameters.Navigation.MaxLookAheadDistance;
         }
 
-        // MinSkyDistance below the sky, no higher than the level's MinAiAltitude.
-        private float Ceiling
-        {
-            get
-            {
-                float ceiling = GameConstants.WorldBoundaries.North + _parameters.Wondering.MinSkyDistance;
-                return Math.Max(ceiling, _context.LevelTemplate.Campaign.MinAiAltitude ?? ceiling);
-            }
-        }
-
-        // MinOceanDistance above the ocean, no lower than the level's MaxAiAltitude.
-        private float Floor
-        {
-            get
-            {
-                float floor = NavigationGraph.WorldHeight;
-                foreach (Ocean ocean in _context.GameEntities.GetEntities<Ocean>())
-                    floor = Math.Min(floor, ocean.Altitude - _parameters.Wondering.MinOceanDistance);
-                return Math.Min(floor, _context.LevelTemplate.Campaign.MaxAiAltitude ?? floor);
-            }
-        }
-
-        // The target itself when nothing stands in the way, else the next node of a path through the navigation graph.
+        // The target, or when something stands in the way the next node of a path to it.
         private Vector2 GetWaypoint(Vector2 position, Vector2 target)
         {
-            NavigationGraph graph = _context.NavigationGraph;
+            var graph = _context.NavigationGraph;
             if (graph == null || graph.NodeCount == 0 || !IsBlocked(position, target))
             {
                 _path.Clear();
@@ -231,11 +211,9 @@ namespace NinjaCrash.Game
             return _path.Count > 0 ? _path[0].Position : target;
         }
 
-        // A push away from the obstacles that the look-ahead ray and a fan of 5 rays around the heading find within
-        // keep-away distance (further for hazards); the faster the ninja, the further it looks.
         private Vector2 GetAvoidance(Vector2 position, Vector2 heading)
         {
-            AIPlayerParameters.NavigationParameters navigation = _parameters.Navigation;
+            var navigation = _parameters.Navigation;
             float speed = MathHelper.Clamp(_ninja.Velocity.Length() / _ninjaParameters.Motion.MaxHorizontalFlightSpeed, 0f, 1f);
             float keepAway = MathHelper.Lerp(navigation.MinKeepAwayDistance, navigation.MaxKeepAwayDistance, speed);
             float headingAngle = (float)Math.Atan2(heading.Y, heading.X);
@@ -261,7 +239,6 @@ namespace NinjaCrash.Game
             MoveTowards(ref targetPosition, elapsedSeconds);
         }
 
-        // Left/right input (turning no sooner than MinTimeBetweenDirectionChanges), flapping to climb or hold altitude.
         private void MoveTowards(ref Vector2 targetPosition, float elapsedSeconds)
         {
             Vector2 position = _ninja.Position;
@@ -271,17 +248,15 @@ namespace NinjaCrash.Game
             if (heading != Vector2.Zero)
                 direction += GetAvoidance(position, heading);
 
-            // Hanging still short of the waypoint (e.g. lanterns caught under a platform's edge): backs away for a second.
-            _stuckTime = _ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f ? _stuckTime + elapsedSeconds : 0f;
+            // Stuck for a second (e.g. lanterns caught under a platform): backs away for a second.
+            _stuckTime = _stuckTime < 0f || _ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f ? _stuckTime + elapsedSeconds : 0f;
             if (_stuckTime > 1f)
             {
-                _stuckTime = 0f;
-                _escapeTimeLeft = 1f;
+                _stuckTime = -1f;
                 _escapeDirection = direction.X > 0f ? -1f : 1f;
             }
-            if (_escapeTimeLeft > 0f)
+            if (_stuckTime < 0f)
             {
-                _escapeTimeLeft -= elapsedSeconds;
                 _ninja.Move(_movement = _escapeDirection);
                 return;
             }
@@ -300,7 +275,7 @@ namespace NinjaCrash.Game
             _ninja.Move(_movement * MathHelper.Clamp(Math.Abs(offset.X), 0.25f, 1f));
 
             float verticalSpeed = _ninja.Velocity.Y;
-            NinjaParameters.MotionParameters motion = _ninjaParameters.Motion;
+            var motion = _ninjaParameters.Motion;
             if (_ninja.State == NinjaState.Walking ? direction.Y < -0.3f || Math.Abs(offset.X) > _parameters.Navigation.MaxLookAheadDistance
                 : _ninja.State == NinjaState.Flying && ((direction.Y < -0.3f && verticalSpeed > -motion.MaxAscendFlightSpeed * 0.2f)
                     || (direction.Y < 0.3f && verticalSpeed > motion.MaxDescendFlightSpeed * 0.4f) || (_ninja.LanternCount == 0 && verticalSpeed > 0f)))

@@ -30,11 +30,6 @@ namespace NinjaCrash.Game
             _vibration = context.Content.Load<LocalPlayerParameters>(ParametersAssetName).ControllerVibration;
         }
 
-        public PlayerIndex PlayerIndex
-        {
-            get { return _playerIndex; }
-        }
-
         public override void PreWorldStepUpdate(float elapsedSeconds)
         {
             var ninja = Ninja;

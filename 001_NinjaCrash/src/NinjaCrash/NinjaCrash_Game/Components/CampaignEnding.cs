@@ -24,19 +24,17 @@ namespace NinjaCrash.Game.Components
         public CampaignEnding(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex)
             : base(game, "parameters/cutscenes/campaignending", playerIndex) { }
 
-        // The cheese back on its altar, the celebration messages sliding away, the credits one entry after another,
-        // then a pirate drops in, knocks the altar over and runs off with the cheese: to be continued.
         protected override void LoadContent()
         {
             base.LoadContent();
             _creditsScene = new Scene(GraphicsDevice, _content);
             var parameters = (CampaignEndingParameters)_parameters;
-            CampaignEndingParameters.CelebrationParameters celebration = parameters.Celebration;
-            CampaignEndingParameters.CreditsParameters credits = parameters.Credits;
-            CampaignEndingParameters.PirateAttackParameters pirateAttack = parameters.PirateAttack;
-            Renderable altar = _scene.Add(parameters.Altar.Altar, SceneDepth.Platforms);
+            var celebration = parameters.Celebration;
+            var credits = parameters.Credits;
+            var pirateAttack = parameters.PirateAttack;
+            var altar = _scene.Add(parameters.Altar.Altar, SceneDepth.Platforms);
             _cheese = _scene.Add(parameters.Altar.Cheese, SceneDepth.Effects);
-            foreach (IRenderableTemplate template in celebration.Renderables)
+            foreach (var template in celebration.Renderables)
                 _slidingRenderables.Add(_scene.Add(template, SceneDepth.Foreground));
             AddMessage(celebration.Congratulations, true);
             AddMessage(celebration.RetrievedCheese, true);
@@ -45,7 +43,7 @@ namespace NinjaCrash.Game.Components
             _timeline.AddEvent(() => _slidingRenderables.ForEach(StopMotion), celebration.SlideEndTime);
 
             float entryTime = credits.StartTime, duration = credits.EnterDuration + credits.WaitDuration + credits.ExitDuration;
-            foreach (CampaignEndingParameters.CreditsParameters.EntryTemplate entry in credits.Entries)
+            foreach (var entry in credits.Entries)
             {
                 _timeline.AddEvent(() =>
                 {
@@ -56,7 +54,7 @@ namespace NinjaCrash.Game.Components
                 entryTime += duration + credits.DelayToNext;
             }
 
-            Renderable pirate = _scene.Add(pirateAttack.PirateSprite, SceneDepth.Ninjas);
+            var pirate = _scene.Add(pirateAttack.PirateSprite, SceneDepth.Ninjas);
             DropIn(pirate, pirateAttack.SpawnTime, pirateAttack.DropVelocity, pirateAttack.OpacityDerivative, pirateAttack.LandTime,
                 pirateAttack.LandAnimationName, pirateAttack.LoopLandAnimation, pirateAttack.LandSoundEffect);
             _timeline.AddEvent(() =>
@@ -89,7 +87,6 @@ namespace NinjaCrash.Game.Components
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             if (_cheeseOrbitTime.HasValue)
             {
-                // The cheese flies around the orbit centre from where it lay.
                 var parameters = (CampaignEndingParameters)_parameters;
                 Vector2 centre = parameters.PirateAttack.CheeseOrbitCenter - parameters.Altar.Cheese.Position;
                 _cheeseOrbitTime += elapsedSeconds;
@@ -100,22 +97,22 @@ namespace NinjaCrash.Game.Components
 
         private void AddMessage(CampaignEndingParameters.MessageParameters message, bool slides)
         {
-            Renderable renderable = _scene.Add(message.Renderable, SceneDepth.HUD);
+            var renderable = _scene.Add(message.Renderable, SceneDepth.HUD);
             renderable.Visible = false;
             if (slides)
                 _slidingRenderables.Add(renderable);
             _timeline.AddEvent(() => renderable.Visible = true, message.AppearTime);
         }
 
-        // Index 0 holds the headings, 1 the details: they slide to their end position fading in, wait, then fade out.
+        // Index 0: headings, 1: details.
         private void StartCreditMessage(int index, CampaignEndingParameters.CreditsParameters.EntryTemplate.ContentTemplate content)
         {
             StopCreditMessage(index);
-            CampaignEndingParameters.CreditsParameters credits = ((CampaignEndingParameters)_parameters).Credits;
+            var credits = ((CampaignEndingParameters)_parameters).Credits;
             List<Renderable> renderables = _creditMessages[index];
-            foreach (IRenderableTemplate template in content.Renderables)
+            foreach (var template in content.Renderables)
             {
-                Renderable renderable = _creditsScene.Add(template, SceneDepth.HUD);
+                var renderable = _creditsScene.Add(template, SceneDepth.HUD);
                 renderable.Position = content.StartPosition;
                 renderable.Color = new Vector4(1f, 1f, 1f, 0f);
                 renderables.Add(renderable);
@@ -134,7 +131,7 @@ namespace NinjaCrash.Game.Components
         {
             if (_unloaded)
                 return;
-            foreach (Renderable renderable in _creditMessages[index])
+            foreach (var renderable in _creditMessages[index])
             {
                 StopMotion(renderable);
                 renderable.Dispose();

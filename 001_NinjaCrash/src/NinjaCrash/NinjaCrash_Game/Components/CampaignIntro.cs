@@ -15,18 +15,16 @@ namespace NinjaCrash.Game.Components
         public CampaignIntro(Microsoft.Xna.Framework.Game game, PlayerIndex playerIndex)
             : base(game, "parameters/cutscenes/campaignintro", playerIndex) { }
 
-        // The sensei runs in and points at the cheese on its altar, the Cheddarmancer breaks the altar and runs off
-        // with the cheese, the sensei speaks, and the ninjas drop in, land and run after him.
         protected override void LoadContent()
         {
             base.LoadContent();
             var parameters = (CampaignIntroParameters)_parameters;
-            Renderable altar = _scene.Add(parameters.Altar, SceneDepth.Platforms);
-            Renderable brokenAltar = _scene.Add(parameters.BrokenAltar, SceneDepth.Platforms);
-            Renderable cheese = _scene.Add(parameters.Cheese, SceneDepth.Effects);
-            Renderable cheddarmancer = _scene.Add(parameters.CheddarMancerSprite, SceneDepth.Ninjas);
-            Renderable sensei = _scene.Add(parameters.SenseiSprite, SceneDepth.Ninjas);
-            Renderable speechBubble = _scene.Add(parameters.SenseiSpeechBubble, SceneDepth.Effects);
+            var altar = _scene.Add(parameters.Altar, SceneDepth.Platforms);
+            var brokenAltar = _scene.Add(parameters.BrokenAltar, SceneDepth.Platforms);
+            var cheese = _scene.Add(parameters.Cheese, SceneDepth.Effects);
+            var cheddarmancer = _scene.Add(parameters.CheddarMancerSprite, SceneDepth.Ninjas);
+            var sensei = _scene.Add(parameters.SenseiSprite, SceneDepth.Ninjas);
+            var speechBubble = _scene.Add(parameters.SenseiSpeechBubble, SceneDepth.Effects);
             brokenAltar.Visible = cheddarmancer.Visible = speechBubble.Visible = false;
             SetMotion(sensei, parameters.SenseiRunVelocity, 0f);
             _timeline.AddEvent(() =>
@@ -55,9 +53,9 @@ namespace NinjaCrash.Game.Components
                 speechBubble.Visible = false;
                 Play(sensei, parameters.SenseiStandAnimation, true);
             }, parameters.SenseiStandTime);
-            foreach (CampaignIntroParameters.NinjaParameters n in parameters.Ninjas)
+            foreach (var n in parameters.Ninjas)
             {
-                Renderable ninja = _scene.Add(n.Sprite, SceneDepth.Ninjas);
+                var ninja = _scene.Add(n.Sprite, SceneDepth.Ninjas);
                 DropIn(ninja, n.SpawnTime, n.DropVelocity, n.OpacityDerivative, n.LandTime, n.LandAnimation, n.LoopLandAnimation, n.LandSoundEffect);
                 _timeline.AddEvent(() => Run(ninja, n.RunAnimation, n.RunVelocity, n.RunSoundEffect), n.RunTime);
             }

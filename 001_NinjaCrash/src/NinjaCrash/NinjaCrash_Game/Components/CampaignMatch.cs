@@ -18,8 +18,6 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // One campaign level: one or two ninjas (a second player joins with Start) against the level's waves of AI enemies
-    // (and on his level the Cheddarmancer). LevelCompleted when won; Exited when the players quit.
     internal sealed partial class CampaignMatch : Match
     {
         private readonly int _difficultyLevel;
@@ -87,7 +85,7 @@ namespace NinjaCrash.Game.Components
                 ShowMessage(_parameters.Messages.Start, null);
                 ShowEnemyCountDown();
             }), _parameters.Messages.GetReadyDelay);
-            // The enemies' skins load in the background while the loading screen shows.
+            // Enemy skins load while the loading screen shows.
             foreach (int character in Difficulty.EnemyProfiles.Select(profile => profile.CharacterIndex).Distinct())
                 _skinLoaders.Add(_players.Exists(player => player.CharacterIndex == character) ? SkinLoader.PreLoaded
                     : new SkinLoader(_content, _ninjaParameters.Characters[character].PlayerSprite));
@@ -95,16 +93,15 @@ namespace NinjaCrash.Game.Components
 
         private void AddPlayer(PlayerIndex playerIndex, int startPointIndex)
         {
-            Contender contender = AddContender(playerIndex, Campaign.PlayableCharacterIndices[_players.Count], (int)Team.Ninja,
+            var contender = AddContender(playerIndex, Campaign.PlayableCharacterIndices[_players.Count], (int)Team.Ninja,
                 _parameters.StartingLifeCount[(int)GameType.Campaign], Campaign.PlayerLanternCount);
             contender.Player = new LocalPlayer(_context, playerIndex);
             SpawnNinja(contender, _level.SpawnPoints[startPointIndex]).ShowPrompts = true;
             _players.Add(contender);
-            // The corner of the player's HUD: character icon, kills, spare ninjas and the powerups held.
-            MatchParameters.PlayerStatsParameters stats = _parameters.Hud.PlayerStats;
+            var stats = _parameters.Hud.PlayerStats;
             Vector2 position = stats.Positions[GameConstants.MaxCampaignPlayers - 1][_players.Count - 1];
-            IRenderableTemplate icon = _ninjaParameters.Characters[contender.CharacterIndex].Icon;
-            StaticImageTemplate image = icon as StaticImageTemplate;
+            var icon = _ninjaParameters.Characters[contender.CharacterIndex].Icon;
+            var image = icon as StaticImageTemplate;
             AddHudRenderable(icon, position + stats.CharacterIcon.Offset);
             _playerHuds.Add(new PlayerHud
             {
@@ -127,7 +124,7 @@ namespace NinjaCrash.Game.Components
 
         public override void Update(GameTime gameTime)
         {
-            foreach (SkinLoader loader in _skinLoaders)
+            foreach (var loader in _skinLoaders)
                 loader.Dispose();
             _skinLoaders.Clear();
             base.Update(gameTime);
@@ -139,7 +136,7 @@ namespace NinjaCrash.Game.Components
                 _matchLostMenu.Update(GamePadInputSource.FromPlayerIndex(_initiatingPlayer), elapsedSeconds);
             else if (_playersEnabled && !_levelWon)
             {
-                GamePadInputSource joining = _contender2.HasValue ? null
+                var joining = _contender2.HasValue ? null
                     : GamePadInputSource.All.FirstOrDefault(input => input.PlayerIndex != _initiatingPlayer && input.IsButtonPressed(Buttons.Start));
                 if (joining != null)
                 {
@@ -163,12 +160,10 @@ namespace NinjaCrash.Game.Components
             get { return _contenders.Count(contender => contender.Team == (int)Team.Undead && !contender.Ninja.IsDead); }
         }
 
-        // Keeps up to MaxSimultaneousEnemies in play: the spawn effect shows at the next enemy start point (at a random
-        // altitude), the enemy appears there SpawnDelay later and its AI starts DelayBeforeEnabled after that.
         private void UpdateEnemySpawns()
         {
-            LevelTemplate.CampaignParameters campaign = _level.Campaign;
-            MatchParameters.CampaignParameters.EnemiesParameters enemies = Campaign.Enemies;
+            var campaign = _level.Campaign;
+            var enemies = Campaign.Enemies;
             while (_nextEnemy < Difficulty.Enemies.Length && AliveEnemyCount + _pendingSpawns < Difficulty.MaxSimultaneousEnemies)
             {
                 Vector2 position = new Vector2(_level.SpawnPoints[campaign.EnemyStartPointIndices[_nextEnemy % campaign.EnemyStartPointIndices.Length]].X,
@@ -180,9 +175,9 @@ namespace NinjaCrash.Game.Components
                 _context.Timeline.AddEvent(() =>
                 {
                     _pendingSpawns--;
-                    Contender contender = AddContender(PlayerIndex.Four, profile.CharacterIndex, (int)Team.Undead, 1, profile.LanternCount);
+                    var contender = AddContender(PlayerIndex.Four, profile.CharacterIndex, (int)Team.Undead, 1, profile.LanternCount);
                     Ninja ninja = SpawnNinja(contender, position);
-                    AIPlayer player = new AIPlayer(_context, ninja, profile.Aptitude) { Enabled = false };
+                    var player = new AIPlayer(_context, ninja, profile.Aptitude) { Enabled = false };
                     contender.Player = player;
                     if (profile.AutoActivatePowerup.HasValue)
                         ninja.CollectPowerup(profile.AutoActivatePowerup.Value);
@@ -196,8 +191,6 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        // Won when every enemy of the list is beaten (and on his level the Cheddarmancer, who takes to the air once his
-        // army is gone); lost when no player has a ninja or a life left.
         private void CheckForLevelEnd()
         {
             if (!_players.Exists(player => player.Lives != 0 || !player.Ninja.IsDead))
@@ -221,7 +214,7 @@ namespace NinjaCrash.Game.Components
             _players.ForEach(player => player.Ninja.Winner = true);
             _context.Timeline.AddEvent(() => ShowMessage(_parameters.Messages.End, () =>
             {
-                foreach (Contender player in _players)
+                foreach (var player in _players)
                     GetProgressTracker(player)?.OnCampaignLevelCompleted(Level, DifficultyLevel, _players.Count, _crashedPlayers.Contains(player));
                 LevelCompleted?.Invoke(this, EventArgs.Empty);
             }), Campaign.DelayToEndLevel * _level.DelayToEndLevelFactor);
@@ -244,10 +237,9 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        // Pops up the number of enemies left for the popup's duration, its counter scaled by the key frames.
         private void ShowEnemyCountDown()
         {
-            MatchParameters.CampaignParameters.EnemyCountDownPopupParameters popup = Campaign.Enemies.CountDownPopup;
+            var popup = Campaign.Enemies.CountDownPopup;
             if (_enemyCountDownBackDrop != null)
             {
                 _context.Timeline.CancelEvent(DisposeEnemyCounter);
@@ -271,13 +263,12 @@ namespace NinjaCrash.Game.Components
 
         private void UpdateHud()
         {
-            MatchParameters.PlayerStatsInventoryParameters inventory = _parameters.Hud.PlayerStats.Inventory;
-            foreach (PlayerHud hud in _playerHuds)
+            var inventory = _parameters.Hud.PlayerStats.Inventory;
+            foreach (var hud in _playerHuds)
             {
-                Contender contender = hud.Contender;
+                var contender = hud.Contender;
                 hud.ScoreText.Text = contender.Score.ToString();
                 hud.NoLivesIcon.Visible = contender.Lives == 0;
-                // One icon per spare ninja (lives beyond the current one).
                 List<Renderable> spares = hud.SpareNinjaIcons;
                 for (; spares.Count > Math.Max(contender.Lives - 1, 0); spares.RemoveAt(spares.Count - 1))
                     spares[spares.Count - 1].Dispose();

@@ -18,7 +18,7 @@ namespace NinjaCrash.Game.Components
     {
         private readonly string _parametersAssetName;
         private readonly PlayerIndex _playerIndex;
-        // Per renderable: velocity (pixels/s) in x, y and opacity change per second in z.
+        // Velocity (pixels/s) in x, y; opacity change/s in z.
         private readonly Dictionary<Renderable, Vector3> _motions = new Dictionary<Renderable, Vector3>();
         protected ContentManager _content;
         protected Scene _scene;
@@ -29,7 +29,6 @@ namespace NinjaCrash.Game.Components
         private Renderable _fadeOverlay;
         private bool _musicStarted, _finished, _disposed;
 
-        // Raised once, at the finish time or when skipped; the owner then removes and disposes the cutscene.
         public event NinjaCrash.EventHandler<Cutscene, EventArgs> Finished;
 
         protected Cutscene(Microsoft.Xna.Framework.Game game, string parametersAssetName, PlayerIndex playerIndex)
@@ -46,15 +45,14 @@ namespace NinjaCrash.Game.Components
             _scene = new Scene(GraphicsDevice, _content);
             _timeline = new Timeline();
             _parameters = _content.Load<CutsceneParameters>("gameparameters#" + _parametersAssetName);
-            foreach (IRenderableTemplate background in _parameters.Backgrounds)
+            foreach (var background in _parameters.Backgrounds)
                 _scene.Add(background, SceneDepth.Background);
-            foreach (IRenderableTemplate foreground in _parameters.Foregrounds)
+            foreach (var foreground in _parameters.Foregrounds)
                 _scene.Add(foreground, SceneDepth.Foreground);
             _fadeOverlay = _scene.Add(new StaticImageTemplate { Region = new Rectangle(0, 0, Scene.VirtualWidth, Scene.VirtualHeight), RelativeDepth = int.MaxValue }, SceneDepth.HUD);
-            Vector4 color = _parameters.Fades.Length > 0 ? _parameters.Fades[0].FromColor : Vector4.Zero;
-            _fade = new ColorTween(color, color, 0f);
-            _fadeOverlay.Color = color;
-            foreach (CutsceneParameters.FadeParameters fade in _parameters.Fades)
+            _fade = new ColorTween(_parameters.Fades[0].FromColor, _parameters.Fades[0].FromColor, 0f);
+            _fadeOverlay.Color = _fade.Value;
+            foreach (var fade in _parameters.Fades)
                 _timeline.AddEvent(() => _fade = new ColorTween(fade.FromColor, fade.ToColor, fade.Duration), fade.StartTime);
             _timeline.AddEvent(Finish, _parameters.FinishTime);
         }
@@ -67,7 +65,7 @@ namespace NinjaCrash.Game.Components
             if (!_musicStarted && _parameters.MusicAssetName != null)
                 _audio.PlayMusic(_parameters.MusicAssetName);
             _musicStarted = true;
-            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             if (input.IsButtonPressed(Buttons.Start) || input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.B))
                 Finish();
             else
@@ -106,7 +104,6 @@ namespace NinjaCrash.Game.Components
             ((SpriteInstance)sprite).Play(new StringId(animation), loop);
         }
 
-        // Hidden until spawnTime, then drops in, fading in, and lands at landTime.
         protected void DropIn(Renderable sprite, float spawnTime, Vector2 velocity, float opacityDerivative, float landTime, string landAnimation, bool loop, SoundEffectTemplate landSound)
         {
             sprite.Visible = false;
