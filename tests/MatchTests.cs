@@ -46,10 +46,10 @@ namespace NinjaCrash.Game.Tests
             return () => cause;
         }
 
+        // Brightlake's middle platform has its top at 5.75 m below the sky, with nothing above it.
         private static void Drop(Match match, Ninja ninja, float height)
         {
-            Vector2 position = ninja.Position;
-            ((IWorldWrappingGameEntity)ninja).Position = position - new Vector2(0, height);
+            ((IWorldWrappingGameEntity)ninja).Position = new Vector2(10f, 5.2f - height);
             ((IWorldWrappingGameEntity)ninja).Velocity = Vector2.Zero;
             ninja.ReleaseLanterns();
             Step(match, 3f);
@@ -62,7 +62,7 @@ namespace NinjaCrash.Game.Tests
             Ninja ninja = Ninjas(match)[0];
             var death = WatchDeath(ninja);
 
-            Drop(match, ninja, 0.3f);
+            Drop(match, ninja, 0.5f);
             Assert.Equal(0, ninja.LanternCount);
             Assert.False(ninja.IsDead);
             Drop(match, ninja, 5f);
@@ -129,7 +129,7 @@ namespace NinjaCrash.Game.Tests
             Ninja[] ninjas = Ninjas(match);
 
             ninjas[1].TakeEnemyAttack(ninjas[0]);
-            Step(match, 4f);
+            Step(match, 8f);
             Assert.False(ninjas[0].Winner);
             ninjas[1].TakeEnemyAttack(ninjas[0]);
             Step(match, 1f);
