@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics Body and Fixture), written from this game's callers.
+// Stand-in for Farseer Physics' Body and Fixture, written from this game's callers.
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Dynamics.Contacts;
@@ -15,11 +15,7 @@ public class Body
     private float _rotation;
     private bool _enabled = true, _fixedRotation;
 
-    public Body(World world)
-    {
-        World = world;
-        world.BodyList.Add(this);
-    }
+    public Body(World world) => (World = world).BodyList.Add(this);
 
     public event OnCollisionEventHandler OnCollision;
     public event OnSeparationEventHandler OnSeparation;
@@ -43,16 +39,11 @@ public class Body
     public bool FixedRotation { set { _fixedRotation = value; ResetMassData(); } }
     public bool IsSensor { set { FixtureList.ForEach(f => f.IsSensor = value); } }
 
-    // A disabled body neither moves nor collides; disabling it ends its contacts.
+    // Disabling ends its contacts.
     public bool Enabled
     {
         get => _enabled;
-        set
-        {
-            _enabled = value;
-            if (!value)
-                World.DestroyContacts(this);
-        }
+        set { if (!(_enabled = value)) World.DestroyContacts(this); }
     }
 
     internal Vector2 WorldCenter => GetWorldPoint(LocalCenter);
@@ -109,7 +100,7 @@ public class Body
     }
 }
 
-// A circle (V null) or a rectangle (V, N: its world corners and outward edge normals).
+// A circle (V null) or a rectangle (V, N: world corners, outward edge normals).
 public class Fixture
 {
     private static readonly Vector2[] Corners = { new Vector2(-1f), new Vector2(1f, -1f), Vector2.One, new Vector2(-1f, 1f) };
@@ -120,11 +111,7 @@ public class Fixture
 
     internal Fixture(Body body, Vector2 offset, float radius, Vector2 half, float density, object userData)
     {
-        Body = body;
-        Offset = offset;
-        Radius = radius;
-        Half = half;
-        UserData = userData;
+        (Body, Offset, Radius, Half, UserData) = (body, offset, radius, half, userData);
         bool circle = half == Vector2.Zero;
         Mass = density * (circle ? MathHelper.Pi * radius * radius : 4f * half.X * half.Y);
         Inertia = Mass * ((circle ? radius * radius / 2f : half.LengthSquared() / 3f) + offset.LengthSquared());
@@ -147,7 +134,6 @@ public class Fixture
     public float Restitution { get; set; }
     public bool IsSensor { get; set; }
 
-    // Whether the world point is inside the shape.
     public bool TestPoint(ref Vector2 point)
     {
         if (V == null)
@@ -158,7 +144,7 @@ public class Fixture
         return true;
     }
 
-    // The first hit of the segment p + t d, t in [0, maxFraction], from outside.
+    // First hit of p + t d, t in [0, maxFraction], from outside.
     internal bool RayCast(Vector2 p, Vector2 d, float maxFraction, out Vector2 normal, out float fraction)
     {
         normal = Vector2.Zero;

@@ -1,5 +1,4 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics.Contacts and the narrow phase of
-// FarseerPhysics.Collision), written from this game's callers.
+// Stand-in for Farseer Physics' contacts and narrow phase, written from this game's callers.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -19,36 +18,27 @@ public class Contact
     private float _friction;
     internal bool Touching, Enabled;
 
-    internal Contact(Fixture fixtureA, Fixture fixtureB, List<ContactPoint> points)
-    {
-        FixtureA = fixtureA;
-        FixtureB = fixtureB;
-        _points = points;
-    }
+    internal Contact(Fixture fixtureA, Fixture fixtureB, List<ContactPoint> points) => (FixtureA, FixtureB, _points) = (fixtureA, fixtureB, points);
 
     public Fixture FixtureA { get; }
     public Fixture FixtureB { get; }
 
     internal bool HasResponse => Enabled && !FixtureA.IsSensor && !FixtureB.IsSensor;
 
-    // The normal points from FixtureA to FixtureB.
     public void GetWorldManifold(out Vector2 normal, out Vector2[] points)
     {
         normal = _points[0].Normal;
         points = _points.ConvertAll(p => p.Point).ToArray();
     }
 
-    // Keeps the impulses of the points that stayed (to warm start the solver).
+    // Keeps the impulses of the points that stayed (warm start).
     internal void Update(List<ContactPoint> points)
     {
         foreach (ContactPoint point in points)
         {
             ContactPoint old = _points.Find(p => Vector2.DistanceSquared(p.Point, point.Point) < 0.0025f);
             if (old != null)
-            {
-                point.NormalImpulse = old.NormalImpulse;
-                point.TangentImpulse = old.TangentImpulse;
-            }
+                (point.NormalImpulse, point.TangentImpulse) = (old.NormalImpulse, old.TangentImpulse);
         }
         _points = points;
     }
@@ -90,8 +80,7 @@ public class Contact
         }
     }
 
-    // Solves the two normal impulses of a two-point contact together (a 2x2 linear complementarity problem),
-    // so that a box resting on a face gets no spurious spin.
+    // Both normal impulses of a two-point contact at once, so a box resting on a face gets no spin.
     private static bool SolveBlock(Body a, Body b, ContactPoint p1, ContactPoint p2)
     {
         Vector2 n = p1.Normal;
@@ -122,12 +111,10 @@ public class Contact
         }
         ApplyImpulse(a, b, p1, (x1 - a1) * n);
         ApplyImpulse(a, b, p2, (x2 - a2) * n);
-        p1.NormalImpulse = x1;
-        p2.NormalImpulse = x2;
+        (p1.NormalImpulse, p2.NormalImpulse) = (x1, x2);
         return true;
     }
 
-    // Pushes the bodies out of the overlap found at their current positions.
     internal void SolvePosition()
     {
         Body a = FixtureA.Body, b = FixtureB.Body;
@@ -152,10 +139,7 @@ public class Contact
         return k > 0f ? 1f / k : 0f;
     }
 
-    private static Vector2 RelativeVelocity(Body a, Body b, ContactPoint p)
-    {
-        return b.V + b.W * new Vector2(-p.RB.Y, p.RB.X) - a.V - a.W * new Vector2(-p.RA.Y, p.RA.X);
-    }
+    private static Vector2 RelativeVelocity(Body a, Body b, ContactPoint p) => b.V + b.W * new Vector2(-p.RB.Y, p.RB.X) - a.V - a.W * new Vector2(-p.RA.Y, p.RA.X);
 
     private static void ApplyImpulse(Body a, Body b, ContactPoint p, Vector2 impulse)
     {
@@ -165,7 +149,7 @@ public class Contact
         b.W += b.InvI * Cross(p.RB, impulse);
     }
 
-    // The contact points of a and b (none if apart); every normal points from a to b.
+    // Normals point from a to b.
     internal static List<ContactPoint> Collide(Fixture a, Fixture b)
     {
         List<ContactPoint> points = new List<ContactPoint>();
@@ -200,7 +184,6 @@ public class Contact
                 }
             }
             float dist = MathF.Sqrt(best);
-            // Inside the box: out through the nearest face; outside: from the nearest point of the outline.
             Vector2 normal = separation < 1e-5f || dist < 1e-5f ? box.N[face] : (c - point) / dist;
             float penetration = circle.Radius - (separation < 1e-5f ? separation : dist);
             if (penetration >= 0f)
@@ -208,7 +191,6 @@ public class Contact
         }
         else
         {
-            // Separating axes; the incident edge is clipped to the reference face.
             int edgeA, edgeB;
             float sepA = MaxSeparation(a, b, out edgeA), sepB = MaxSeparation(b, a, out edgeB);
             if (sepA > 0f || sepB > 0f)
@@ -233,10 +215,7 @@ public class Contact
         return points;
     }
 
-    private static void Add(List<ContactPoint> points, Vector2 point, Vector2 normal, float penetration)
-    {
-        points.Add(new ContactPoint { Point = point, Normal = normal, Penetration = penetration });
-    }
+    private static void Add(List<ContactPoint> points, Vector2 point, Vector2 normal, float penetration) => points.Add(new ContactPoint { Point = point, Normal = normal, Penetration = penetration });
 
     private static float MaxSeparation(Fixture p1, Fixture p2, out int edge)
     {
@@ -256,7 +235,6 @@ public class Contact
         return best;
     }
 
-    // Keeps the part of segment p1-p2 where dot(direction, x) >= offset.
     private static bool Clip(ref Vector2 p1, ref Vector2 p2, Vector2 direction, float offset)
     {
         float d1 = Vector2.Dot(direction, p1) - offset, d2 = Vector2.Dot(direction, p2) - offset;

@@ -1,7 +1,7 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.DebugView.DebugViewXNA), written from this game's callers.
-// Draws the outline of every fixture (green: static or kinematic, pink: dynamic, grey: disabled).
+// Stand-in for Farseer Physics' DebugViewXNA: outlines every fixture.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -14,15 +14,9 @@ public class DebugViewXNA
     private readonly World _world;
     private BasicEffect _effect;
 
-    public DebugViewXNA(World world)
-    {
-        _world = world;
-    }
+    public DebugViewXNA(World world) => _world = world;
 
-    public void LoadContent(GraphicsDevice device, ContentManager content)
-    {
-        _effect = new BasicEffect(device) { VertexColorEnabled = true };
-    }
+    public void LoadContent(GraphicsDevice device, ContentManager content) => _effect = new BasicEffect(device) { VertexColorEnabled = true };
 
     public void RenderDebugData(ref Matrix projection, ref Matrix view)
     {
@@ -37,10 +31,7 @@ public class DebugViewXNA
                     for (int i = 0; i < v.Length; i++)
                         v[i] = fixture.Center + fixture.Radius * new Vector2(MathF.Cos(i * MathHelper.TwoPi / v.Length), MathF.Sin(i * MathHelper.TwoPi / v.Length));
                 for (int i = 0; i < v.Length; i++)
-                {
-                    lines.Add(new VertexPositionColor(new Vector3(v[i], 0f), color));
-                    lines.Add(new VertexPositionColor(new Vector3(v[(i + 1) % v.Length], 0f), color));
-                }
+                    lines.AddRange(new[] { v[i], v[(i + 1) % v.Length] }.Select(p => new VertexPositionColor(new Vector3(p, 0f), color)));
             }
         }
         if (lines.Count == 0)

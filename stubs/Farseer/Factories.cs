@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.Factories), written from this game's callers.
+// Stand-in for Farseer Physics' factories, written from this game's callers.
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 
@@ -6,21 +6,14 @@ namespace FarseerPhysics.Factories;
 
 public static class BodyFactory
 {
-    public static Body CreateBody(World world, Vector2 position, object userData = null)
-    {
-        return new Body(world) { Position = position, UserData = userData };
-    }
+    public static Body CreateBody(World world, Vector2 position, object userData = null) => new Body(world) { Position = position, UserData = userData };
 }
 
 public static class FixtureFactory
 {
     public static Fixture AttachCircle(float radius, float density, Body body, Vector2 offset, object userData = null)
-    {
-        return new Fixture(body, offset, radius, Vector2.Zero, density, userData);
-    }
+        => new Fixture(body, offset, radius, Vector2.Zero, density, userData);
 
     public static Fixture AttachRectangle(float width, float height, float density, Vector2 offset, Body body, object userData = null)
-    {
-        return new Fixture(body, offset, 0f, new Vector2(width, height) / 2f, density, userData);
-    }
+        => new Fixture(body, offset, 0f, new Vector2(width, height) / 2f, density, userData);
 }

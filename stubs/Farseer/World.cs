@@ -1,8 +1,7 @@
-// Stand-in for the Farseer Physics library (FarseerPhysics.Dynamics World), written from this game's callers.
-// Step: find contacts and raise their events, integrate velocities, solve contact impulses (restitution,
-// friction) in a few iterations, integrate positions, then push overlaps apart.
+// Stand-in for Farseer Physics' World, written from this game's callers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 
@@ -12,27 +11,18 @@ public delegate bool OnCollisionEventHandler(Fixture fixtureA, Fixture fixtureB,
 
 public delegate void OnSeparationEventHandler(Fixture fixtureA, Fixture fixtureB);
 
-public enum BodyType
-{
-    Static,
-    Kinematic,
-    Dynamic,
-}
+public enum BodyType { Static, Kinematic, Dynamic }
 
 public class World
 {
     private Dictionary<(Fixture, Fixture), Contact> _contacts = new Dictionary<(Fixture, Fixture), Contact>();
 
-    public World(Vector2 gravity)
-    {
-        Gravity = gravity;
-    }
+    public World(Vector2 gravity) => Gravity = gravity;
 
     public Vector2 Gravity { get; set; }
     public List<Body> BodyList { get; } = new List<Body>();
 
-    // Calls back for each fixture the segment enters, with the point, normal and fraction of the hit. The
-    // callback returns -1 to ignore that fixture, 0 to stop, a fraction to clip the ray there, 1 to go on.
+    // The callback returns -1 to ignore that fixture, 0 to stop, a fraction to clip the ray there, 1 to go on.
     public void RayCast(Func<Fixture, Vector2, Vector2, float, float> callback, Vector2 point1, Vector2 point2)
     {
         float maxFraction = 1f;
@@ -61,7 +51,7 @@ public class World
                 body.V /= 1f + dt * body.LinearDamping;
                 body.W /= 1f + dt * body.AngularDamping;
             }
-        List<Contact> solved = new List<Contact>(_contacts.Values).FindAll(c => c.HasResponse);
+        List<Contact> solved = _contacts.Values.Where(c => c.HasResponse).ToList();
         solved.ForEach(c => c.Prepare());
         for (int i = 0; i < 8; i++)
             solved.ForEach(c => c.Solve());
@@ -77,9 +67,7 @@ public class World
 
     internal void DestroyContacts(Body body)
     {
-        foreach (Contact contact in new List<Contact>(_contacts.Values))
-            if (contact.FixtureA.Body == body || contact.FixtureB.Body == body)
-                DestroyContact(contact);
+        _contacts.Values.Where(c => c.FixtureA.Body == body || c.FixtureB.Body == body).ToList().ForEach(DestroyContact);
     }
 
     private void DestroyContact(Contact contact)
@@ -101,13 +89,7 @@ public class World
     }
 
     private static bool Raise(OnCollisionEventHandler handler, Fixture a, Fixture b, Contact contact)
-    {
-        bool result = true;
-        if (handler != null)
-            foreach (OnCollisionEventHandler h in handler.GetInvocationList())
-                result &= h(a, b, contact);
-        return result;
-    }
+        => handler == null || handler.GetInvocationList().Aggregate(true, (r, h) => ((OnCollisionEventHandler)h)(a, b, contact) & r);
 
     private void Collide()
     {
@@ -135,7 +117,6 @@ public class World
             }
         foreach (Contact contact in old.Values)
             DestroyContact(contact);
-        // Handlers may dispose or disable bodies, which destroys their contacts.
         foreach (Contact contact in begun)
         {
             Fixture a = contact.FixtureA, b = contact.FixtureB;

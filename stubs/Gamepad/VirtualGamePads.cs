@@ -1,5 +1,4 @@
-// Stand-in for gamepads, which these machines lack: two virtual SDL game controllers (SDL's own virtual
-// joysticks, no kernel device needed) whose buttons and left stick follow the keyboard.
+// Stand-in for gamepads: two virtual SDL joysticks whose buttons and left stick follow the keyboard.
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
@@ -29,7 +28,6 @@ namespace NinjaCrash.Stubs
         {
         }
 
-        // The first attached becomes PlayerIndex.One, the second PlayerIndex.Two.
         public override void Initialize()
         {
             for (int i = 0; i < Pads.Length; i++)
@@ -37,7 +35,6 @@ namespace NinjaCrash.Stubs
             base.Initialize();
         }
 
-        // SDL's axes grow right and down.
         public override void Update(GameTime gameTime)
         {
             KeyboardState keyboard = Keyboard.GetState();

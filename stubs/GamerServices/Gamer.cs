@@ -1,4 +1,4 @@
-// Stand-in for XNA GamerServices (Xbox LIVE sign-in): gamers signed in on this machine as local profiles.
+// Stand-in for XNA GamerServices' gamers: local profiles.
 using System;
 using System.Collections.Generic;
 
@@ -26,7 +26,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             SignedIn?.Invoke(null, new SignedInEventArgs(gamer));
         }
 
-        // Only a test signs a gamer out.
         internal static void SignOut(PlayerIndex playerIndex)
         {
             SignedInGamer gamer = SignedInGamers[playerIndex];
@@ -35,17 +34,9 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    public sealed class SignedInEventArgs : EventArgs
-    {
-        public SignedInEventArgs(SignedInGamer gamer) { Gamer = gamer; }
-        public SignedInGamer Gamer { get; }
-    }
+    public sealed record SignedInEventArgs(SignedInGamer Gamer);
 
-    public sealed class SignedOutEventArgs : EventArgs
-    {
-        public SignedOutEventArgs(SignedInGamer gamer) { Gamer = gamer; }
-        public SignedInGamer Gamer { get; }
-    }
+    public sealed record SignedOutEventArgs(SignedInGamer Gamer);
 
     public sealed class SignedInGamerCollection : List<SignedInGamer>
     {

@@ -1,5 +1,4 @@
-// Stand-in for XNA GamerServices' Guide (the Xbox system overlay): sign-in of local profiles, trial mode
-// (always unpaid here) and the marketplace (an offer that changes nothing).
+// Stand-in for XNA GamerServices' Guide: local sign-in, trial mode (never paid here), a marketplace doing nothing.
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework.Input;
 
@@ -9,28 +8,21 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public static class Guide
     {
-        private static bool _isTrialMode = true;
-
-        // Never paid for here; only a test may change this.
-        public static bool IsTrialMode => _isTrialMode || SimulateTrialMode;
+        public static bool IsTrialMode => true;
 
         public static bool SimulateTrialMode { get; set; }
 
-        internal static void SetTrialMode(bool isTrialMode) { _isTrialMode = isTrialMode; }
-
         public static bool IsVisible => false;
 
-        // Each pane signs in the lowest-numbered connected pad that has no gamer yet.
+        // Each pane signs in the first connected pad with no gamer.
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
             for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four && paneCount > 0; i++)
-            {
                 if (Gamer.SignedInGamers[i] == null && GamePad.GetState(i).IsConnected)
                 {
                     SignedInGamer.SignIn(i);
                     paneCount--;
                 }
-            }
         }
 
         public static void ShowMarketplace(PlayerIndex player) { }

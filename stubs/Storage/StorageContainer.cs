@@ -1,4 +1,4 @@
-// Stand-in for XNA Storage's StorageContainer: a subfolder of the device's folder, named after the container.
+// Stand-in for XNA Storage's StorageContainer: a folder.
 using System;
 using System.IO;
 
@@ -8,11 +8,7 @@ namespace Microsoft.Xna.Framework.Storage
     {
         private readonly string _path;
 
-        internal StorageContainer(string path)
-        {
-            _path = path;
-            Directory.CreateDirectory(path);
-        }
+        internal StorageContainer(string path) => _path = Directory.CreateDirectory(path).FullName;
 
         public bool FileExists(string file) => File.Exists(Path.Combine(_path, file));
         public Stream OpenFile(string file, FileMode fileMode) => File.Open(Path.Combine(_path, file), fileMode);

@@ -1,5 +1,4 @@
-// Stand-in for XNA Storage's StorageDevice: the folder $NINJACRASH_SAVE_DIR (else ~/.local/share/NinjaCrash),
-// with a subfolder per gamertag for a player's device. Each call finishes at once.
+// Stand-in for XNA Storage's StorageDevice: $NINJACRASH_SAVE_DIR or ~/.local/share/NinjaCrash, a subfolder per gamertag.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -14,10 +13,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         private readonly string _path;
 
-        private StorageDevice(string path)
-        {
-            _path = path;
-        }
+        private StorageDevice(string path) => _path = path;
 
         private static IAsyncResult Complete(object result, AsyncCallback callback)
         {

@@ -14,7 +14,7 @@ namespace NinjaCrash.Game {
         private const float InverseTen = 0.1f;
         private bool _paused;
 
-        // Art is missing: every sound effect and song plays the silent placeholders of this folder.
+        // Art is missing: every sound plays the silent placeholders of this folder.
         private readonly string _directory;
         private readonly List<SoundEffectInstance> _instances = new List<SoundEffectInstance>();
         private SoundEffect _soundEffect;
@@ -24,10 +24,9 @@ namespace NinjaCrash.Game {
 
         public Audio(ContentManager content) {
             _directory = Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "Audio");
-            EffectsLevel = 10;
         }
 
-        public int EffectsLevel { get; set; }
+        public int EffectsLevel { get; set; } = 10;
 
         public int MusicLevel {
             set {
@@ -44,20 +43,13 @@ namespace NinjaCrash.Game {
         }
 
         public SoundEffectInstance Play(SoundEffectTemplate template) {
-            if (template == null) {
-                return null;
-            }
-            SoundEffectInstance instance = CreateInstance(template, false);
-            instance.Play();
+            SoundEffectInstance instance = template == null ? null : CreateInstance(template, false);
+            instance?.Play();
             return instance;
         }
 
         public SoundEffectInstance CreateInstance(SoundEffectTemplate template, bool loop) {
-            if (_soundEffect == null) {
-                using (Stream stream = File.OpenRead(Path.Combine(_directory, "silence.wav"))) {
-                    _soundEffect = SoundEffect.FromStream(stream);
-                }
-            }
+            _soundEffect ??= SoundEffect.FromFile(Path.Combine(_directory, "silence.wav"));
             Prune();
             SoundEffectInstance instance = _soundEffect.CreateInstance();
             instance.IsLooped = loop;
@@ -68,7 +60,7 @@ namespace NinjaCrash.Game {
         }
 
         public void PlayMusic(string songAssetName) {
-            _song = _song ?? Song.FromUri(songAssetName, new Uri(Path.Combine(_directory, "silence.ogg")));
+            _song ??= Song.FromUri(songAssetName, new Uri(Path.Combine(_directory, "silence.ogg")));
             MediaPlayer.IsRepeating = true;
             MediaPlayer.Play(_song);
         }
@@ -89,7 +81,6 @@ namespace NinjaCrash.Game {
             _instances.ForEach(i => { if (i.State == SoundState.Paused) i.Resume(); });
         }
 
-        // Forgets disposed instances, and ended sounds that do not loop.
         private void Prune() {
             _instances.RemoveAll(i => i.IsDisposed || (!i.IsLooped && i.State == SoundState.Stopped));
         }

@@ -19,13 +19,12 @@ namespace NinjaCrash.Game {
             return body;
         }
 
-        // Only circles and rectangles: the game's parameters and levels use no other shape.
+        // Only circles and rectangles: the game uses no other shape.
         public static void CreateFixtures(this FixtureSetTemplate template, Body body, object userData) {
             userData = template.UserData ?? userData;
             foreach (IShapeTemplate shape in template.Shapes) {
-                CircleTemplate circle = shape as CircleTemplate;
-                RectangleTemplate rectangle = circle == null ? (RectangleTemplate)shape : null;
-                Fixture fixture = circle != null
+                RectangleTemplate rectangle = shape as RectangleTemplate;
+                Fixture fixture = shape is CircleTemplate circle
                     ? FixtureFactory.AttachCircle(circle.Radius, template.Density, body, circle.Offset, userData)
                     : FixtureFactory.AttachRectangle(rectangle.Width, rectangle.Height, template.Density, rectangle.Offset, body, userData);
                 fixture.Friction = template.Friction;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game.GameEntities;
 using NinjaCrash.Templates.GameEntities;
@@ -15,7 +14,6 @@ namespace NinjaCrash.Game {
 
         internal GameContext Context { get; set; }
 
-        // While updating, additions and removals wait for the end of the current phase.
         public void Add(IGameEntity entity) {
             _added.Add(entity);
             if (!_updating)
@@ -23,8 +21,7 @@ namespace NinjaCrash.Game {
         }
 
         public void Add(IGameEntityTemplate template) {
-            Add((IGameEntity)Activator.CreateInstance(template.GameEntityType,
-                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { Context, template }, null));
+            Add((IGameEntity)Activator.CreateInstance(template.GameEntityType, Context, template));
         }
 
         public void Remove(IGameEntity entity) {

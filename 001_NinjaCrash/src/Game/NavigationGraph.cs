@@ -308,7 +308,7 @@ namespace NinjaCrash.Game {
         private const float NodeSpacing = 0.625f, NodeClearance = 0.3f;
         public const float WorldWidth = Video.Scene.VirtualWidth / GameConstants.PixelsPerMeter, WorldHeight = Video.Scene.VirtualHeight / GameConstants.PixelsPerMeter;
 
-        // A grid of the points off obstacles, each joined to its free neighbours (across wrapping borders too).
+        // A grid of free points, each joined to its free neighbours.
         public static NavigationGraph Build(World world, bool verticalWorldWrap) {
             int columns = (int)Math.Round(WorldWidth / NodeSpacing), rows = (int)Math.Round(WorldHeight / NodeSpacing);
             var indices = new int[columns, rows];

@@ -39,28 +39,15 @@ namespace NinjaCrash.Game
             _inputSources = Enumerable.Range(0, 4).Select(i => new GamePadInputSource((PlayerIndex) i)).ToArray();
         }
 
-        public static IList<GamePadInputSource> All
-        {
-            get { return _inputSources; }
-        }
+        public static IList<GamePadInputSource> All => _inputSources;
 
-        public static GamePadInputSource FromPlayerIndex(PlayerIndex playerIndex)
-        {
-            return _inputSources[(int) playerIndex];
-        }
+        public static GamePadInputSource FromPlayerIndex(PlayerIndex playerIndex) => _inputSources[(int) playerIndex];
 
-        public Vector2 LeftThumbstick
-        {
-            get { return _currentState.ThumbSticks.Left.Length() < LeftThumbstickDeadZone ? Vector2.Zero : _currentState.ThumbSticks.Left; }
-        }
-
-        public bool IsUpPressed { get { return IsPressed(Buttons.DPadUp, Vector2.UnitY); } }
-
-        public bool IsDownPressed { get { return IsPressed(Buttons.DPadDown, -Vector2.UnitY); } }
-
-        public bool IsLeftPressed { get { return IsPressed(Buttons.DPadLeft, -Vector2.UnitX); } }
-
-        public bool IsRightPressed { get { return IsPressed(Buttons.DPadRight, Vector2.UnitX); } }
+        public Vector2 LeftThumbstick => _currentState.ThumbSticks.Left.Length() < LeftThumbstickDeadZone ? Vector2.Zero : _currentState.ThumbSticks.Left;
+        public bool IsUpPressed => IsPressed(Buttons.DPadUp, Vector2.UnitY);
+        public bool IsDownPressed => IsPressed(Buttons.DPadDown, -Vector2.UnitY);
+        public bool IsLeftPressed => IsPressed(Buttons.DPadLeft, -Vector2.UnitX);
+        public bool IsRightPressed => IsPressed(Buttons.DPadRight, Vector2.UnitX);
 
         public void Update()
         {
@@ -68,12 +55,9 @@ namespace NinjaCrash.Game
             _currentState = GamePad.GetState(_playerIndex, GamePadDeadZone.None);
         }
 
-        public bool IsButtonPressed(Buttons button)
-        {
-            return _currentState.IsButtonDown(button) && _previousState.IsButtonUp(button);
-        }
+        public bool IsButtonPressed(Buttons button) => _currentState.IsButtonDown(button) && _previousState.IsButtonUp(button);
 
-        // The d-pad button, or the left stick crossing the dead zone in that direction, this frame.
+        // The d-pad button, or the left stick crossing the dead zone that way, this frame.
         private bool IsPressed(Buttons button, Vector2 direction)
         {
             return IsButtonPressed(button) || Vector2.Dot(_currentState.ThumbSticks.Left, direction) > LeftThumbstickDeadZone

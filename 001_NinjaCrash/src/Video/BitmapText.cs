@@ -15,14 +15,8 @@ namespace NinjaCrash.Video
 
         public string Text { get; set; }
 
-        internal SpriteFont Font
-        {
-            get { return Scene.Content.Load<SpriteFont>("fonts\\default"); }
-        }
+        internal SpriteFont Font => Scene.Content.Load<SpriteFont>("fonts\\default");
 
-        public override Vector2 Size
-        {
-            get { return Font.MeasureString(Text); }
-        }
+        public override Vector2 Size => Font.MeasureString(Text);
     }
 }

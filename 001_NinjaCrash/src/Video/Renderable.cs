@@ -17,43 +17,27 @@ namespace NinjaCrash.Video
             Scene = scene;
             Template = template;
             Depth = depth;
-            Visible = true;
-            Scale = Vector2.One;
-            Color = Vector4.One;
             scene.Renderables.Add(this);
         }
 
-        public bool Visible { get; set; }
-
+        public bool Visible { get; set; } = true;
         public Vector2 Position { get; set; }
-
         public float Rotation { get; set; }
-
-        public Vector2 Scale { get; set; }
-
-        public Vector4 Color { get; set; }
-
+        public Vector2 Scale { get; set; } = Vector2.One;
+        public Vector4 Color { get; set; } = Vector4.One;
         public bool FlipHorizontally { get; set; }
+        public virtual Vector2 Size => new Vector2(64f);
 
-        public virtual Vector2 Size
-        {
-            get { return new Vector2(64f); }
-        }
+        public void Dispose() => Scene.Renderables.Remove(this);
 
-        public void Dispose()
-        {
-            Scene.Renderables.Remove(this);
-        }
-
-        // The template's Position is an offset applied before the rotation; the placeholder texture is stretched to Size.
+        // The template's Position is an offset rotated with the renderable; the placeholder is stretched to Size.
         internal void Draw(SpriteBatch spriteBatch, Texture2D texture)
         {
             bool flip = Template.FlipHorizontally ^ FlipHorizontally;
             Vector2 position = Position + Vector2.Transform(Template.Position * Scale * new Vector2(flip ? -1f : 1f, 1f), Matrix.CreateRotationZ(Rotation));
             SpriteEffects effects = (flip ? SpriteEffects.FlipHorizontally : 0) | (Template.FlipVertically ? SpriteEffects.FlipVertically : 0);
             Color color = Microsoft.Xna.Framework.Color.FromNonPremultiplied(Template.Color * Color);
-            BitmapText text = this as BitmapText;
-            if (text != null)
+            if (this is BitmapText text)
                 spriteBatch.DrawString(text.Font, text.Text, position, color, Template.Rotation + Rotation, Origin, Template.Scale * Scale, effects, 0f);
             else
             {

@@ -22,32 +22,16 @@ namespace NinjaCrash.Video
             _spriteBatch = new SpriteBatch(graphics);
         }
 
-        public Renderable Add(IRenderableTemplate template, SceneDepth depth)
+        public Renderable Add(IRenderableTemplate template, SceneDepth depth) => template.Type switch
         {
-            switch (template.Type)
-            {
-                case RenderableType.StaticImage:
-                    return Add((StaticImageTemplate)template, depth);
-                case RenderableType.SpriteInstance:
-                    return Add((SpriteInstanceTemplate)template, depth);
-            }
-            return Add((BitmapTextTemplate)template, depth);
-        }
+            RenderableType.StaticImage => Add((StaticImageTemplate)template, depth),
+            RenderableType.SpriteInstance => Add((SpriteInstanceTemplate)template, depth),
+            _ => Add((BitmapTextTemplate)template, depth)
+        };
 
-        public StaticImage Add(StaticImageTemplate template, SceneDepth depth)
-        {
-            return new StaticImage(this, template, depth);
-        }
-
-        public SpriteInstance Add(SpriteInstanceTemplate template, SceneDepth depth)
-        {
-            return new SpriteInstance(this, template, depth);
-        }
-
-        public BitmapText Add(BitmapTextTemplate template, SceneDepth depth)
-        {
-            return new BitmapText(this, template, depth);
-        }
+        public StaticImage Add(StaticImageTemplate template, SceneDepth depth) => new StaticImage(this, template, depth);
+        public SpriteInstance Add(SpriteInstanceTemplate template, SceneDepth depth) => new SpriteInstance(this, template, depth);
+        public BitmapText Add(BitmapTextTemplate template, SceneDepth depth) => new BitmapText(this, template, depth);
 
         public void Update(float elapsedSeconds)
         {
@@ -55,7 +39,7 @@ namespace NinjaCrash.Video
                 sprite.Advance(elapsedSeconds);
         }
 
-        // Smaller SceneDepth first, then smaller RelativeDepth, then in the order added (OrderBy is stable).
+        // By SceneDepth, RelativeDepth, then order added (OrderBy is stable).
         public void Draw()
         {
             Viewport viewport = _spriteBatch.GraphicsDevice.Viewport;
@@ -68,9 +52,6 @@ namespace NinjaCrash.Video
             _spriteBatch.End();
         }
 
-        public void Clear()
-        {
-            Renderables.Clear();
-        }
+        public void Clear() => Renderables.Clear();
     }
 }

@@ -20,11 +20,8 @@ namespace NinjaCrash.Video
         }
 
         public StringId CurrentAnimation { get; private set; }
-
         public float AnimationTime { get; private set; }
-
         public float AnimationDuration { get; private set; }
-
         public float PlaybackRate { get; set; }
 
         public void Play(StringId animation, bool loop)
@@ -42,10 +39,7 @@ namespace NinjaCrash.Video
             }
         }
 
-        public bool IsAnimationFinished()
-        {
-            return !_loop && AnimationTime >= AnimationDuration;
-        }
+        public bool IsAnimationFinished() => !_loop && AnimationTime >= AnimationDuration;
 
         internal void Advance(float elapsedSeconds)
         {

@@ -14,9 +14,6 @@ namespace NinjaCrash.Video
             _region = template.Region;
         }
 
-        public override Vector2 Size
-        {
-            get { return _region.HasValue ? new Vector2(_region.Value.Width, _region.Value.Height) : base.Size; }
-        }
+        public override Vector2 Size => _region.HasValue ? new Vector2(_region.Value.Width, _region.Value.Height) : base.Size;
     }
 }

@@ -2,29 +2,14 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Circus.Tweening
 {
-    public sealed class Blinker
+    public sealed class Blinker(Renderable renderable, float period)
     {
-        private readonly Renderable _renderable;
-        private readonly float _period;
         private float _time;
-        private bool _stopped;
-
-        public Blinker(Renderable renderable, float period)
-        {
-            _renderable = renderable;
-            _period = period;
-        }
 
         public void Update(float dt)
         {
-            for (_time += dt; !_stopped && _time >= _period; _time -= _period)
-                _renderable.Visible = !_renderable.Visible;
-        }
-
-        public void Stop()
-        {
-            _stopped = true;
-            _renderable.Visible = true;
+            for (_time += dt; _time >= period; _time -= period)
+                renderable.Visible = !renderable.Visible;
         }
     }
 }

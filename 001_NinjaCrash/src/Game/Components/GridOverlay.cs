@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using NinjaCrash.Video;
@@ -32,19 +33,16 @@ namespace NinjaCrash.Game.Components {
 
         // One line every meter, in virtual-screen pixels.
         public void Initialize() {
-            _effect = new BasicEffect(_game.GraphicsDevice) { VertexColorEnabled = true };
-            _effect.Projection = Matrix.CreateOrthographicOffCenter(0f, Scene.VirtualWidth, Scene.VirtualHeight, 0f, 0f, 1f);
-            Color color = Color.White * 0.35f;
-            List<VertexPositionColor> lines = new List<VertexPositionColor>();
+            _effect = new BasicEffect(_game.GraphicsDevice) { VertexColorEnabled = true,
+                Projection = Matrix.CreateOrthographicOffCenter(0f, Scene.VirtualWidth, Scene.VirtualHeight, 0f, 0f, 1f) };
+            List<Vector3> points = new List<Vector3>();
             for (float d = 0f; d <= Scene.VirtualWidth; d += GameConstants.PixelsPerMeter) {
-                lines.Add(new VertexPositionColor(new Vector3(d, 0f, 0f), color));
-                lines.Add(new VertexPositionColor(new Vector3(d, Scene.VirtualHeight, 0f), color));
+                points.AddRange(new[] { new Vector3(d, 0f, 0f), new Vector3(d, Scene.VirtualHeight, 0f) });
                 if (d <= Scene.VirtualHeight) {
-                    lines.Add(new VertexPositionColor(new Vector3(0f, d, 0f), color));
-                    lines.Add(new VertexPositionColor(new Vector3(Scene.VirtualWidth, d, 0f), color));
+                    points.AddRange(new[] { new Vector3(0f, d, 0f), new Vector3(Scene.VirtualWidth, d, 0f) });
                 }
             }
-            _vertices = lines.ToArray();
+            _vertices = points.Select(p => new VertexPositionColor(p, Color.White * 0.35f)).ToArray();
         }
 
         public void Draw(GameTime gameTime) {

@@ -31,7 +31,7 @@ namespace NinjaCrash.Game.GameEntities {
 
         private static readonly Random _random;
         private readonly BatSwarmTemplate _template;
-        private readonly List<Bat> _bats = new List<Bat>();
+        private readonly List<Bat> _bats = new();
         private bool _running;
         private float _phaseTimeRemaining;
         private float _spawnCredit;

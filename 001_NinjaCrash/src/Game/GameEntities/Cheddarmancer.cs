@@ -9,8 +9,7 @@ using NinjaCrash.Templates.Parameters;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities {
-    // Campaign only: on his platform he waits, panics and throws fireballs; when his army is beaten he builds lanterns,
-    // the platform drops and he fights in the air as a ninja with the cheese in tow.
+    // Campaign only: waits, panics and throws fireballs on his platform, then fights in the air as a ninja.
     internal sealed partial class Cheddarmancer : IGameEntity {
         private static readonly Random _random = new Random();
 
@@ -77,7 +76,6 @@ namespace NinjaCrash.Game.GameEntities {
             _heightOnPlatform = _template.Platform.Altitude - _platform.Body.Position.Y;
             SpriteDirection = 1;
             _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Ninjas);
-            // His flying form (withdrawn until then), owner of his fireballs.
             var volume = ninjaParameters.CollisionVolume;
             int lanternCount = AIPlayer.GetUsefulLanternCount(_context, volume.Width * volume.Height * volume.Density, ninjaParameters.AttachedLanterns.MaxAttached);
             _ninja = new Ninja(_context, ninjaParameters.Characters.Length - 1, (int)Team.Undead, lanternCount, Position);
@@ -93,7 +91,7 @@ namespace NinjaCrash.Game.GameEntities {
                 return;
             if (_state is PanickingState) {
                 _x += _runSpeed * elapsedSeconds;
-                if ((_x <= _template.Platform.StartX && _runSpeed < 0f) || (_x >= _template.Platform.EndX && _runSpeed > 0f)) {
+                if (_x < _template.Platform.StartX || _x > _template.Platform.EndX) {
                     _x = MathHelper.Clamp(_x, _template.Platform.StartX, _template.Platform.EndX);
                     _runSpeed = -_runSpeed;
                 }

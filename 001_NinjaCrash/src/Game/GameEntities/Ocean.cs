@@ -32,7 +32,7 @@ namespace NinjaCrash.Game.GameEntities {
 
         private const string ParametersAssetName = "parameters\\ocean";
         private readonly OceanTemplate _template;
-        private readonly HashSet<Body> _splashed = new HashSet<Body>();
+        private readonly HashSet<Body> _splashed = new();
         private OceanParameters _parameters;
         private Body _body;
         private Renderable[][] _layers;
@@ -51,7 +51,7 @@ namespace NinjaCrash.Game.GameEntities {
             _body.BodyType = BodyType.Static;
             _body.OnCollision += (fixtureA, fixtureB, contact) => {
                 if (!fixtureB.IsSensor && _splashed.Add(fixtureB.Body)) {
-                    OceanTemplate.SplashEffectTemplate splash = fixtureB.Body.UserData is Ninja ? _template.NinjaSplashEffect : _template.MiscSplashEffect;
+                    var splash = fixtureB.Body.UserData is Ninja ? _template.NinjaSplashEffect : _template.MiscSplashEffect;
                     _context.GameEntities.Add(new StationaryEffect(_context, splash.SpriteInstance, SceneDepth.Effects, new Vector2(fixtureB.Body.Position.X, _parameters.Altitude)));
                     _context.Audio.Play(splash.SoundEffect);
                 }
@@ -61,7 +61,7 @@ namespace NinjaCrash.Game.GameEntities {
             _layers = new Renderable[_template.Layers.Length][];
             _oscillations = new Oscillation[_layers.Length];
             for (int i = 0; i < _layers.Length; i++) {
-                OceanTemplate.LayerTemplate layer = _template.Layers[i];
+                var layer = _template.Layers[i];
                 _layers[i] = Array.ConvertAll(new int[layer.RenderableCount], j => _context.Scene.Add(layer.Renderable, layer.SceneDepth));
                 _oscillations[i].MaximumDeviation = layer.VerticalOscillation.MaximumDeviation;
                 _oscillations[i].Frequency = layer.VerticalOscillation.Frequency;
@@ -72,13 +72,14 @@ namespace NinjaCrash.Game.GameEntities {
 
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             for (int i = 0; i < _layers.Length; i++) {
-                OceanTemplate.LayerTemplate layer = _template.Layers[i];
+                var layer = _template.Layers[i];
+                ref Oscillation o = ref _oscillations[i];
                 float tileWidth = _layers[i][0].Size.X * layer.Renderable.Scale.X - PixelHPosOffset;
-                _oscillations[i].ElapsedIntervals += elapsedSeconds * _oscillations[i].Frequency;
-                _oscillations[i].ScrollOffset = MathUtils.Wrap(_oscillations[i].ScrollOffset + layer.HorizontalSpeed * GameConstants.PixelsPerMeter * elapsedSeconds, 0f, tileWidth);
-                float y = (_parameters.Altitude + _oscillations[i].MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * _oscillations[i].ElapsedIntervals)) * GameConstants.PixelsPerMeter;
+                o.ElapsedIntervals += elapsedSeconds * o.Frequency;
+                o.ScrollOffset = MathUtils.Wrap(o.ScrollOffset + layer.HorizontalSpeed * GameConstants.PixelsPerMeter * elapsedSeconds, 0f, tileWidth);
+                float y = (_parameters.Altitude + o.MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * o.ElapsedIntervals)) * GameConstants.PixelsPerMeter;
                 for (int j = 0; j < _layers[i].Length; j++)
-                    _layers[i][j].Position = new Vector2(_oscillations[i].ScrollOffset + (j - 1) * tileWidth, y);
+                    _layers[i][j].Position = new Vector2(o.ScrollOffset + (j - 1) * tileWidth, y);
             }
         }
 

@@ -30,7 +30,7 @@ namespace NinjaCrash.Game.GameEntities {
 
         private static readonly Random _random;
         private readonly StalactitesTemplate _template;
-        private readonly List<Stalactite> _stalactites = new List<Stalactite>();
+        private readonly List<Stalactite> _stalactites = new();
         private Vector2 _position;
         private float _timeToRubble;
         private float _timeToDrop;
@@ -59,7 +59,7 @@ namespace NinjaCrash.Game.GameEntities {
                     Stalactite stalactite = new Stalactite { Body = template.Body.CreateBody(_context.World, _position + template.SpawnPositionOffset, this) };
                     stalactite.Body.LinearVelocity = template.InitialVelocity;
                     stalactite.Body.OnCollision += (fixtureA, fixtureB, contact) => {
-                        stalactite.Broken |= fixtureB.Body.UserData is FloatingPlatform || fixtureB.Body.UserData is Ocean;
+                        stalactite.Broken |= fixtureB.Body.UserData is FloatingPlatform or Ocean;
                         return true;
                     };
                     stalactite.Renderable = _context.Scene.Add(template.Renderable, template.SceneDepth);

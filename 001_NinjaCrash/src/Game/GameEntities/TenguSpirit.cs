@@ -123,7 +123,6 @@ namespace NinjaCrash.Game.GameEntities {
 
         private void FollowOwner() {
             _state = new FollowingOwnerState();
-            _chaseEnemy = null;
             _sprite.Play(Animations.Hover, true);
         }
 

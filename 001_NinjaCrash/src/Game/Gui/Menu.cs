@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using NinjaCrash.Game;
 using NinjaCrash.Templates;
-using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Gui {
@@ -13,7 +13,7 @@ namespace NinjaCrash.Game.Gui {
         private int _selectedIndex;
         private bool _visible;
 
-        public int SelectedId { get { return _template.MenuItems[_selectedIndex].Id; } }
+        public int SelectedId => _template.MenuItems[_selectedIndex].Id;
 
         public int SelectedIndex {
             get {
@@ -47,15 +47,12 @@ namespace NinjaCrash.Game.Gui {
             }
         }
 
-        private const SceneDepth Depth = SceneDepth.HUD;
-
         private readonly Scene _scene;
         private readonly MenuTemplate _template;
         private readonly List<Renderable> _renderables = new List<Renderable>();
         private Renderable _confirmationPrompt;
 
-        public event EventHandler<Menu, EventArgs> SelectionMade;
-        public event EventHandler<Menu, EventArgs> SelectionCancelled;
+        public event EventHandler<Menu, EventArgs> SelectionMade, SelectionCancelled;
 
         public Menu(ContentManager content, Scene scene, Audio audio, MenuTemplate template) {
             _scene = scene;
@@ -68,25 +65,26 @@ namespace NinjaCrash.Game.Gui {
                 return;
             }
             bool choose = input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start);
-            bool cancel = input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back);
+            bool cancel = !choose && (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back));
             MenuTemplate.SoundEffectsParameters sounds = _template.SoundEffects;
+            MenuTemplate.MenuItemTemplate item = _template.MenuItems[_selectedIndex];
+            if (cancel) {
+                _audio.Play(sounds.SelectionCancelled);
+            }
             if (_confirmationPrompt != null) {
                 if (choose || cancel) {
                     _confirmationPrompt.Dispose();
                     _confirmationPrompt = null;
-                    if (choose) {
-                        Choose();
-                    } else {
-                        _audio.Play(sounds.SelectionCancelled);
-                    }
                 }
-            } else if (choose && _template.MenuItems[_selectedIndex].ConfirmationPrompt != null) {
+                if (choose) {
+                    Choose();
+                }
+            } else if (choose && item.ConfirmationPrompt != null) {
                 _audio.Play(sounds.MenuItemChosen);
-                _confirmationPrompt = _scene.Add(_template.MenuItems[_selectedIndex].ConfirmationPrompt, Depth);
+                _confirmationPrompt = _scene.Add(item.ConfirmationPrompt, SceneDepth.HUD);
             } else if (choose) {
                 Choose();
             } else if (cancel) {
-                _audio.Play(sounds.SelectionCancelled);
                 SelectionCancelled?.Invoke(this, EventArgs.Empty);
             } else if (input.IsUpPressed && _selectedIndex > 0) {
                 Select(_selectedIndex - 1);
@@ -102,7 +100,7 @@ namespace NinjaCrash.Game.Gui {
             SelectionMade?.Invoke(this, EventArgs.Empty);
         }
 
-        // After the backgrounds, each menu item has its unselected then its selected renderable.
+        // After the backgrounds: each item's unselected, then selected renderable.
         private void Select(int index) {
             _selectedIndex = index;
             for (int i = 0; i < _template.MenuItems.Length; i++) {
@@ -112,14 +110,11 @@ namespace NinjaCrash.Game.Gui {
         }
 
         private void ShowImpl() {
-            foreach (IRenderableTemplate background in _template.Backgrounds) {
-                _renderables.Add(_scene.Add(background, Depth));
-            }
+            _renderables.AddRange(_template.Backgrounds.Select(b => _scene.Add(b, SceneDepth.HUD)));
             for (int i = 0; i < _template.MenuItems.Length; i++) {
-                foreach (IRenderableTemplate item in new[] { _template.MenuItems[i].Unselected, _template.MenuItems[i].Selected }) {
-                    Renderable renderable = _scene.Add(item, Depth);
-                    renderable.Position = _template.MenuItemsStartPosition + i * _template.SuccessiveMenuItemOffset;
-                    _renderables.Add(renderable);
+                foreach (var item in new[] { _template.MenuItems[i].Unselected, _template.MenuItems[i].Selected }) {
+                    _renderables.Add(_scene.Add(item, SceneDepth.HUD));
+                    _renderables[^1].Position = _template.MenuItemsStartPosition + i * _template.SuccessiveMenuItemOffset;
                 }
             }
             Select(_selectedIndex);

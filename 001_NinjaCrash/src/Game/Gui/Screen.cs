@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -28,7 +29,6 @@ namespace NinjaCrash.Game.Gui {
         }
 
         private const SceneDepth Depth = SceneDepth.HUD;
-
         private readonly Scene _scene;
         private readonly ScreenTemplate _template;
         private readonly IScreenItem[] _screenItems;
@@ -47,23 +47,16 @@ namespace NinjaCrash.Game.Gui {
             Vector2 position = template.ScreenItemsStartPosition;
             for (int i = 0; i < _screenItems.Length; i++) {
                 ScreenTemplate.IScreenItemTemplate itemTemplate = template.ScreenItems[i];
-                switch (itemTemplate.Type) {
-                    case ScreenTemplate.ScreenItemTemplateType.Command:
-                        _screenItems[i] = new CommandScreenItem(this, (ScreenTemplate.CommandTemplate) itemTemplate, position);
-                        break;
-                    case ScreenTemplate.ScreenItemTemplateType.Numeric:
-                        _screenItems[i] = new NumericScreenItem(this, (ScreenTemplate.NumericTemplate) itemTemplate, position);
-                        break;
-                    case ScreenTemplate.ScreenItemTemplateType.ScrollableList:
-                        _screenItems[i] = new ScrollableListScreenItem(this, (ScreenTemplate.AbstractListTemplate) itemTemplate, position);
-                        break;
-                    case ScreenTemplate.ScreenItemTemplateType.CommandList:
-                        _screenItems[i] = new CommandListScreenItem(this, (ScreenTemplate.AbstractListTemplate) itemTemplate, position);
-                        break;
-                    default:
-                        _screenItems[i] = new BreakScreenItem();
-                        position += ((ScreenTemplate.BreakTemplate) itemTemplate).Offset;
-                        continue;
+                _screenItems[i] = itemTemplate switch {
+                    ScreenTemplate.CommandTemplate command => new CommandScreenItem(this, command, position),
+                    ScreenTemplate.NumericTemplate numeric => new NumericScreenItem(this, numeric, position),
+                    ScreenTemplate.ScrollableListTemplate list => new ScrollableListScreenItem(this, list, position),
+                    ScreenTemplate.CommandListTemplate list => new CommandListScreenItem(this, list, position),
+                    _ => new BreakScreenItem()
+                };
+                if (itemTemplate is ScreenTemplate.BreakTemplate breakTemplate) {
+                    position += breakTemplate.Offset;
+                    continue;
                 }
                 if (itemTemplate.IsDefaultScreenItem || _focusedItemIndex < 0) {
                     _focusedItemIndex = i;
@@ -72,19 +65,13 @@ namespace NinjaCrash.Game.Gui {
             }
         }
 
-        public int GetValue(int screenItemId) {
-            return _screenItems[IndexOf(screenItemId)].Value;
-        }
+        public int GetValue(int screenItemId) => Item(screenItemId).Value;
 
-        public void SetValue(int screenItemId, int value) {
-            _screenItems[IndexOf(screenItemId)].Value = value;
-        }
+        public void SetValue(int screenItemId, int value) => Item(screenItemId).Value = value;
 
         public void Show() {
             if (!_visible) {
-                foreach (IRenderableTemplate background in _template.Backgrounds) {
-                    _backgrounds.Add(_scene.Add(background, Depth));
-                }
+                _backgrounds.AddRange(_template.Backgrounds.Select(b => _scene.Add(b, Depth)));
                 for (int i = 0; i < _screenItems.Length; i++) {
                     _screenItems[i].Show(i == _focusedItemIndex);
                 }
@@ -117,11 +104,9 @@ namespace NinjaCrash.Game.Gui {
                     index += step;
                 }
                 if (index >= 0 && index < _screenItems.Length) {
-                    _screenItems[_focusedItemIndex].Hide();
-                    _screenItems[_focusedItemIndex].Show(false);
+                    Refocus(false);
                     _focusedItemIndex = index;
-                    _screenItems[index].Hide();
-                    _screenItems[index].Show(true);
+                    Refocus(true);
                     _audio.Play(step < 0 ? _template.SoundEffects.NavigatePreviousItem : _template.SoundEffects.NavigateNextItem);
                 }
             } else if (_focusedItemIndex >= 0) {
@@ -146,8 +131,11 @@ namespace NinjaCrash.Game.Gui {
             }
         }
 
-        private int IndexOf(int screenItemId) {
-            return Array.FindIndex(_template.ScreenItems, item => item.Id == screenItemId);
+        private IScreenItem Item(int screenItemId) => _screenItems[Array.FindIndex(_template.ScreenItems, item => item.Id == screenItemId)];
+
+        private void Refocus(bool hasFocus) {
+            _screenItems[_focusedItemIndex].Hide();
+            _screenItems[_focusedItemIndex].Show(hasFocus);
         }
 
         private sealed class BreakScreenItem : Screen.IScreenItem {

@@ -50,34 +50,24 @@ namespace NinjaCrash.Game.GameEntities
         protected LanternParameters _parameters;
         private Body _body;
         private Renderable _renderable, _tether;
-        private Ninja _owner;
         private Vector2 _spawnPosition;
         private bool _noClip, _burst;
 
         protected AbstractLantern(GameContext context, Ninja owner, Vector2 position)
         {
             _context = context;
-            _owner = owner;
+            Owner = owner;
             _spawnPosition = position;
         }
 
         public event Action<AbstractLantern, Ninja, IProjectile> LanternHit;
 
-        public Ninja Owner { get { return _owner; } }
-
-        public Vector2 BodyPosition { get { return _body.Position; } }
-
-        public bool Visible
-        {
-            get { return _renderable.Visible; }
-            set { _renderable.Visible = value; }
-        }
-
+        public Ninja Owner { get; internal set; }
+        public Vector2 BodyPosition => _body.Position;
+        public bool Visible { get => _renderable.Visible; set => _renderable.Visible = value; }
         protected abstract IRenderableTemplate RenderableTemplate { get; }
 
-        internal void Attach(Ninja owner) { _owner = owner; }
-
-        public void Detach() { _owner = null; }
+        public void Detach() => Owner = null;
 
         protected void ChangeRenderable()
         {
@@ -99,10 +89,10 @@ namespace NinjaCrash.Game.GameEntities
         public void Initialize(GameEntityManager gameEntityManager)
         {
             _parameters = _context.Content.Load<LanternParameters>(ParametersAssetName);
-            if (_owner != null)
-                _spawnPosition = _owner.LanternAnchor + new Vector2(_random.NextFloat(-0.5f, 0.5f), -_parameters.Tether.Length);
+            if (Owner != null)
+                _spawnPosition = Owner.LanternAnchor + new Vector2(_random.NextFloat(-0.5f, 0.5f), -_parameters.Tether.Length);
             _body = _parameters.Body.CreateBody(_context.World, _spawnPosition, this);
-            _body.OnCollision += (fixtureA, fixtureB, contact) => !_noClip && (_owner == null || (fixtureB.UserData ?? fixtureB.Body.UserData) != _owner);
+            _body.OnCollision += (fixtureA, fixtureB, contact) => !_noClip && (Owner == null || (fixtureB.UserData ?? fixtureB.Body.UserData) != Owner);
             _renderable = _context.Scene.Add(RenderableTemplate, SceneDepth.Lanterns);
             _tether = _context.Scene.Add(_parameters.Tether.Renderable, SceneDepth.LanternTethers);
             _initialized = true;
@@ -110,27 +100,27 @@ namespace NinjaCrash.Game.GameEntities
 
         public void PreWorldStepUpdate(float elapsedSeconds)
         {
-            var tetherParameters = _parameters.Tether;
+            float maxLength = _parameters.Tether.Length;
             Vector2 position = _body.Position;
             _body.ApplyForce(new Vector2(0, -_parameters.UnattachedFlotationForce));
-            if (_owner == null)
+            if (Owner == null)
             {
-                if (position.Y < GameConstants.WorldBoundaries.North - tetherParameters.Length)
+                if (position.Y < GameConstants.WorldBoundaries.North - maxLength)
                     _context.GameEntities.Remove(this);
                 else if (position.X < 0 || position.X >= GameEntityManager.WorldWidth)
                     _body.Position = new Vector2(MathUtils.Wrap(position.X, 0, GameEntityManager.WorldWidth), position.Y);
                 return;
             }
-            _owner.Body.ApplyForce(new Vector2(0, -_parameters.AttachedFlotationForce));
-            Vector2 tether = position - _owner.LanternAnchor;
-            float length = tether.Length(), maxLength = tetherParameters.Length;
-            bool noClip = length > maxLength * tetherParameters.MaxStretchFactorBeforeLanternNoClip || (_noClip && length > maxLength);
+            Owner.Body.ApplyForce(new Vector2(0, -_parameters.AttachedFlotationForce));
+            Vector2 tether = position - Owner.LanternAnchor;
+            float length = tether.Length();
+            bool noClip = length > maxLength * _parameters.Tether.MaxStretchFactorBeforeLanternNoClip || (_noClip && length > maxLength);
             if (noClip != _noClip)
                 _body.IsSensor = _noClip = noClip;
             if (length > maxLength && elapsedSeconds > 0)
             {
                 tether /= length;
-                float outwardSpeed = Vector2.Dot(_body.LinearVelocity - _owner.Body.LinearVelocity, tether);
+                float outwardSpeed = Vector2.Dot(_body.LinearVelocity - Owner.Body.LinearVelocity, tether);
                 _body.LinearVelocity -= tether * (Math.Max(outwardSpeed, 0) + (length - maxLength) * 0.5f / elapsedSeconds);
             }
         }
@@ -141,10 +131,10 @@ namespace NinjaCrash.Game.GameEntities
         {
             Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
             _renderable.Position = position;
-            _tether.Visible = _owner != null && _renderable.Visible;
-            if (_owner == null)
+            _tether.Visible = Owner != null && _renderable.Visible;
+            if (Owner == null)
                 return;
-            Vector2 anchor = _owner.LanternAnchor * GameConstants.PixelsPerMeter, tether = position - anchor;
+            Vector2 anchor = Owner.LanternAnchor * GameConstants.PixelsPerMeter, tether = position - anchor;
             _tether.Position = (position + anchor) / 2;
             _tether.Rotation = (float)Math.Atan2(-tether.X, tether.Y);
             _tether.Scale = new Vector2(1, tether.Length() / _tether.Size.Y);

@@ -29,7 +29,7 @@ namespace NinjaCrash.Game.GameEntities
             }
 
             private readonly FloatingPlatformTemplate.SpikeSetTemplate _template;
-            private readonly List<SpikeSparkle> _sparkles = new List<SpikeSparkle>();
+            private readonly List<SpikeSparkle> _sparkles = new();
             private Renderable[] _sparkleRenderables;
             private Renderable[] _shineRenderables;
             private float _timeToNextSparkle;
@@ -161,12 +161,10 @@ namespace NinjaCrash.Game.GameEntities
         private static readonly Random _random;
         private readonly FloatingPlatformTemplate _template;
         private readonly FloatingPlatformParameters _parameters;
-        private readonly List<Renderable> _allRenderables = new List<Renderable>();
+        private readonly List<Renderable> _allRenderables = new();
         private Body _body;
         private Renderable[] _renderables;
-        private Renderable[] _glowRenderables;
         private Renderable[] _debriRenderables;
-        private Renderable[] _lanternRenderables;
         private float[] _debriPhases;
         private float _time;
 
@@ -179,8 +177,8 @@ namespace NinjaCrash.Game.GameEntities
             _oscillationMaxDeviation = template.VerticalOscillation.MaximumDeviation;
             _oscillate = true;
             _elapsedIntervals = (float)_random.NextDouble();
-            _spikeSets = new SpikeSet[template.SpikeSets == null ? 0 : template.SpikeSets.Length];
-            _particleSystems = Array.ConvertAll(template.ParticleSystems ?? new ParticleSystemTemplate[0], p => new ParticleSystem(context, p));
+            _spikeSets = new SpikeSet[template.SpikeSets?.Length ?? 0];
+            _particleSystems = Array.ConvertAll(template.ParticleSystems ?? [], p => new ParticleSystem(context, p));
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
@@ -188,10 +186,8 @@ namespace NinjaCrash.Game.GameEntities
             _body = _template.Body.CreateBody(_context.World, _template.Position, this);
             _body.BodyType = BodyType.Kinematic;
             _renderables = AddRenderables(_template.Renderables, SceneDepth.Platforms);
-            _glowRenderables = AddRenderables(Array.ConvertAll(_template.Glows ?? new FloatingPlatformTemplate.GlowParameters[0], g => g.Renderable), SceneDepth.Platforms);
             _debriRenderables = Array.ConvertAll(_template.FloatingDebri, d => AddRenderables(new[] { d.Renderable }, d.SceneDepth)[0]);
             _debriPhases = Array.ConvertAll(_debriRenderables, r => (float)_random.NextDouble());
-            _lanternRenderables = AddRenderables(_template.Lanterns.Renderables, SceneDepth.Platforms);
             for (int i = 0; i < _spikeSets.Length; i++)
                 _spikeSets[i] = new SpikeSet(this, _template.SpikeSets[i]);
             foreach (ParticleSystem particleSystem in _particleSystems)
@@ -224,19 +220,12 @@ namespace NinjaCrash.Game.GameEntities
             Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
             foreach (Renderable renderable in _renderables)
                 renderable.Position = position;
-            for (int i = 0; i < _glowRenderables.Length; i++)
-            {
-                _glowRenderables[i].Position = position;
-                _glowRenderables[i].Color = new Vector4(1f, 1f, 1f, 0.5f + 0.5f * (float)Math.Sin(MathHelper.TwoPi * _template.Glows[i].Frequency * _time));
-            }
             for (int i = 0; i < _debriRenderables.Length; i++)
             {
                 var oscillation = _template.FloatingDebri[i].VerticalOscillation;
                 float offset = oscillation.MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * (oscillation.Frequency * _time + _debriPhases[i]));
                 _debriRenderables[i].Position = position + new Vector2(0f, offset * GameConstants.PixelsPerMeter);
             }
-            for (int i = 0; i < _lanternRenderables.Length; i++)
-                _lanternRenderables[i].Position = (_body.Position + _template.Lanterns.Anchors[i]) * GameConstants.PixelsPerMeter;
             foreach (SpikeSet spikeSet in _spikeSets)
                 spikeSet.Update(elapsedSeconds, position);
             for (int i = 0; i < _particleSystems.Length; i++)
@@ -255,7 +244,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private Renderable[] AddRenderables(IRenderableTemplate[] templates, SceneDepth depth)
         {
-            Renderable[] renderables = Array.ConvertAll(templates ?? new IRenderableTemplate[0], t => _context.Scene.Add(t, depth));
+            Renderable[] renderables = Array.ConvertAll(templates ?? [], t => _context.Scene.Add(t, depth));
             _allRenderables.AddRange(renderables);
             return renderables;
         }

@@ -41,7 +41,7 @@ namespace NinjaCrash.Game.GameEntities
         }
 
         private readonly GiantFingerTemplate _template;
-        private readonly List<Ninja> _watchedNinjas = new List<Ninja>();
+        private readonly List<Ninja> _watchedNinjas = new();
         private GiantFingerParameters _parameters;
         private Body _watchRegionBody;
         private Body _fingerBody;
@@ -64,8 +64,7 @@ namespace NinjaCrash.Game.GameEntities
             _watchRegionBody.IsSensor = true;
             _watchRegionBody.OnCollision += (fixtureA, fixtureB, contact) =>
             {
-                Ninja ninja = fixtureB.Body.UserData as Ninja;
-                if (ninja != null && !_watchedNinjas.Contains(ninja))
+                if (fixtureB.Body.UserData is Ninja ninja && !_watchedNinjas.Contains(ninja))
                     _watchedNinjas.Add(ninja);
                 return true;
             };

@@ -23,10 +23,7 @@ namespace NinjaCrash.Game.GameEntities
             _position = position;
         }
 
-        private static Vector2 Centre
-        {
-            get { return new Vector2(NavigationGraph.WorldWidth, NavigationGraph.WorldHeight) / 2f; }
-        }
+        private static readonly Vector2 Centre = new Vector2(NavigationGraph.WorldWidth, NavigationGraph.WorldHeight) / 2f;
 
         public bool IsAtCentre
         {

@@ -287,7 +287,7 @@ namespace NinjaCrash.Game.GameEntities
             PowerupType powerup,
             Ninja triggeredBy)
         {
-            OnPowerupUsed(powerup);
+            PowerupUsed?.Invoke(this, powerup);
             if (DefensivePowerupUsed != null)
                 DefensivePowerupUsed(this, powerup, triggeredBy);
         }
@@ -465,7 +465,7 @@ namespace NinjaCrash.Game.GameEntities
                 return ninja.GroundedState_OnPlatformCollision(f1, f2, contact);
             }
 
-            public override bool OnHitByProjectile(Ninja ninja, IProjectile projectile) { return ninja.AliveState_OnHitByProjectile(projectile); }
+            public override bool OnHitByProjectile(Ninja ninja, IProjectile projectile) => ninja.AliveState_OnHitByProjectile(projectile);
         }
 
         private abstract class AirborneState : AbstractState
@@ -541,7 +541,7 @@ namespace NinjaCrash.Game.GameEntities
                 ninja.AirborneState_DieUnconditionally();
             }
 
-            public override bool OnHitByProjectile(Ninja ninja, IProjectile projectile) { return ninja.AliveState_OnHitByProjectile(projectile); }
+            public override bool OnHitByProjectile(Ninja ninja, IProjectile projectile) => ninja.AliveState_OnHitByProjectile(projectile);
         }
 
         private sealed class WalkingState : GroundedState
@@ -814,62 +814,54 @@ namespace NinjaCrash.Game.GameEntities
             _canCollectPowerups = true;
         }
 
-        public int LanternCount { get { return _lanterns.Count; } }
+        public int LanternCount => _lanterns.Count;
+        public int MaxLanternCount => _parameters.AttachedLanterns.MaxAttached;
+        public bool IsWithdrawn => _withdrawn;
+        internal Body Body => _body;
+        internal int LanternIndex => _parameters.Characters[_characterIndex].LanternIndex;
+        internal Vector2 LanternAnchor => _body.Position - new Vector2(0, _parameters.CollisionVolume.Height / 2);
+        private float SpeedFactor => _speedBoostTimeRemaining > 0 ? _parameters.Powerups.SpeedBoost.BoostFactor : 1;
+        private int FacingSign => _currentState.FacingDirection == FacingDirection.Left ? -1 : 1;
+        private Vector2 Aim => _aimDirection.LengthSquared() > 0.01f ? Vector2.Normalize(_aimDirection) : new Vector2(FacingSign, 0);
+        private Vector2 JumpImpulse => _parameters.Motion.JumpImpulse * new Vector2(_movement, 1);
+        private KiteChute Chute => _inventory.KiteChute;
+        private NinjaParameters.SoundEffectsParameters Sounds => _parameters.SoundEffects;
 
-        public int MaxLanternCount { get { return _parameters.AttachedLanterns.MaxAttached; } }
-
-        public bool IsWithdrawn { get { return _withdrawn; } }
-
-        internal Body Body { get { return _body; } }
-
-        internal int LanternIndex { get { return _parameters.Characters[_characterIndex].LanternIndex; } }
-
-        internal Vector2 LanternAnchor { get { return _body.Position - new Vector2(0, _parameters.CollisionVolume.Height / 2); } }
-
-        private float SpeedFactor { get { return _speedBoostTimeRemaining > 0 ? _parameters.Powerups.SpeedBoost.BoostFactor : 1; } }
-
-        private int FacingSign { get { return _currentState.FacingDirection == FacingDirection.Left ? -1 : 1; } }
-
-        private Vector2 Aim { get { return _aimDirection.LengthSquared() > 0.01f ? Vector2.Normalize(_aimDirection) : new Vector2(FacingSign, 0); } }
-
-        public void Move(float movement) { _movement = MathHelper.Clamp(movement, -1, 1); }
-
-        public void UsePowerup() { _usePowerup = true; }
-
-        internal bool IsEnemy(Ninja other) { return other != this && (other._team != _team || _context.FriendlyFire); }
-
-        public bool TakeProjectileHit(IProjectile projectile) { return _state.OnHitByProjectile(this, projectile); }
-
-        public NinjaStateSnapshot CreateStateSnapshot() { return new NinjaStateSnapshot(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0); }
+        public void Move(float movement) => _movement = MathHelper.Clamp(movement, -1, 1);
+        public void UsePowerup() => _usePowerup = true;
+        internal bool IsEnemy(Ninja other) => other != this && (other._team != _team || _context.FriendlyFire);
+        public bool TakeProjectileHit(IProjectile projectile) => _state.OnHitByProjectile(this, projectile);
+        public NinjaStateSnapshot CreateStateSnapshot() => new NinjaStateSnapshot(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0);
 
         public void CollectPowerup(PowerupType powerup)
         {
             PowerupCollected?.Invoke(this, powerup);
-            if (powerup == PowerupType.KiteChute || powerup == PowerupType.SpiritShield)
-                _inventory.AutoActivatePowerup = powerup;
-            else if (powerup == PowerupType.SpeedBoost)
+            if (powerup == PowerupType.SpeedBoost)
                 _speedBoostTimeRemaining = _parameters.Powerups.SpeedBoost.Duration;
             else if (powerup == PowerupType.IronLanterns)
                 for (int i = DetachLanterns(true); i > 0; i--)
                     CreateLantern(true);
             else if (powerup == PowerupType.TenguSpirit)
                 _context.GameEntities.Add(new TenguSpirit(_context, this));
-            else if (powerup != PowerupType.ExtraLife)
-                _inventory.OnDemandPowerup = powerup;
-            if (powerup == PowerupType.SpeedBoost || powerup == PowerupType.IronLanterns || powerup == PowerupType.TenguSpirit)
-                OnPowerupUsed(powerup);
+            else
+            {
+                if (powerup == PowerupType.KiteChute || powerup == PowerupType.SpiritShield)
+                    _inventory.AutoActivatePowerup = powerup;
+                else if (powerup != PowerupType.ExtraLife)
+                    _inventory.OnDemandPowerup = powerup;
+                return;
+            }
+            PowerupUsed?.Invoke(this, powerup);
         }
 
         public void Respawn(Vector2 position)
         {
-            Pricked = Burning = _sinking = _withdrawn = false;
+            Pricked = Burning = _sinking = _withdrawn = _body.IsSensor = false;
             _platformContacts.Clear();
             ClearAttacker();
-            _body.Enabled = true;
-            _body.IsSensor = false;
+            Visible = _body.Enabled = true;
             _body.Position = _currentState.Position = position;
             _body.LinearVelocity = _currentState.Velocity = Vector2.Zero;
-            Visible = true;
             SetState_Flying();
             for (int i = _lanterns.Count; i < _initialLanternCount; i++)
                 CreateLantern();
@@ -879,13 +871,9 @@ namespace NinjaCrash.Game.GameEntities
         public void Withdraw()
         {
             DetachLanterns(true);
-            _respawning = false;
             _withdrawn = true;
-            _body.Enabled = false;
-            Visible = _lanternBuildPrompt.Visible = false;
+            Visible = _lanternBuildPrompt.Visible = _respawning = _body.Enabled = false;
         }
-
-        private void OnPowerupUsed(PowerupType powerup) { PowerupUsed?.Invoke(this, powerup); }
 
         private void StartInvincibility()
         {
@@ -896,14 +884,14 @@ namespace NinjaCrash.Game.GameEntities
 
         private void CreateLantern(bool iron)
         {
-            AbstractLantern lantern = iron ? (AbstractLantern)new IronLantern(_context, this, Position) : new PaperLantern(_context, this, Position);
+            AbstractLantern lantern = iron ? new IronLantern(_context, this, Position) : new PaperLantern(_context, this, Position);
             _context.GameEntities.Add(lantern);
             AttachLantern(lantern);
         }
 
         private void AttachLantern(AbstractLantern lantern)
         {
-            lantern.Attach(this);
+            lantern.Owner = this;
             lantern.LanternHit += lantern_LanternHit;
             _lanterns.Add(lantern);
         }
@@ -940,9 +928,8 @@ namespace NinjaCrash.Game.GameEntities
                 _sprite.Play(animation, true);
         }
 
-        private bool IsPlaying(StringId animation) { return _sprite.CurrentAnimation == animation && !_sprite.IsAnimationFinished(); }
-
-        private void PlaySound(SoundEffectTemplate sound) { _context.Audio.Play(sound); }
+        private bool IsPlaying(StringId animation) => _sprite.CurrentAnimation == animation && !_sprite.IsAnimationFinished();
+        private void PlaySound(SoundEffectTemplate sound) => _context.Audio.Play(sound);
 
         private void UpdateFacingDirection()
         {
@@ -974,15 +961,14 @@ namespace NinjaCrash.Game.GameEntities
 
         private void SetState_KiteChuting()
         {
-            var chute = _inventory.KiteChute;
             var parameters = _parameters.Powerups.KiteChute;
-            if (chute.State == KiteChuteState.NotInUse || chute.State == KiteChuteState.Retracting)
+            if (Chute.State == KiteChuteState.NotInUse || Chute.State == KiteChuteState.Retracting)
             {
                 _inventory.AutoActivatePowerup = null;
-                chute.State = KiteChuteState.Expanding;
-                chute.Tilt = 0;
-                chute.Sprite.Visible = true;
-                chute.Sprite.Play(KiteChuteAnimations.Expand, false);
+                Chute.State = KiteChuteState.Expanding;
+                Chute.Tilt = 0;
+                Chute.Sprite.Visible = true;
+                Chute.Sprite.Play(KiteChuteAnimations.Expand, false);
                 PlaySound(parameters.ExpandingSoundEffect);
                 _body.LinearDamping = parameters.LinearDamping;
                 OnDefensivePowerupUsed(PowerupType.KiteChute, _attacker);
@@ -994,7 +980,6 @@ namespace NinjaCrash.Game.GameEntities
         private void SetState_Dead(NinjaKilledEventArgs e)
         {
             var priorState = CreateStateSnapshot();
-            var sounds = _parameters.SoundEffects;
             DetachLanterns(false);
             RetractKiteChute();
             _respawning = false;
@@ -1005,7 +990,7 @@ namespace NinjaCrash.Game.GameEntities
             SetState(State_Dead);
             if (Burning || Pricked)
             {
-                PlaySound(Burning ? sounds.Burning : sounds.Prick);
+                PlaySound(Burning ? Sounds.Burning : Sounds.Prick);
                 _sprite.Play(Burning ? Animations.Burn : Animations.Prick, true);
                 _body.IsSensor = true;
                 _body.LinearVelocity = new Vector2(0, -(Burning ? _parameters.Burn.VerticalSpeed : _parameters.Prick.VerticalSpeed));
@@ -1015,7 +1000,7 @@ namespace NinjaCrash.Game.GameEntities
                 bool crash = e.Cause == CauseOfDeath.Crash, lying = crash || _platformContacts.Count > 0;
                 if (crash)
                 {
-                    PlaySound(sounds.Crash);
+                    PlaySound(Sounds.Crash);
                     _body.LinearVelocity = Vector2.Zero;
                 }
                 _sprite.Play(lying ? Animations.Crash_Dead : Animations.Fall_Dead, !lying);
@@ -1052,44 +1037,36 @@ namespace NinjaCrash.Game.GameEntities
 
         private void RetractKiteChute()
         {
-            var chute = _inventory.KiteChute;
-            if (chute.State != KiteChuteState.Expanding && chute.State != KiteChuteState.Deployed)
+            if (Chute.State != KiteChuteState.Expanding && Chute.State != KiteChuteState.Deployed)
                 return;
-            chute.State = KiteChuteState.Retracting;
-            chute.Sprite.Play(KiteChuteAnimations.Expand, false);
+            Chute.State = KiteChuteState.Retracting;
+            Chute.Sprite.Play(KiteChuteAnimations.Expand, false);
             _body.LinearDamping = _parameters.CollisionVolume.LinearDamping;
         }
 
         private void Flap()
         {
             var motion = _parameters.Motion;
-            var sounds = _parameters.SoundEffects;
-            Vector2 impulse = new Vector2(motion.JumpImpulse.X * _movement, motion.JumpImpulse.Y);
             bool emergency = _lanterns.Count == 0;
-            if (emergency)
+            if (emergency && _timeSinceLastFlap < motion.EmergencyFlapPeriod)
             {
-                if (_timeSinceLastFlap < motion.EmergencyFlapPeriod)
-                {
-                    PlaySound(sounds.FlapSoft);
-                    return;
-                }
-                impulse *= motion.NoLanternStrengthFactor;
+                PlaySound(Sounds.FlapSoft);
+                return;
             }
             _timeSinceLastFlap = 0;
-            _body.ApplyLinearImpulse(impulse);
+            _body.ApplyLinearImpulse(JumpImpulse * (emergency ? motion.NoLanternStrengthFactor : Vector2.One));
             _sprite.Play(emergency ? Animations.FlapLight : Animations.FlapStrong, false);
-            PlaySound(emergency ? sounds.FlapLight : sounds.FlapStrong);
+            PlaySound(emergency ? Sounds.FlapLight : Sounds.FlapStrong);
             OnFlappedArms(emergency);
         }
 
-        // Kicks or slashes, else throws the on-demand powerup, if asked to.
         private bool Act(bool airborne)
         {
             var volume = _parameters.CollisionVolume;
             Vector2 reach = Position + new Vector2(FacingSign * volume.Width, 0);
             if (_attack)
             {
-                PlaySound(airborne ? _parameters.SoundEffects.Slash : _parameters.SoundEffects.Kick);
+                PlaySound(airborne ? Sounds.Slash : Sounds.Kick);
                 foreach (var enemy in _context.GameEntities.GetEntities<Ninja>())
                     if (IsEnemy(enemy) && !enemy.IsDead && !enemy._withdrawn
                         && Math.Abs(enemy.Position.X - reach.X) <= volume.Width && Math.Abs(enemy.Position.Y - reach.Y) <= volume.Height)
@@ -1111,11 +1088,11 @@ namespace NinjaCrash.Game.GameEntities
             var powerup = _inventory.OnDemandPowerup.Value;
             var entities = _context.GameEntities;
             var bombs = airborne ? projectiles.AirborneBombs : projectiles.GroundedBombs;
-            Vector2 position = _body.Position + new Vector2(projectiles.SpawnPositionOffset.X * FacingSign, projectiles.SpawnPositionOffset.Y);
-            _inventory.OnDemandPowerup = powerup == PowerupType.DoubleKunai ? PowerupType.Kunai : (PowerupType?)null;
+            Vector2 position = _body.Position + projectiles.SpawnPositionOffset * new Vector2(FacingSign, 1);
+            _inventory.OnDemandPowerup = powerup == PowerupType.DoubleKunai ? PowerupType.Kunai : null;
             if (powerup == PowerupType.Kunai || powerup == PowerupType.DoubleKunai)
             {
-                PlaySound(_parameters.SoundEffects.KunaiThrow);
+                PlaySound(Sounds.KunaiThrow);
                 entities.Add(new Kunai(_context, this, position, Aim));
             }
             else if (powerup == PowerupType.Kama)
@@ -1128,7 +1105,7 @@ namespace NinjaCrash.Game.GameEntities
                 ThrowBomb(position, powerup == PowerupType.Bomb ? bombs.BombAngle : bombs.DoubleBombAngle1);
             if (powerup == PowerupType.DoubleBomb)
                 ThrowBomb(position, bombs.DoubleBombAngle2);
-            OnPowerupUsed(powerup);
+            PowerupUsed?.Invoke(this, powerup);
         }
 
         private void ThrowBomb(Vector2 position, float angle)
@@ -1159,12 +1136,10 @@ namespace NinjaCrash.Game.GameEntities
             RetractKiteChute();
             ClearAttacker();
             SetState_Walking();
-            if (speed < _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
-            {
-                PlaySound(_parameters.SoundEffects.Land);
+            bool hard = speed >= Sounds.MinSpeedForBounceSoundOnImpact;
+            PlaySound(hard ? Sounds.Bounce : Sounds.Land);
+            if (!hard)
                 return true;
-            }
-            PlaySound(_parameters.SoundEffects.Bounce);
             OnHardImpact();
             if (_lanterns.Count == 0)
             {
@@ -1185,10 +1160,9 @@ namespace NinjaCrash.Game.GameEntities
 
         private void WalkingState_Update(float elapsedSeconds)
         {
-            var motion = _parameters.Motion;
             bool crashed = _crashTimeRemaining > 0;
             _lanternBuildPrompt.Visible = _showPrompts && _lanterns.Count == 0;
-            _body.LinearVelocity = new Vector2(crashed ? 0 : _movement * motion.HorizontalWalkSpeed * SpeedFactor, _body.LinearVelocity.Y);
+            _body.LinearVelocity = new Vector2(crashed ? 0 : _movement * _parameters.Motion.HorizontalWalkSpeed * SpeedFactor, _body.LinearVelocity.Y);
             _crashTimeRemaining -= elapsedSeconds;
             if (crashed)
                 return;
@@ -1203,8 +1177,8 @@ namespace NinjaCrash.Game.GameEntities
             }
             if (_jump)
             {
-                PlaySound(_parameters.SoundEffects.Jump);
-                _body.ApplyLinearImpulse(new Vector2(motion.JumpImpulse.X * _movement, motion.JumpImpulse.Y));
+                PlaySound(Sounds.Jump);
+                _body.ApplyLinearImpulse(JumpImpulse);
                 _timeSinceLastFlap = 0;
                 SetState_Flying();
                 _sprite.Play(Animations.FlapStrong, false);
@@ -1237,7 +1211,7 @@ namespace NinjaCrash.Game.GameEntities
             if (falling && velocity.Y > 0)
             {
                 if (!_fallingAlarmSounded)
-                    PlaySound(_parameters.SoundEffects.Fall);
+                    PlaySound(Sounds.Fall);
                 _fallingAlarmSounded = true;
                 if (_inventory.AutoActivatePowerup == PowerupType.KiteChute)
                 {
@@ -1255,25 +1229,24 @@ namespace NinjaCrash.Game.GameEntities
                 _fallingAlarmSounded = false;
         }
 
-        private bool FlyingState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return Land(contact, true); }
+        private bool FlyingState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) => Land(contact, true);
 
         private void KiteChutingState_Update(float elapsedSeconds)
         {
-            var chute = _inventory.KiteChute;
             var parameters = _parameters.Powerups.KiteChute;
             if (TryLandOnRestingPlatform())
                 return;
-            if (chute.State == KiteChuteState.Expanding && chute.Sprite.IsAnimationFinished())
+            if (Chute.State == KiteChuteState.Expanding && Chute.Sprite.IsAnimationFinished())
             {
-                chute.State = KiteChuteState.Deployed;
-                chute.Sprite.Play(KiteChuteAnimations.Deployed, true);
+                Chute.State = KiteChuteState.Deployed;
+                Chute.Sprite.Play(KiteChuteAnimations.Deployed, true);
                 PlaySound(parameters.DeployedSoundEffect);
                 _body.ApplyLinearImpulse(new Vector2(0, -parameters.DeployImpulse));
             }
-            if (chute.State == KiteChuteState.Deployed)
+            if (Chute.State == KiteChuteState.Deployed)
                 _body.ApplyForce(new Vector2(_movement * parameters.GlideForce, 0));
             float maxTiltChange = parameters.MaxTiltSpeed * elapsedSeconds;
-            chute.Tilt += MathHelper.Clamp(_movement * parameters.MaxTiltAngle - chute.Tilt, -maxTiltChange, maxTiltChange);
+            Chute.Tilt += MathHelper.Clamp(_movement * parameters.MaxTiltAngle - Chute.Tilt, -maxTiltChange, maxTiltChange);
             UpdateFacingDirection();
             Act(true);
         }
@@ -1324,13 +1297,13 @@ namespace NinjaCrash.Game.GameEntities
                 return false;
             if (IsLanding(contact) && _sprite.CurrentAnimation != Animations.Crash_Dead)
             {
-                PlaySound(_parameters.SoundEffects.Crash);
+                PlaySound(Sounds.Crash);
                 _sprite.Play(Animations.Crash_Dead, false);
             }
             return true;
         }
 
-        private void DeadState_OnOceanContact(Ocean ocean) { _sinking = true; }
+        private void DeadState_OnOceanContact(Ocean ocean) => _sinking = true;
 
         private void GroundedState_OnAttackedByEnemy(Ninja enemy)
         {
@@ -1340,11 +1313,9 @@ namespace NinjaCrash.Game.GameEntities
             Die(CauseOfDeath.Attack, enemy, null);
         }
 
-        private void AirborneState_OnAttackedByEnemy(Ninja enemy) { GroundedState_OnAttackedByEnemy(enemy); }
-
-        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) { Die(CauseOfDeath.TenguSpirit, tengu.Owner, null); }
-
-        private void AirborneState_OnAttackedByTengu(TenguSpirit tengu) { GroundedState_OnAttackedByTengu(tengu); }
+        private void AirborneState_OnAttackedByEnemy(Ninja enemy) => GroundedState_OnAttackedByEnemy(enemy);
+        private void GroundedState_OnAttackedByTengu(TenguSpirit tengu) => Die(CauseOfDeath.TenguSpirit, tengu.Owner, null);
+        private void AirborneState_OnAttackedByTengu(TenguSpirit tengu) => GroundedState_OnAttackedByTengu(tengu);
 
         private void GroundedState_OnHitByArrow()
         {
@@ -1356,17 +1327,12 @@ namespace NinjaCrash.Game.GameEntities
                 Die(CauseOfDeath.Arrow, null, null);
         }
 
-        private void AirborneState_OnHitByArrow() { GroundedState_OnHitByArrow(); }
-
-        private void GroundedState_DieUnconditionally() { SetState_Dead(NinjaKilledEventArgs.Create(CauseOfDeath.Unconditional, null, null, null)); }
-
-        private void AirborneState_DieUnconditionally() { GroundedState_DieUnconditionally(); }
-
-        private bool GroundedState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return true; }
-
-        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) { return Land(contact, _inventory.KiteChute.State == KiteChuteState.NotInUse); }
-
-        private void AirborneState_OnOceanContact(Ocean ocean) { GroundedState_OnOceanContact(ocean); }
+        private void AirborneState_OnHitByArrow() => GroundedState_OnHitByArrow();
+        private void GroundedState_DieUnconditionally() => SetState_Dead(NinjaKilledEventArgs.Create(CauseOfDeath.Unconditional, null, null, null));
+        private void AirborneState_DieUnconditionally() => GroundedState_DieUnconditionally();
+        private bool GroundedState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) => true;
+        private bool AirborneState_OnPlatformCollision(Fixture f1, Fixture f2, Contact contact) => Land(contact, Chute.State == KiteChuteState.NotInUse);
+        private void AirborneState_OnOceanContact(Ocean ocean) => GroundedState_OnOceanContact(ocean);
 
         private void AirborneState_OnEnemyLanternContact(Ninja enemy, ILantern lantern)
         {
@@ -1376,33 +1342,31 @@ namespace NinjaCrash.Game.GameEntities
 
         private void AirborneState_OnEnemyContact(Ninja enemy)
         {
-            if ((Velocity - enemy.Velocity).Length() >= _parameters.SoundEffects.MinSpeedForBounceSoundOnImpact)
-                PlaySound(_parameters.SoundEffects.Bounce);
+            if ((Velocity - enemy.Velocity).Length() >= Sounds.MinSpeedForBounceSoundOnImpact)
+                PlaySound(Sounds.Bounce);
         }
 
-        private void AirborneState_OnLanternDestroyed(Ninja destroyedBy, IProjectile destroyedWith) { SetAttacker(destroyedBy, destroyedWith); }
+        private void AirborneState_OnLanternDestroyed(Ninja destroyedBy, IProjectile destroyedWith) => SetAttacker(destroyedBy, destroyedWith);
 
         private bool AliveState_OnHitByProjectile(IProjectile projectile)
         {
             if (_respawning)
                 return false;
-            PlaySound(_parameters.SoundEffects.KunaiHit);
-            if (projectile is Fireball)
-                ApplyBlast(((Fireball)projectile).Position, _parameters.FireballExplosion.MaxImpulse);
+            PlaySound(Sounds.KunaiHit);
+            if (projectile is Fireball fireball)
+                ApplyBlast(fireball.Position, _parameters.FireballExplosion.MaxImpulse);
             Die(CauseOfDeath.Projectile, projectile.Owner, projectile);
             return true;
         }
 
         private bool AliveState_OnHazardContact(IHazard hazard)
         {
-            var spike = hazard as DirectionalSpike;
-            if (spike != null && Vector2.Dot(Velocity, spike.Normal) >= 0)
+            if (hazard is DirectionalSpike spike && Vector2.Dot(Velocity, spike.Normal) >= 0)
                 return true;
             if (_respawning)
                 return hazard is ISpike;
             var e = NinjaKilledEventArgs.FromHazard(hazard.Type, _attacker, _attackedWith);
-            var explosion = hazard as Explosion;
-            if (explosion != null)
+            if (hazard is Explosion explosion)
             {
                 e = NinjaKilledEventArgs.FromHazard(hazard.Type, explosion.Owner, explosion.Projectile);
                 float falloff = 1 - Vector2.Distance(_body.Position, explosion.Position) / explosion.Radius;
@@ -1412,8 +1376,7 @@ namespace NinjaCrash.Game.GameEntities
                 return false;
             Burning = hazard.Type == HazardType.LavaFlames;
             Pricked = hazard.Type == HazardType.Spikes;
-            if (hazard is ISpike)
-                ((ISpike)hazard).CreateImpactEffect();
+            (hazard as ISpike)?.CreateImpactEffect();
             SetState_Dead(e);
             return false;
         }
@@ -1421,43 +1384,37 @@ namespace NinjaCrash.Game.GameEntities
         private bool body_OnCollision(Fixture f1, Fixture f2, Contact contact)
         {
             object other = f2.UserData ?? f2.Body.UserData;
-            var lantern = other as AbstractLantern;
-            var ninja = other as Ninja;
             var powerup = other as Powerup;
             if (other is FloatingPlatform)
             {
                 _platformContacts[f2] = contact;
                 return _state.OnPlatformCollision(this, f1, f2, contact);
             }
-            if (lantern != null && lantern.Owner == null)
+            if (other is AbstractLantern lantern)
             {
-                if (!IsDead && _lanterns.Count < MaxLanternCount)
+                if (lantern.Owner == null && !IsDead && _lanterns.Count < MaxLanternCount)
                 {
                     AttachLantern(lantern);
                     _state.OnLanternCollected(this);
                     LanternCollected?.Invoke(this);
                 }
-                return false;
-            }
-            if (lantern != null)
-            {
-                if (IsEnemy(lantern.Owner))
+                else if (lantern.Owner != null && IsEnemy(lantern.Owner))
                     _state.OnEnemyLanternContact(this, lantern.Owner, lantern);
-                return lantern.Owner != this;
+                return lantern.Owner != null && lantern.Owner != this;
             }
-            if (ninja != null)
+            if (other is Ninja ninja)
             {
                 if (IsEnemy(ninja))
                     _state.OnEnemyContact(this, ninja);
                 return !IsDead && !ninja.IsDead;
             }
-            if (other is Ocean)
+            if (other is Ocean ocean)
             {
-                _state.OnOceanContact(this, (Ocean)other);
+                _state.OnOceanContact(this, ocean);
                 return _immuneToOcean && !IsDead;
             }
-            if (other is IHazard)
-                return IsDead || AliveState_OnHazardContact((IHazard)other);
+            if (other is IHazard hazard)
+                return IsDead || AliveState_OnHazardContact(hazard);
             if (powerup != null && _canCollectPowerups && !IsDead && !powerup.IsCollected)
             {
                 var collect = _parameters.Powerups.Collect;
@@ -1471,8 +1428,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private void body_OnSeparation(Fixture f1, Fixture f2)
         {
-            var platform = (f2.UserData ?? f2.Body.UserData) as FloatingPlatform;
-            if (platform != null && _platformContacts.Remove(f2) && _platformContacts.Count == 0)
+            if ((f2.UserData ?? f2.Body.UserData) is FloatingPlatform platform && _platformContacts.Remove(f2) && _platformContacts.Count == 0)
                 _state.OnPlatformSeparation(this, platform);
         }
 
@@ -1490,9 +1446,9 @@ namespace NinjaCrash.Game.GameEntities
             _body.OnSeparation += body_OnSeparation;
             _sprite = scene.Add(_parameters.Characters[_characterIndex].PlayerSprite, SceneDepth.Ninjas);
             _lanternBuildPrompt = scene.Add(_parameters.LanternBuilding.ButtonPrompt.Sprite, SceneDepth.HUD);
-            _inventory.KiteChute.Sprite = scene.Add(_parameters.Powerups.KiteChute.Sprite, SceneDepth.Ninjas);
+            Chute.Sprite = scene.Add(_parameters.Powerups.KiteChute.Sprite, SceneDepth.Ninjas);
             _aimArrow = scene.Add(_parameters.Projectiles.AimArrow, SceneDepth.Effects);
-            _lanternBuildPrompt.Visible = _inventory.KiteChute.Sprite.Visible = _aimArrow.Visible = false;
+            _lanternBuildPrompt.Visible = Chute.Sprite.Visible = false;
             SetState_Flying();
             for (int i = 0; i < _initialLanternCount; i++)
                 CreateLantern();
@@ -1519,10 +1475,8 @@ namespace NinjaCrash.Game.GameEntities
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
         {
-            var chute = _inventory.KiteChute;
-            var powerup = _inventory.OnDemandPowerup;
-            Vector2 position = _body.Position * GameConstants.PixelsPerMeter, aim = Aim;
-            _sprite.Position = _aimArrow.Position = chute.Sprite.Position = position;
+            Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
+            _sprite.Position = _aimArrow.Position = Chute.Sprite.Position = position;
             _sprite.FlipHorizontally = _currentState.FacingDirection == FacingDirection.Left;
             _lanternBuildPrompt.Position = position + _parameters.LanternBuilding.ButtonPrompt.PositionOffset;
             if (_respawning)
@@ -1540,14 +1494,14 @@ namespace NinjaCrash.Game.GameEntities
                     ToggleVisibility();
                 }
             }
-            if (chute.State == KiteChuteState.Retracting && chute.Sprite.IsAnimationFinished())
+            if (Chute.State == KiteChuteState.Retracting && Chute.Sprite.IsAnimationFinished())
             {
-                chute.State = KiteChuteState.NotInUse;
-                chute.Sprite.Visible = false;
+                Chute.State = KiteChuteState.NotInUse;
+                Chute.Sprite.Visible = false;
             }
-            chute.Sprite.Rotation = chute.Tilt;
-            _aimArrow.Visible = !IsDead && powerup != null && powerup != PowerupType.Whirlriken;
-            _aimArrow.Rotation = (float)Math.Atan2(aim.Y, aim.X);
+            Chute.Sprite.Rotation = Chute.Tilt;
+            _aimArrow.Visible = !IsDead && _inventory.OnDemandPowerup is not (null or PowerupType.Whirlriken);
+            _aimArrow.Rotation = (float)Math.Atan2(Aim.Y, Aim.X);
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
@@ -1557,7 +1511,7 @@ namespace NinjaCrash.Game.GameEntities
             _body.Dispose();
             _sprite.Dispose();
             _lanternBuildPrompt.Dispose();
-            _inventory.KiteChute.Sprite.Dispose();
+            Chute.Sprite.Dispose();
             _aimArrow.Dispose();
             _disposed = true;
         }

@@ -14,10 +14,7 @@ namespace NinjaCrash.Game.GameEntities
             _lanternIndex = owner.LanternIndex;
         }
 
-        protected override IRenderableTemplate RenderableTemplate
-        {
-            get { return _parameters.Renderables[_lanternIndex]; }
-        }
+        protected override IRenderableTemplate RenderableTemplate => _parameters.Renderables[_lanternIndex];
 
         public override bool TryDestroy(Ninja attacker, IProjectile attackedWith)
         {

@@ -1,6 +1,7 @@
 using NinjaCrash.Time;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -69,24 +70,17 @@ namespace NinjaCrash.Game.GameEntities
             if (!_spawnPowerup)
                 return;
             _spawnPowerup = false;
-            List<Vector2> positions = new List<Vector2>(_template.SpawnPositions);
+            var positions = new List<Vector2>(_template.SpawnPositions);
             foreach (Body body in _context.World.BodyList)
-            {
-                Ninja ninja = body.UserData as Ninja;
-                if (ninja != null && !ninja.IsDead)
+                if (body.UserData is Ninja ninja && !ninja.IsDead)
                     positions.RemoveAll(p => Vector2.Distance(ninja.Position, p) < _parameters.Spawner.MinSpawnDistance);
-            }
             if (positions.Count > 0)
             {
                 Vector2 position = positions[_random.Next(positions.Count)];
-                bool trial = Guide.IsTrialMode;
-                float choice = 0f;
-                foreach (var entry in _parameters.Powerups)
-                    if (!trial || entry.Value.AvailableInTrial)
-                        choice += entry.Value.SpawnProbability;
-                choice = _random.NextFloat(choice);
-                foreach (var entry in _parameters.Powerups)
-                    if ((!trial || entry.Value.AvailableInTrial) && (choice -= entry.Value.SpawnProbability) < 0f)
+                var entries = _parameters.Powerups.Where(p => !Guide.IsTrialMode || p.Value.AvailableInTrial).ToList();
+                float choice = _random.NextFloat(entries.Sum(p => p.Value.SpawnProbability));
+                foreach (var entry in entries)
+                    if ((choice -= entry.Value.SpawnProbability) < 0f)
                     {
                         _currentPowerup = new Powerup(_context, entry.Key, position, _parameters);
                         _context.GameEntities.Add(_currentPowerup);

@@ -41,7 +41,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private static readonly Random _random;
         private readonly StarrySkyTemplate _template;
-        private readonly List<Star> _stars = new List<Star>();
+        private readonly List<Star> _stars = new();
 
         public StarrySky(GameContext context, StarrySkyTemplate template)
         {

@@ -12,13 +12,10 @@ namespace NinjaCrash.Game
         private static readonly Random _random;
         private readonly AIPlayerParameters _parameters;
         private readonly NinjaParameters _ninjaParameters;
-        private readonly float _aptitude;
-        private readonly float _minTimeBetweenJumps;
+        private readonly float _aptitude, _minTimeBetweenJumps;
         private readonly List<NavigationGraph.Node> _path = new List<NavigationGraph.Node>();
         private bool _enabled = true;
         private float _timeSinceLastJump, _timeSinceDirectionChange, _timeSinceBuildPress, _timeSincePathSearch, _wanderAngle, _movement, _facingRequest, _stuckTime, _escapeDirection, _ceiling, _floor;
-        private AbstractLantern _strayLantern;
-        private Vector2 _strayLanternPreviousPosition;
 
         // The aptitude (0..1) scales awareness, prediction, jump rate and building speed.
         public AIPlayer(GameContext context, Ninja ninja, float aptitude)
@@ -79,14 +76,15 @@ namespace NinjaCrash.Game
                 }
                 return;
             }
-            // Keeps MinSkyDistance below the sky and MinOceanDistance above the ocean, within the level's AI altitudes.
             float ceiling = GameConstants.WorldBoundaries.North + _parameters.Wondering.MinSkyDistance, floor = NavigationGraph.WorldHeight;
             foreach (Ocean ocean in _context.GameEntities.GetEntities<Ocean>())
                 floor = Math.Min(floor, ocean.Altitude - _parameters.Wondering.MinOceanDistance);
             _ceiling = Math.Max(ceiling, _context.LevelTemplate.Campaign.MinAiAltitude ?? ceiling);
             _floor = Math.Min(floor, _context.LevelTemplate.Campaign.MaxAiAltitude ?? floor);
             Ninja enemy = FindNearest<Ninja>(_ninja.Position, GetAwareness(_parameters.EnemyAwarenessRadius), n => !n.IsDead && !n.IsRespawning && !n.IsWithdrawn && _ninja.IsEnemy(n), n => n.Position);
-            Vector2 target = enemy != null ? GetChaseTarget(enemy) : GetStrayLanternTarget(elapsedSeconds) ?? GetWanderTarget(elapsedSeconds);
+            var lantern = _ninja.LanternCount >= UsefulLanternCount ? null
+                : FindNearest<AbstractLantern>(_ninja.Position, GetAwareness(_parameters.StrayLanternAwarenessRadius), l => l.Owner == null, l => l.BodyPosition);
+            Vector2 target = enemy != null ? GetChaseTarget(enemy) : lantern?.BodyPosition ?? GetWanderTarget(elapsedSeconds);
             target.Y = _ceiling < _floor ? MathHelper.Clamp(target.Y, _ceiling, _floor) : (_ceiling + _floor) / 2f;
             MoveTowards(ref target, elapsedSeconds);
         }
@@ -166,19 +164,6 @@ namespace NinjaCrash.Game
             return target;
         }
 
-        private Vector2? GetStrayLanternTarget(float elapsedSeconds)
-        {
-            var lantern = _ninja.LanternCount >= UsefulLanternCount ? null
-                : FindNearest<AbstractLantern>(_ninja.Position, GetAwareness(_parameters.StrayLanternAwarenessRadius), l => l.Owner == null, l => l.BodyPosition);
-            Vector2 velocity = lantern != null && lantern == _strayLantern && elapsedSeconds > 0f
-                ? GetOffset(_strayLanternPreviousPosition, lantern.BodyPosition) / elapsedSeconds : Vector2.Zero;
-            _strayLantern = lantern;
-            if (lantern == null)
-                return null;
-            _strayLanternPreviousPosition = lantern.BodyPosition;
-            return lantern.BodyPosition + velocity * _parameters.StrayLanternLookAheadTime * _aptitude;
-        }
-
         private Vector2 GetWanderTarget(float elapsedSeconds)
         {
             var wandering = _parameters.Wondering;
@@ -248,7 +233,7 @@ namespace NinjaCrash.Game
             if (heading != Vector2.Zero)
                 direction += GetAvoidance(position, heading);
 
-            // Stuck for a second (e.g. lanterns caught under a platform): backs away for a second.
+            // Stuck (lanterns caught under a platform?): backs away.
             _stuckTime = _stuckTime < 0f || _ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f ? _stuckTime + elapsedSeconds : 0f;
             if (_stuckTime > 1f)
             {

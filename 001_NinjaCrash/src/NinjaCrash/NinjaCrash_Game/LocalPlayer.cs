@@ -17,9 +17,8 @@ namespace NinjaCrash.Game
         private readonly PlayerIndex _playerIndex;
         private readonly GamePadInputSource _input;
         private readonly Vibration _vibration;
-        private Vibration.TimedVibrationParameters _timedVibration;
         private float _vibrationTimeRemaining;
-        private Vector2 _motorSpeeds;
+        private Vector2 _timedSpeeds, _motorSpeeds;
         private Ninja _subscribedNinja;
 
         public LocalPlayer(GameContext context, PlayerIndex playerIndex)
@@ -58,20 +57,18 @@ namespace NinjaCrash.Game
                 ninja.ReleaseLanterns();
         }
 
-        // Timed vibrations (events) over the basic one of the ninja's state.
         public override void PostWorldStepUpdate(float elapsedSeconds)
         {
             var ninja = Ninja;
-            var timed = _timedVibration;
             _vibrationTimeRemaining -= elapsedSeconds;
-            Vector2 speeds = _vibrationTimeRemaining > 0 ? new Vector2(timed.LowFrequencyMotorSpeed, timed.HighFrequencyMotorSpeed) : Vector2.Zero;
+            Vector2 speeds = _vibrationTimeRemaining > 0 ? _timedSpeeds : Vector2.Zero;
             if (ninja != null && !ninja.IsDisposed)
             {
                 var state = ninja.State;
                 var basic = ninja.Burning ? _vibration.Burning : ninja.Pricked ? _vibration.Pricked
                     : state == NinjaState.Flying ? (ninja.LanternCount > 0 ? _vibration.Flying : _vibration.Falling)
                     : state == NinjaState.KiteChuting ? _vibration.KiteChuting
-                    : state == NinjaState.BuildingLantern ? _vibration.BuildingLantern : new Vibration.BasicVibrationParameters();
+                    : state == NinjaState.BuildingLantern ? _vibration.BuildingLantern : default;
                 speeds = Vector2.Max(speeds, new Vector2(basic.LowFrequencyMotorSpeed, basic.HighFrequencyMotorSpeed));
             }
             SetMotorSpeeds(speeds);
@@ -90,7 +87,7 @@ namespace NinjaCrash.Game
 
         private void Vibrate(Vibration.TimedVibrationParameters vibration)
         {
-            _timedVibration = vibration;
+            _timedSpeeds = new Vector2(vibration.LowFrequencyMotorSpeed, vibration.HighFrequencyMotorSpeed);
             _vibrationTimeRemaining = vibration.Duration;
         }
 

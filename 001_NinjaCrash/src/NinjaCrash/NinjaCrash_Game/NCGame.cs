@@ -12,34 +12,28 @@ using Launch = NinjaCrash.Game.LaunchParameters;
 
 namespace NinjaCrash.Game
 {
-    // Leads the player from one screen to the next; a screen change waits for the next frame.
     public sealed partial class NCGame : Microsoft.Xna.Framework.Game
     {
         private Audio _audio;
         private GridOverlay _gridOverlay;
         private DrawableGameComponent _screen, _nextScreen;
-        private bool _menusMusicPlaying;
         private Action _goTo;
         private PlayerIndex _initiatingPlayer;
         private GameType _gameType;
         private LevelId _goToLevel;
         private int _targetScore, _aiPlayers, _difficultyLevel;
         private float _aiAptitude;
-        private bool _friendlyFire;
+        private bool _friendlyFire, _menusMusicPlaying;
         private CharacterSelect _characterSelect;
 
         public NCGame()
         {
-            GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
+            var graphics = new GraphicsDeviceManager(this);
             int height = Launch.ScreenHeight > 0 ? Launch.ScreenHeight : 720;
             graphics.PreferredBackBufferHeight = height;
             graphics.PreferredBackBufferWidth = height * 16 / 9;
             graphics.IsFullScreen = Launch.FullScreen;
-            graphics.PreparingDeviceSettings += delegate(object sender, PreparingDeviceSettingsEventArgs e)
-            {
-                e.GraphicsDeviceInformation.Adapter = GraphicsAdapter.Adapters[Launch.GraphicsAdapter];
-            };
-            // A bad -goto, -gametype or -level is reported before the window opens.
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.Adapter = GraphicsAdapter.Adapters[Launch.GraphicsAdapter];
             if (Launch.GoTo != null) { _goTo = GoToTarget(Launch.GoTo); }
             _gameType = Parse("gametype", Launch.GameType, GameType.CrashMatch);
             _goToLevel = Parse("level", Launch.Level, LevelId.BrightLake);
@@ -62,18 +56,13 @@ namespace NinjaCrash.Game
             _audio.EffectsLevel = GameOptions.EffectsLevel;
             Guide.SimulateTrialMode = Launch.SimulateTrial;
             GameProgressTracker.Initialize(Content, Launch.ClearProgress);
-            Notifications notifications = new Notifications(this);
+            var notifications = new Notifications(this);
             Services.AddService(typeof(Notifications), notifications);
             Components.Add(notifications);
             base.Initialize();
-            if (Launch.DrawGrid)
-            {
-                _gridOverlay = new GridOverlay(this);
-                _gridOverlay.Initialize();
-            }
+            if (Launch.DrawGrid) { (_gridOverlay = new GridOverlay(this)).Initialize(); }
         }
 
-        // The first screen is chosen at the first update, when the pads are connected (for the sign-in of -goto).
         protected override void Update(GameTime gameTime)
         {
             if (_screen == null && _nextScreen == null)
@@ -88,11 +77,8 @@ namespace NinjaCrash.Game
             }
             if (_nextScreen != null)
             {
-                if (_screen != null)
-                {
-                    Components.Remove(_screen);
-                    _screen.Dispose();
-                }
+                Components.Remove(_screen);
+                _screen?.Dispose();
                 _screen = _nextScreen;
                 _nextScreen = null;
                 if (!Components.Contains(_screen)) { Components.Add(_screen); }
@@ -104,7 +90,7 @@ namespace NinjaCrash.Game
         {
             GraphicsDevice.Clear(Color.Black);
             base.Draw(gameTime);
-            if (_gridOverlay != null) { _gridOverlay.Draw(gameTime); }
+            _gridOverlay?.Draw(gameTime);
         }
 
         protected override void OnExiting(object sender, ExitingEventArgs args)
@@ -113,7 +99,6 @@ namespace NinjaCrash.Game
             base.OnExiting(sender, args);
         }
 
-        // The menus music goes on from one menu screen to the next.
         private void SetScreen(DrawableGameComponent screen, bool menusMusic)
         {
             _nextScreen = screen;
@@ -122,25 +107,21 @@ namespace NinjaCrash.Game
             _menusMusicPlaying = menusMusic;
         }
 
-        private void ShowSignIn(bool singlePane)
-        {
-            if (!Guide.IsVisible) { Guide.ShowSignIn(singlePane ? 1 : 4, false); }
-        }
+        private void ShowSignIn(bool singlePane) { if (!Guide.IsVisible) { Guide.ShowSignIn(singlePane ? 1 : 4, false); } }
 
         private void EnsureUserIsSignedIn() { ShowSignIn(true); }
 
         private void ShowLogo()
         {
-            Logo logo = new Logo(this, "parameters\\logo");
+            var logo = new Logo(this, "parameters\\logo");
             logo.Finished += delegate { ShowTitleScreen(); };
             SetScreen(logo, false);
         }
 
-        // The pad that pressed Start leads the menus.
         private void ShowTitleScreen()
         {
-            TitleScreen titleScreen = new TitleScreen(this);
-            titleScreen.StartPressed += delegate(TitleScreen sender, EventArgs e)
+            var titleScreen = new TitleScreen(this);
+            titleScreen.StartPressed += (sender, e) =>
             {
                 _initiatingPlayer = sender.PlayerIndex;
                 if (Gamer.SignedInGamers[_initiatingPlayer] == null) { EnsureUserIsSignedIn(); }
@@ -151,14 +132,14 @@ namespace NinjaCrash.Game
 
         private void ShowMenus(Menus.Page page)
         {
-            Menus menus = new Menus(this, _initiatingPlayer, page, _gameType);
-            menus.CampaignSelected += delegate(Menus sender, EventArgs e)
+            var menus = new Menus(this, _initiatingPlayer, page, _gameType);
+            menus.CampaignSelected += (sender, e) =>
             {
                 _gameType = GameType.Campaign;
                 _difficultyLevel = sender.DifficultyLevel;
                 ShowLevelSelect(LevelSelectMode.Campaign);
             };
-            menus.MultiplayerSelected += delegate(Menus sender, EventArgs e)
+            menus.MultiplayerSelected += (sender, e) =>
             {
                 _gameType = sender.GameType;
                 _targetScore = sender.TargetScore;
@@ -169,7 +150,7 @@ namespace NinjaCrash.Game
             };
             menus.NinjaSkillsSelected += delegate { ShowNinjaSkills(); };
             menus.HowToPlaySelected += delegate { ShowHowToPlay(); };
-            menus.OptionsChanged += delegate(Menus sender, OptionsChangedEventArgs e)
+            menus.OptionsChanged += (sender, e) =>
             {
                 GameOptions.MusicLevel = _audio.MusicLevel = e.MusicLevel;
                 GameOptions.EffectsLevel = _audio.EffectsLevel = e.EffectsLevel;
@@ -182,25 +163,21 @@ namespace NinjaCrash.Game
 
         private void ShowNinjaSkills()
         {
-            NinjaSkillsScreen ninjaSkills = new NinjaSkillsScreen(this, _initiatingPlayer);
-            ninjaSkills.Closed += delegate
-            {
-                GameProgressTracker.SaveAll();
-                ShowMainMenu();
-            };
+            var ninjaSkills = new NinjaSkillsScreen(this, _initiatingPlayer);
+            ninjaSkills.Closed += delegate { GameProgressTracker.SaveAll(); ShowMainMenu(); };
             SetScreen(ninjaSkills, true);
         }
 
         private void ShowHowToPlay()
         {
-            HowToPlayScreen howToPlay = new HowToPlayScreen(this, _initiatingPlayer);
+            var howToPlay = new HowToPlayScreen(this, _initiatingPlayer);
             howToPlay.Closed += delegate { ShowMainMenu(); };
             SetScreen(howToPlay, true);
         }
 
         private void ShowCharacterSelect()
         {
-            CharacterSelect characterSelect = new CharacterSelect(this, _initiatingPlayer, _gameType, _aiPlayers);
+            var characterSelect = new CharacterSelect(this, _initiatingPlayer, _gameType, _aiPlayers);
             characterSelect.Finished += delegate
             {
                 _characterSelect = characterSelect;
@@ -212,13 +189,13 @@ namespace NinjaCrash.Game
 
         private void ShowLevelSelect(LevelSelectMode mode)
         {
-            LevelSelect levelSelect = new LevelSelect(this, _initiatingPlayer, mode);
+            var levelSelect = new LevelSelect(this, _initiatingPlayer, mode);
             levelSelect.LevelSelected += delegate
             {
                 LevelId level = levelSelect.SelectedLevel;
                 if (mode == LevelSelectMode.Multiplayer)
                 {
-                    MultiplayerMatch match = CreateMultiplayerMatch(level);
+                    var match = CreateMultiplayerMatch(level);
                     for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
                     {
                         if (_characterSelect.IsPlaying(p)) { AddPlayer(match, p, _characterSelect.GetCharacterIndex(p), _characterSelect.GetTeam(p), _characterSelect.GetPlayerType(p)); }
@@ -236,10 +213,7 @@ namespace NinjaCrash.Game
             SetScreen(levelSelect, true);
         }
 
-        private MultiplayerMatch CreateMultiplayerMatch(LevelId level)
-        {
-            return new MultiplayerMatch(this, _initiatingPlayer, GetLevelParameters(LevelSelectMode.Multiplayer, level).TemplateAssetName, _gameType, _targetScore, _friendlyFire, _aiAptitude);
-        }
+        private MultiplayerMatch CreateMultiplayerMatch(LevelId level) { return new MultiplayerMatch(this, _initiatingPlayer, GetLevelParameters(LevelSelectMode.Multiplayer, level).TemplateAssetName, _gameType, _targetScore, _friendlyFire, _aiAptitude); }
 
         private void AddPlayer(MultiplayerMatch match, PlayerIndex playerIndex, int characterIndex, Team team, PlayerType playerType)
         {
@@ -249,12 +223,8 @@ namespace NinjaCrash.Game
 
         private void ShowLoadingScreen(Match match)
         {
-            match.Exited += delegate
-            {
-                GameProgressTracker.SaveAll();
-                ShowMainMenu();
-            };
-            LoadingScreen loadingScreen = new LoadingScreen(this, _initiatingPlayer, match);
+            match.Exited += delegate { GameProgressTracker.SaveAll(); ShowMainMenu(); };
+            var loadingScreen = new LoadingScreen(this, _initiatingPlayer, match);
             loadingScreen.Continued += delegate
             {
                 match.Enabled = match.Visible = true;
@@ -271,30 +241,26 @@ namespace NinjaCrash.Game
 
         private void ShowTrialScreen(TrialScreenMode mode, Action next)
         {
-            TrialScreen trialScreen = new TrialScreen(this, _initiatingPlayer, mode);
+            var trialScreen = new TrialScreen(this, _initiatingPlayer, mode);
             trialScreen.Closed += delegate { next(); };
             SetScreen(trialScreen, true);
         }
 
-        private MatchParameters.CampaignParameters Campaign
-        {
-            get { return Content.Load<MatchParameters>("gameparameters#" + Match.ParametersAssetName).Campaign; }
-        }
+        private MatchParameters.CampaignParameters Campaign => Content.Load<MatchParameters>("gameparameters#" + Match.ParametersAssetName).Campaign;
 
         private LevelSelectParameters.LevelParameters GetLevelParameters(LevelSelectMode mode, LevelId level)
         {
-            LevelSelectParameters parameters = Content.Load<LevelSelectParameters>(LevelSelect.ParametersAssetName);
+            var parameters = Content.Load<LevelSelectParameters>(LevelSelect.ParametersAssetName);
             return (mode == LevelSelectMode.Multiplayer ? parameters.MultiplayerLevels : parameters.CampaignLevels).Parameters[level];
         }
 
-        // Next comes the next level (through the trial screen in trial mode, and the midpoint cutscene), after the last the ending.
         private void StartCampaignLevel(LevelId level, PlayerIndex? contender2)
         {
-            CampaignMatch match = new CampaignMatch(this, _initiatingPlayer, contender2, GetLevelParameters(LevelSelectMode.Campaign, level).TemplateAssetName, _difficultyLevel);
+            var match = new CampaignMatch(this, _initiatingPlayer, contender2, GetLevelParameters(LevelSelectMode.Campaign, level).TemplateAssetName, _difficultyLevel);
             match.LevelCompleted += delegate
             {
                 GameProgressTracker.SaveAll();
-                MatchParameters.CampaignParameters campaign = Campaign;
+                var campaign = Campaign;
                 int next = Array.IndexOf(campaign.Levels, level) + 1;
                 if (next == campaign.Levels.Length)
                 {
@@ -310,8 +276,6 @@ namespace NinjaCrash.Game
             ShowLoadingScreen(match);
         }
 
-        // -goto: a screen (the level select is the campaign's), or a match set up by -level, -gametype, -players,
-        // -aiplayers, -aiaptitude, -targetscore and -friendlyfire: pads One to -players play, then AI players.
         private Action GoToTarget(string name)
         {
             switch (name.ToLowerInvariant())
@@ -333,7 +297,7 @@ namespace NinjaCrash.Game
                         StartCampaignLevel(_goToLevel, players > 1 ? (PlayerIndex?)PlayerIndex.Two : null);
                         return;
                     }
-                    MultiplayerMatch match = CreateMultiplayerMatch(_goToLevel);
+                    var match = CreateMultiplayerMatch(_goToLevel);
                     for (int i = 0; i < Math.Min(4, players + _aiPlayers); i++)
                     {
                         AddPlayer(match, (PlayerIndex)i, i, (Team)(i % 2), i < players ? PlayerType.Local : PlayerType.AI);
@@ -351,9 +315,6 @@ namespace NinjaCrash.Game
             return result;
         }
 
-        private static CommandLineArgumentsException BadArgument(string argumentName, string value)
-        {
-            return new CommandLineArgumentsException(string.Format("Argument \"{0}\" has an unknown value \"{1}\".", argumentName, value));
-        }
+        private static CommandLineArgumentsException BadArgument(string argumentName, string value) { return new CommandLineArgumentsException(string.Format("Argument \"{0}\" has an unknown value \"{1}\".", argumentName, value)); }
     }
 }

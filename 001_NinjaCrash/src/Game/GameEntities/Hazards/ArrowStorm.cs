@@ -18,9 +18,9 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             }
         }
 
-        private static readonly System.Random _random = new System.Random();
+        private static readonly System.Random _random = new();
         private readonly ArrowStormTemplate _template;
-        private readonly List<Arrow> _arrows = new List<Arrow>();
+        private readonly List<Arrow> _arrows = new();
         private Renderable _warning;
         private Blinker _blinker;
         private float _timeToStorm;
@@ -96,18 +96,15 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         private void SpawnArrow() {
             Vector4 region = _template.SpawnRegion;
             Arrow arrow = new Arrow { Body = _template.ArrowBody.CreateBody(_context.World, new Vector2(_random.NextFloat(region.X, region.Z), _random.NextFloat(region.Y, region.W)), this) };
-            arrow.Body.IgnoreGravity = true;
             arrow.Body.IsSensor = true;
             arrow.Body.LinearVelocity = new Vector2(0f, _template.FallSpeed);
             arrow.Body.OnCollision += (fixtureA, fixtureB, contact) => {
-                Ninja ninja = fixtureB.Body.UserData as Ninja;
-                if (ninja != null && !ninja.IsImmuneToArrowStorm && !ninja.IsDead)
+                if (fixtureB.Body.UserData is Ninja ninja && !ninja.IsImmuneToArrowStorm && !ninja.IsDead)
                     arrow.Victim = ninja;
-                arrow.HitSolid |= fixtureB.Body.UserData is FloatingPlatform || fixtureB.Body.UserData is Ocean;
+                arrow.HitSolid |= fixtureB.Body.UserData is FloatingPlatform or Ocean;
                 return false;
             };
             arrow.Sprite = _context.Scene.Add(_template.ArrowSprite, SceneDepth.Effects);
-            arrow.Sprite.Play(Animations.Default, true);
             _arrows.Add(arrow);
         }
 

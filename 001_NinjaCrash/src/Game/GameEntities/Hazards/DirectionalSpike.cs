@@ -67,8 +67,8 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             _coefficient1 = Vector2.Dot(_normal, localPosition);
             _coefficient2 = _coefficient1 + _parameters.CollisionVolumeRadius;
             FixtureFactory.AttachCircle(_parameters.CollisionVolumeRadius, 0f, body, localPosition, this).OnCollision += (fixtureA, fixtureB, contact) => {
-                if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1 && PiercedSomething != null)
-                    PiercedSomething(this, EventArgs.Empty);
+                if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1)
+                    PiercedSomething?.Invoke(this, EventArgs.Empty);
                 return true;
             };
         }

@@ -69,14 +69,12 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         private interface IState {
         }
 
-        // Orbits its owner while launching, flies off when released, falls inert at its first solid hit.
         private static readonly IState State_Launching = new LaunchingState();
         private static readonly IState State_Released = new ReleasedState();
         private static readonly IState State_Inert = new InertState();
         private static readonly IState State_Collected = new CollectedState();
 
         private WhirlrikenParameters _parameters;
-        private Body _body;
         private SpriteInstance _sprite;
         private SoundEffectInstance _soundEffect;
         private IState _state = State_Launching;
@@ -86,18 +84,12 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
             _direction = owner.CurrentFacingDirection == FacingDirection.Left ? -1 : 1;
         }
 
-        public void Collect() {
-            _state = State_Collected;
-        }
+        public void Collect() => _state = State_Collected;
 
-        public bool IsCollected {
-            get {
-                return _state == State_Collected;
-            }
-        }
+        public bool IsCollected => _state == State_Collected;
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
-            _parameters = _context.Content.Load<WhirlrikenParameters>("gameparameters#" + ParametersAssetName);
+            _parameters = Load<WhirlrikenParameters>(ParametersAssetName);
             CreateBody(_parameters.Physics.LethalFixture, _owner.Position);
             _body.IgnoreGravity = true;
             _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
@@ -129,9 +121,6 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
                 _body.Position = target;
             else if (elapsedSeconds > 0)
                 _body.LinearVelocity = (target - _body.Position) / elapsedSeconds;
-        }
-
-        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {

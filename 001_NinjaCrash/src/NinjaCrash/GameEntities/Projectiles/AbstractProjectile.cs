@@ -1,6 +1,9 @@
+using System;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Game.GameEntities.Hazards;
+using NinjaCrash.Templates.Physics;
+using NinjaCrash.Templates.Video;
 using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.GameEntities.Projectiles
@@ -10,12 +13,22 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         protected readonly GameContext _context;
         protected readonly Ninja _owner;
         protected readonly NinjaStateSnapshot _ownerState;
+        protected readonly Vector2 _position, _heading;
+        protected Body _body;
+        protected Renderable _renderable;
 
         protected AbstractProjectile(GameContext context, Ninja owner)
         {
             _context = context;
             _owner = owner;
             _ownerState = owner.CreateStateSnapshot();
+        }
+
+        protected AbstractProjectile(GameContext context, Ninja owner, Vector2 position, Vector2 heading)
+            : this(context, owner)
+        {
+            _position = position;
+            _heading = heading;
         }
 
         /// <summary>
@@ -32,10 +45,9 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             get { return _ownerState; }
         }
 
-        protected static object GetUserData(Fixture fixture)
-        {
-            return fixture.UserData ?? fixture.Body.UserData;
-        }
+        protected T Load<T>(string assetName) => _context.Content.Load<T>("gameparameters#" + assetName);
+
+        protected static object GetUserData(Fixture fixture) => fixture.UserData ?? fixture.Body.UserData;
 
         protected static bool IsOutsideWorld(Vector2 position)
         {
@@ -43,13 +55,25 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
                 || position.Y > GameEntityManager.SouthBorder || position.Y < GameConstants.WorldBoundaries.North - 1;
         }
 
-        // Places the renderable; removes the projectile once it has left the world.
-        protected void Follow(Body body, Renderable renderable)
+        protected void Create(BodyTemplate body, IRenderableTemplate renderable, float speed, OnCollisionEventHandler onCollision)
         {
-            if (IsOutsideWorld(body.Position))
+            _body = body.CreateBody(_context.World, _position, this);
+            _body.Rotation = (float)Math.Atan2(_heading.Y, _heading.X);
+            _body.LinearVelocity = _heading * speed;
+            _body.OnCollision += onCollision;
+            _renderable = _context.Scene.Add(renderable, SceneDepth.Effects);
+        }
+
+        public void PreWorldStepUpdate(float elapsedSeconds) { }
+
+        public void PostWorldStepUpdate(float elapsedSeconds) { }
+
+        public void PreSceneDrawUpdate(float elapsedSeconds)
+        {
+            if (IsOutsideWorld(_body.Position))
                 _context.GameEntities.Remove((IGameEntity)this);
-            renderable.Position = body.Position * GameConstants.PixelsPerMeter;
-            renderable.Rotation = body.Rotation;
+            _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
+            _renderable.Rotation = _body.Rotation;
         }
 
         // A hit on anything but a ninja or a lantern: sinks in the ocean; true if solid.
@@ -61,10 +85,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             return !(fixture.IsSensor || other is Ocean || other is IProjectile || other is IHazard);
         }
 
-        protected bool CanHurt(Ninja ninja, bool lethalToOwner)
-        {
-            return ninja == null || (ninja == _owner ? lethalToOwner : _owner.IsEnemy(ninja));
-        }
+        protected bool CanHurt(Ninja ninja, bool lethalToOwner) => ninja == null || (ninja == _owner ? lethalToOwner : _owner.IsEnemy(ninja));
 
         protected void TryPickUp(Ninja ninja, PowerupType powerup)
         {

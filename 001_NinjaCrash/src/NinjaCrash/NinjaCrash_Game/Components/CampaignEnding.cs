@@ -109,7 +109,7 @@ namespace NinjaCrash.Game.Components
         {
             StopCreditMessage(index);
             var credits = ((CampaignEndingParameters)_parameters).Credits;
-            List<Renderable> renderables = _creditMessages[index];
+            var renderables = _creditMessages[index];
             foreach (var template in content.Renderables)
             {
                 var renderable = _creditsScene.Add(template, SceneDepth.HUD);

@@ -22,7 +22,7 @@ namespace NinjaCrash.Game.Components
     {
         private readonly int _difficultyLevel;
         private readonly List<Contender> _players = new List<Contender>();
-        private readonly List<Contender> _crashedPlayers = new List<Contender>();
+        private readonly HashSet<Contender> _crashedPlayers = new HashSet<Contender>();
         private readonly List<PlayerHud> _playerHuds = new List<PlayerHud>();
         private readonly List<SkinLoader> _skinLoaders = new List<SkinLoader>();
         private PlayerIndex? _contender2;
@@ -70,14 +70,12 @@ namespace NinjaCrash.Game.Components
             _players.Clear();
             _crashedPlayers.Clear();
             _playerHuds.Clear();
-            _enemyCountDownBackDrop = null;
             _nextEnemy = _pendingSpawns = _enemiesKilled = 0;
             _levelWon = _levelLost = false;
-            AddPlayer(_initiatingPlayer, _level.Campaign.Player1StartPointIndex);
+            AddPlayer(_initiatingPlayer);
             if (_contender2.HasValue)
-                AddPlayer(_contender2.Value, _level.Campaign.Player2StartPointIndex);
+                AddPlayer(_contender2.Value);
             _secondPlayerJoinPrompt = _scene.Add(Campaign.SecondPlayerJoinPrompt, SceneDepth.HUD);
-            _secondPlayerJoinPrompt.Visible = !_contender2.HasValue;
             _cheddarmancer = _context.GameEntities.GetEntities<Cheddarmancer>().FirstOrDefault();
             _context.Timeline.AddEvent(() => ShowMessage(_parameters.Messages.GetReady, () =>
             {
@@ -91,12 +89,12 @@ namespace NinjaCrash.Game.Components
                     : new SkinLoader(_content, _ninjaParameters.Characters[character].PlayerSprite));
         }
 
-        private void AddPlayer(PlayerIndex playerIndex, int startPointIndex)
+        private void AddPlayer(PlayerIndex playerIndex)
         {
             var contender = AddContender(playerIndex, Campaign.PlayableCharacterIndices[_players.Count], (int)Team.Ninja,
                 _parameters.StartingLifeCount[(int)GameType.Campaign], Campaign.PlayerLanternCount);
             contender.Player = new LocalPlayer(_context, playerIndex);
-            SpawnNinja(contender, _level.SpawnPoints[startPointIndex]).ShowPrompts = true;
+            SpawnNinja(contender, _level.SpawnPoints[_players.Count == 0 ? _level.Campaign.Player1StartPointIndex : _level.Campaign.Player2StartPointIndex]).ShowPrompts = true;
             _players.Add(contender);
             var stats = _parameters.Hud.PlayerStats;
             Vector2 position = stats.Positions[GameConstants.MaxCampaignPlayers - 1][_players.Count - 1];
@@ -114,9 +112,7 @@ namespace NinjaCrash.Game.Components
                     ImageAssetName = image.ImageAssetName,
                     Region = Campaign.LifeIconRenderableRegion,
                     Origin = image.Origin,
-                    Scale = image.Scale,
-                    Color = image.Color,
-                    RelativeDepth = image.RelativeDepth
+                    Color = image.Color
                 }
             });
             AddHudRenderable(_parameters.Hud.GamePadIcons[(int)playerIndex], position);
@@ -124,14 +120,14 @@ namespace NinjaCrash.Game.Components
 
         public override void Update(GameTime gameTime)
         {
-            foreach (var loader in _skinLoaders)
-                loader.Dispose();
+            _skinLoaders.ForEach(loader => loader.Dispose());
             _skinLoaders.Clear();
             base.Update(gameTime);
         }
 
         protected override void OnMatchUpdate(float elapsedSeconds)
         {
+            _secondPlayerJoinPrompt.Visible = !_contender2.HasValue && CanPause;
             if (_levelLost)
                 _matchLostMenu.Update(GamePadInputSource.FromPlayerIndex(_initiatingPlayer), elapsedSeconds);
             else if (_playersEnabled && !_levelWon)
@@ -141,8 +137,7 @@ namespace NinjaCrash.Game.Components
                 if (joining != null)
                 {
                     _contender2 = joining.PlayerIndex;
-                    _secondPlayerJoinPrompt.Visible = false;
-                    AddPlayer(joining.PlayerIndex, _level.Campaign.Player2StartPointIndex);
+                    AddPlayer(joining.PlayerIndex);
                 }
                 UpdateEnemySpawns();
                 CheckForLevelEnd();
@@ -196,7 +191,6 @@ namespace NinjaCrash.Game.Components
             if (!_players.Exists(player => player.Lives != 0 || !player.Ninja.IsDead))
             {
                 _levelLost = true;
-                _secondPlayerJoinPrompt.Visible = false;
                 ShowMessage(Campaign.FailureMessage, _matchLostMenu.Show);
                 return;
             }
@@ -210,7 +204,6 @@ namespace NinjaCrash.Game.Components
                     return;
             }
             _levelWon = true;
-            _secondPlayerJoinPrompt.Visible = false;
             _players.ForEach(player => player.Ninja.Winner = true);
             _context.Timeline.AddEvent(() => ShowMessage(_parameters.Messages.End, () =>
             {
@@ -224,8 +217,7 @@ namespace NinjaCrash.Game.Components
         {
             if (victim.Team == (int)Team.Ninja)
             {
-                if (!_crashedPlayers.Contains(victim))
-                    _crashedPlayers.Add(victim);
+                _crashedPlayers.Add(victim);
                 return;
             }
             _enemiesKilled++;
@@ -269,7 +261,7 @@ namespace NinjaCrash.Game.Components
                 var contender = hud.Contender;
                 hud.ScoreText.Text = contender.Score.ToString();
                 hud.NoLivesIcon.Visible = contender.Lives == 0;
-                List<Renderable> spares = hud.SpareNinjaIcons;
+                var spares = hud.SpareNinjaIcons;
                 for (; spares.Count > Math.Max(contender.Lives - 1, 0); spares.RemoveAt(spares.Count - 1))
                     spares[spares.Count - 1].Dispose();
                 while (spares.Count < contender.Lives - 1)

@@ -27,7 +27,7 @@ namespace NinjaCrash.Game.Components
         protected CutsceneParameters _parameters;
         private ColorTween _fade;
         private Renderable _fadeOverlay;
-        private bool _musicStarted, _finished, _disposed;
+        private bool _finished, _disposed;
 
         public event NinjaCrash.EventHandler<Cutscene, EventArgs> Finished;
 
@@ -55,6 +55,8 @@ namespace NinjaCrash.Game.Components
             foreach (var fade in _parameters.Fades)
                 _timeline.AddEvent(() => _fade = new ColorTween(fade.FromColor, fade.ToColor, fade.Duration), fade.StartTime);
             _timeline.AddEvent(Finish, _parameters.FinishTime);
+            if (_parameters.MusicAssetName != null)
+                _timeline.AddEvent(() => _audio.PlayMusic(_parameters.MusicAssetName), 0f);
         }
 
         public override void Update(GameTime gameTime)
@@ -62,9 +64,6 @@ namespace NinjaCrash.Game.Components
             if (_finished)
                 return;
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            if (!_musicStarted && _parameters.MusicAssetName != null)
-                _audio.PlayMusic(_parameters.MusicAssetName);
-            _musicStarted = true;
             var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             if (input.IsButtonPressed(Buttons.Start) || input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.B))
                 Finish();

@@ -39,11 +39,8 @@ namespace NinjaCrash.Game.Components
         public override void Update(GameTime gameTime)
         {
             _scene.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
-            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
-            if ((input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back) || input.IsButtonPressed(Buttons.A)) && Closed != null)
-            {
-                Closed(this, EventArgs.Empty);
-            }
+            var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            if (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back) || input.IsButtonPressed(Buttons.A)) { Closed?.Invoke(this, EventArgs.Empty); }
         }
 
         protected override void Dispose(bool disposing)

@@ -17,7 +17,7 @@ namespace NinjaCrash.Game.Components
     {
         public const string ParametersAssetName = "gameparameters#parameters\\levelselect";
 
-        private static readonly Random _random = new Random();
+        private static readonly Random _random = new();
 
         private readonly LevelSelectMode _mode;
         private readonly PlayerIndex _playerIndex;
@@ -42,17 +42,17 @@ namespace NinjaCrash.Game.Components
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            LevelSelectParameters parameters = _content.Load<LevelSelectParameters>(ParametersAssetName);
+            var parameters = _content.Load<LevelSelectParameters>(ParametersAssetName);
             _levels = _mode == LevelSelectMode.Multiplayer ? parameters.MultiplayerLevels : parameters.CampaignLevels;
             _scene = new Scene(GraphicsDevice, _content);
             Array.ForEach(parameters.Backgrounds, background => _scene.Add(background, SceneDepth.Background));
             Array.ForEach(parameters.Foregrounds, foreground => _scene.Add(foreground, SceneDepth.HUD));
             _scene.Add(parameters.PlayerIcons[(int)_playerIndex], SceneDepth.HUD).Position = parameters.PlayerIconPosition;
-            foreach (LevelId[] row in _levels.Positions)
+            foreach (var row in _levels.Positions)
             {
                 foreach (LevelId level in row)
                 {
-                    LevelSelectParameters.LevelParameters levelParameters = _levels.Parameters[level];
+                    var levelParameters = _levels.Parameters[level];
                     Renderable renderable = _scene.Add(levelParameters.Renderable, SceneDepth.HUD);
                     if (!IsPlayable(level)) { renderable.Color = parameters.LockedColor; }
                     if (!IsUnlocked(level) && levelParameters.LockedIcon != null)
@@ -68,38 +68,30 @@ namespace NinjaCrash.Game.Components
 
         private bool IsUnlocked(LevelId level)
         {
-            GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
-            return tracker != null ? tracker.IsLevelUnlocked(level, _levels.Parameters[level]) : _levels.Parameters[level].UnlockedAtStart;
+            var tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
+            return tracker?.IsLevelUnlocked(level, _levels.Parameters[level]) ?? _levels.Parameters[level].UnlockedAtStart;
         }
 
-        private bool IsPlayable(LevelId level)
-        {
-            return IsUnlocked(level) && (!Guide.IsTrialMode || _levels.Parameters[level].AvailableInTrial);
-        }
+        private bool IsPlayable(LevelId level) { return IsUnlocked(level) && (!Guide.IsTrialMode || _levels.Parameters[level].AvailableInTrial); }
 
-        // Random picks one of the playable levels.
         public override void Update(GameTime gameTime)
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _timeline.AddTime(elapsedSeconds);
             _scene.Update(elapsedSeconds);
-            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             LevelId[][] positions = _levels.Positions;
             LevelId level = positions[_row][_column];
             if ((input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) && IsPlayable(level))
             {
-                List<LevelId> levels = new List<LevelId>();
+                var levels = new List<LevelId>();
                 Array.ForEach(positions, row => levels.AddRange(Array.FindAll(row, l => l != LevelId.Random && IsPlayable(l))));
                 SelectedLevel = level == LevelId.Random ? levels[_random.Next(levels.Count)] : level;
-                if (LevelSelected != null) { LevelSelected(this, EventArgs.Empty); }
+                LevelSelected?.Invoke(this, EventArgs.Empty);
             }
-            else if ((input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back)) && Cancelled != null)
-            {
-                Cancelled(this, EventArgs.Empty);
-            }
-            bool upOrDown = input.IsUpPressed || input.IsDownPressed;
+            else if (input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back)) { Cancelled?.Invoke(this, EventArgs.Empty); }
             _row = MathHelper.Clamp(_row + (input.IsUpPressed ? -1 : input.IsDownPressed ? 1 : 0), 0, positions.Length - 1);
-            _column = MathHelper.Clamp(_column + (upOrDown ? 0 : input.IsLeftPressed ? -1 : input.IsRightPressed ? 1 : 0), 0, positions[_row].Length - 1);
+            _column = MathHelper.Clamp(_column + (input.IsUpPressed || input.IsDownPressed ? 0 : input.IsLeftPressed ? -1 : input.IsRightPressed ? 1 : 0), 0, positions[_row].Length - 1);
             _selector.Position = _levels.Parameters[positions[_row][_column]].Renderable.Position;
         }
 

@@ -10,7 +10,6 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // Shows a tip while the match loads (added to the game's components, hidden and disabled), then waits for the player.
     public sealed partial class LoadingScreen : DrawableGameComponent
     {
         private static readonly Random _random;
@@ -46,11 +45,11 @@ namespace NinjaCrash.Game.Components
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _scene.Update(elapsedSeconds);
-            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             if (_continuePromptBlinker != null)
             {
                 _continuePromptBlinker.Update(elapsedSeconds);
-                if ((input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) && Continued != null) { Continued(this, EventArgs.Empty); }
+                if (input.IsButtonPressed(Buttons.A) || input.IsButtonPressed(Buttons.Start)) { Continued?.Invoke(this, EventArgs.Empty); }
             }
             else if (_drawn)
             {

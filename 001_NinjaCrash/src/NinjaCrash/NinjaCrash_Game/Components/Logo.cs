@@ -8,7 +8,6 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // The logo fades in, stays, then fades out.
     public sealed partial class Logo : DrawableGameComponent
     {
         private readonly string _parametersAssetName;
@@ -41,9 +40,9 @@ namespace NinjaCrash.Game.Components
             _time += elapsedSeconds;
             float fadeOut = (_time - _parameters.FadeInDuration - _parameters.PauseDuration) / _parameters.FadeOutDuration;
             _sprite.Color = new Vector4(1f, 1f, 1f, MathHelper.Clamp(Math.Min(_time / _parameters.FadeInDuration, 1f - fadeOut), 0f, 1f));
-            if (fadeOut >= 1f && Finished != null)
+            if (fadeOut >= 1f)
             {
-                Finished(this, EventArgs.Empty);
+                Finished?.Invoke(this, EventArgs.Empty);
                 Finished = null;
             }
         }

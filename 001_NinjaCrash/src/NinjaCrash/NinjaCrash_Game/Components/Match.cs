@@ -207,7 +207,6 @@ namespace NinjaCrash.Game.Components
             return menu;
         }
 
-        // Item ids of the pause and match over/lost menus: 0 resume, 1 restart, 2 quit.
         private void menu_SelectionMade(Menu sender, EventArgs e)
         {
             if (sender.SelectedId == 0)
@@ -256,8 +255,7 @@ namespace NinjaCrash.Game.Components
             ninja.LanternCollected += sender => GetProgressTracker(contender)?.OnLanternCollected();
             _context.GameEntities.Add(ninja);
             contender.Ninja = ninja;
-            if (contender.Player != null)
-                contender.Player.Ninja = ninja;
+            contender.Player?.Ninja = ninja;
             return ninja;
         }
 
@@ -299,26 +297,16 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        protected GameProgressTracker GetProgressTracker(Contender contender)
-        {
-            return contender.Player is LocalPlayer ? GameProgressTracker.FromPlayerIndex(contender.PlayerIndex) : null;
-        }
+        protected GameProgressTracker GetProgressTracker(Contender contender) =>
+            contender.Player is LocalPlayer ? GameProgressTracker.FromPlayerIndex(contender.PlayerIndex) : null;
 
         protected void ShowMessage(MatchParameters.SpriteMessageParameters message, Action onClosed)
         {
             var renderable = _scene.Add(message.Renderable, SceneDepth.HUD);
-            var sprite = renderable as SpriteInstance;
             _audio.Play(message.SoundEffect);
-            _context.Timeline.AddEvent(() => _audio.Play(message.SoundEffect2), message.SoundEffect2Delay);
             _context.Timeline.AddEvent(() =>
             {
-                if (sprite != null && message.CloseAnimationName != null)
-                {
-                    sprite.Play(new StringId(message.CloseAnimationName), false);
-                    _context.Timeline.AddEvent(sprite.Dispose, sprite.AnimationDuration / sprite.PlaybackRate);
-                }
-                else
-                    renderable.Dispose();
+                renderable.Dispose();
                 onClosed?.Invoke();
             }, message.Duration);
         }
@@ -337,7 +325,7 @@ namespace NinjaCrash.Game.Components
 
             public PlayerIndex PlayerIndex;
             public int CharacterIndex, Team, LanternCount, Score, KillMultiplierCount;
-            // Lives left, counting the current ninja; negative for no limit.
+            // < 0: no limit
             public int Lives;
             public Player Player;
             public Ninja Ninja;

@@ -14,30 +14,19 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class Menus : DrawableGameComponent
     {
-        // Menu item ids of the main menu; the multiplayer game type menu's ids are the GameType values.
         private const int CampaignMenuItem = 0, MultiplayerMenuItem = 1, NinjaSkillsMenuItem = 2, HowToPlayMenuItem = 3, OptionsMenuItem = 4, QuitMenuItem = 5;
 
-        // Screen item ids of the setup and options screens; the AI aptitude list's ids are tenths of the aptitude.
         private const int TargetScoreItem = 0, AIPlayersItem = 1, AIAptitudeItem = 2, FriendlyFireItem = 3, DifficultyItem = 4, MusicLevelItem = 5, EffectsLevelItem = 6;
 
-        internal enum Page
-        {
-            MainMenu,
-            CampaignSetup,
-            MultiplayerGameType,
-            MultiplayerSetup,
-            Options,
-            QuitConfirmation
-        }
+        internal enum Page { MainMenu, CampaignSetup, MultiplayerGameType, MultiplayerSetup, Options, QuitConfirmation }
 
         private readonly PlayerIndex _playerIndex;
         private Page _page;
         private GameType _gameType;
         private ContentManager _content;
         private Scene _scene;
-        private Menu _mainMenu;
-        private Menu _multiplayerGameTypeMenu;
-        // The setup screens by GameType value (Campaign: the campaign setup), then the options screen.
+        private Menu _mainMenu, _multiplayerGameTypeMenu;
+        // By GameType value (Campaign: the campaign setup), then the options screen.
         private Screen[] _screens;
         private ScreenTemplate[] _screenTemplates;
         private Renderable[] _quitConfirmation;
@@ -65,43 +54,40 @@ namespace NinjaCrash.Game.Components
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
             Audio audio = (Audio)Game.Services.GetService(typeof(Audio));
-            MenusParameters parameters = _content.Load<MenusParameters>("gameparameters#parameters\\menus");
+            var parameters = _content.Load<MenusParameters>("gameparameters#parameters\\menus");
             _scene = new Scene(GraphicsDevice, _content);
             Array.ForEach(parameters.Backgrounds, background => _scene.Add(background, SceneDepth.Background));
             _scene.Add(parameters.PlayerIcons[(int)_playerIndex], SceneDepth.HUD).Position = parameters.PlayerIconPosition;
             _mainMenu = new Menu(_content, _scene, audio, parameters.MainMenu);
             _mainMenu.SelectionMade += mainMenu_SelectionMade;
             _multiplayerGameTypeMenu = new Menu(_content, _scene, audio, parameters.MultiplayerGameTypeMenu);
-            _multiplayerGameTypeMenu.SelectionMade += delegate(Menu sender, EventArgs e)
+            _multiplayerGameTypeMenu.SelectionMade += (sender, e) =>
             {
                 _gameType = (GameType)sender.SelectedId;
                 ShowPage(Page.MultiplayerSetup);
             };
             _multiplayerGameTypeMenu.SelectionCancelled += multiplayerGameTypeMenu_SelectionCancelled;
-            _screenTemplates = new ScreenTemplate[]
+            _screenTemplates = new[]
             {
                 parameters.CrashMatchSetupScreen, parameters.TeamCrashMatchSetupScreen, parameters.LastNinjaStandingSetupScreen,
                 parameters.LastTeamStandingSetupScreen, parameters.CampaignSetupScreen, parameters.OptionsScreen
             };
             _screens = Array.ConvertAll(_screenTemplates, template => new Screen(_content, _scene, audio, template));
-            foreach (Screen screen in _screens)
+            foreach (var screen in _screens)
             {
                 screen.CommandIssued += screen_CommandIssued;
                 screen.Cancelled += delegate { ShowPage(_page == Page.MultiplayerSetup ? Page.MultiplayerGameType : Page.MainMenu); };
             }
-            _screens[5].ScreenItemValueChanged += delegate(Screen sender, ScreenItemValueChangedEventArgs e)
+            _screens[5].ScreenItemValueChanged += (sender, e) =>
             {
-                if (OptionsChanged != null) { OptionsChanged(this, new OptionsChangedEventArgs(_playerIndex, sender.GetValue(MusicLevelItem), sender.GetValue(EffectsLevelItem))); }
+                OptionsChanged?.Invoke(this, new OptionsChangedEventArgs(_playerIndex, sender.GetValue(MusicLevelItem), sender.GetValue(EffectsLevelItem)));
             };
             _quitConfirmation = Array.ConvertAll(parameters.QuitConfirmationRenderables, template => _scene.Add(template, SceneDepth.HUD));
             _howToPlayNewTag = _scene.Add(parameters.HowToPlayNewTag, SceneDepth.HUD);
             ShowPage(_page);
         }
 
-        private Screen CurrentScreen
-        {
-            get { return _page == Page.Options ? _screens[5] : _page == Page.CampaignSetup ? _screens[4] : _page == Page.MultiplayerSetup ? _screens[(int)_gameType] : null; }
-        }
+        private Screen CurrentScreen => _page == Page.Options ? _screens[5] : _page == Page.CampaignSetup ? _screens[4] : _page == Page.MultiplayerSetup ? _screens[(int)_gameType] : null;
 
         private void ShowPage(Page page)
         {
@@ -117,7 +103,7 @@ namespace NinjaCrash.Game.Components
                 _screens[5].SetValue(MusicLevelItem, GameOptions.MusicLevel);
                 _screens[5].SetValue(EffectsLevelItem, GameOptions.EffectsLevel);
             }
-            if (CurrentScreen != null) { CurrentScreen.Show(); }
+            CurrentScreen?.Show();
         }
 
         private void GoToMainMenu() { ShowPage(Page.MainMenu); }
@@ -126,7 +112,7 @@ namespace NinjaCrash.Game.Components
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _scene.Update(elapsedSeconds);
-            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
             if (_page == Page.MainMenu) { _mainMenu.Update(input, elapsedSeconds); }
             else if (_page == Page.MultiplayerGameType) { _multiplayerGameTypeMenu.Update(input, elapsedSeconds); }
             else if (_page != Page.QuitConfirmation) { CurrentScreen.Update(input, elapsedSeconds); }
@@ -148,10 +134,9 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        // The setup screens of the games played for lives have no target score, those without teams no friendly fire.
         private void screen_CommandIssued(Screen sender, CommandIssuedEventArgs e)
         {
-            ScreenTemplate.IScreenItemTemplate[] items = _screenTemplates[Array.IndexOf(_screens, sender)].ScreenItems;
+            var items = _screenTemplates[Array.IndexOf(_screens, sender)].ScreenItems;
             if (sender == _screens[5]) { GoToMainMenu(); }
             else if (sender == _screens[4])
             {
@@ -169,10 +154,7 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        private void Raise(EventHandler<Menus, EventArgs> handler)
-        {
-            if (handler != null) { handler(this, EventArgs.Empty); }
-        }
+        private void Raise(EventHandler<Menus, EventArgs> handler) { handler?.Invoke(this, EventArgs.Empty); }
 
         private void multiplayerGameTypeMenu_SelectionCancelled(Menu sender, EventArgs e)
         {

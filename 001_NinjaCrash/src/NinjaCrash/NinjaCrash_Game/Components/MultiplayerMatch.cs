@@ -63,14 +63,11 @@ namespace NinjaCrash.Game.Components
             _joinedPlayers.Add(new JoinedPlayer { PlayerIndex = playerIndex, CharacterIndex = characterIndex, Team = team, PlayerType = playerType });
         }
 
-        private bool UsesLives { get { return _parameters.StartingLifeCount[(int)GameType] > 0; } }
+        private bool UsesLives => _parameters.StartingLifeCount[(int)GameType] > 0;
 
-        protected override bool CanPause { get { return !_matchOver; } }
+        protected override bool CanPause => !_matchOver;
 
-        private int TeamValue(int team)
-        {
-            return _contenders.Where(contender => contender.Team == team).Sum(contender => UsesLives ? contender.Lives : contender.Score);
-        }
+        private int TeamValue(int team) => _contenders.Where(c => c.Team == team).Sum(c => UsesLives ? c.Lives : c.Score);
 
         protected override void OnBegin()
         {
@@ -83,18 +80,17 @@ namespace NinjaCrash.Game.Components
             _targetScore = _initialTargetScore;
             _matchOver = _matchOverMenuEnabled = _suddenDeath = false;
 
-            // In free-for-all types players alternate between the two sides.
             var start = _level.Multiplayer;
             int[][] sides = { new[] { start.NinjaStartPoint1Index, start.NinjaStartPoint2Index }, new[] { start.UndeadStartPoint1Index, start.UndeadStartPoint2Index } };
             int[] sideCounts = new int[2];
             _joinedPlayers.Sort(new JoinedPlayerComparer().Compare);
             for (int i = 0; i < _joinedPlayers.Count; i++)
             {
-                JoinedPlayer joined = _joinedPlayers[i];
+                var joined = _joinedPlayers[i];
                 int side = GameType.IsTeamGameType() ? joined.Team : i % 2;
-                Contender contender = AddContender(joined.PlayerIndex, joined.CharacterIndex, joined.Team,
+                var contender = AddContender(joined.PlayerIndex, joined.CharacterIndex, joined.Team,
                     _parameters.StartingLifeCount[(int)GameType], multiplayer.GameTypes[GameType].LanternCount);
-                Ninja ninja = SpawnNinja(contender, _level.SpawnPoints[sides[side][sideCounts[side]++]]);
+                var ninja = SpawnNinja(contender, _level.SpawnPoints[sides[side][sideCounts[side]++]]);
                 contender.Player = joined.PlayerType == PlayerType.Local
                     ? new LocalPlayer(_context, joined.PlayerIndex) { Ninja = ninja }
                     : (Player)new AIPlayer(_context, ninja, _aiAptitude);
@@ -133,10 +129,10 @@ namespace NinjaCrash.Game.Components
             UpdateHud();
         }
 
-        // Sudden death when the last ninjas all die at once (one more life each) or leaders tie at the target score.
+        // Sudden death when the last ninjas die at once (one more life each) or leaders tie.
         private void CheckForWinner()
         {
-            var teams = _contenders.Select(contender => contender.Team).Distinct().OrderByDescending(TeamValue).ToList();
+            var teams = _contenders.Select(c => c.Team).Distinct().OrderByDescending(TeamValue).ToList();
             int best = TeamValue(teams[0]), second = teams.Count > 1 ? TeamValue(teams[1]) : 0;
             if (UsesLives ? best > 0 && second == 0 : best >= _targetScore && second < best)
                 EndMatch(teams[0]);
@@ -159,13 +155,13 @@ namespace NinjaCrash.Game.Components
             _matchOver = true;
             _playersEnabled = false;
             bool teams = GameType.IsTeamGameType();
-            var winners = _contenders.Where(contender => contender.Team == winningTeam).ToList();
+            var winners = _contenders.Where(c => c.Team == winningTeam).ToList();
             foreach (Contender contender in winners)
                 contender.Ninja.Winner |= !contender.Ninja.IsDead;
             foreach (Contender contender in _contenders)
             {
                 var tracker = GetProgressTracker(contender);
-                tracker?.OnMultiplayerMatchCompleted(Level, _contenders.Count(other => other.Player is LocalPlayer));
+                tracker?.OnMultiplayerMatchCompleted(Level, _contenders.Count(c => c.Player is LocalPlayer));
                 if (tracker == null || contender.Team != winningTeam)
                     continue;
                 if (!teams)
@@ -179,7 +175,7 @@ namespace NinjaCrash.Game.Components
             ShowMessage(_parameters.Messages.End, () =>
             {
                 var winner = _parameters.Messages.Winner;
-                BitmapText text = _scene.Add(winner.Text, SceneDepth.HUD);
+                var text = _scene.Add(winner.Text, SceneDepth.HUD);
                 text.Text = string.Format(winner.Text.String,
                     teams ? ((Team)winningTeam).ToString().ToUpperInvariant() : GetName(winners[0]));
                 _winnerMessage = text;
@@ -198,10 +194,8 @@ namespace NinjaCrash.Game.Components
 
         private string GetName(Contender contender)
         {
-            SignedInGamer gamer = Gamer.SignedInGamers[contender.PlayerIndex];
-            if (contender.Player is LocalPlayer && gamer != null && !LaunchParameters.NoGamerTags)
-                return gamer.Gamertag;
-            return string.Format(_parameters.Hud.PlayerStats.NameText.String, (int)contender.PlayerIndex + 1);
+            var gamer = Gamer.SignedInGamers[contender.PlayerIndex];
+            return contender.Player is LocalPlayer && gamer != null && !LaunchParameters.NoGamerTags ? gamer.Gamertag : string.Format(_parameters.Hud.PlayerStats.NameText.String, (int)contender.PlayerIndex + 1);
         }
 
         private void CreateHud()
@@ -221,7 +215,7 @@ namespace NinjaCrash.Game.Components
                 _scene.Add(hud.TeamScoreSeparator, SceneDepth.HUD);
             for (int i = 0; i < _contenders.Count; i++)
             {
-                Contender contender = _contenders[i];
+                var contender = _contenders[i];
                 Vector2 position = teams
                     ? hud.TeamStats[contender.Team].Position + hud.TeamStats[contender.Team].PlayerPositions[teamSlots[contender.Team]++]
                     : stats.Positions[_contenders.Count - 1][i];
@@ -243,8 +237,8 @@ namespace NinjaCrash.Game.Components
             var inventory = _parameters.Hud.PlayerStats.Inventory;
             for (int i = 0; i < _contenders.Count; i++)
             {
-                Contender contender = _contenders[i];
-                PlayerStats stats = _playerStats[i];
+                var contender = _contenders[i];
+                var stats = _playerStats[i];
                 stats.ScoreText.Text = (UsesLives ? contender.Lives : contender.Score).ToString();
                 stats.NoLivesIcon.Visible = contender.Lives == 0;
                 PowerupType?[] powerups = { contender.Ninja.OnDemandPowerupType, contender.Ninja.AutoActivatePowerupType };

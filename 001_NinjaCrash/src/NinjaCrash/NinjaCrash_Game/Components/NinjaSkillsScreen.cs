@@ -18,8 +18,8 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class NinjaSkillsScreen : DrawableGameComponent
     {
-        private readonly List<Renderable> _playerRenderables = new List<Renderable>();
-        private readonly List<GameProgressTracker> _viewed = new List<GameProgressTracker>();
+        private readonly List<Renderable> _playerRenderables = new();
+        private readonly List<GameProgressTracker> _viewed = new();
         private PlayerIndex _playerIndex;
         private ContentManager _content;
         private Scene _scene;
@@ -60,24 +60,23 @@ namespace NinjaCrash.Game.Components
             ShowPlayer(_playerIndex);
         }
 
-        // The recently unlocked skills of each player shown lose their "new" mark when the screen closes.
         private void ShowPlayer(PlayerIndex playerIndex)
         {
-            GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(playerIndex);
+            var tracker = GameProgressTracker.FromPlayerIndex(playerIndex);
             _playerIndex = playerIndex;
             if (tracker != null) { _viewed.Add(tracker); }
             _playerRenderables.ForEach(renderable => renderable.Dispose());
             _playerRenderables.Clear();
-            foreach (NinjaSkillsScreenParameters.SkillParameters[] row in _parameters.Skills)
+            foreach (var row in _parameters.Skills)
             {
-                foreach (NinjaSkillsScreenParameters.SkillParameters skill in row)
+                foreach (var skill in row)
                 {
-                    Add(tracker != null && tracker.IsNinjaSkillUnlocked(skill.Key) ? skill.UnlockedIcon : skill.LockedIcon, skill.Position);
-                    if (tracker != null && tracker.IsNinjaSkillRecentlyUnlocked(skill.Key)) { Add(_parameters.RecentlyUnlockedIcon, skill.Position); }
+                    Add(tracker?.IsNinjaSkillUnlocked(skill.Key) == true ? skill.UnlockedIcon : skill.LockedIcon, skill.Position);
+                    if (tracker?.IsNinjaSkillRecentlyUnlocked(skill.Key) == true) { Add(_parameters.RecentlyUnlockedIcon, skill.Position); }
                 }
             }
-            IRenderableTemplate[] progressBars = _parameters.ProgressBar.Renderables;
-            Add(progressBars[(tracker != null ? tracker.UnlockedNinjaSkillCount : 0) * (progressBars.Length - 1) / (int)NinjaSkill.Count], _parameters.ProgressBar.Position);
+            var progressBars = _parameters.ProgressBar.Renderables;
+            Add(progressBars[(tracker?.UnlockedNinjaSkillCount ?? 0) * (progressBars.Length - 1) / (int)NinjaSkill.Count], _parameters.ProgressBar.Position);
             Add(_parameters.PlayerIcons.Renderables[(int)playerIndex], _parameters.PlayerIcons.Position);
             Select(_row, _column);
         }
@@ -86,14 +85,14 @@ namespace NinjaCrash.Game.Components
         {
             _row = row;
             _column = column;
-            NinjaSkillsScreenParameters.SkillParameters skill = _parameters.Skills[row][column];
+            var skill = _parameters.Skills[row][column];
             _selector.Position = skill.Position;
-            if (_description != null) { _description.Dispose(); }
+            _description?.Dispose();
             _description = _scene.Add(skill.Description, SceneDepth.HUD);
             _description.Position = _parameters.DescriptionsPosition;
-            GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
+            var tracker = GameProgressTracker.FromPlayerIndex(_playerIndex);
             int target = 0;
-            int progress = tracker != null ? tracker.GetNinjaSkillProgress(skill.Key, out target) : 0;
+            int progress = tracker?.GetNinjaSkillProgress(skill.Key, out target) ?? 0;
             _skillProgress.Text = target > 1 ? Math.Min(progress, target) + "/" + target : string.Empty;
         }
 
@@ -104,13 +103,12 @@ namespace NinjaCrash.Game.Components
             _playerRenderables.Add(renderable);
         }
 
-        // Any signed-in player's pad shows its own skills.
         public override void Update(GameTime gameTime)
         {
             float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
             _timeline.AddTime(elapsedSeconds);
             _scene.Update(elapsedSeconds);
-            foreach (GamePadInputSource input in GamePadInputSource.All)
+            foreach (var input in GamePadInputSource.All)
             {
                 bool cancel = input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Back);
                 bool up = input.IsUpPressed, down = input.IsDownPressed, left = input.IsLeftPressed, right = input.IsRightPressed;
@@ -122,16 +120,16 @@ namespace NinjaCrash.Game.Components
                 if (input.PlayerIndex != _playerIndex) { ShowPlayer(input.PlayerIndex); }
                 if (cancel)
                 {
-                    if (Closed != null) { Closed(this, EventArgs.Empty); }
+                    Closed?.Invoke(this, EventArgs.Empty);
                     break;
                 }
-                NinjaSkillsScreenParameters.SkillParameters[][] skills = _parameters.Skills;
+                var skills = _parameters.Skills;
                 int row = MathHelper.Clamp(_row + (up ? -1 : down ? 1 : 0), 0, skills.Length - 1);
                 int column = MathHelper.Clamp(_column + (up || down ? 0 : left ? -1 : right ? 1 : 0), 0, skills[row].Length - 1);
                 if (row != _row || column != _column)
                 {
                     Select(row, column);
-                    NinjaSkillsScreenParameters.SelectorParameters.MovementSoundsParameters sounds = _parameters.Selector.MovementSounds;
+                    var sounds = _parameters.Selector.MovementSounds;
                     _audio.Play(up ? sounds.Up : down ? sounds.Down : left ? sounds.Left : sounds.Right);
                 }
                 break;

@@ -59,11 +59,7 @@ namespace NinjaCrash.Game.Components
             {
                 _scene.Clear();
                 _notificationInProgress = false;
-                if (_notificationQueue.Count > 0)
-                {
-                    Notification next = _notificationQueue.Dequeue();
-                    ShowNotification(next.Player, next.Type);
-                }
+                if (_notificationQueue.TryDequeue(out Notification next)) { ShowNotification(next.Player, next.Type); }
                 return;
             }
             _openTime += elapsedSeconds;

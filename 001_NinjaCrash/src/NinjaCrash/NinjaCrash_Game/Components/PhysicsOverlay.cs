@@ -19,11 +19,7 @@ namespace NinjaCrash.Game.Components
         private ContentManager _content;
         private DebugViewXNA _debugView;
 
-        public PhysicsOverlay(Microsoft.Xna.Framework.Game game, World world)
-            : base(game)
-        {
-            _world = world;
-        }
+        public PhysicsOverlay(Microsoft.Xna.Framework.Game game, World world) : base(game) { _world = world; }
 
         protected override void LoadContent()
         {

@@ -28,7 +28,7 @@ namespace NinjaCrash.Game.Components
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            TitleScreenParameters parameters = _content.Load<TitleScreenParameters>("gameparameters#parameters\\titlescreen");
+            var parameters = _content.Load<TitleScreenParameters>("gameparameters#parameters\\titlescreen");
             _scene = new Scene(GraphicsDevice, _content);
             AddImage(parameters.Background.Image, Vector2.Zero, Vector2.Zero, 0);
             AddImage(parameters.Sword.Image, parameters.Sword.Position, Vector2.Zero, 1);
@@ -43,10 +43,7 @@ namespace NinjaCrash.Game.Components
 
         private Renderable AddImage(string image, Vector2 position, Vector2 origin, int relativeDepth)
         {
-            StaticImageTemplate template = new StaticImageTemplate { ImageAssetName = image, Origin = origin, RelativeDepth = relativeDepth };
-            Renderable renderable = _scene.Add(template, SceneDepth.HUD);
-            renderable.Position = position;
-            return renderable;
+            return _scene.Add(new StaticImageTemplate { ImageAssetName = image, Position = position, Origin = origin, RelativeDepth = relativeDepth }, SceneDepth.HUD);
         }
 
         private static void Animate(Renderable renderable, KeyFrameTween animation, float elapsedSeconds)
@@ -63,12 +60,12 @@ namespace NinjaCrash.Game.Components
             Animate(_ninja, _ninjaAnimation, elapsedSeconds);
             Animate(_crash, _crashAnimation, elapsedSeconds);
             _pressStart.Visible = _drawPressStart;
-            foreach (GamePadInputSource input in GamePadInputSource.All)
+            foreach (var input in GamePadInputSource.All)
             {
                 if (input.IsButtonPressed(Buttons.Start))
                 {
                     PlayerIndex = input.PlayerIndex;
-                    if (StartPressed != null) { StartPressed(this, EventArgs.Empty); }
+                    StartPressed?.Invoke(this, EventArgs.Empty);
                     break;
                 }
             }

@@ -13,7 +13,6 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // A offers the full game, B or Start goes on.
     internal sealed partial class TrialScreen : DrawableGameComponent
     {
         private readonly PlayerIndex _playerIndex;
@@ -33,7 +32,7 @@ namespace NinjaCrash.Game.Components
         protected override void LoadContent()
         {
             _content = new ArchiveContentManager(Game.Services, Game.Content.RootDirectory);
-            TrialScreenParameters parameters = _content.Load<TrialScreenParameters>("gameparameters#parameters\\trialscreen");
+            var parameters = _content.Load<TrialScreenParameters>("gameparameters#parameters\\trialscreen");
             _scene = new Scene(GraphicsDevice, _content);
             Array.ForEach(_mode == TrialScreenMode.NextLevel ? parameters.NextLevelRenderables : parameters.ContinueTrialRenderables, template => _scene.Add(template, SceneDepth.HUD));
         }
@@ -41,15 +40,9 @@ namespace NinjaCrash.Game.Components
         public override void Update(GameTime gameTime)
         {
             _scene.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
-            GamePadInputSource input = GamePadInputSource.FromPlayerIndex(_playerIndex);
-            if (input.IsButtonPressed(Buttons.A))
-            {
-                Guide.ShowMarketplace(_playerIndex);
-            }
-            if ((!Guide.IsTrialMode || input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Start)) && Closed != null)
-            {
-                Closed(this, EventArgs.Empty);
-            }
+            var input = GamePadInputSource.FromPlayerIndex(_playerIndex);
+            if (input.IsButtonPressed(Buttons.A)) { Guide.ShowMarketplace(_playerIndex); }
+            if (!Guide.IsTrialMode || input.IsButtonPressed(Buttons.B) || input.IsButtonPressed(Buttons.Start)) { Closed?.Invoke(this, EventArgs.Empty); }
         }
 
         protected override void UnloadContent()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using NinjaCrash.Circus;
@@ -30,11 +29,9 @@ namespace NinjaCrash.Game.Gui
                 _screen = screen;
                 _template = template;
                 _position = position;
-                Enabled = true;
             }
 
-            public bool Enabled { get; set; }
-
+            public bool Enabled { get; set; } = true;
             public abstract int Value { get; set; }
 
             void IScreenItem.Show(bool hasFocus)
@@ -52,19 +49,12 @@ namespace NinjaCrash.Game.Gui
             }
 
             void IScreenItem.Next() { Next(); }
-
             void IScreenItem.Prev() { Prev(); }
-
             bool IScreenItem.Click() { return Click(); }
-
             protected virtual bool Click() { return true; }
-
             protected abstract void ShowImpl();
-
             protected abstract void HideImpl();
-
             protected abstract void Next();
-
             protected abstract void Prev();
 
             protected Renderable Add(IRenderableTemplate template, Vector2 offset)
@@ -89,7 +79,7 @@ namespace NinjaCrash.Game.Gui
             protected override void ShowImpl()
             {
                 Vector2 offset = _template.FirstDigitOffset;
-                foreach (char c in _value.ToString(CultureInfo.InvariantCulture))
+                foreach (char c in _value.ToString())
                 {
                     _digits.Add(Add(_template.Digits[c - '0'], offset));
                     offset += c == '1' ? _template.SuccessiveDigitOffsetAfterOne : _template.SuccessiveDigitOffsetAfterOther;
@@ -103,7 +93,6 @@ namespace NinjaCrash.Game.Gui
             }
 
             protected override void Next() { Value = Math.Min(_value + 1, _template.MaximumValue); }
-
             protected override void Prev() { Value = Math.Max(_value - 1, _template.MinimumValue); }
 
             protected override bool Click()
@@ -149,7 +138,6 @@ namespace NinjaCrash.Game.Gui
             }
 
             protected override void Next() { Select((_selectedIndex + 1) % _template.ListItems.Length); }
-
             protected override void Prev() { Select((_selectedIndex + _template.ListItems.Length - 1) % _template.ListItems.Length); }
 
             public override int Value
@@ -159,9 +147,7 @@ namespace NinjaCrash.Game.Gui
                 {
                     int index = Array.FindIndex(_template.ListItems, item => item.Id == value);
                     if (index >= 0)
-                    {
                         Select(index);
-                    }
                 }
             }
 

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using NinjaCrash.Game.GameEntities.Hazards;
 using NinjaCrash.Templates.Parameters;
-using NinjaCrash.Video;
 using NinjaCrash.Templates.GameEntities;
 
 namespace NinjaCrash.Game.GameEntities.Projectiles
@@ -34,36 +33,23 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         public void Collect() {}
         public bool IsCollected { get { return false; } }
 
-        public const string ParametersAssetName = "parameters\\bomb";
-        private readonly Vector2 _position, _velocity;
         private BombParameters _parameters;
-        private Body _body;
-        private Renderable _renderable;
         private SoundEffectInstance _soundEffect;
         private bool _initialized, _exploded;
 
         public Bomb(GameContext context, Ninja owner, Vector2 position, Vector2 velocity)
-            : base(context, owner)
+            : base(context, owner, position, velocity)
         {
-            _position = position;
-            _velocity = velocity;
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
-            _parameters = _context.Content.Load<BombParameters>("gameparameters#" + ParametersAssetName);
-            _body = _parameters.Body.CreateBody(_context.World, _position, this);
-            _body.LinearVelocity = _velocity;
-            _body.OnCollision += body_OnCollision;
-            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _parameters = Load<BombParameters>("parameters\\bomb");
+            Create(_parameters.Body, _parameters.Renderable, 1, body_OnCollision);
             _soundEffect = _context.Audio.CreateInstance(_parameters.SoundEffect, true);
             _soundEffect.Play();
             _initialized = true;
         }
-
-        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) { }
-
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) { Follow(_body, _renderable); }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {

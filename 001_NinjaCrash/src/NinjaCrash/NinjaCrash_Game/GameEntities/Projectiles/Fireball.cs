@@ -39,34 +39,20 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         void IProjectile.Collect() {}
         bool IProjectile.IsCollected { get { return false; } }
 
-        public const string ParametersAssetName = "parameters\\fireball";
-        private readonly Vector2 _position, _direction;
         private FireballParameters _parameters;
-        private Body _body;
-        private Renderable _renderable;
         private bool _initialized, _exploded;
 
         public Fireball(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
-            : base(context, owner)
+            : base(context, owner, position, direction)
         {
-            _position = position;
-            _direction = direction;
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
-            _parameters = _context.Content.Load<FireballParameters>("gameparameters#" + ParametersAssetName);
-            _body = _parameters.Body.CreateBody(_context.World, _position, this);
-            _body.Rotation = (float)Math.Atan2(_direction.Y, _direction.X);
-            _body.LinearVelocity = _direction * _parameters.Speed;
-            _body.OnCollision += body_OnCollision;
-            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _parameters = Load<FireballParameters>("parameters\\fireball");
+            Create(_parameters.Body, _parameters.Renderable, _parameters.Speed, body_OnCollision);
             _initialized = true;
         }
-
-        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) { }
-
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) { Follow(_body, _renderable); }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
@@ -77,7 +63,6 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
                 || (ninja != null && !CanHurt(ninja, false))
                 || (lantern != null && (!CanHurt(lantern.Owner, false) || lantern.TryDestroy(_owner, this))))
                 return false;
-
             if (ninja != null && !ninja.TakeProjectileHit(this))
                 return false;
             _exploded = true;

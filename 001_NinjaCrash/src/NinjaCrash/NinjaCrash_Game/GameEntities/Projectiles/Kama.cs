@@ -32,45 +32,32 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         #endregion
 
-        public const string ParametersAssetName = "parameters\\kama";
-        private readonly Vector2 _position, _direction;
         private KamaParameters _parameters;
-        private Body _body;
-        private Renderable _renderable, _deadlyEffect;
+        private Renderable _deadlyEffect;
         private bool _lethalToOwner, _collected, _initialized;
 
         public Kama(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
-            : base(context, owner)
+            : base(context, owner, position, direction)
         {
-            _position = position;
-            _direction = direction;
         }
 
-        private bool IsLethal
-        {
-            get { return Math.Abs(_body.AngularVelocity) >= _parameters.MinAngularSpeedToKillAny; }
-        }
+        private bool IsLethal => Math.Abs(_body.AngularVelocity) >= _parameters.MinAngularSpeedToKillAny;
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
-            _parameters = _context.Content.Load<KamaParameters>("gameparameters#" + ParametersAssetName);
+            _parameters = Load<KamaParameters>("parameters\\kama");
             var physics = _parameters.Physics;
-            _body = physics.Body.CreateBody(_context.World, _position, this);
-            _body.LinearVelocity = _direction * physics.InitialLinearSpeed;
-            _body.AngularVelocity = _direction.X < 0 ? -physics.InitialAngularSpeed : physics.InitialAngularSpeed;
-            _body.OnCollision += body_OnCollision;
-            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            Create(physics.Body, _parameters.Renderable, physics.InitialLinearSpeed, body_OnCollision);
+            _body.AngularVelocity = _heading.X < 0 ? -physics.InitialAngularSpeed : physics.InitialAngularSpeed;
             _deadlyEffect = _context.Scene.Add(_parameters.DeadlyEffect, SceneDepth.Effects);
             _context.Audio.Play(_parameters.SoundEffects.Launch);
             _context.Timeline.AddEvent(SetAsLethalToOwner, _parameters.MinAgeToKillOwner);
             _initialized = true;
         }
 
-        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) { }
-
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds)
         {
-            Follow(_body, _renderable);
+            PreSceneDrawUpdate(elapsedSeconds);
             _deadlyEffect.Position = _renderable.Position;
             _deadlyEffect.Visible = IsLethal;
         }

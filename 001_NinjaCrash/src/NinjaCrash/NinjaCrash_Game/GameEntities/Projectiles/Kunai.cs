@@ -41,32 +41,20 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         #endregion
 
-        public const string ParametersAssetName = "parameters\\kunai";
-        private readonly Vector2 _position, _direction;
         private KunaiParameters _parameters;
-        private Body _body;
-        private Renderable _renderable;
         private bool _disposed, _collected, _lethalToOwner, _inert;
 
         public Kunai(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
-            : base(context, owner)
+            : base(context, owner, position, direction)
         {
-            _position = position;
-            _direction = direction;
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
-            _parameters = _context.Content.Load<KunaiParameters>("gameparameters#" + ParametersAssetName);
-            _body = _parameters.Body.CreateBody(_context.World, _position, this);
-            _body.Rotation = (float)Math.Atan2(_direction.Y, _direction.X);
-            _body.LinearVelocity = _direction * _parameters.Speed;
-            _body.OnCollision += body_OnCollision;
-            _renderable = _context.Scene.Add(_parameters.Renderable, SceneDepth.Effects);
+            _parameters = Load<KunaiParameters>("parameters\\kunai");
+            Create(_parameters.Body, _parameters.Renderable, _parameters.Speed, body_OnCollision);
             _context.Timeline.AddEvent(SetAsLethalToOwner, _parameters.MinAgeToKillOwner);
         }
-
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) { Follow(_body, _renderable); }
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {

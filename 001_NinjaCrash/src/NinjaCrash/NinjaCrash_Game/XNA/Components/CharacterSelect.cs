@@ -16,12 +16,11 @@ using NinjaCrash.Video;
 
 namespace NinjaCrash.Game.Components
 {
-    // Each pad joins and picks a character, then in team game types its team; AI players fill empty places.
     internal sealed partial class CharacterSelect : DrawableGameComponent
     {
         private enum PlayerState { Absent, Choosing, Ready, AI }
 
-        private static readonly Random _random = new Random();
+        private static readonly Random _random = new();
 
         private readonly PlayerIndex _initiatingPlayer;
         private readonly bool _teams;
@@ -29,8 +28,8 @@ namespace NinjaCrash.Game.Components
         private readonly PlayerState[] _states = new PlayerState[4];
         private readonly int[] _characterIndices = new int[4];
         private readonly Team[] _playerTeams = new Team[4];
-        private readonly List<Renderable> _renderables = new List<Renderable>();
-        private readonly List<Renderable> _arrows = new List<Renderable>();
+        private readonly List<Renderable> _renderables = new();
+        private readonly List<Renderable> _arrows = new();
         private ContentManager _content;
         private Scene _scene;
         private Timeline _timeline;
@@ -48,8 +47,7 @@ namespace NinjaCrash.Game.Components
             _states[(int)initiatingPlayer] = PlayerState.Choosing;
         }
 
-        public event EventHandler<CharacterSelect, EventArgs> Finished;
-        public event EventHandler<CharacterSelect, EventArgs> Cancelled;
+        public event EventHandler<CharacterSelect, EventArgs> Finished, Cancelled;
 
         public bool IsPlaying(PlayerIndex playerIndex) { return _states[(int)playerIndex] >= PlayerState.Ready; }
 
@@ -76,14 +74,13 @@ namespace NinjaCrash.Game.Components
 
         private int Count(Predicate<int> predicate) { return Array.FindAll(new[] { 0, 1, 2, 3 }, predicate).Length; }
 
-        // Once every player that joined is ready, a blinking prompt says whether the players may go on.
         private void Refresh()
         {
             _renderables.ForEach(renderable => renderable.Dispose());
             _renderables.Clear();
             _arrows.Clear();
-            CharacterSelectParameters.AvatarSelectParameters avatarSelect = _parameters.AvatarSelect;
-            CharacterSelectParameters.TeamSelectParameters teamSelect = _parameters.TeamSelect;
+            var avatarSelect = _parameters.AvatarSelect;
+            var teamSelect = _parameters.TeamSelect;
             Array.ForEach(_teamSelect ? teamSelect.Backgrounds : avatarSelect.Backgrounds, template => Add(template, Vector2.Zero, SceneDepth.Background));
             Array.ForEach(_teamSelect ? teamSelect.Foregrounds : avatarSelect.Foregrounds, template => Add(template, Vector2.Zero, SceneDepth.Foreground));
             for (int player = 0; player < 4; player++)
@@ -93,11 +90,9 @@ namespace NinjaCrash.Game.Components
                 {
                     if (state != PlayerState.Ready) { continue; }
                     bool ninja = _playerTeams[player] == Team.Ninja;
-                    Vector2 position = new Vector2(Scene.VirtualWidth * (ninja ? 1 : 3) / 4f, teamSelect.Players[player].Height);
+                    var position = new Vector2(Scene.VirtualWidth * (ninja ? 1 : 3) / 4f, teamSelect.Players[player].Height);
                     Add(teamSelect.Players[player].Icon, position);
-                    Renderable arrow = Add(ninja ? teamSelect.Arrows.RightArrowIcon : teamSelect.Arrows.LeftArrowIcon, position);
-                    arrow.Visible = _arrowsVisible;
-                    _arrows.Add(arrow);
+                    _arrows.Add(Add(ninja ? teamSelect.Arrows.RightArrowIcon : teamSelect.Arrows.LeftArrowIcon, position));
                     continue;
                 }
                 Vector2 anchor = avatarSelect.PlayerIcons[player].Position;
@@ -108,18 +103,19 @@ namespace NinjaCrash.Game.Components
                     continue;
                 }
                 int characterIndex = _characterIndices[player];
+                var character = _characters[characterIndex];
                 Vector4 color = state == PlayerState.Choosing && !IsSelectable(player, characterIndex) ? avatarSelect.CharaterUnavailableColor : Vector4.One;
-                Add(_characters[characterIndex].CharacterSelectBackdrop, anchor).Color = color;
-                Add(_characters[characterIndex].CharacterSelectSprite, anchor).Color = color;
+                Add(character.CharacterSelectBackdrop, anchor).Color = color;
+                Add(character.CharacterSelectSprite, anchor).Color = color;
                 if (IsLocked(player, characterIndex)) { Add(avatarSelect.CharacterLockedIcon, anchor); }
                 Add(state == PlayerState.Choosing ? avatarSelect.ArrowsRenderable : avatarSelect.ReadySprite, anchor);
             }
-
+            _arrows.ForEach(arrow => arrow.Visible = _arrowsVisible);
             int joined = Count(i => _states[i] != PlayerState.Absent);
             Renderable prompt = Count(i => _states[i] == PlayerState.Choosing) > 0 ? null
                 : (_teamSelect ? FillWithAIPlayers(false) : joined + AIPlayerCount(joined) >= 2) ? _pressStartPrompt : _insufficientPlayersPrompt;
             if (prompt == _promptRenderable) { return; }
-            if (_promptRenderable != null) { _promptRenderable.Visible = false; }
+            _promptRenderable?.Visible = false;
             _timeline.CancelAll(TogglePromptVisibility);
             _promptRenderable = prompt;
             if (prompt != null)
@@ -139,31 +135,29 @@ namespace NinjaCrash.Game.Components
 
         private bool IsLocked(int player, int characterIndex)
         {
-            GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex((PlayerIndex)player) ?? GameProgressTracker.FromPlayerIndex(_initiatingPlayer);
+            var tracker = GameProgressTracker.FromPlayerIndex((PlayerIndex)player) ?? GameProgressTracker.FromPlayerIndex(_initiatingPlayer);
             return tracker != null ? !tracker.IsCharacterUnlocked(characterIndex) : !_characters[characterIndex].UnlockedAtStart;
         }
 
-        private bool IsSelectable(int player, int characterIndex)
-        {
-            return !IsLocked(player, characterIndex) && Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0;
-        }
+        private bool IsSelectable(int player, int characterIndex) { return !IsLocked(player, characterIndex) && Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0; }
 
         private int NextSelectableCharacter(int player, int start)
         {
-            for (int i = 0; i < _characters.Length; i++)
+            for (int i = start; i < start + _characters.Length; i++)
             {
-                if (IsSelectable(player, (start + i) % _characters.Length)) { return (start + i) % _characters.Length; }
+                if (IsSelectable(player, i % _characters.Length)) { return i % _characters.Length; }
             }
             return start;
         }
 
+        private int TeamCount(Team team) { return Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == team); }
+
         private int AIPlayerCount(int joined) { return Math.Min(_aiPlayers, 4 - joined); }
 
-        // Each AI player goes to the smaller team (apply false: only counted); says whether both teams have players.
+        // apply false: only counts; says whether both teams have players.
         private bool FillWithAIPlayers(bool apply)
         {
-            int ninjas = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Ninja);
-            int undead = Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == Team.Undead);
+            int ninjas = TeamCount(Team.Ninja), undead = TeamCount(Team.Undead);
             int aiPlayers = AIPlayerCount(ninjas + undead);
             for (int i = 0; i < 4; i++)
             {
@@ -192,7 +186,6 @@ namespace NinjaCrash.Game.Components
             }
         }
 
-        // B steps back (the initiating player's cancels the screen); the initiating player goes on with Start.
         private void UpdatePlayer(int player, GamePadInputSource input)
         {
             PlayerState state = _states[player];
@@ -203,13 +196,13 @@ namespace NinjaCrash.Game.Components
             {
                 FillWithAIPlayers(true);
                 _finished = true;
-                if (Finished != null) { Finished(this, EventArgs.Empty); }
+                Finished?.Invoke(this, EventArgs.Empty);
                 return;
             }
             if (_teamSelect && leader && b) { _teamSelect = false; }
             else if (_teamSelect)
             {
-                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team || Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == team) >= 2) { return; }
+                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team || TeamCount(team) >= 2) { return; }
                 _playerTeams[player] = team;
             }
             else if (go)
@@ -230,7 +223,7 @@ namespace NinjaCrash.Game.Components
             else if (state == PlayerState.Choosing && b && leader)
             {
                 _finished = true;
-                if (Cancelled != null) { Cancelled(this, EventArgs.Empty); }
+                Cancelled?.Invoke(this, EventArgs.Empty);
                 return;
             }
             else if (state != PlayerState.Absent && b) { _states[player]--; }
