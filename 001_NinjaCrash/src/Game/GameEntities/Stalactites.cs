@@ -56,7 +56,7 @@ namespace NinjaCrash.Game.GameEntities {
                 if (_timeToDrop < 0f) {
                     _rubble.Enabled = false;
                     var template = _template.Stalactite;
-                    Stalactite stalactite = new Stalactite { Body = template.Body.CreateBody(_context.World, _position + template.SpawnPositionOffset, this) };
+                    var stalactite = new Stalactite { Body = template.Body.CreateBody(_context.World, _position + template.SpawnPositionOffset, this) };
                     stalactite.Body.LinearVelocity = template.InitialVelocity;
                     stalactite.Body.OnCollision += (fixtureA, fixtureB, contact) => {
                         stalactite.Broken |= fixtureB.Body.UserData is FloatingPlatform or Ocean;
@@ -75,30 +75,26 @@ namespace NinjaCrash.Game.GameEntities {
                 _timeToDrop = _template.Rubble.Duration;
             }
             for (int i = _stalactites.Count - 1; i >= 0; i--) {
-                Stalactite stalactite = _stalactites[i];
-                if (stalactite.Broken || stalactite.Body.Position.Y > GameEntityManager.SouthBorder) {
-                    if (stalactite.Broken)
+                var s = _stalactites[i];
+                if (s.Broken || s.Body.Position.Y > GameEntityManager.SouthBorder) {
+                    if (s.Broken)
                         _context.Audio.Play(_template.Stalactite.SoundEffect);
-                    stalactite.Body.Dispose();
-                    stalactite.Renderable.Dispose();
+                    s.Dispose();
                     _stalactites.RemoveAt(i);
                 }
             }
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
-            foreach (Stalactite stalactite in _stalactites) {
-                stalactite.Renderable.Position = stalactite.Body.Position * GameConstants.PixelsPerMeter;
-                stalactite.Renderable.Rotation = stalactite.Body.Rotation;
+            foreach (var s in _stalactites) {
+                s.Renderable.Position = s.Body.Position * GameConstants.PixelsPerMeter;
+                s.Renderable.Rotation = s.Body.Rotation;
             }
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             gameEntityManager.Remove(_rubble);
-            foreach (Stalactite stalactite in _stalactites) {
-                stalactite.Body.Dispose();
-                stalactite.Renderable.Dispose();
-            }
+            _stalactites.ForEach(s => s.Dispose());
             _initialized = false;
         }
 
@@ -106,6 +102,11 @@ namespace NinjaCrash.Game.GameEntities {
             public Body Body;
             public Renderable Renderable;
             public bool Broken;
+
+            public void Dispose() {
+                Body.Dispose();
+                Renderable.Dispose();
+            }
         }
     }
 }

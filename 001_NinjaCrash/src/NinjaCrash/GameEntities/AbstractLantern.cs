@@ -129,8 +129,7 @@ namespace NinjaCrash.Game.GameEntities
 
         public void PreSceneDrawUpdate(float elapsedSeconds)
         {
-            Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
-            _renderable.Position = position;
+            Vector2 position = _renderable.Position = _body.Position * GameConstants.PixelsPerMeter;
             _tether.Visible = Owner != null && _renderable.Visible;
             if (Owner == null)
                 return;

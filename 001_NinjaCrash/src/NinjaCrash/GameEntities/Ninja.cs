@@ -770,12 +770,12 @@ namespace NinjaCrash.Game.GameEntities
         private sealed class Inventory
         {
             public PowerupType? OnDemandPowerup, AutoActivatePowerup;
-            public readonly KiteChute KiteChute = new KiteChute();
+            public readonly KiteChute KiteChute = new();
         }
 
-        private readonly Inventory _inventory = new Inventory();
-        private readonly List<AbstractLantern> _lanterns = new List<AbstractLantern>();
-        private readonly Dictionary<Fixture, Contact> _platformContacts = new Dictionary<Fixture, Contact>();
+        private readonly Inventory _inventory = new();
+        private readonly List<AbstractLantern> _lanterns = new();
+        private readonly Dictionary<Fixture, Contact> _platformContacts = new();
         private NinjaParameters _parameters;
         private Body _body;
         private StateRecord _currentState, _previousState;
@@ -831,7 +831,7 @@ namespace NinjaCrash.Game.GameEntities
         public void UsePowerup() => _usePowerup = true;
         internal bool IsEnemy(Ninja other) => other != this && (other._team != _team || _context.FriendlyFire);
         public bool TakeProjectileHit(IProjectile projectile) => _state.OnHitByProjectile(this, projectile);
-        public NinjaStateSnapshot CreateStateSnapshot() => new NinjaStateSnapshot(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0);
+        public NinjaStateSnapshot CreateStateSnapshot() => new(State, _lanterns.Count, _state is AirborneState && _lanterns.Count == 0);
 
         public void CollectPowerup(PowerupType powerup)
         {
@@ -1536,6 +1536,6 @@ namespace NinjaCrash.Game.GameEntities
             }
         }
 
-        Vector2 IWorldWrappingGameEntity.Velocity { set { _body.LinearVelocity = value; } }
+        Vector2 IWorldWrappingGameEntity.Velocity { set => _body.LinearVelocity = value; }
     }
 }

@@ -92,14 +92,15 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.PreSceneDrawUpdate(
             float elapsedSeconds)
         {
-            while (_particles.Count > 0 && _particles.Ages[_particles.First] + elapsedSeconds >= _template.LifeTime)
+            ref Particles p = ref _particles;
+            while (p.Count > 0 && p.Ages[p.First] + elapsedSeconds >= _template.LifeTime)
                 DisposeParticle();
-            for (int n = 0; n < _particles.Count; n++)
+            for (int n = 0; n < p.Count; n++)
             {
-                int i = (_particles.First + n) % _particles.Capacity;
-                _particles.Ages[i] += elapsedSeconds;
-                _particles.Velocities[i] += _template.Acceleration * elapsedSeconds;
-                _particles.Positions[i] += _particles.Velocities[i] * elapsedSeconds;
+                int i = (p.First + n) % p.Capacity;
+                p.Ages[i] += elapsedSeconds;
+                p.Velocities[i] += _template.Acceleration * elapsedSeconds;
+                p.Positions[i] += p.Velocities[i] * elapsedSeconds;
                 UpdateRenderable(i);
             }
             if (_enabled)
@@ -116,14 +117,14 @@ namespace NinjaCrash.Game.GameEntities
 
         private void SpawnParticle()
         {
-            if (_particles.Count == _particles.Capacity)
+            ref Particles p = ref _particles;
+            if (p.Count == p.Capacity)
                 DisposeParticle();
-            int i = (_particles.First + _particles.Count++) % _particles.Capacity;
-            Vector2 offset;
-            _emitter.Emit(out offset, out _particles.Velocities[i]);
-            _particles.Positions[i] = _position + offset;
-            _particles.Ages[i] = 0f;
-            _particles.Renderables[i] = _context.Scene.Add(_template.Renderables[_random.Next(_template.Renderables.Length)], _template.SceneDepth);
+            int i = (p.First + p.Count++) % p.Capacity;
+            _emitter.Emit(out Vector2 offset, out p.Velocities[i]);
+            p.Positions[i] = _position + offset;
+            p.Ages[i] = 0f;
+            p.Renderables[i] = _context.Scene.Add(_template.Renderables[_random.Next(_template.Renderables.Length)], _template.SceneDepth);
             UpdateRenderable(i);
         }
 

@@ -13,8 +13,6 @@ namespace NinjaCrash.Game
     {
         public override Ninja Ninja { get { return base.Ninja; } }
 
-        public const string ParametersAssetName = "gameparameters#parameters\\localplayer";
-        private readonly PlayerIndex _playerIndex;
         private readonly GamePadInputSource _input;
         private readonly Vibration _vibration;
         private float _vibrationTimeRemaining;
@@ -24,9 +22,8 @@ namespace NinjaCrash.Game
         public LocalPlayer(GameContext context, PlayerIndex playerIndex)
             : base(context)
         {
-            _playerIndex = playerIndex;
             _input = GamePadInputSource.FromPlayerIndex(playerIndex);
-            _vibration = context.Content.Load<LocalPlayerParameters>(ParametersAssetName).ControllerVibration;
+            _vibration = context.Content.Load<LocalPlayerParameters>("gameparameters#parameters\\localplayer").ControllerVibration;
         }
 
         public override void PreWorldStepUpdate(float elapsedSeconds)
@@ -80,10 +77,7 @@ namespace NinjaCrash.Game
             SetMotorSpeeds(Vector2.Zero);
         }
 
-        protected override void Dispose(bool disposing)
-        {
-            StopVibration();
-        }
+        protected override void Dispose(bool disposing) => StopVibration();
 
         private void Vibrate(Vibration.TimedVibrationParameters vibration)
         {
@@ -94,7 +88,7 @@ namespace NinjaCrash.Game
         private void SetMotorSpeeds(Vector2 speeds)
         {
             if (speeds != _motorSpeeds)
-                GamePad.SetVibration(_playerIndex, speeds.X, speeds.Y);
+                GamePad.SetVibration(_input.PlayerIndex, speeds.X, speeds.Y);
             _motorSpeeds = speeds;
         }
 

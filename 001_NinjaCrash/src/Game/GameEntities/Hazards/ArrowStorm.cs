@@ -72,8 +72,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
                     arrow.Sprite.Play(Animations.Breaking, false);
                 }
                 if ((arrow.Breaking && arrow.Sprite.IsAnimationFinished()) || arrow.Body.Position.Y > GameEntityManager.SouthBorder) {
-                    arrow.Body.Dispose();
-                    arrow.Sprite.Dispose();
+                    arrow.Dispose();
                     _arrows.RemoveAt(i);
                 }
             }
@@ -85,17 +84,14 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
-            foreach (Arrow arrow in _arrows) {
-                arrow.Body.Dispose();
-                arrow.Sprite.Dispose();
-            }
+            _arrows.ForEach(a => a.Dispose());
             _warning.Dispose();
             _initialized = false;
         }
 
         private void SpawnArrow() {
             Vector4 region = _template.SpawnRegion;
-            Arrow arrow = new Arrow { Body = _template.ArrowBody.CreateBody(_context.World, new Vector2(_random.NextFloat(region.X, region.Z), _random.NextFloat(region.Y, region.W)), this) };
+            var arrow = new Arrow { Body = _template.ArrowBody.CreateBody(_context.World, new Vector2(_random.NextFloat(region.X, region.Z), _random.NextFloat(region.Y, region.W)), this) };
             arrow.Body.IsSensor = true;
             arrow.Body.LinearVelocity = new Vector2(0f, _template.FallSpeed);
             arrow.Body.OnCollision += (fixtureA, fixtureB, contact) => {
@@ -114,6 +110,11 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             public Ninja Victim;
             public bool HitSolid;
             public bool Breaking;
+
+            public void Dispose() {
+                Body.Dispose();
+                Sprite.Dispose();
+            }
         }
 
         private static partial class Animations {

@@ -69,24 +69,19 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         private interface IState {
         }
 
-        private static readonly IState State_Launching = new LaunchingState();
-        private static readonly IState State_Released = new ReleasedState();
-        private static readonly IState State_Inert = new InertState();
-        private static readonly IState State_Collected = new CollectedState();
-
         private WhirlrikenParameters _parameters;
         private SpriteInstance _sprite;
         private SoundEffectInstance _soundEffect;
-        private IState _state = State_Launching;
+        private IState _state = new LaunchingState();
 
         public Whirlriken(GameContext context, Ninja owner)
             : base(context, owner) {
             _direction = owner.CurrentFacingDirection == FacingDirection.Left ? -1 : 1;
         }
 
-        public void Collect() => _state = State_Collected;
+        public void Collect() => _state = new CollectedState();
 
-        public bool IsCollected => _state == State_Collected;
+        public bool IsCollected => _state is CollectedState;
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _parameters = Load<WhirlrikenParameters>(ParametersAssetName);
@@ -108,10 +103,10 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             var orbit = _parameters.Orbit;
             float angle = orbit.Speed * (_time += elapsedSeconds);
-            if (_state == State_Launching && (angle >= orbit.Revolutions * MathHelper.TwoPi || _owner.IsDead))
-                _state = State_Released;
-            if (_state != State_Launching) {
-                if (_state != State_Collected && IsOutsideWorld(_body.Position))
+            if (_state is LaunchingState && (angle >= orbit.Revolutions * MathHelper.TwoPi || _owner.IsDead))
+                _state = new ReleasedState();
+            if (_state is not LaunchingState) {
+                if (_state is not CollectedState && IsOutsideWorld(_body.Position))
                     _context.GameEntities.Remove(this);
                 return;
             }
@@ -131,8 +126,8 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
             object other = GetUserData(fixtureB);
             var ninja = other as Ninja;
             var lantern = other as AbstractLantern;
-            bool inert = _state == State_Inert;
-            if (_state == State_Collected)
+            bool inert = _state is InertState;
+            if (_state is CollectedState)
                 return false;
             if (ninja != null && inert)
                 TryPickUp(ninja, PowerupType.Whirlriken);
@@ -144,7 +139,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
                 _context.GameEntities.Remove(this);
             if (ninja != null || lantern != null || fixtureB.IsSensor || other is Ocean || other is IProjectile || (other is IHazard && !inert))
                 return false;
-            if (_state != State_Released)
+            if (_state is not ReleasedState)
                 return inert;
             _context.Audio.Play(_parameters.SoundEffects.ImpactMisc);
             _soundEffect.Stop();
@@ -152,7 +147,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
             Vector2 position = _body.Position;
             _body.Dispose();
             CreateBody(_parameters.Physics.InertFixture, position);
-            _state = State_Inert;
+            _state = new InertState();
             return false;
         }
     }

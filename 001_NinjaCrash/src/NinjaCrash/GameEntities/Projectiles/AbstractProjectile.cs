@@ -76,7 +76,6 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             _renderable.Rotation = _body.Rotation;
         }
 
-        // A hit on anything but a ninja or a lantern: sinks in the ocean; true if solid.
         protected bool HitsSolid(Fixture fixture)
         {
             object other = GetUserData(fixture);

@@ -72,9 +72,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            var ninja = GetUserData(fixtureB) as Ninja;
-            var lantern = GetUserData(fixtureB) as AbstractLantern;
-            if (ninja != null)
+            if (GetUserData(fixtureB) is Ninja ninja)
             {
                 if (!IsLethal)
                     TryPickUp(ninja, PowerupType.Kama);
@@ -82,7 +80,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
                     ninja.TakeProjectileHit(this);
                 return false;
             }
-            if (lantern != null)
+            if (GetUserData(fixtureB) is AbstractLantern lantern)
                 return !(IsLethal && CanHurt(lantern.Owner, _lethalToOwner) && lantern.TryDestroy(_owner, this)) && lantern.Owner != _owner;
             if (!HitsSolid(fixtureB))
                 return false;

@@ -58,9 +58,8 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            var ninja = GetUserData(fixtureB) as Ninja;
             var lantern = GetUserData(fixtureB) as AbstractLantern;
-            if (ninja != null)
+            if (GetUserData(fixtureB) is Ninja ninja)
             {
                 if (_inert)
                     TryPickUp(ninja, PowerupType.Kunai);
