@@ -57,28 +57,28 @@ namespace NinjaCrash.Game.GameEntities {
                 for (_spawnCredit += _template.Bats.SpawnRate * elapsedSeconds; _spawnCredit >= 1f; _spawnCredit -= 1f)
                     SpawnBat();
             for (int i = _bats.Count - 1; i >= 0; i--) {
-                Bat bat = _bats[i];
+                var bat = _bats[i];
                 bat.Age += elapsedSeconds;
                 if (bat.Age >= _template.Bats.LifeTime) {
                     bat.Renderable.Dispose();
                     _bats.RemoveAt(i);
                 }
                 else
-                    bat.Renderable.Position = new Vector2(bat.Renderable.Position.X + bat.Speed * elapsedSeconds, bat.Altitude + bat.OscillationAmplitude * (float)Math.Sin(MathHelper.TwoPi * bat.Age / bat.OscillationPeriod));
+                    bat.Renderable.Position = new Vector2(bat.Renderable.Position.X + bat.Speed * elapsedSeconds, bat.Altitude + bat.OscillationAmplitude * MathF.Sin(MathHelper.TwoPi * bat.Age / bat.OscillationPeriod));
             }
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
-            foreach (Bat bat in _bats)
+            foreach (var bat in _bats)
                 bat.Renderable.Dispose();
             _initialized = false;
         }
 
         private void SpawnBat() {
-            BatSwarmTemplate.BatParameters parameters = _template.Bats;
-            Rectangle region = parameters.SpawnRegion;
+            var parameters = _template.Bats;
+            var region = parameters.SpawnRegion;
             float x = _random.NextFloat(region.Left, region.Right);
-            Bat bat = new Bat {
+            var bat = new Bat {
                 Altitude = _random.NextFloat(region.Top, region.Bottom),
                 Speed = _random.NextFloat(parameters.MinSpeed, parameters.MaxSpeed),
                 OscillationAmplitude = _random.NextFloat(parameters.Oscillation.MaxAmplitude),

@@ -40,8 +40,9 @@ namespace NinjaCrash.Game.GameEntities {
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _clouds = new Cloud[_template.Clouds.Length];
             for (int i = 0; i < _clouds.Length; i++) {
-                Cloud cloud = _clouds[i] = new Cloud { InverseDensity = 1f / _template.Clouds[i].Density, Renderable = _context.Scene.Add(_template.Clouds[i].Renderable, SceneDepth.Background) };
-                cloud.Width = cloud.Renderable.Size.X * _template.Clouds[i].Renderable.Scale.X;
+                var t = _template.Clouds[i];
+                var cloud = _clouds[i] = new Cloud { InverseDensity = 1f / t.Density, Renderable = _context.Scene.Add(t.Renderable, SceneDepth.Background) };
+                cloud.Width = cloud.Renderable.Size.X * t.Renderable.Scale.X;
                 Place(cloud, _random.NextFloat(-cloud.Width, Scene.VirtualWidth));
             }
             _initialized = true;
@@ -50,7 +51,7 @@ namespace NinjaCrash.Game.GameEntities {
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             float wind = _template.WindSpeed * GameConstants.PixelsPerMeter;
             for (int i = 0; i < _clouds.Length; i++) {
-                Cloud cloud = _clouds[i];
+                var cloud = _clouds[i];
                 if (cloud.RespawnDelay <= 0f) {
                     float x = cloud.Renderable.Position.X + wind * cloud.InverseDensity * elapsedSeconds;
                     cloud.Renderable.Position = new Vector2(x, cloud.Renderable.Position.Y);
@@ -67,7 +68,7 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
-            foreach (Cloud cloud in _clouds)
+            foreach (var cloud in _clouds)
                 cloud.Renderable.Dispose();
             _initialized = false;
         }

@@ -43,7 +43,7 @@ namespace NinjaCrash.Game.GameEntities {
             _template = template;
         }
 
-        public float Altitude { get { return _parameters.Altitude; } }
+        public float Altitude => _parameters.Altitude;
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _parameters = _context.Content.Load<OceanParameters>("gameparameters#" + ParametersAssetName);
@@ -77,7 +77,7 @@ namespace NinjaCrash.Game.GameEntities {
                 float tileWidth = _layers[i][0].Size.X * layer.Renderable.Scale.X - PixelHPosOffset;
                 o.ElapsedIntervals += elapsedSeconds * o.Frequency;
                 o.ScrollOffset = MathUtils.Wrap(o.ScrollOffset + layer.HorizontalSpeed * GameConstants.PixelsPerMeter * elapsedSeconds, 0f, tileWidth);
-                float y = (_parameters.Altitude + o.MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * o.ElapsedIntervals)) * GameConstants.PixelsPerMeter;
+                float y = (_parameters.Altitude + o.MaximumDeviation * MathF.Sin(MathHelper.TwoPi * o.ElapsedIntervals)) * GameConstants.PixelsPerMeter;
                 for (int j = 0; j < _layers[i].Length; j++)
                     _layers[i][j].Position = new Vector2(o.ScrollOffset + (j - 1) * tileWidth, y);
             }
@@ -85,8 +85,8 @@ namespace NinjaCrash.Game.GameEntities {
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             _body.Dispose();
-            foreach (Renderable[] layer in _layers)
-                foreach (Renderable renderable in layer)
+            foreach (var layer in _layers)
+                foreach (var renderable in layer)
                     renderable.Dispose();
             _initialized = false;
         }

@@ -45,7 +45,6 @@ namespace NinjaCrash.Game.GameEntities {
             }
         }
 
-        private static readonly Random _random = new Random();
         private readonly Vector2 _position;
         private readonly PowerupsParameters.PowerupParameters _parameters;
         private readonly PowerupsParameters.SpawnerParameters _spawnerParameters;
@@ -69,7 +68,7 @@ namespace NinjaCrash.Game.GameEntities {
             _sensor.IsSensor = true;
             _renderable = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
             _renderable.Position = _position * GameConstants.PixelsPerMeter;
-            float expireDelay = _random.NextFloat(_spawnerParameters.MinExpireDelay, _spawnerParameters.MaxExpireDelay);
+            float expireDelay = Random.Shared.NextFloat(_spawnerParameters.MinExpireDelay, _spawnerParameters.MaxExpireDelay);
             _context.Timeline.AddEvent(StartFlashing, expireDelay - _spawnerParameters.ExpireFlashDuration);
             _context.Timeline.AddEvent(Expire, expireDelay);
             _initialized = true;

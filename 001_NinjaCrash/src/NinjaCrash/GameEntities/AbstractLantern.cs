@@ -92,7 +92,7 @@ namespace NinjaCrash.Game.GameEntities
             if (Owner != null)
                 _spawnPosition = Owner.LanternAnchor + new Vector2(_random.NextFloat(-0.5f, 0.5f), -_parameters.Tether.Length);
             _body = _parameters.Body.CreateBody(_context.World, _spawnPosition, this);
-            _body.OnCollision += (fixtureA, fixtureB, contact) => !_noClip && (Owner == null || (fixtureB.UserData ?? fixtureB.Body.UserData) != Owner);
+            _body.OnCollision += (_, fixtureB, _) => !_noClip && (Owner == null || (fixtureB.UserData ?? fixtureB.Body.UserData) != Owner);
             _renderable = _context.Scene.Add(RenderableTemplate, SceneDepth.Lanterns);
             _tether = _context.Scene.Add(_parameters.Tether.Renderable, SceneDepth.LanternTethers);
             _initialized = true;

@@ -40,11 +40,11 @@ namespace NinjaCrash.Game.GameEntities
                 _template = template;
                 _prevSpikeIndex = -1;
                 _spikes = Array.ConvertAll(template.Spikes, s => (ISpike)new DirectionalSpike(platform.Context, platform.Body, s.Position, s.Angle));
-                foreach (ISpike spike in _spikes)
+                foreach (var spike in _spikes)
                     spike.PiercedSomething += spike_PiercedSomething;
                 _sparkleRenderables = platform.AddRenderables(platform.Parameters.Spikes.SparkleEffect.RenderablePool, SceneDepth.Effects);
                 _shineRenderables = platform.AddRenderables(template.ShineRenderables, SceneDepth.Platforms);
-                foreach (Renderable renderable in _sparkleRenderables)
+                foreach (var renderable in _sparkleRenderables)
                     renderable.Visible = false;
                 _currentShineTime = platform.Parameters.Spikes.ShineEffect.Duration;
                 QueueSparkle();
@@ -71,21 +71,21 @@ namespace NinjaCrash.Game.GameEntities
                 var sparkle = _platform.Parameters.Spikes.SparkleEffect;
                 for (int i = _sparkles.Count - 1; i >= 0; i--)
                 {
-                    SpikeSparkle s = _sparkles[i];
-                    Renderable renderable = _sparkleRenderables[s.SparkleIndex];
+                    var s = _sparkles[i];
+                    var r = _sparkleRenderables[s.SparkleIndex];
                     float t = s.CurrentTime += elapsedSeconds;
                     if (t >= sparkle.Duration)
                     {
-                        renderable.Visible = false;
+                        r.Visible = false;
                         _sparkles.RemoveAt(i);
                         continue;
                     }
-                    renderable.Position = ((DirectionalSpike)_spikes[s.SpikeIndex]).TipPosition * GameConstants.PixelsPerMeter;
-                    renderable.Color = new Vector4(1f, 1f, 1f, sparkle.DurationCoefficientA * t * t + sparkle.DurationCoefficientB * t);
+                    r.Position = ((DirectionalSpike)_spikes[s.SpikeIndex]).TipPosition * GameConstants.PixelsPerMeter;
+                    r.Color = new Vector4(1f, 1f, 1f, sparkle.DurationCoefficientA * t * t + sparkle.DurationCoefficientB * t);
                 }
                 var shine = _platform.Parameters.Spikes.ShineEffect;
                 float time = _currentShineTime = Math.Min(_currentShineTime + elapsedSeconds, shine.Duration);
-                foreach (Renderable renderable in _shineRenderables)
+                foreach (var renderable in _shineRenderables)
                 {
                     renderable.Position = platformPosition;
                     renderable.Color = new Vector4(1f, 1f, 1f, shine.DurationCoefficientA * time * time + shine.DurationCoefficientB * time);
@@ -176,7 +176,7 @@ namespace NinjaCrash.Game.GameEntities
             _oscillationFrequency = template.VerticalOscillation.Frequency;
             _oscillationMaxDeviation = template.VerticalOscillation.MaximumDeviation;
             _oscillate = true;
-            _elapsedIntervals = (float)_random.NextDouble();
+            _elapsedIntervals = _random.NextSingle();
             _spikeSets = new SpikeSet[template.SpikeSets?.Length ?? 0];
             _particleSystems = Array.ConvertAll(template.ParticleSystems ?? [], p => new ParticleSystem(context, p));
         }
@@ -187,10 +187,10 @@ namespace NinjaCrash.Game.GameEntities
             _body.BodyType = BodyType.Kinematic;
             _renderables = AddRenderables(_template.Renderables, SceneDepth.Platforms);
             _debriRenderables = Array.ConvertAll(_template.FloatingDebri, d => AddRenderables(new[] { d.Renderable }, d.SceneDepth)[0]);
-            _debriPhases = Array.ConvertAll(_debriRenderables, r => (float)_random.NextDouble());
+            _debriPhases = Array.ConvertAll(_debriRenderables, r => _random.NextSingle());
             for (int i = 0; i < _spikeSets.Length; i++)
                 _spikeSets[i] = new SpikeSet(this, _template.SpikeSets[i]);
-            foreach (ParticleSystem particleSystem in _particleSystems)
+            foreach (var particleSystem in _particleSystems)
                 gameEntityManager.Add(particleSystem);
             _initialized = true;
             ((IGameEntity)this).PreSceneDrawUpdate(0f);
@@ -205,7 +205,7 @@ namespace NinjaCrash.Game.GameEntities
                 return;
             }
             _elapsedIntervals += elapsedSeconds * _oscillationFrequency;
-            float y = _template.Position.Y + _oscillationMaxDeviation * (float)Math.Sin(MathHelper.TwoPi * _elapsedIntervals);
+            float y = _template.Position.Y + _oscillationMaxDeviation * MathF.Sin(MathHelper.TwoPi * _elapsedIntervals);
             _body.LinearVelocity = new Vector2(0f, (y - _body.Position.Y) / elapsedSeconds);
         }
 
@@ -218,15 +218,15 @@ namespace NinjaCrash.Game.GameEntities
         {
             _time += elapsedSeconds;
             Vector2 position = _body.Position * GameConstants.PixelsPerMeter;
-            foreach (Renderable renderable in _renderables)
+            foreach (var renderable in _renderables)
                 renderable.Position = position;
             for (int i = 0; i < _debriRenderables.Length; i++)
             {
                 var oscillation = _template.FloatingDebri[i].VerticalOscillation;
-                float offset = oscillation.MaximumDeviation * (float)Math.Sin(MathHelper.TwoPi * (oscillation.Frequency * _time + _debriPhases[i]));
+                float offset = oscillation.MaximumDeviation * MathF.Sin(MathHelper.TwoPi * (oscillation.Frequency * _time + _debriPhases[i]));
                 _debriRenderables[i].Position = position + new Vector2(0f, offset * GameConstants.PixelsPerMeter);
             }
-            foreach (SpikeSet spikeSet in _spikeSets)
+            foreach (var spikeSet in _spikeSets)
                 spikeSet.Update(elapsedSeconds, position);
             for (int i = 0; i < _particleSystems.Length; i++)
                 _particleSystems[i].Position = _body.Position + _template.ParticleSystems[i].Position;
@@ -234,9 +234,9 @@ namespace NinjaCrash.Game.GameEntities
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
-            foreach (ParticleSystem particleSystem in _particleSystems)
+            foreach (var particleSystem in _particleSystems)
                 gameEntityManager.Remove(particleSystem);
-            foreach (Renderable renderable in _allRenderables)
+            foreach (var renderable in _allRenderables)
                 renderable.Dispose();
             _body.Dispose();
             _initialized = false;

@@ -87,7 +87,7 @@ namespace NinjaCrash.Game.GameEntities
                     _watchTime = _watchedNinjas.Count > 0 ? _watchTime + elapsedSeconds : 0f;
                     if (_watchTime >= _parameters.WatchRegion.DelayToPush)
                     {
-                        Ninja target = _watchedNinjas[0];
+                        var target = _watchedNinjas[0];
                         _fingerBody.Position = new Vector2(target.Position.X + target.Velocity.X * finger.LookAheadTime, finger.StartAltitude);
                         _fingerBody.LinearVelocity = new Vector2(0f, -finger.PushSpeed);
                         _watchTime = 0f;

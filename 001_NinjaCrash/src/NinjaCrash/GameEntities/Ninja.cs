@@ -783,7 +783,7 @@ namespace NinjaCrash.Game.GameEntities
         private Renderable _lanternBuildPrompt, _aimArrow;
         private Vector2 _aimDirection;
         private bool _usePowerup, _sinking, _withdrawn;
-        private float _buildProgress, _timeSinceBuildPress, _crashTimeRemaining, _speedBoostTimeRemaining, _invincibilityTimeRemaining, _flashTime;
+        private float _buildProgress, _timeSinceBuildPress, _crashTimeRemaining, _speedBoostTimeRemaining, _invincibilityTimeRemaining;
 
         public event NinjaKilledEventHandler Killed;
         public event Action<Ninja> HardImpact, Disposing, LanternCollected, LanternBuilt;
@@ -821,7 +821,7 @@ namespace NinjaCrash.Game.GameEntities
         internal int LanternIndex => _parameters.Characters[_characterIndex].LanternIndex;
         internal Vector2 LanternAnchor => _body.Position - new Vector2(0, _parameters.CollisionVolume.Height / 2);
         private float SpeedFactor => _speedBoostTimeRemaining > 0 ? _parameters.Powerups.SpeedBoost.BoostFactor : 1;
-        private int FacingSign => _currentState.FacingDirection == FacingDirection.Left ? -1 : 1;
+        internal int FacingSign => _currentState.FacingDirection == FacingDirection.Left ? -1 : 1;
         private Vector2 Aim => _aimDirection.LengthSquared() > 0.01f ? Vector2.Normalize(_aimDirection) : new Vector2(FacingSign, 0);
         private Vector2 JumpImpulse => _parameters.Motion.JumpImpulse * new Vector2(_movement, 1);
         private KiteChute Chute => _inventory.KiteChute;
@@ -845,7 +845,7 @@ namespace NinjaCrash.Game.GameEntities
                 _context.GameEntities.Add(new TenguSpirit(_context, this));
             else
             {
-                if (powerup == PowerupType.KiteChute || powerup == PowerupType.SpiritShield)
+                if (powerup is PowerupType.KiteChute or PowerupType.SpiritShield)
                     _inventory.AutoActivatePowerup = powerup;
                 else if (powerup != PowerupType.ExtraLife)
                     _inventory.OnDemandPowerup = powerup;
@@ -879,7 +879,6 @@ namespace NinjaCrash.Game.GameEntities
         {
             _respawning = true;
             _invincibilityTimeRemaining = _parameters.Respawn.InvincibilityPeriod;
-            _flashTime = 0;
         }
 
         private void CreateLantern(bool iron)
@@ -961,16 +960,15 @@ namespace NinjaCrash.Game.GameEntities
 
         private void SetState_KiteChuting()
         {
-            var parameters = _parameters.Powerups.KiteChute;
-            if (Chute.State == KiteChuteState.NotInUse || Chute.State == KiteChuteState.Retracting)
+            if (Chute.State is KiteChuteState.NotInUse or KiteChuteState.Retracting)
             {
                 _inventory.AutoActivatePowerup = null;
                 Chute.State = KiteChuteState.Expanding;
                 Chute.Tilt = 0;
                 Chute.Sprite.Visible = true;
                 Chute.Sprite.Play(KiteChuteAnimations.Expand, false);
-                PlaySound(parameters.ExpandingSoundEffect);
-                _body.LinearDamping = parameters.LinearDamping;
+                PlaySound(_parameters.Powerups.KiteChute.ExpandingSoundEffect);
+                _body.LinearDamping = _parameters.Powerups.KiteChute.LinearDamping;
                 OnDefensivePowerupUsed(PowerupType.KiteChute, _attacker);
             }
             SetState(State_KiteChuting);
@@ -1019,10 +1017,9 @@ namespace NinjaCrash.Game.GameEntities
         {
             if (_inventory.AutoActivatePowerup != PowerupType.SpiritShield)
                 return false;
-            var shield = _parameters.Powerups.SpiritShield;
             _inventory.AutoActivatePowerup = null;
-            _context.GameEntities.Add(new StationaryEffect(_context, shield.BreakEffectSprite, SceneDepth.Effects, _body.Position));
-            PlaySound(shield.BreakSoundEffect);
+            _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Powerups.SpiritShield.BreakEffectSprite, SceneDepth.Effects, _body.Position));
+            PlaySound(_parameters.Powerups.SpiritShield.BreakSoundEffect);
             StartInvincibility();
             OnDefensivePowerupUsed(PowerupType.SpiritShield, triggeredBy);
             return true;
@@ -1037,7 +1034,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private void RetractKiteChute()
         {
-            if (Chute.State != KiteChuteState.Expanding && Chute.State != KiteChuteState.Deployed)
+            if (Chute.State is not (KiteChuteState.Expanding or KiteChuteState.Deployed))
                 return;
             Chute.State = KiteChuteState.Retracting;
             Chute.Sprite.Play(KiteChuteAnimations.Expand, false);
@@ -1090,7 +1087,7 @@ namespace NinjaCrash.Game.GameEntities
             var bombs = airborne ? projectiles.AirborneBombs : projectiles.GroundedBombs;
             Vector2 position = _body.Position + projectiles.SpawnPositionOffset * new Vector2(FacingSign, 1);
             _inventory.OnDemandPowerup = powerup == PowerupType.DoubleKunai ? PowerupType.Kunai : null;
-            if (powerup == PowerupType.Kunai || powerup == PowerupType.DoubleKunai)
+            if (powerup is PowerupType.Kunai or PowerupType.DoubleKunai)
             {
                 PlaySound(Sounds.KunaiThrow);
                 entities.Add(new Kunai(_context, this, position, Aim));
@@ -1322,7 +1319,7 @@ namespace NinjaCrash.Game.GameEntities
             if (_immuneToArrowStorm || _respawning)
                 return;
             if (_lanterns.Count > 0)
-                _lanterns[_lanterns.Count - 1].TryDestroy(null, null);
+                _lanterns[^1].TryDestroy(null, null);
             else
                 Die(CauseOfDeath.Arrow, null, null);
         }
@@ -1337,7 +1334,7 @@ namespace NinjaCrash.Game.GameEntities
         private void AirborneState_OnEnemyLanternContact(Ninja enemy, ILantern lantern)
         {
             if (Position.Y < ((AbstractLantern)lantern).BodyPosition.Y && lantern.TryDestroy(this, null))
-                _body.ApplyLinearImpulse(new Vector2(0, _parameters.Motion.JumpImpulse.Y));
+                _body.ApplyLinearImpulse(JumpImpulse * Vector2.UnitY);
         }
 
         private void AirborneState_OnEnemyContact(Ninja enemy)
@@ -1372,12 +1369,13 @@ namespace NinjaCrash.Game.GameEntities
                 float falloff = 1 - Vector2.Distance(_body.Position, explosion.Position) / explosion.Radius;
                 ApplyBlast(explosion.Position, _parameters.BombExplosion.MaxImpulse * MathHelper.Clamp(falloff, 0, 1));
             }
-            if (UseSpiritShield(e.Attacker))
-                return false;
-            Burning = hazard.Type == HazardType.LavaFlames;
-            Pricked = hazard.Type == HazardType.Spikes;
-            (hazard as ISpike)?.CreateImpactEffect();
-            SetState_Dead(e);
+            if (!UseSpiritShield(e.Attacker))
+            {
+                Burning = hazard.Type == HazardType.LavaFlames;
+                Pricked = hazard.Type == HazardType.Spikes;
+                (hazard as ISpike)?.CreateImpactEffect();
+                SetState_Dead(e);
+            }
             return false;
         }
 
@@ -1392,15 +1390,19 @@ namespace NinjaCrash.Game.GameEntities
             }
             if (other is AbstractLantern lantern)
             {
-                if (lantern.Owner == null && !IsDead && _lanterns.Count < MaxLanternCount)
+                if (lantern.Owner != null)
+                {
+                    if (IsEnemy(lantern.Owner))
+                        _state.OnEnemyLanternContact(this, lantern.Owner, lantern);
+                    return lantern.Owner != this;
+                }
+                if (!IsDead && _lanterns.Count < MaxLanternCount)
                 {
                     AttachLantern(lantern);
                     _state.OnLanternCollected(this);
                     LanternCollected?.Invoke(this);
                 }
-                else if (lantern.Owner != null && IsEnemy(lantern.Owner))
-                    _state.OnEnemyLanternContact(this, lantern.Owner, lantern);
-                return lantern.Owner != null && lantern.Owner != this;
+                return false;
             }
             if (other is Ninja ninja)
             {
@@ -1417,10 +1419,9 @@ namespace NinjaCrash.Game.GameEntities
                 return IsDead || AliveState_OnHazardContact(hazard);
             if (powerup != null && _canCollectPowerups && !IsDead && !powerup.IsCollected)
             {
-                var collect = _parameters.Powerups.Collect;
                 powerup.Collect();
-                _context.GameEntities.Add(new StationaryEffect(_context, collect.EffectSprite, SceneDepth.Effects, powerup.Position));
-                _context.GameEntities.Add(new Marquee(_context, powerup.PickupMessage, Position, collect.Marquee));
+                _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Powerups.Collect.EffectSprite, SceneDepth.Effects, powerup.Position));
+                _context.GameEntities.Add(new Marquee(_context, powerup.PickupMessage, Position, _parameters.Powerups.Collect.Marquee));
                 CollectPowerup(powerup.Type);
             }
             return powerup == null && !(other is IProjectile);
@@ -1482,17 +1483,8 @@ namespace NinjaCrash.Game.GameEntities
             if (_respawning)
             {
                 _invincibilityTimeRemaining -= elapsedSeconds;
-                _flashTime += elapsedSeconds;
-                if (_invincibilityTimeRemaining <= 0)
-                {
-                    _respawning = false;
-                    Visible = _body.Enabled;
-                }
-                else if (_flashTime >= _parameters.Respawn.FlashPeriod)
-                {
-                    _flashTime -= _parameters.Respawn.FlashPeriod;
-                    ToggleVisibility();
-                }
+                _respawning = _invincibilityTimeRemaining > 0;
+                Visible = _respawning ? (int)(_invincibilityTimeRemaining / _parameters.Respawn.FlashPeriod) % 2 == 0 : _body.Enabled;
             }
             if (Chute.State == KiteChuteState.Retracting && Chute.Sprite.IsAnimationFinished())
             {
@@ -1526,7 +1518,7 @@ namespace NinjaCrash.Game.GameEntities
 
         Vector2 IWorldWrappingGameEntity.Position
         {
-            get { return _body.Position; }
+            get => _body.Position;
             set
             {
                 Vector2 offset = value - _body.Position;

@@ -41,7 +41,6 @@ namespace NinjaCrash.Game.GameEntities
         { }
 
         private const string ParametersAssetName = "parameters\\powerups";
-        private static readonly Random _random = new Random();
         private readonly PowerupSpawnerTemplate _template;
         private readonly PowerupsParameters _parameters;
 
@@ -52,7 +51,7 @@ namespace NinjaCrash.Game.GameEntities
             _parameters = context.Content.Load<PowerupsParameters>("gameparameters#" + ParametersAssetName);
         }
 
-        private void QueueSpawnPowerup() { _context.Timeline.AddEvent(SpawnPowerup, _random.NextFloat(_parameters.Spawner.MinRespawnDelay, _parameters.Spawner.MaxRespawnDelay)); }
+        private void QueueSpawnPowerup() { _context.Timeline.AddEvent(SpawnPowerup, Random.Shared.NextFloat(_parameters.Spawner.MinRespawnDelay, _parameters.Spawner.MaxRespawnDelay)); }
 
         void IGameEntity.PreWorldStepUpdate(
             float elapsedSeconds)
@@ -71,14 +70,14 @@ namespace NinjaCrash.Game.GameEntities
                 return;
             _spawnPowerup = false;
             var positions = new List<Vector2>(_template.SpawnPositions);
-            foreach (Body body in _context.World.BodyList)
+            foreach (var body in _context.World.BodyList)
                 if (body.UserData is Ninja ninja && !ninja.IsDead)
                     positions.RemoveAll(p => Vector2.Distance(ninja.Position, p) < _parameters.Spawner.MinSpawnDistance);
             if (positions.Count > 0)
             {
-                Vector2 position = positions[_random.Next(positions.Count)];
+                Vector2 position = positions[Random.Shared.Next(positions.Count)];
                 var entries = _parameters.Powerups.Where(p => !Guide.IsTrialMode || p.Value.AvailableInTrial).ToList();
-                float choice = _random.NextFloat(entries.Sum(p => p.Value.SpawnProbability));
+                float choice = Random.Shared.NextFloat(entries.Sum(p => p.Value.SpawnProbability));
                 foreach (var entry in entries)
                     if ((choice -= entry.Value.SpawnProbability) < 0f)
                     {

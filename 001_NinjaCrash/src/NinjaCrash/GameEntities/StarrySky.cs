@@ -4,7 +4,6 @@ using NinjaCrash.Video;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Templates.GameEntities;
-using NinjaCrash.Templates.Video;
 
 namespace NinjaCrash.Game.GameEntities
 {
@@ -51,8 +50,8 @@ namespace NinjaCrash.Game.GameEntities
 
         private void CreateStar()
         {
-            IRenderableTemplate[] renderables = _template.StarSprites.Renderables;
-            Star star = new Star { Renderable = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.StarSprites.SceneDepth) };
+            var renderables = _template.StarSprites.Renderables;
+            var star = new Star { Renderable = _context.Scene.Add(renderables[_random.Next(renderables.Length)], _template.StarSprites.SceneDepth) };
             star.Renderable.Position = new Vector2(_random.NextFloat(Scene.VirtualWidth), _random.NextFloat(_template.StartAltitude, _template.EndAltitude) * GameConstants.PixelsPerMeter);
             star.Renderable.Color = new Vector4(1f, 1f, 1f, 0f);
             _stars.Add(star);
@@ -68,9 +67,9 @@ namespace NinjaCrash.Game.GameEntities
         {
             for (int i = _stars.Count - 1; i >= 0; i--)
             {
-                Star star = _stars[i];
+                var star = _stars[i];
                 star.BlinkTime += elapsedSeconds;
-                star.Renderable.Color = new Vector4(1f, 1f, 1f, (float)Math.Sin(MathHelper.Pi * star.BlinkTime / _template.BlinkDuration));
+                star.Renderable.Color = new Vector4(1f, 1f, 1f, MathF.Sin(MathHelper.Pi * star.BlinkTime / _template.BlinkDuration));
                 if (star.BlinkTime >= _template.BlinkDuration)
                 {
                     star.Renderable.Dispose();
@@ -82,7 +81,7 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             _context.Timeline.CancelAll(CreateStar);
-            foreach (Star star in _stars)
+            foreach (var star in _stars)
                 star.Renderable.Dispose();
             _initialized = false;
         }

@@ -35,10 +35,10 @@ namespace NinjaCrash.Game
             {
                 _subscribedNinja = ninja;
                 ninja.ShowPrompts = true;
-                ninja.FlappedArms += (sender, emergency) => Vibrate(emergency ? _vibration.FlappedArmsInEmergency : _vibration.FlappedArms);
-                ninja.HardImpact += sender => Vibrate(_vibration.HardImpact);
-                ninja.DefensivePowerupUsed += (sender, powerup, by) => { if (powerup == PowerupType.SpiritShield) Vibrate(_vibration.SpiritShieldUsed); };
-                ninja.StateChanged += (sender, from, to) => { if (to == NinjaState.Attacking) Vibrate(_vibration.Attack); };
+                ninja.FlappedArms += (_, emergency) => Vibrate(emergency ? _vibration.FlappedArmsInEmergency : _vibration.FlappedArms);
+                ninja.HardImpact += _ => Vibrate(_vibration.HardImpact);
+                ninja.DefensivePowerupUsed += (_, powerup, _) => { if (powerup == PowerupType.SpiritShield) Vibrate(_vibration.SpiritShieldUsed); };
+                ninja.StateChanged += (_, _, to) => { if (to == NinjaState.Attacking) Vibrate(_vibration.Attack); };
                 ninja.Killed += ninja_Killed;
             }
             Vector2 stick = _input.LeftThumbstick;

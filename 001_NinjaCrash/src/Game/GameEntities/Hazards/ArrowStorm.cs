@@ -18,7 +18,6 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             }
         }
 
-        private static readonly System.Random _random = new();
         private readonly ArrowStormTemplate _template;
         private readonly List<Arrow> _arrows = new();
         private Renderable _warning;
@@ -38,7 +37,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             _initialized = true;
         }
 
-        private float NextSpawnPeriod() { return _random.NextFloat(_template.SpawnPeriodRange.X, _template.SpawnPeriodRange.Y); }
+        private float NextSpawnPeriod() { return System.Random.Shared.NextFloat(_template.SpawnPeriodRange.X, _template.SpawnPeriodRange.Y); }
 
         void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
             if (_warningTimeRemaining > 0f) {
@@ -61,7 +60,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
 
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
             for (int i = _arrows.Count - 1; i >= 0; i--) {
-                Arrow arrow = _arrows[i];
+                var arrow = _arrows[i];
                 if (!arrow.Breaking && (arrow.Victim != null || arrow.HitSolid)) {
                     if (arrow.Victim != null)
                         arrow.Victim.TakeArrowHit();
@@ -79,7 +78,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
         }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
-            foreach (Arrow arrow in _arrows)
+            foreach (var arrow in _arrows)
                 arrow.Sprite.Position = arrow.Body.Position * GameConstants.PixelsPerMeter;
         }
 
@@ -91,7 +90,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
 
         private void SpawnArrow() {
             Vector4 region = _template.SpawnRegion;
-            var arrow = new Arrow { Body = _template.ArrowBody.CreateBody(_context.World, new Vector2(_random.NextFloat(region.X, region.Z), _random.NextFloat(region.Y, region.W)), this) };
+            var arrow = new Arrow { Body = _template.ArrowBody.CreateBody(_context.World, new Vector2(System.Random.Shared.NextFloat(region.X, region.Z), System.Random.Shared.NextFloat(region.Y, region.W)), this) };
             arrow.Body.IsSensor = true;
             arrow.Body.LinearVelocity = new Vector2(0f, _template.FallSpeed);
             arrow.Body.OnCollision += (fixtureA, fixtureB, contact) => {

@@ -50,7 +50,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
                 throw new NotSupportedException();
             }
         }
-    
+
         private readonly DirectionalSpikeParameters _parameters;
         private readonly Body _body;
         private readonly Vector2 _localPosition;
@@ -73,7 +73,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             };
         }
 
-        public Vector2 TipPosition { get { return _body.GetWorldPoint(_localPosition + _normal * (_coefficient2 - _coefficient1)); } }
+        public Vector2 TipPosition => _body.GetWorldPoint(_localPosition + _normal * (_coefficient2 - _coefficient1));
 
         public void CreateImpactEffect() {
             _context.GameEntities.Add(new StationaryEffect(_context, _parameters.SpikeImpactEffect, SceneDepth.Effects, TipPosition));

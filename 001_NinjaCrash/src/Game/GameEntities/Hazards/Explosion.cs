@@ -64,7 +64,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
 
         public IProjectile Projectile { get; }
 
-        public float Radius { get { return _parameters.Radius; } }
+        public float Radius => _parameters.Radius;
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager) {
             _parameters = _context.Content.Load<ExplosionParameters>("gameparameters#" + ParametersAssetName);

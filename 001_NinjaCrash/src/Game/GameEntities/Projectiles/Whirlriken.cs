@@ -76,7 +76,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
 
         public Whirlriken(GameContext context, Ninja owner)
             : base(context, owner) {
-            _direction = owner.CurrentFacingDirection == FacingDirection.Left ? -1 : 1;
+            _direction = owner.FacingSign;
         }
 
         public void Collect() => _state = new CollectedState();
@@ -118,9 +118,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
                 _body.LinearVelocity = (target - _body.Position) / elapsedSeconds;
         }
 
-        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
-            _sprite.Position = _body.Position * GameConstants.PixelsPerMeter;
-        }
+        void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) => _sprite.Position = _body.Position * GameConstants.PixelsPerMeter;
 
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact) {
             object other = GetUserData(fixtureB);

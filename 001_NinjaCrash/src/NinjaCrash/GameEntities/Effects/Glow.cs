@@ -54,7 +54,7 @@ namespace NinjaCrash.Game.GameEntities.Effects
             float elapsedSeconds)
         {
             float strength = _template.MinStrength;
-            foreach (Body body in _context.World.BodyList)
+            foreach (var body in _context.World.BodyList)
                 if (body.Enabled && body.UserData is IHazard)
                     strength = MathHelper.Max(strength, 1f - Vector2.Distance(body.Position, _template.Position) / _template.Radius);
             _renderable.Color = new Vector4(1f, 1f, 1f, strength);

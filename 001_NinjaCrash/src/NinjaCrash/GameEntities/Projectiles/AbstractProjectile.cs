@@ -49,11 +49,8 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         protected static object GetUserData(Fixture fixture) => fixture.UserData ?? fixture.Body.UserData;
 
-        protected static bool IsOutsideWorld(Vector2 position)
-        {
-            return position.X < -1 || position.X > GameEntityManager.WorldWidth + 1
-                || position.Y > GameEntityManager.SouthBorder || position.Y < GameConstants.WorldBoundaries.North - 1;
-        }
+        protected static bool IsOutsideWorld(Vector2 position) => position.X < -1 || position.X > GameEntityManager.WorldWidth + 1
+            || position.Y > GameEntityManager.SouthBorder || position.Y < GameConstants.WorldBoundaries.North - 1;
 
         protected void Create(BodyTemplate body, IRenderableTemplate renderable, float speed, OnCollisionEventHandler onCollision)
         {

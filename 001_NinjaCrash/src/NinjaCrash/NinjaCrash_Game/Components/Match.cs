@@ -69,7 +69,7 @@ namespace NinjaCrash.Game.Components
 
         protected abstract void OnMatchUpdate(float elapsedSeconds);
 
-        protected virtual bool CanPause { get { return true; } }
+        protected virtual bool CanPause => true;
 
         protected override void LoadContent()
         {
@@ -86,12 +86,12 @@ namespace NinjaCrash.Game.Components
                 _overlays.Add(new PhysicsOverlay(Game, _context.World));
             if (LaunchParameters.DrawNavGraph)
                 _overlays.Add(new NavGraphOverlay(Game, _context.NavigationGraph, Color.Yellow));
-            _overlays.ForEach(overlay => overlay.Initialize());
+            _overlays.ForEach(o => o.Initialize());
         }
 
         protected override void UnloadContent()
         {
-            _overlays.ForEach(overlay => overlay.Dispose());
+            _overlays.ForEach(o => o.Dispose());
             End();
             _audio.StopMusic();
             _audio.MusicVolumeFactor = 1f;
@@ -123,7 +123,7 @@ namespace NinjaCrash.Game.Components
 
         private void End()
         {
-            _contenders.ForEach(contender => contender.Player.Dispose());
+            _contenders.ForEach(c => c.Player.Dispose());
             _contenders.Clear();
             _suicideBombs.Clear();
             _context.GameEntities.Clear();
@@ -154,18 +154,18 @@ namespace NinjaCrash.Game.Components
                 _pauseMenu.Update(GamePadInputSource.FromPlayerIndex(_pausingPlayer), elapsedSeconds);
                 return;
             }
-            var pausing = _contenders.Find(contender => CanPause && contender.Player is LocalPlayer
-                && GamePadInputSource.FromPlayerIndex(contender.PlayerIndex).IsButtonPressed(Buttons.Start));
+            var pausing = _contenders.Find(c => CanPause && c.Player is LocalPlayer
+                && GamePadInputSource.FromPlayerIndex(c.PlayerIndex).IsButtonPressed(Buttons.Start));
             if (pausing != null)
             {
                 Pause(pausing.PlayerIndex);
                 return;
             }
             if (_playersEnabled)
-                _contenders.ForEach(contender => contender.Player.PreWorldStepUpdate(elapsedSeconds));
+                _contenders.ForEach(c => c.Player.PreWorldStepUpdate(elapsedSeconds));
             _context.GameEntities.Update(elapsedSeconds);
             if (_playersEnabled)
-                _contenders.ForEach(contender => contender.Player.PostWorldStepUpdate(elapsedSeconds));
+                _contenders.ForEach(c => c.Player.PostWorldStepUpdate(elapsedSeconds));
             OnMatchUpdate(elapsedSeconds);
             _scene.Update(elapsedSeconds);
         }
@@ -173,14 +173,14 @@ namespace NinjaCrash.Game.Components
         public override void Draw(GameTime gameTime)
         {
             _scene.Draw();
-            _overlays.ForEach(overlay => overlay.Draw(gameTime));
+            _overlays.ForEach(o => o.Draw(gameTime));
         }
 
         protected virtual void Pause(PlayerIndex playerIndex)
         {
             _paused = true;
             _pausingPlayer = playerIndex;
-            _contenders.ForEach(contender => (contender.Player as LocalPlayer)?.StopVibration());
+            _contenders.ForEach(c => (c.Player as LocalPlayer)?.StopVibration());
             _audio.Pause();
             _audio.MusicVolumeFactor = _level.MusicVolume * _parameters.Pause.VolumeFactor;
             _pauseOverlay = _scene.Add(new StaticImageTemplate

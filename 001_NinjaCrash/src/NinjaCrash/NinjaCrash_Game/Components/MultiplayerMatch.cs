@@ -113,7 +113,7 @@ namespace NinjaCrash.Game.Components
             }
             else
             {
-                Contender loser = killer ?? victim;
+                var loser = killer ?? victim;
                 loser.Score--;
                 ShowOverheadMessage(loser == victim ? _parameters.Messages.Suicide : _parameters.Messages.TeamKill, loser.Ninja.Position);
             }
@@ -140,7 +140,7 @@ namespace NinjaCrash.Game.Components
             {
                 _targetScore = best + 1;
                 if (UsesLives)
-                    foreach (Contender contender in _killedThisUpdate)
+                    foreach (var contender in _killedThisUpdate)
                     {
                         contender.Lives = 1;
                         QueueRespawn(contender);
@@ -156,9 +156,9 @@ namespace NinjaCrash.Game.Components
             _playersEnabled = false;
             bool teams = GameType.IsTeamGameType();
             var winners = _contenders.Where(c => c.Team == winningTeam).ToList();
-            foreach (Contender contender in winners)
+            foreach (var contender in winners)
                 contender.Ninja.Winner |= !contender.Ninja.IsDead;
-            foreach (Contender contender in _contenders)
+            foreach (var contender in _contenders)
             {
                 var tracker = GetProgressTracker(contender);
                 tracker?.OnMultiplayerMatchCompleted(Level, _contenders.Count(c => c.Player is LocalPlayer));
@@ -205,12 +205,11 @@ namespace NinjaCrash.Game.Components
             bool teams = GameType.IsTeamGameType();
             int[] teamSlots = new int[GameConstants.PlayerCount];
             _playerStats.Clear();
-            _teamScoreTexts = new BitmapText[teams ? hud.TeamStats.Length : 0];
-            for (int team = 0; team < _teamScoreTexts.Length; team++)
+            _teamScoreTexts = teams ? Array.ConvertAll(hud.TeamStats, t =>
             {
-                AddHudRenderable(hud.TeamStats[team].Header, hud.TeamStats[team].Position);
-                _teamScoreTexts[team] = (BitmapText)AddHudRenderable(hud.TeamStats[team].ScoreText, hud.TeamStats[team].Position);
-            }
+                AddHudRenderable(t.Header, t.Position);
+                return (BitmapText)AddHudRenderable(t.ScoreText, t.Position);
+            }) : [];
             if (teams)
                 _scene.Add(hud.TeamScoreSeparator, SceneDepth.HUD);
             for (int i = 0; i < _contenders.Count; i++)

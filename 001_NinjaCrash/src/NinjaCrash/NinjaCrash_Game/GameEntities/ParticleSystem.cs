@@ -43,7 +43,7 @@ namespace NinjaCrash.Game.GameEntities
 
             public override void Emit(out Vector2 position, out Vector2 velocity)
             {
-                position = Vector2.Lerp(_template.Point1, _template.Point2, (float)_random.NextDouble());
+                position = Vector2.Lerp(_template.Point1, _template.Point2, _random.NextSingle());
                 velocity = NextVector(_template.MinVelocity, _template.MaxVelocity);
             }
         }

@@ -38,9 +38,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         private bool _initialized, _exploded;
 
         public Bomb(GameContext context, Ninja owner, Vector2 position, Vector2 velocity)
-            : base(context, owner, position, velocity)
-        {
-        }
+            : base(context, owner, position, velocity) { }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
@@ -54,8 +52,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
             object other = GetUserData(fixtureB);
-            var lantern = other as AbstractLantern;
-            if (_exploded || other == _owner || fixtureB.IsSensor || other is IProjectile || (lantern != null && lantern.Owner == _owner))
+            if (_exploded || other == _owner || fixtureB.IsSensor || other is IProjectile || (other as AbstractLantern)?.Owner == _owner)
                 return false;
             _exploded = true;
             if (!(other is Ocean))

@@ -1,4 +1,3 @@
-using System;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
@@ -43,9 +42,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         private bool _initialized, _exploded;
 
         public Fireball(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
-            : base(context, owner, position, direction)
-        {
-        }
+            : base(context, owner, position, direction) { }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
@@ -57,13 +54,9 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         private bool body_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
             object other = GetUserData(fixtureB);
-            var ninja = other as Ninja;
-            var lantern = other as AbstractLantern;
             if (_exploded || fixtureB.IsSensor || other is IProjectile || other is IHazard
-                || (ninja != null && !CanHurt(ninja, false))
-                || (lantern != null && (!CanHurt(lantern.Owner, false) || lantern.TryDestroy(_owner, this))))
-                return false;
-            if (ninja != null && !ninja.TakeProjectileHit(this))
+                || (other is Ninja ninja && (!CanHurt(ninja, false) || !ninja.TakeProjectileHit(this)))
+                || (other is AbstractLantern lantern && (!CanHurt(lantern.Owner, false) || lantern.TryDestroy(_owner, this))))
                 return false;
             _exploded = true;
             _context.GameEntities.Add(new StationaryEffect(_context, _parameters.Explosion.Sprite, SceneDepth.Effects, _body.Position));

@@ -37,9 +37,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         private bool _lethalToOwner, _collected, _initialized;
 
         public Kama(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
-            : base(context, owner, position, direction)
-        {
-        }
+            : base(context, owner, position, direction) { }
 
         private bool IsLethal => Math.Abs(_body.AngularVelocity) >= _parameters.MinAngularSpeedToKillAny;
 
@@ -48,7 +46,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
             _parameters = Load<KamaParameters>("parameters\\kama");
             var physics = _parameters.Physics;
             Create(physics.Body, _parameters.Renderable, physics.InitialLinearSpeed, body_OnCollision);
-            _body.AngularVelocity = _heading.X < 0 ? -physics.InitialAngularSpeed : physics.InitialAngularSpeed;
+            _body.AngularVelocity = physics.InitialAngularSpeed * (_heading.X < 0 ? -1 : 1);
             _deadlyEffect = _context.Scene.Add(_parameters.DeadlyEffect, SceneDepth.Effects);
             _context.Audio.Play(_parameters.SoundEffects.Launch);
             _context.Timeline.AddEvent(SetAsLethalToOwner, _parameters.MinAgeToKillOwner);

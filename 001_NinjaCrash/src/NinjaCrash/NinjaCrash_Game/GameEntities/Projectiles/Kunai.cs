@@ -1,4 +1,3 @@
-using System;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
@@ -45,9 +44,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         private bool _disposed, _collected, _lethalToOwner, _inert;
 
         public Kunai(GameContext context, Ninja owner, Vector2 position, Vector2 direction)
-            : base(context, owner, position, direction)
-        {
-        }
+            : base(context, owner, position, direction) { }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
