@@ -70,14 +70,14 @@ namespace NinjaCrash.Game.Tests
             _pumpEvents();
         }
 
-        // Presses and releases a button, updating the input source before each half so it sees the edge.
+        // Presses and releases a button; a test that updates the input source itself gives it, so it sees the edge.
         public void Tap(Buttons button, GamePadInputSource input, Action update)
         {
             Set(button, true);
-            input.Update();
+            input?.Update();
             update();
             Set(button, false);
-            input.Update();
+            input?.Update();
             update();
         }
     }

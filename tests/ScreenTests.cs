@@ -30,10 +30,7 @@ namespace NinjaCrash.Game.Tests
             NCGame game = _fixture.Restart("-goto", "options", "-clearoptions");
             int levels = GameOptions.MusicLevel + GameOptions.EffectsLevel;
 
-            _fixture.Pad.Set(Buttons.DPadLeft, true);
-            game.RunOneFrame();
-            _fixture.Pad.Set(Buttons.DPadLeft, false);
-            game.RunOneFrame();
+            _fixture.Pad.Tap(Buttons.DPadLeft, null, game.RunOneFrame);
             GameOptions.MusicLevel = GameOptions.EffectsLevel = 0;
             GameOptions.Load();
 
