@@ -20,9 +20,7 @@ namespace NinjaCrash.Game {
                 Flush();
         }
 
-        public void Add(IGameEntityTemplate template) {
-            Add((IGameEntity)Activator.CreateInstance(template.GameEntityType, Context, template));
-        }
+        public void Add(IGameEntityTemplate template) => Add((IGameEntity)Activator.CreateInstance(template.GameEntityType, Context, template));
 
         public void Remove(IGameEntity entity) {
             _removed.Add(entity);
@@ -32,8 +30,8 @@ namespace NinjaCrash.Game {
 
         public IEnumerable<T> GetEntities<T>() {
             for (int i = 0; i < _entities.Count; i++)
-                if (_entities[i] is T && !_entities[i].IsDisposed)
-                    yield return (T)_entities[i];
+                if (_entities[i] is T t && !_entities[i].IsDisposed)
+                    yield return t;
         }
 
         public void Update(float elapsedSeconds) {

@@ -69,8 +69,7 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
-            foreach (var bat in _bats)
-                bat.Renderable.Dispose();
+            _bats.ForEach(b => b.Renderable.Dispose());
             _initialized = false;
         }
 

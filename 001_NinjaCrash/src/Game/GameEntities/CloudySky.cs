@@ -53,8 +53,8 @@ namespace NinjaCrash.Game.GameEntities {
             for (int i = 0; i < _clouds.Length; i++) {
                 var cloud = _clouds[i];
                 if (cloud.RespawnDelay <= 0f) {
-                    float x = cloud.Renderable.Position.X + wind * cloud.InverseDensity * elapsedSeconds;
-                    cloud.Renderable.Position = new Vector2(x, cloud.Renderable.Position.Y);
+                    cloud.Renderable.Position += new Vector2(wind * cloud.InverseDensity * elapsedSeconds, 0f);
+                    float x = cloud.Renderable.Position.X;
                     if (x <= Scene.VirtualWidth && x >= -cloud.Width)
                         continue;
                     cloud.Renderable.Visible = false;
@@ -68,8 +68,7 @@ namespace NinjaCrash.Game.GameEntities {
         }
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
-            foreach (var cloud in _clouds)
-                cloud.Renderable.Dispose();
+            Array.ForEach(_clouds, c => c.Renderable.Dispose());
             _initialized = false;
         }
 

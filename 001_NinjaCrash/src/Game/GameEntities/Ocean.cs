@@ -63,8 +63,7 @@ namespace NinjaCrash.Game.GameEntities {
             for (int i = 0; i < _layers.Length; i++) {
                 var layer = _template.Layers[i];
                 _layers[i] = Array.ConvertAll(new int[layer.RenderableCount], j => _context.Scene.Add(layer.Renderable, layer.SceneDepth));
-                _oscillations[i].MaximumDeviation = layer.VerticalOscillation.MaximumDeviation;
-                _oscillations[i].Frequency = layer.VerticalOscillation.Frequency;
+                _oscillations[i] = new Oscillation { MaximumDeviation = layer.VerticalOscillation.MaximumDeviation, Frequency = layer.VerticalOscillation.Frequency };
             }
             _initialized = true;
             ((IGameEntity)this).PreWorldStepUpdate(0f);
@@ -86,8 +85,7 @@ namespace NinjaCrash.Game.GameEntities {
         void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             _body.Dispose();
             foreach (var layer in _layers)
-                foreach (var renderable in layer)
-                    renderable.Dispose();
+                Array.ForEach(layer, r => r.Dispose());
             _initialized = false;
         }
 

@@ -44,8 +44,7 @@ namespace NinjaCrash.Game.GameEntities
                     spike.PiercedSomething += spike_PiercedSomething;
                 _sparkleRenderables = platform.AddRenderables(platform.Parameters.Spikes.SparkleEffect.RenderablePool, SceneDepth.Effects);
                 _shineRenderables = platform.AddRenderables(template.ShineRenderables, SceneDepth.Platforms);
-                foreach (var renderable in _sparkleRenderables)
-                    renderable.Visible = false;
+                Array.ForEach(_sparkleRenderables, r => r.Visible = false);
                 _currentShineTime = platform.Parameters.Spikes.ShineEffect.Duration;
                 QueueSparkle();
             }
@@ -165,7 +164,6 @@ namespace NinjaCrash.Game.GameEntities
         private Body _body;
         private Renderable[] _renderables;
         private Renderable[] _debriRenderables;
-        private float[] _debriPhases;
         private float _time;
 
         public FloatingPlatform(GameContext context, FloatingPlatformTemplate template)
@@ -187,11 +185,9 @@ namespace NinjaCrash.Game.GameEntities
             _body.BodyType = BodyType.Kinematic;
             _renderables = AddRenderables(_template.Renderables, SceneDepth.Platforms);
             _debriRenderables = Array.ConvertAll(_template.FloatingDebri, d => AddRenderables(new[] { d.Renderable }, d.SceneDepth)[0]);
-            _debriPhases = Array.ConvertAll(_debriRenderables, r => _random.NextSingle());
             for (int i = 0; i < _spikeSets.Length; i++)
                 _spikeSets[i] = new SpikeSet(this, _template.SpikeSets[i]);
-            foreach (var particleSystem in _particleSystems)
-                gameEntityManager.Add(particleSystem);
+            Array.ForEach(_particleSystems, gameEntityManager.Add);
             _initialized = true;
             ((IGameEntity)this).PreSceneDrawUpdate(0f);
         }
@@ -209,9 +205,7 @@ namespace NinjaCrash.Game.GameEntities
             _body.LinearVelocity = new Vector2(0f, (y - _body.Position.Y) / elapsedSeconds);
         }
 
-        void IGameEntity.PostWorldStepUpdate(
-            float elapsedSeconds)
-        { }
+        void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) { }
 
         void IGameEntity.PreSceneDrawUpdate(
             float elapsedSeconds)
@@ -223,7 +217,7 @@ namespace NinjaCrash.Game.GameEntities
             for (int i = 0; i < _debriRenderables.Length; i++)
             {
                 var oscillation = _template.FloatingDebri[i].VerticalOscillation;
-                float offset = oscillation.MaximumDeviation * MathF.Sin(MathHelper.TwoPi * (oscillation.Frequency * _time + _debriPhases[i]));
+                float offset = oscillation.MaximumDeviation * MathF.Sin(MathHelper.TwoPi * oscillation.Frequency * _time);
                 _debriRenderables[i].Position = position + new Vector2(0f, offset * GameConstants.PixelsPerMeter);
             }
             foreach (var spikeSet in _spikeSets)
@@ -234,10 +228,8 @@ namespace NinjaCrash.Game.GameEntities
 
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
-            foreach (var particleSystem in _particleSystems)
-                gameEntityManager.Remove(particleSystem);
-            foreach (var renderable in _allRenderables)
-                renderable.Dispose();
+            Array.ForEach(_particleSystems, gameEntityManager.Remove);
+            _allRenderables.ForEach(r => r.Dispose());
             _body.Dispose();
             _initialized = false;
         }

@@ -85,9 +85,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private void Stop() { _spawnCredit = 0f; }
 
-        void IGameEntity.PreWorldStepUpdate(
-            float elapsedSeconds)
-        { }
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) { }
 
         void IGameEntity.PreSceneDrawUpdate(
             float elapsedSeconds)

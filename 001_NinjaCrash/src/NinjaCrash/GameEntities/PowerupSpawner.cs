@@ -2,7 +2,6 @@ using NinjaCrash.Time;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using NinjaCrash.Game.GameEntities.Effects;

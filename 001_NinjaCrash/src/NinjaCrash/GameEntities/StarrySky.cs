@@ -58,9 +58,7 @@ namespace NinjaCrash.Game.GameEntities
             _context.Timeline.AddEvent(CreateStar, _random.NextFloat(_template.MinPause, _template.MaxPause));
         }
 
-        void IGameEntity.PreWorldStepUpdate(
-            float elapsedSeconds)
-        { }
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) { }
 
         void IGameEntity.PreSceneDrawUpdate(
             float elapsedSeconds)
@@ -81,8 +79,7 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             _context.Timeline.CancelAll(CreateStar);
-            foreach (var star in _stars)
-                star.Renderable.Dispose();
+            _stars.ForEach(s => s.Renderable.Dispose());
             _initialized = false;
         }
     }

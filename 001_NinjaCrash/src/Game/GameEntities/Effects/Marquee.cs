@@ -45,14 +45,12 @@ namespace NinjaCrash.Game.GameEntities.Effects {
             _disposed = false;
         }
 
-        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) {
-        }
+        void IGameEntity.PreWorldStepUpdate(float elapsedSeconds) { }
 
         void IGameEntity.PreSceneDrawUpdate(float elapsedSeconds) {
             if ((_timeRemaining -= elapsedSeconds) <= 0f)
                 _context.GameEntities.Remove(this);
-            _position += _parameters.ScrollVelocity * elapsedSeconds;
-            _text.Position = _position;
+            _text.Position = _position += _parameters.ScrollVelocity * elapsedSeconds;
             _text.Color = new Vector4(1f, 1f, 1f, MathHelper.Clamp(_timeRemaining / _duration, 0f, 1f));
         }
     }

@@ -66,7 +66,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards
             _flameBody.BodyType = BodyType.Static;
             _flameBody.Enabled = false;
             _flameSprite = _context.Scene.Add(_template.FlameSprite, SceneDepth.Effects);
-            ((Renderable)_flameSprite).Visible = false;
+            _flameSprite.Visible = false;
             if (_embers != null)
                 gameEntityManager.Add(_embers);
             QueueEruption();
@@ -90,14 +90,14 @@ namespace NinjaCrash.Game.GameEntities.Hazards
 
         private void Erupt()
         {
-            Vector2 position = new Vector2(_random.NextFloat(_template.RangeStart, _template.RangeEnd), _template.Altitude);
+            var position = new Vector2(_random.NextFloat(_template.RangeStart, _template.RangeEnd), _template.Altitude);
             _flipHorizontally = _random.Next(2) == 0;
             _flameBody.Position = position;
             _flameBody.Enabled = true;
             _flameSprite.Position = position * GameConstants.PixelsPerMeter;
             _flameSprite.FlipHorizontally = _flipHorizontally;
             _flameSprite.Play(_flameSprite.CurrentAnimation, false);
-            ((Renderable)_flameSprite).Visible = true;
+            _flameSprite.Visible = true;
             _context.Audio.Play(_template.FireEruptionSoundEffect);
             if (_embers != null)
             {

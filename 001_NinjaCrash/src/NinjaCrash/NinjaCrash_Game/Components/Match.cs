@@ -284,7 +284,7 @@ namespace NinjaCrash.Game.Components
             var killerState = e.Projectile != null ? e.Projectile.OwnerState : killer.Ninja.CreateStateSnapshot();
             if (killerState.Falling)
                 tracker.OnEnemyKilledWhilstFalling();
-            else if (killerState.LanternCount == 0 && (killerState.State == NinjaState.Walking || killerState.State == NinjaState.BuildingLantern))
+            else if (killerState.LanternCount == 0 && killerState.State is NinjaState.Walking or NinjaState.BuildingLantern)
                 tracker.OnEnemyKilledWhilstGroundedWithNoLanterns();
             if (e.Cause == CauseOfDeath.Attack && victimPriorState.Falling)
                 tracker.OnFallingEnemyKicked();

@@ -81,8 +81,8 @@ namespace NinjaCrash.Game.Components
             _matchOver = _matchOverMenuEnabled = _suddenDeath = false;
 
             var start = _level.Multiplayer;
-            int[][] sides = { new[] { start.NinjaStartPoint1Index, start.NinjaStartPoint2Index }, new[] { start.UndeadStartPoint1Index, start.UndeadStartPoint2Index } };
-            int[] sideCounts = new int[2];
+            int[][] sides = [[start.NinjaStartPoint1Index, start.NinjaStartPoint2Index], [start.UndeadStartPoint1Index, start.UndeadStartPoint2Index]];
+            var sideCounts = new int[2];
             _joinedPlayers.Sort(new JoinedPlayerComparer().Compare);
             for (int i = 0; i < _joinedPlayers.Count; i++)
             {
@@ -140,11 +140,11 @@ namespace NinjaCrash.Game.Components
             {
                 _targetScore = best + 1;
                 if (UsesLives)
-                    foreach (var contender in _killedThisUpdate)
+                    _killedThisUpdate.ForEach(c =>
                     {
-                        contender.Lives = 1;
-                        QueueRespawn(contender);
-                    }
+                        c.Lives = 1;
+                        QueueRespawn(c);
+                    });
                 _suddenDeath = true;
                 ShowMessage(_parameters.Multiplayer.SuddenDeathMessage, null);
             }
@@ -156,8 +156,7 @@ namespace NinjaCrash.Game.Components
             _playersEnabled = false;
             bool teams = GameType.IsTeamGameType();
             var winners = _contenders.Where(c => c.Team == winningTeam).ToList();
-            foreach (var contender in winners)
-                contender.Ninja.Winner |= !contender.Ninja.IsDead;
+            winners.ForEach(c => c.Ninja.Winner |= !c.Ninja.IsDead);
             foreach (var contender in _contenders)
             {
                 var tracker = GetProgressTracker(contender);
