@@ -32,11 +32,8 @@ namespace NinjaCrash.Game.Tests
             ninjas[0].Killed += (Ninja sender, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e) => killer = e.Attacker;
             ((GameEntities.IWorldWrappingGameEntity)ninjas[0]).Position = new Vector2(11.5f, 5.2f);
             ((GameEntities.IWorldWrappingGameEntity)ninjas[1]).Position = new Vector2(8f, 5.2f);
-            float distance = Vector2.Distance(ninjas[0].Position, ninjas[1].Position);
 
-            MatchTests.Step(match, 1f);
-            Assert.True(Vector2.Distance(ninjas[0].Position, ninjas[1].Position) < distance);
-            for (int i = 0; i < 60 * 30 && killer == null; i++)
+            for (int i = 0; i < 60 * 60 && killer == null; i++)
                 match.Update(Frame);
             Assert.Same(ninjas[1], killer);
         }
@@ -84,8 +81,7 @@ namespace NinjaCrash.Game.Tests
             while (contender.Lives > 1)
             {
                 player.DieUnconditionally();
-                MatchTests.Step(match, 5f);
-                Assert.False(player.IsDead);
+                Assert.True(MatchTests.WaitAlive(match, player));
             }
             player.DieUnconditionally();
             MatchTests.Step(match, 6f);

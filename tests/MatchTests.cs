@@ -34,6 +34,23 @@ namespace NinjaCrash.Game.Tests
                 match.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
         }
 
+        // Waits for a ninja killed earlier to be back and no longer invincible.
+        internal static bool WaitAlive(Match match, Ninja ninja)
+        {
+            for (int i = 0; i < 600 && (ninja.IsDead || ninja.IsRespawning); i++)
+                Step(match, 1 / 60f);
+            return !ninja.IsDead && !ninja.IsRespawning;
+        }
+
+        private static void Attack(Match match, Ninja attacker, Ninja victim)
+        {
+            for (int i = 0; i < 300 && !victim.IsDead; i++)
+            {
+                victim.TakeEnemyAttack(attacker);
+                Step(match, 1 / 60f);
+            }
+        }
+
         internal static Ninja[] Ninjas(Match match)
         {
             return match.World.BodyList.Select(body => body.UserData).OfType<Ninja>().Distinct().OrderBy(ninja => ninja.CharacterIndex).ToArray();
@@ -128,10 +145,10 @@ namespace NinjaCrash.Game.Tests
             MultiplayerMatch match = StartMatch(_fixture.Game, GameType.CrashMatch, 2);
             Ninja[] ninjas = Ninjas(match);
 
-            ninjas[1].TakeEnemyAttack(ninjas[0]);
-            Step(match, 8f);
+            Attack(match, ninjas[0], ninjas[1]);
+            Assert.True(WaitAlive(match, ninjas[1]));
             Assert.False(ninjas[0].Winner);
-            ninjas[1].TakeEnemyAttack(ninjas[0]);
+            Attack(match, ninjas[0], ninjas[1]);
             Step(match, 1f);
 
             Assert.Equal(2, ((Match.Contender)ninjas[0].UserData).Score);
@@ -146,12 +163,11 @@ namespace NinjaCrash.Game.Tests
             MultiplayerMatch match = StartMatch(_fixture.Game, GameType.LastNinjaStanding, 0);
             Ninja[] ninjas = Ninjas(match);
             var loser = (Match.Contender)ninjas[1].UserData;
-            int lives = loser.Lives;
 
-            for (int i = 1; i < lives; i++)
+            while (loser.Lives > 1)
             {
                 ninjas[1].DieUnconditionally();
-                Step(match, 4f);
+                Assert.True(WaitAlive(match, ninjas[1]));
             }
             Assert.Equal(1, loser.Lives);
             Assert.False(ninjas[0].Winner);
