@@ -44,7 +44,11 @@ namespace NinjaCrash.Game {
 
         public SoundEffectInstance Play(SoundEffectTemplate template) {
             SoundEffectInstance instance = template == null ? null : CreateInstance(template, false);
-            instance?.Play();
+            try {
+                instance?.Play();
+            } catch (InstancePlayLimitException) {
+                // More sounds at once than the device plays: this one is dropped.
+            }
             return instance;
         }
 
