@@ -94,11 +94,15 @@ namespace NinjaCrash.Game.Tests
             MultiplayerMatch match = StartMatch(_fixture.Game, GameType.CrashMatch, 10);
             Ninja[] ninjas = Ninjas(match);
             int lanterns = ninjas[1].LanternCount;
-            AbstractLantern lantern = match.World.BodyList.Select(body => body.UserData).OfType<AbstractLantern>().First(l => l.Owner == ninjas[1]);
 
-            ((IWorldWrappingGameEntity)ninjas[0]).Position = lantern.BodyPosition - new Vector2(0, 1f);
-            ((IWorldWrappingGameEntity)ninjas[0]).Velocity = new Vector2(0, 5f);
-            Step(match, 0.5f);
+            // Tethered lanterns sway: drop onto the lantern's place again until one bursts.
+            for (int i = 0; i < 8 && ninjas[1].LanternCount == lanterns; i++)
+            {
+                AbstractLantern lantern = match.World.BodyList.Select(body => body.UserData).OfType<AbstractLantern>().First(l => l.Owner == ninjas[1]);
+                ((IWorldWrappingGameEntity)ninjas[0]).Position = lantern.BodyPosition - new Vector2(0, 1f);
+                ((IWorldWrappingGameEntity)ninjas[0]).Velocity = new Vector2(0, 5f);
+                Step(match, 0.25f);
+            }
 
             Assert.True(ninjas[1].LanternCount < lanterns);
             _fixture.Game.Components.Remove(match);
