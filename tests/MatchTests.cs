@@ -63,10 +63,10 @@ namespace NinjaCrash.Game.Tests
             return () => cause;
         }
 
-        // Brightlake's middle platform has its top at 5.75 m below the sky, with nothing above it.
-        private static void Drop(Match match, Ninja ninja, float height)
+        // Brightlake's middle platform (7.5 m to 12.5 m) has its top at 5.75 m below the sky, with nothing above it.
+        private static void Drop(Match match, Ninja ninja, float x, float height)
         {
-            ((IWorldWrappingGameEntity)ninja).Position = new Vector2(10f, 5.2f - height);
+            ((IWorldWrappingGameEntity)ninja).Position = new Vector2(x, 5.2f - height);
             ((IWorldWrappingGameEntity)ninja).Velocity = Vector2.Zero;
             ninja.ReleaseLanterns();
             Step(match, 3f);
@@ -79,10 +79,10 @@ namespace NinjaCrash.Game.Tests
             Ninja ninja = Ninjas(match)[0];
             var death = WatchDeath(ninja);
 
-            Drop(match, ninja, 0.5f);
+            Drop(match, ninja, 8f, 0.5f);
             Assert.Equal(0, ninja.LanternCount);
             Assert.False(ninja.IsDead);
-            Drop(match, ninja, 5f);
+            Drop(match, ninja, 12f, 5f);
             Assert.Equal(CauseOfDeath.Crash, death());
             _fixture.Game.Components.Remove(match);
             match.Dispose();
