@@ -78,12 +78,19 @@ namespace NinjaCrash.Game.Tests
             Ninja player = MatchTests.Ninjas(match).Single(ninja => ninja.Team == (int)Team.Ninja);
             var contender = (Match.Contender)player.UserData;
 
-            while (contender.Lives > 1)
+            int lives = contender.Lives, comebacks = 0;
+            bool wasDead = false;
+
+            // Enemies may kill the ninja too: kill it whenever it is back, until no life is left.
+            for (int i = 0; i < 60 * 120 && (contender.Lives > 0 || !player.IsDead); i++)
             {
-                player.DieUnconditionally();
-                Assert.True(MatchTests.WaitAlive(match, player));
+                comebacks += wasDead && !player.IsDead ? 1 : 0;
+                wasDead = player.IsDead;
+                if (!player.IsDead && !player.IsRespawning)
+                    player.DieUnconditionally();
+                match.Update(Frame);
             }
-            player.DieUnconditionally();
+            Assert.True(comebacks >= lives - 1);
             MatchTests.Step(match, 6f);
             Assert.True(player.IsDead);
             var input = GamePadInputSource.FromPlayerIndex(PlayerIndex.One);
