@@ -100,25 +100,38 @@ public class Body
     }
 }
 
-// A circle (V null) or a rectangle (V, N: world corners, outward edge normals).
+// A circle (V null) or a convex polygon of local vertices L, 2 for an edge (V, N: world vertices, outward edge normals).
 public class Fixture
 {
-    private static readonly Vector2[] Corners = { new Vector2(-1f), new Vector2(1f, -1f), Vector2.One, new Vector2(-1f, 1f) };
-    internal readonly Vector2 Offset, Half;
+    internal readonly Vector2 Offset;
     internal readonly float Radius, Mass, Inertia;
-    internal readonly Vector2[] V, N;
+    internal readonly Vector2[] L, V, N;
+    internal readonly int S;
     internal Vector2 Center, Min, Max;
 
-    internal Fixture(Body body, Vector2 offset, float radius, Vector2 half, float density, object userData)
+    internal Fixture(Body body, Vector2 offset, float radius, Vector2[] local, float density, object userData)
     {
-        (Body, Offset, Radius, Half, UserData) = (body, offset, radius, half, userData);
-        bool circle = half == Vector2.Zero;
-        Mass = density * (circle ? MathHelper.Pi * radius * radius : 4f * half.X * half.Y);
-        Inertia = Mass * ((circle ? radius * radius / 2f : half.LengthSquared() / 3f) + offset.LengthSquared());
-        if (!circle)
+        (Body, Offset, Radius, L, UserData) = (body, offset, radius, local, userData);
+        Mass = density * MathHelper.Pi * radius * radius;
+        Inertia = Mass * (radius * radius / 2f + offset.LengthSquared());
+        if (local != null)
         {
-            V = new Vector2[4];
-            N = new Vector2[4];
+            float a = 0f, j = 0f;
+            Vector2 c = Vector2.Zero;
+            for (int i = 0; i < local.Length; i++)
+            {
+                Vector2 p = local[i], q = local[(i + 1) % local.Length];
+                float k = p.X * q.Y - p.Y * q.X;
+                a += k;
+                c += k * (p + q);
+                j += k * ((p + q).LengthSquared() - Vector2.Dot(p, q));
+            }
+            Offset = a == 0f ? local[0] : c / (3f * a);
+            Mass = density * Math.Abs(a) / 2f;
+            Inertia = density * Math.Abs(j) / 12f;
+            S = a < 0f ? -1 : 1;
+            V = new Vector2[local.Length];
+            N = new Vector2[local.Length];
         }
         body.FixtureList.Add(this);
         body.ResetMassData();
@@ -138,7 +151,7 @@ public class Fixture
     {
         if (V == null)
             return Vector2.DistanceSquared(point, Center) <= Radius * Radius;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < V.Length; i++)
             if (Vector2.Dot(N[i], point - V[i]) > 0f)
                 return false;
         return true;
@@ -161,7 +174,7 @@ public class Fixture
         }
         float upper = maxFraction;
         int index = -1;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < V.Length; i++)
         {
             float numerator = Vector2.Dot(N[i], V[i] - p), denominator = Vector2.Dot(N[i], d);
             if (denominator == 0f && numerator < 0f)
@@ -178,7 +191,7 @@ public class Fixture
         }
         if (index >= 0)
             normal = N[index];
-        return index >= 0;
+        return index >= 0 && (V.Length > 2 || Vector2.Dot(p + fraction * d - V[0], p + fraction * d - V[1]) <= 0f);
     }
 
     internal void Synchronize()
@@ -188,10 +201,11 @@ public class Fixture
         Max = Center + new Vector2(Radius);
         if (V == null)
             return;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < V.Length; i++)
         {
-            V[i] = Body.GetWorldPoint(Offset + Half * Corners[i]);
-            N[i] = Body.Rotate((Corners[i] + Corners[(i + 1) % 4]) / 2f, Body.Rotation);
+            Vector2 e = L[(i + 1) % L.Length] - L[i];
+            V[i] = Body.GetWorldPoint(L[i]);
+            N[i] = Body.Rotate(S * Vector2.Normalize(new Vector2(e.Y, 0f - e.X)), Body.Rotation);
             Min = Vector2.Min(Min, V[i]);
             Max = Vector2.Max(Max, V[i]);
         }

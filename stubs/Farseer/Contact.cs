@@ -167,7 +167,7 @@ public class Contact
             Vector2 c = circle.Center, point = c;
             int face = 0;
             float separation = float.MinValue, best = float.MaxValue;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < box.V.Length; i++)
             {
                 float s = Vector2.Dot(box.N[i], c - box.V[i]);
                 if (s > separation)
@@ -175,7 +175,7 @@ public class Contact
                     separation = s;
                     face = i;
                 }
-                Vector2 e = box.V[(i + 1) % 4] - box.V[i];
+                Vector2 e = box.V[(i + 1) % box.V.Length] - box.V[i];
                 Vector2 q = box.V[i] + e * MathHelper.Clamp(Vector2.Dot(c - box.V[i], e) / e.LengthSquared(), 0f, 1f);
                 if (Vector2.DistanceSquared(c, q) < best)
                 {
@@ -199,10 +199,10 @@ public class Contact
             Fixture reference = flip ? b : a, incident = flip ? a : b;
             int edge = flip ? edgeB : edgeA, inc = 0;
             Vector2 n = reference.N[edge];
-            for (int i = 1; i < 4; i++)
+            for (int i = 1; i < incident.V.Length; i++)
                 if (Vector2.Dot(n, incident.N[i]) < Vector2.Dot(n, incident.N[inc]))
                     inc = i;
-            Vector2 i1 = incident.V[inc], i2 = incident.V[(inc + 1) % 4], v1 = reference.V[edge], v2 = reference.V[(edge + 1) % 4];
+            Vector2 i1 = incident.V[inc], i2 = incident.V[(inc + 1) % incident.V.Length], v1 = reference.V[edge], v2 = reference.V[(edge + 1) % reference.V.Length];
             Vector2 t = Vector2.Normalize(v2 - v1);
             if (!Clip(ref i1, ref i2, t, Vector2.Dot(t, v1)) || !Clip(ref i1, ref i2, -t, -Vector2.Dot(t, v2)))
                 return points;
@@ -221,7 +221,7 @@ public class Contact
     {
         float best = float.MinValue;
         edge = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < p1.V.Length; i++)
         {
             float s = float.MaxValue;
             foreach (Vector2 v in p2.V)

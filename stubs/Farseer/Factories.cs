@@ -12,8 +12,17 @@ public static class BodyFactory
 public static class FixtureFactory
 {
     public static Fixture AttachCircle(float radius, float density, Body body, Vector2 offset, object userData = null)
-        => new Fixture(body, offset, radius, Vector2.Zero, density, userData);
+        => new Fixture(body, offset, radius, null, density, userData);
 
     public static Fixture AttachRectangle(float width, float height, float density, Vector2 offset, Body body, object userData = null)
-        => new Fixture(body, offset, 0f, new Vector2(width, height) / 2f, density, userData);
+    {
+        Vector2 x = new Vector2(width / 2f, 0f), y = new Vector2(0f, height / 2f);
+        return AttachPolygon(new[] { offset - x - y, offset + x - y, offset + x + y, offset - x + y }, density, body, userData);
+    }
+
+    public static Fixture AttachPolygon(Vector2[] vertices, float density, Body body, object userData = null)
+        => new Fixture(body, Vector2.Zero, 0f, vertices, density, userData);
+
+    public static Fixture AttachEdge(Vector2 start, Vector2 end, Body body, object userData = null)
+        => AttachPolygon(new[] { start, end }, 0f, body, userData);
 }

@@ -1,3 +1,4 @@
+using System;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
@@ -19,14 +20,33 @@ namespace NinjaCrash.Game {
             return body;
         }
 
-        // Only circles and rectangles: the game uses no other shape.
+        // Every shape type; edge sequences and loops become one edge fixture per consecutive pair of vertices.
         public static void CreateFixtures(this FixtureSetTemplate template, Body body, object userData) {
             userData = template.UserData ?? userData;
+            int first = body.FixtureList.Count;
             foreach (IShapeTemplate shape in template.Shapes) {
-                RectangleTemplate rectangle = shape as RectangleTemplate;
-                Fixture fixture = shape is CircleTemplate circle
-                    ? FixtureFactory.AttachCircle(circle.Radius, template.Density, body, circle.Offset, userData)
-                    : FixtureFactory.AttachRectangle(rectangle.Width, rectangle.Height, template.Density, rectangle.Offset, body, userData);
+                if (shape is CircleTemplate circle) {
+                    FixtureFactory.AttachCircle(circle.Radius, template.Density, body, circle.Offset, userData);
+                } else if (shape is RectangleTemplate rectangle) {
+                    FixtureFactory.AttachRectangle(rectangle.Width, rectangle.Height, template.Density, rectangle.Offset, body, userData);
+                } else if (shape is PolygonTemplate polygon) {
+                    FixtureFactory.AttachPolygon(polygon.Vertices.ToArray(), template.Density, body, userData);
+                } else if (shape is EllipseTemplate ellipse) {
+                    Vector2[] v = new Vector2[ellipse.EdgeCount];
+                    for (int i = 0; i < v.Length; i++) {
+                        float angle = i * MathHelper.TwoPi / v.Length;
+                        v[i] = ellipse.Offset + new Vector2(ellipse.RadiusX * MathF.Cos(angle), ellipse.RadiusY * MathF.Sin(angle));
+                    }
+                    FixtureFactory.AttachPolygon(v, template.Density, body, userData);
+                } else {
+                    Vector2[] v = shape is EdgeTemplate edge ? new[] { edge.Start, edge.End } : (shape as EdgeSequenceTemplate)?.Vertices ?? ((LoopTemplate)shape).Vertices;
+                    for (int i = 0; i < v.Length - (shape is LoopTemplate ? 0 : 1); i++) {
+                        FixtureFactory.AttachEdge(v[i], v[(i + 1) % v.Length], body, userData);
+                    }
+                }
+            }
+            for (int i = first; i < body.FixtureList.Count; i++) {
+                Fixture fixture = body.FixtureList[i];
                 fixture.Friction = template.Friction;
                 fixture.Restitution = template.Restitution;
                 fixture.IsSensor = template.IsSensor;
