@@ -17,7 +17,7 @@ namespace NinjaCrash.Video
             Scene = scene;
             Template = template;
             Depth = depth;
-            scene.Renderables.Add(this);
+            scene.Insert(this);
         }
 
         public bool Visible { get; set; } = true;

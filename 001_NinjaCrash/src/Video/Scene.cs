@@ -33,20 +33,27 @@ namespace NinjaCrash.Video
         public SpriteInstance Add(SpriteInstanceTemplate template, SceneDepth depth) => new SpriteInstance(this, template, depth);
         public BitmapText Add(BitmapTextTemplate template, SceneDepth depth) => new BitmapText(this, template, depth);
 
+        // Kept in drawing order: by SceneDepth, RelativeDepth, then order added.
+        internal void Insert(Renderable renderable)
+        {
+            int index = Renderables.FindLastIndex(other => other.Depth < renderable.Depth
+                || other.Depth == renderable.Depth && other.Template.RelativeDepth <= renderable.Template.RelativeDepth);
+            Renderables.Insert(index + 1, renderable);
+        }
+
         public void Update(float elapsedSeconds)
         {
             foreach (SpriteInstance sprite in Renderables.OfType<SpriteInstance>())
                 sprite.Advance(elapsedSeconds);
         }
 
-        // By SceneDepth, RelativeDepth, then order added (OrderBy is stable).
         public void Draw()
         {
             Viewport viewport = _spriteBatch.GraphicsDevice.Viewport;
             Texture2D texture = Content.Load<Texture2D>("textures\\placeholder");
             _spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null,
                 Matrix.CreateScale((float)viewport.Width / VirtualWidth, (float)viewport.Height / VirtualHeight, 1f));
-            foreach (Renderable renderable in Renderables.OrderBy(r => r.Depth).ThenBy(r => r.Template.RelativeDepth))
+            foreach (Renderable renderable in Renderables)
                 if (renderable.Visible)
                     renderable.Draw(_spriteBatch, texture);
             _spriteBatch.End();
