@@ -80,15 +80,24 @@ namespace NinjaCrash.Game {
             _parameters = content.Load<GameProgressTrackerParameters>(ParametersAssetName);
             _ninjaParameters = content.Load<NinjaParameters>("gameparameters#" + Ninja.ParametersAssetName);
             _clearProgress = clearProgress;
-            SignedInGamer.SignedIn += (sender, e) => Add(e.Gamer.PlayerIndex);
-            SignedInGamer.SignedOut += (sender, e) => {
-                SaveAll();
-                _trackers[(int)e.Gamer.PlayerIndex]?.Dispose();
-                _trackers[(int)e.Gamer.PlayerIndex] = null;
-            };
+            // Once per game: a later game in the same process takes over the handlers.
+            SignedInGamer.SignedIn -= SignedInGamer_SignedIn;
+            SignedInGamer.SignedIn += SignedInGamer_SignedIn;
+            SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
+            SignedInGamer.SignedOut += SignedInGamer_SignedOut;
             foreach (SignedInGamer gamer in Gamer.SignedInGamers) {
                 Add(gamer.PlayerIndex);
             }
+        }
+
+        private static void SignedInGamer_SignedIn(object sender, SignedInEventArgs e) {
+            Add(e.Gamer.PlayerIndex);
+        }
+
+        private static void SignedInGamer_SignedOut(object sender, SignedOutEventArgs e) {
+            SaveAll();
+            _trackers[(int)e.Gamer.PlayerIndex].Dispose();
+            _trackers[(int)e.Gamer.PlayerIndex] = null;
         }
 
         private static void Add(PlayerIndex playerIndex) {
