@@ -144,7 +144,7 @@ namespace NinjaCrash.Game.Tests
         }
 
         [Fact]
-        public void CrashMatchEndsAtItsTargetScore()
+        public void CrashMatchEndsAtItsTargetScoreAndLaterDeathsCountNoMore()
         {
             MultiplayerMatch match = StartMatch(_fixture.Game, GameType.CrashMatch, 2);
             Ninja[] ninjas = Ninjas(match);
@@ -157,6 +157,9 @@ namespace NinjaCrash.Game.Tests
 
             Assert.Equal(2, ((Match.Contender)ninjas[0].UserData).Score);
             Assert.True(ninjas[0].Winner);
+            ninjas[0].DieUnconditionally();
+            Step(match, 1f);
+            Assert.Equal(2, ((Match.Contender)ninjas[0].UserData).Score);
             _fixture.Game.Components.Remove(match);
             match.Dispose();
         }
@@ -180,6 +183,27 @@ namespace NinjaCrash.Game.Tests
 
             Assert.Equal(0, loser.Lives);
             Assert.True(ninjas[0].Winner);
+            _fixture.Game.Components.Remove(match);
+            match.Dispose();
+        }
+
+        [Fact]
+        public void AINinjasAloneEndALastNinjaStandingMatch()
+        {
+            var match = new MultiplayerMatch(_fixture.Game, PlayerIndex.One, "levels\\brightlake", GameType.LastNinjaStanding, 0, false, 1f);
+            for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Three; player++)
+                match.AddPlayer(player, (int)player, PlayerType.AI);
+            _fixture.Game.Components.Add(match);
+            match.Enabled = true;
+            Step(match, 1f);
+            Ninja[] ninjas = Ninjas(match);
+            Func<int> withLives = () => ninjas.Count(ninja => ((Match.Contender)ninja.UserData).Lives > 0);
+
+            // They used to hover at the sky for ever; ten minutes at the most.
+            for (int i = 0; i < 60 * 600 && withLives() > 1; i++)
+                Step(match, 1 / 60f);
+
+            Assert.Equal(1, withLives());
             _fixture.Game.Components.Remove(match);
             match.Dispose();
         }

@@ -57,6 +57,15 @@ namespace NinjaCrash.Game.Tests
         }
 
         [Fact]
+        public void TrialShortcutToALevelNotInTheTrialStartsNoMatch()
+        {
+            NCGame game = _fixture.Restart("-goto", "match", "-level", "Soulcano");
+
+            Assert.Empty(game.Components.OfType<LoadingScreen>());
+            Assert.Single(game.Components.OfType<TrialScreen>());
+        }
+
+        [Fact]
         public void TrialOffersOnlyTrialLevels()
         {
             NCGame game = _fixture.Restart("-skiplogos");

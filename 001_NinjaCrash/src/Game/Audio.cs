@@ -43,7 +43,11 @@ namespace NinjaCrash.Game {
         }
 
         public SoundEffectInstance Play(SoundEffectTemplate template) {
-            SoundEffectInstance instance = template == null ? null : CreateInstance(template, false);
+            return Play(template, false);
+        }
+
+        public SoundEffectInstance Play(SoundEffectTemplate template, bool loop) {
+            SoundEffectInstance instance = template == null ? null : CreateInstance(template, loop);
             try {
                 instance?.Play();
             } catch (InstancePlayLimitException) {

@@ -85,7 +85,9 @@ namespace NinjaCrash.Game
             var lantern = _ninja.LanternCount >= UsefulLanternCount ? null
                 : FindNearest<AbstractLantern>(_ninja.Position, GetAwareness(_parameters.StrayLanternAwarenessRadius), l => l.Owner == null, l => l.BodyPosition);
             Vector2 target = enemy != null ? GetChaseTarget(enemy) : lantern?.BodyPosition ?? GetWanderTarget(elapsedSeconds);
-            target.Y = _ceiling < _floor ? MathHelper.Clamp(target.Y, _ceiling, _floor) : (_ceiling + _floor) / 2f;
+            // An enemy is chased up to the sky itself.
+            float top = enemy != null ? GameConstants.WorldBoundaries.North : _ceiling;
+            target.Y = top < _floor ? MathHelper.Clamp(target.Y, top, _floor) : (top + _floor) / 2f;
             MoveTowards(ref target, elapsedSeconds);
         }
 
@@ -131,16 +133,17 @@ namespace NinjaCrash.Game
             return nearest;
         }
 
-        // Aims above the enemy's nearest lantern (landing bursts it), else beside the enemy.
+        // Aims above the enemy's nearest lantern (landing bursts it) where that is below the sky, else beside
+        // the enemy where it is now.
         private Vector2 GetChaseTarget(Ninja enemy)
         {
             Vector2 position = _ninja.Position;
             Vector2 lookAhead = enemy.Velocity * _parameters.EnemyLookAheadTime * _aptitude;
             Vector2 toEnemy = GetOffset(position, enemy.Position + lookAhead);
             var volume = _ninjaParameters.CollisionVolume;
-            Vector2 target = enemy.Position + lookAhead - new Vector2((toEnemy.X < 0f ? -1f : 1f) * volume.Width * 1.5f, 0f);
+            Vector2 target = enemy.Position - new Vector2((toEnemy.X < 0f ? -1f : 1f) * volume.Width * 1.5f, 0f);
             var lantern = FindNearest<AbstractLantern>(position, float.MaxValue, l => l.Owner == enemy, l => l.BodyPosition);
-            if (lantern != null)
+            if (lantern != null && lantern.BodyPosition.Y - volume.Height >= GameConstants.WorldBoundaries.North)
             {
                 target = lantern.BodyPosition + lookAhead;
                 Vector2 offset = GetOffset(position, target);
@@ -233,8 +236,8 @@ namespace NinjaCrash.Game
             if (heading != Vector2.Zero)
                 direction += GetAvoidance(position, heading);
 
-            // Stuck (lanterns caught under a platform?): backs away.
-            _stuckTime = _stuckTime < 0f || _ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f ? _stuckTime + elapsedSeconds : 0f;
+            // Stuck (lanterns caught under a platform, or standing over a way down?): backs away.
+            _stuckTime = _stuckTime < 0f || (_ninja.State == NinjaState.Flying || _ninja.State == NinjaState.Walking) && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f ? _stuckTime + elapsedSeconds : 0f;
             if (_stuckTime > 1f)
             {
                 _stuckTime = -1f;

@@ -292,6 +292,12 @@ namespace NinjaCrash.Game
                 case "match": return delegate
                 {
                     int players = Math.Max(1, Launch.Players);
+                    LevelSelectMode mode = _gameType == GameType.Campaign ? LevelSelectMode.Campaign : LevelSelectMode.Multiplayer;
+                    if (Guide.IsTrialMode && !GetLevelParameters(mode, _goToLevel).AvailableInTrial)
+                    {
+                        ShowTrialScreen(TrialScreenMode.ContinueTrial, ShowMainMenu);
+                        return;
+                    }
                     if (_gameType == GameType.Campaign)
                     {
                         StartCampaignLevel(_goToLevel, players > 1 ? (PlayerIndex?)PlayerIndex.Two : null);

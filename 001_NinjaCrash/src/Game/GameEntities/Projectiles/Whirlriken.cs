@@ -88,8 +88,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
             CreateBody(_parameters.Physics.LethalFixture, _owner.Position);
             _body.IgnoreGravity = true;
             _sprite = _context.Scene.Add(_parameters.Sprite, SceneDepth.Effects);
-            _soundEffect = _context.Audio.CreateInstance(_parameters.SoundEffects.Lethal, true);
-            _soundEffect.Play();
+            _soundEffect = _context.Audio.Play(_parameters.SoundEffects.Lethal, true);
             _initialized = true;
         }
 

@@ -236,6 +236,9 @@ namespace NinjaCrash.Game.Components
             var ninja = new Ninja(_context, contender.CharacterIndex, contender.Team, contender.LanternCount, position) { UserData = contender };
             ninja.Killed += (Ninja sender, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e) =>
             {
+                // Once the match is over (it can no longer be paused), deaths count no more.
+                if (!CanPause)
+                    return;
                 var killer = e.Attacker?.UserData as Contender;
                 if (killer == contender && e.HazardType == HazardType.Explosion)
                 {

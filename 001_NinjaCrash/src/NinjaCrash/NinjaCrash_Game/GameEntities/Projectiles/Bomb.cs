@@ -44,8 +44,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
         {
             _parameters = Load<BombParameters>("parameters\\bomb");
             Create(_parameters.Body, _parameters.Renderable, 1, body_OnCollision);
-            _soundEffect = _context.Audio.CreateInstance(_parameters.SoundEffect, true);
-            _soundEffect.Play();
+            _soundEffect = _context.Audio.Play(_parameters.SoundEffect, true);
             _initialized = true;
         }
 
