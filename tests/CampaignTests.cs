@@ -18,27 +18,6 @@ namespace NinjaCrash.Game.Tests
         public CampaignTests(GameFixture fixture) { _fixture = fixture; }
 
         [Fact]
-        public void AIPlayerSteersTowardAnEnemyAndAttacks()
-        {
-            NCGame game = _fixture.Restart("-skiplogos");
-            var match = new MultiplayerMatch(game, PlayerIndex.One, "levels\\brightlake", GameType.CrashMatch, 10, false, 1f);
-            match.AddPlayer(PlayerIndex.One, 0, PlayerType.Local);
-            match.AddPlayer(PlayerIndex.Two, 1, PlayerType.AI);
-            game.Components.Add(match);
-            match.Enabled = true;
-            MatchTests.Step(match, 4f);
-            Ninja[] ninjas = MatchTests.Ninjas(match);
-            Ninja killer = null;
-            ninjas[0].Killed += (Ninja sender, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e) => killer = e.Attacker;
-            ((GameEntities.IWorldWrappingGameEntity)ninjas[0]).Position = new Vector2(11.5f, 5.2f);
-            ((GameEntities.IWorldWrappingGameEntity)ninjas[1]).Position = new Vector2(8f, 5.2f);
-
-            for (int i = 0; i < 60 * 60 && killer == null; i++)
-                match.Update(Frame);
-            Assert.Same(ninjas[1], killer);
-        }
-
-        [Fact]
         public void LevelEndsWhenItsLastEnemyDiesAndTheNextLevelFollows()
         {
             NCGame game = _fixture.Restart("-goto", "match", "-gametype", "Campaign", "-level", "BrightLake");

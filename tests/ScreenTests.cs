@@ -40,8 +40,7 @@ namespace NinjaCrash.Game.Tests
         [Fact]
         public void SkillUnlocksWhenItsCountIsReachedAndIsSaved()
         {
-            _fixture.Restart("-skiplogos");
-            Guide.ShowSignIn(1, false);
+            _fixture.Restart("-goto", "mainmenu");
             GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(PlayerIndex.One);
             int target;
             tracker.GetNinjaSkillProgress(NinjaSkill.ButtonMasher, out target);
@@ -52,8 +51,29 @@ namespace NinjaCrash.Game.Tests
             tracker.OnLanternBuilt();
             Assert.True(tracker.IsNinjaSkillUnlocked(NinjaSkill.ButtonMasher));
             SignedInGamer.SignOut(PlayerIndex.One);
-            Guide.ShowSignIn(1, false);
+            SignedInGamer.SignIn(PlayerIndex.One);
             Assert.True(GameProgressTracker.FromPlayerIndex(PlayerIndex.One).IsNinjaSkillUnlocked(NinjaSkill.ButtonMasher));
+        }
+
+        [Fact]
+        public void SecondPlayersInputShowsTheirOwnSkills()
+        {
+            NCGame game = _fixture.Restart("-goto", "ninjaskills");
+            var padTwo = new VirtualPad(game);
+            padTwo.Tap(Buttons.BigButton, null, game.RunOneFrame);
+            GameProgressTracker tracker = GameProgressTracker.FromPlayerIndex(PlayerIndex.Two);
+            int target;
+            tracker.GetNinjaSkillProgress(NinjaSkill.ButtonMasher, out target);
+            for (int i = 0; i < target; i++)
+                tracker.OnLanternBuilt();
+
+            // Player two's new skill stays marked until they have seen their skills.
+            padTwo.Tap(Buttons.DPadRight, null, game.RunOneFrame);
+            padTwo.Tap(Buttons.B, null, game.RunOneFrame);
+            game.RunOneFrame();
+
+            Assert.False(tracker.IsNinjaSkillRecentlyUnlocked(NinjaSkill.ButtonMasher));
+            SignedInGamer.SignOut(PlayerIndex.Two);
         }
 
         [Fact]

@@ -15,11 +15,14 @@ namespace NinjaCrash.Stubs
         [DllImport(Sdl)] private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(Sdl)] private static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 
-        // Keys of each pad: up, down, left, right, then A, B, X, Y, Back, Start (SDL buttons 0, 1, 2, 3, 4, 6).
-        private static readonly int[] ButtonNumbers = { 0, 1, 2, 3, 4, 6 };
-        private static readonly Keys[][][] Pads = Array.ConvertAll(
-            new[] { "Up Down Left Right Space,Z X C V Escape,Back Enter", "W S A D G H J K Y T" },
-            pad => Array.ConvertAll(pad.Split(' '), keys => Array.ConvertAll(keys.Split(','), Enum.Parse<Keys>)));
+        // Keys of each pad: up, down, left, right, then A, B, X, Y, Back, Guide, Start (SDL buttons 0 to 6).
+        private static readonly Keys[][][] Pads =
+        {
+            new[] { new[] { Keys.Up }, new[] { Keys.Down }, new[] { Keys.Left }, new[] { Keys.Right }, new[] { Keys.Space, Keys.Z },
+                new[] { Keys.X }, new[] { Keys.C }, new[] { Keys.V }, new[] { Keys.Escape, Keys.Back }, new[] { Keys.F1 }, new[] { Keys.Enter } },
+            new[] { new[] { Keys.W }, new[] { Keys.S }, new[] { Keys.A }, new[] { Keys.D }, new[] { Keys.G },
+                new[] { Keys.H }, new[] { Keys.J }, new[] { Keys.K }, new[] { Keys.Y }, new[] { Keys.F2 }, new[] { Keys.T } }
+        };
 
         private readonly IntPtr[] _joysticks = new IntPtr[Pads.Length];
 
@@ -41,8 +44,8 @@ namespace NinjaCrash.Stubs
             for (int i = 0; i < Pads.Length; i++)
             {
                 int[] down = Array.ConvertAll(Pads[i], keys => Array.Exists(keys, keyboard.IsKeyDown) ? 1 : 0);
-                for (int b = 0; b < ButtonNumbers.Length; b++)
-                    SDL_JoystickSetVirtualButton(_joysticks[i], ButtonNumbers[b], (byte)down[b + 4]);
+                for (int b = 0; b < 7; b++)
+                    SDL_JoystickSetVirtualButton(_joysticks[i], b, (byte)down[b + 4]);
                 SDL_JoystickSetVirtualAxis(_joysticks[i], 0, (short)((down[3] - down[2]) * short.MaxValue));
                 SDL_JoystickSetVirtualAxis(_joysticks[i], 1, (short)((down[1] - down[0]) * short.MaxValue));
             }

@@ -14,15 +14,23 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static bool IsVisible => false;
 
-        // Each pane signs in the first connected pad with no gamer.
+        // Each pane signs in a pad with no gamer that is pressing a button; with no pad connected yet, player one's pad
+        // (the keyboard is always there).
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
-            for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four && paneCount > 0; i++)
-                if (Gamer.SignedInGamers[i] == null && GamePad.GetState(i).IsConnected)
+            bool connected = false;
+            for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
+            {
+                GamePadState state = GamePad.GetState(i);
+                connected |= state.IsConnected;
+                if (paneCount > 0 && Gamer.SignedInGamers[i] == null && state.Buttons != new GamePadButtons())
                 {
                     SignedInGamer.SignIn(i);
                     paneCount--;
                 }
+            }
+            if (!connected && Gamer.SignedInGamers[PlayerIndex.One] == null)
+                SignedInGamer.SignIn(PlayerIndex.One);
         }
 
         public static void ShowMarketplace(PlayerIndex player) { }
@@ -31,5 +39,14 @@ namespace Microsoft.Xna.Framework.GamerServices
     public sealed class GamerServicesComponent : GameComponent
     {
         public GamerServicesComponent(Game game) : base(game) { }
+
+        // The Guide button of a pad with no gamer signs that pad in, as the console's Guide does.
+        public override void Update(GameTime gameTime)
+        {
+            for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
+                if (Gamer.SignedInGamers[i] == null && GamePad.GetState(i).Buttons.BigButton == ButtonState.Pressed)
+                    SignedInGamer.SignIn(i);
+            base.Update(gameTime);
+        }
     }
 }
