@@ -8,8 +8,8 @@ namespace FarseerPhysics.Dynamics;
 
 public class Body
 {
-    internal Vector2 V, Force, LocalCenter;
-    internal float W, InvMass, InvI;
+    internal Vector2 Force, LocalCenter;
+    internal float InvMass, InvInertia;
     private BodyType _bodyType;
     private Vector2 _position;
     private float _rotation;
@@ -28,10 +28,9 @@ public class Body
     public float LinearDamping { get; set; }
     public float AngularDamping { get; set; }
     public bool IgnoreGravity { get; set; }
-    public bool IsDisposed { get; private set; }
     public float Mass { get; private set; }
-    public Vector2 LinearVelocity { get => V; set => V = value; }
-    public float AngularVelocity { get => W; set => W = value; }
+    public Vector2 LinearVelocity { get; set; }
+    public float AngularVelocity { get; set; }
 
     public BodyType BodyType { get => _bodyType; set { _bodyType = value; ResetMassData(); } }
     public Vector2 Position { get => _position; set { _position = value; Synchronize(); } }
@@ -49,20 +48,19 @@ public class Body
     internal Vector2 WorldCenter => GetWorldPoint(LocalCenter);
 
     public void ApplyForce(Vector2 force) => Force += force;
-    public void ApplyLinearImpulse(Vector2 impulse) => V += InvMass * impulse;
+    public void ApplyLinearImpulse(Vector2 impulse) => LinearVelocity += InvMass * impulse;
     public Vector2 GetWorldPoint(Vector2 localPoint) => _position + Rotate(localPoint, _rotation);
     public Vector2 GetLocalPoint(Vector2 worldPoint) => Rotate(worldPoint - _position, -_rotation);
 
     public void Dispose()
     {
-        IsDisposed = true;
         World.DestroyContacts(this);
         World.BodyList.Remove(this);
     }
 
     internal void ResetMassData()
     {
-        Mass = InvMass = InvI = 0f;
+        Mass = InvMass = InvInertia = 0f;
         LocalCenter = Vector2.Zero;
         if (_bodyType != BodyType.Dynamic)
             return;
@@ -80,7 +78,7 @@ public class Body
         InvMass = 1f / Mass;
         inertia -= Mass * LocalCenter.LengthSquared();
         if (inertia > 0f && !_fixedRotation)
-            InvI = 1f / inertia;
+            InvInertia = 1f / inertia;
     }
 
     internal void Shift(Vector2 offset, float angle)
@@ -100,18 +98,18 @@ public class Body
     }
 }
 
-// A circle (V null) or a convex polygon of local vertices L, 2 for an edge (V, N: world vertices, outward edge normals).
+// A circle (Vertices null) or a convex polygon, 2 vertices for an edge; Vertices and outward edge Normals in world space.
 public class Fixture
 {
     internal readonly Vector2 Offset;
     internal readonly float Radius, Mass, Inertia;
-    internal readonly Vector2[] L, V, N;
-    internal readonly int S;
+    internal readonly Vector2[] LocalVertices, Vertices, Normals;
+    internal readonly int Winding;
     internal Vector2 Center, Min, Max;
 
     internal Fixture(Body body, Vector2 offset, float radius, Vector2[] local, float density, object userData)
     {
-        (Body, Offset, Radius, L, UserData) = (body, offset, radius, local, userData);
+        (Body, Offset, Radius, LocalVertices, UserData) = (body, offset, radius, local, userData);
         Mass = density * MathHelper.Pi * radius * radius;
         Inertia = Mass * (radius * radius / 2f + offset.LengthSquared());
         if (local != null)
@@ -129,9 +127,9 @@ public class Fixture
             Offset = a == 0f ? local[0] : c / (3f * a);
             Mass = density * Math.Abs(a) / 2f;
             Inertia = density * Math.Abs(j) / 12f;
-            S = a < 0f ? -1 : 1;
-            V = new Vector2[local.Length];
-            N = new Vector2[local.Length];
+            Winding = a < 0f ? -1 : 1;
+            Vertices = new Vector2[local.Length];
+            Normals = new Vector2[local.Length];
         }
         body.FixtureList.Add(this);
         body.ResetMassData();
@@ -149,10 +147,10 @@ public class Fixture
 
     public bool TestPoint(ref Vector2 point)
     {
-        if (V == null)
+        if (Vertices == null)
             return Vector2.DistanceSquared(point, Center) <= Radius * Radius;
-        for (int i = 0; i < V.Length; i++)
-            if (Vector2.Dot(N[i], point - V[i]) > 0f)
+        for (int i = 0; i < Vertices.Length; i++)
+            if (Vector2.Dot(Normals[i], point - Vertices[i]) > 0f)
                 return false;
         return true;
     }
@@ -162,7 +160,7 @@ public class Fixture
     {
         normal = Vector2.Zero;
         fraction = 0f;
-        if (V == null)
+        if (Vertices == null)
         {
             Vector2 s = p - Center;
             float c = Vector2.Dot(s, d), rr = d.LengthSquared(), sigma = c * c - rr * (s.LengthSquared() - Radius * Radius);
@@ -174,9 +172,9 @@ public class Fixture
         }
         float upper = maxFraction;
         int index = -1;
-        for (int i = 0; i < V.Length; i++)
+        for (int i = 0; i < Vertices.Length; i++)
         {
-            float numerator = Vector2.Dot(N[i], V[i] - p), denominator = Vector2.Dot(N[i], d);
+            float numerator = Vector2.Dot(Normals[i], Vertices[i] - p), denominator = Vector2.Dot(Normals[i], d);
             if (denominator == 0f && numerator < 0f)
                 return false;
             if (denominator < 0f && numerator < fraction * denominator)
@@ -190,8 +188,8 @@ public class Fixture
                 return false;
         }
         if (index >= 0)
-            normal = N[index];
-        return index >= 0 && (V.Length > 2 || Vector2.Dot(p + fraction * d - V[0], p + fraction * d - V[1]) <= 0f);
+            normal = Normals[index];
+        return index >= 0 && (Vertices.Length > 2 || Vector2.Dot(p + fraction * d - Vertices[0], p + fraction * d - Vertices[1]) <= 0f);
     }
 
     internal void Synchronize()
@@ -199,15 +197,15 @@ public class Fixture
         Center = Body.GetWorldPoint(Offset);
         Min = Center - new Vector2(Radius);
         Max = Center + new Vector2(Radius);
-        if (V == null)
+        if (Vertices == null)
             return;
-        for (int i = 0; i < V.Length; i++)
+        for (int i = 0; i < Vertices.Length; i++)
         {
-            Vector2 e = L[(i + 1) % L.Length] - L[i];
-            V[i] = Body.GetWorldPoint(L[i]);
-            N[i] = Body.Rotate(S * Vector2.Normalize(new Vector2(e.Y, 0f - e.X)), Body.Rotation);
-            Min = Vector2.Min(Min, V[i]);
-            Max = Vector2.Max(Max, V[i]);
+            Vector2 e = LocalVertices[(i + 1) % LocalVertices.Length] - LocalVertices[i];
+            Vertices[i] = Body.GetWorldPoint(LocalVertices[i]);
+            Normals[i] = Body.Rotate(Winding * Vector2.Normalize(new Vector2(e.Y, 0f - e.X)), Body.Rotation);
+            Min = Vector2.Min(Min, Vertices[i]);
+            Max = Vector2.Max(Max, Vertices[i]);
         }
     }
 }

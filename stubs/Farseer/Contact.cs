@@ -85,8 +85,9 @@ public class Contact
     {
         Vector2 n = p1.Normal;
         float rn1a = Cross(p1.RA, n), rn1b = Cross(p1.RB, n), rn2a = Cross(p2.RA, n), rn2b = Cross(p2.RB, n), m = a.InvMass + b.InvMass;
-        float k11 = m + a.InvI * rn1a * rn1a + b.InvI * rn1b * rn1b, k22 = m + a.InvI * rn2a * rn2a + b.InvI * rn2b * rn2b;
-        float k12 = m + a.InvI * rn1a * rn2a + b.InvI * rn1b * rn2b, det = k11 * k22 - k12 * k12;
+        float k11 = m + a.InvInertia * rn1a * rn1a + b.InvInertia * rn1b * rn1b;
+        float k22 = m + a.InvInertia * rn2a * rn2a + b.InvInertia * rn2b * rn2b;
+        float k12 = m + a.InvInertia * rn1a * rn2a + b.InvInertia * rn1b * rn2b, det = k11 * k22 - k12 * k12;
         if (k11 * k11 >= 1000f * det)
             return false;
         float a1 = p1.NormalImpulse, a2 = p2.NormalImpulse;
@@ -123,8 +124,8 @@ public class Contact
             p.RA = p.Point - a.WorldCenter;
             p.RB = p.Point - b.WorldCenter;
             Vector2 impulse = MathHelper.Clamp(Baumgarte * (p.Penetration - Slop), 0f, 0.2f) * EffectiveMass(a, b, p, p.Normal) * p.Normal;
-            a.Shift(-a.InvMass * impulse, -a.InvI * Cross(p.RA, impulse));
-            b.Shift(b.InvMass * impulse, b.InvI * Cross(p.RB, impulse));
+            a.Shift(-a.InvMass * impulse, -a.InvInertia * Cross(p.RA, impulse));
+            b.Shift(b.InvMass * impulse, b.InvInertia * Cross(p.RB, impulse));
         }
     }
 
@@ -135,25 +136,27 @@ public class Contact
     private static float EffectiveMass(Body a, Body b, ContactPoint p, Vector2 direction)
     {
         float ra = Cross(p.RA, direction), rb = Cross(p.RB, direction);
-        float k = a.InvMass + b.InvMass + a.InvI * ra * ra + b.InvI * rb * rb;
+        float k = a.InvMass + b.InvMass + a.InvInertia * ra * ra + b.InvInertia * rb * rb;
         return k > 0f ? 1f / k : 0f;
     }
 
-    private static Vector2 RelativeVelocity(Body a, Body b, ContactPoint p) => b.V + b.W * new Vector2(-p.RB.Y, p.RB.X) - a.V - a.W * new Vector2(-p.RA.Y, p.RA.X);
+    private static Vector2 RelativeVelocity(Body a, Body b, ContactPoint p)
+        => b.LinearVelocity + b.AngularVelocity * new Vector2(-p.RB.Y, p.RB.X)
+            - a.LinearVelocity - a.AngularVelocity * new Vector2(-p.RA.Y, p.RA.X);
 
     private static void ApplyImpulse(Body a, Body b, ContactPoint p, Vector2 impulse)
     {
-        a.V -= a.InvMass * impulse;
-        a.W -= a.InvI * Cross(p.RA, impulse);
-        b.V += b.InvMass * impulse;
-        b.W += b.InvI * Cross(p.RB, impulse);
+        a.LinearVelocity -= a.InvMass * impulse;
+        a.AngularVelocity -= a.InvInertia * Cross(p.RA, impulse);
+        b.LinearVelocity += b.InvMass * impulse;
+        b.AngularVelocity += b.InvInertia * Cross(p.RB, impulse);
     }
 
     // Normals point from a to b.
     internal static List<ContactPoint> Collide(Fixture a, Fixture b)
     {
         List<ContactPoint> points = new List<ContactPoint>();
-        if (a.V == null && b.V == null)
+        if (a.Vertices == null && b.Vertices == null)
         {
             Vector2 d = b.Center - a.Center;
             float dist = d.Length();
@@ -161,22 +164,22 @@ public class Contact
             if (dist <= a.Radius + b.Radius)
                 Add(points, (a.Center + n * a.Radius + b.Center - n * b.Radius) / 2f, n, a.Radius + b.Radius - dist);
         }
-        else if (a.V == null || b.V == null)
+        else if (a.Vertices == null || b.Vertices == null)
         {
-            Fixture box = a.V == null ? b : a, circle = a.V == null ? a : b;
+            Fixture box = a.Vertices == null ? b : a, circle = a.Vertices == null ? a : b;
             Vector2 c = circle.Center, point = c;
             int face = 0;
             float separation = float.MinValue, best = float.MaxValue;
-            for (int i = 0; i < box.V.Length; i++)
+            for (int i = 0; i < box.Vertices.Length; i++)
             {
-                float s = Vector2.Dot(box.N[i], c - box.V[i]);
+                float s = Vector2.Dot(box.Normals[i], c - box.Vertices[i]);
                 if (s > separation)
                 {
                     separation = s;
                     face = i;
                 }
-                Vector2 e = box.V[(i + 1) % box.V.Length] - box.V[i];
-                Vector2 q = box.V[i] + e * MathHelper.Clamp(Vector2.Dot(c - box.V[i], e) / e.LengthSquared(), 0f, 1f);
+                Vector2 e = box.Vertices[(i + 1) % box.Vertices.Length] - box.Vertices[i];
+                Vector2 q = box.Vertices[i] + e * MathHelper.Clamp(Vector2.Dot(c - box.Vertices[i], e) / e.LengthSquared(), 0f, 1f);
                 if (Vector2.DistanceSquared(c, q) < best)
                 {
                     best = Vector2.DistanceSquared(c, q);
@@ -184,7 +187,7 @@ public class Contact
                 }
             }
             float dist = MathF.Sqrt(best);
-            Vector2 normal = separation < 1e-5f || dist < 1e-5f ? box.N[face] : (c - point) / dist;
+            Vector2 normal = separation < 1e-5f || dist < 1e-5f ? box.Normals[face] : (c - point) / dist;
             float penetration = circle.Radius - (separation < 1e-5f ? separation : dist);
             if (penetration >= 0f)
                 Add(points, separation < 1e-5f ? c - normal * separation : point, box == a ? normal : -normal, penetration);
@@ -198,11 +201,12 @@ public class Contact
             bool flip = sepB > sepA + 0.0005f;
             Fixture reference = flip ? b : a, incident = flip ? a : b;
             int edge = flip ? edgeB : edgeA, inc = 0;
-            Vector2 n = reference.N[edge];
-            for (int i = 1; i < incident.V.Length; i++)
-                if (Vector2.Dot(n, incident.N[i]) < Vector2.Dot(n, incident.N[inc]))
+            Vector2 n = reference.Normals[edge];
+            for (int i = 1; i < incident.Vertices.Length; i++)
+                if (Vector2.Dot(n, incident.Normals[i]) < Vector2.Dot(n, incident.Normals[inc]))
                     inc = i;
-            Vector2 i1 = incident.V[inc], i2 = incident.V[(inc + 1) % incident.V.Length], v1 = reference.V[edge], v2 = reference.V[(edge + 1) % reference.V.Length];
+            Vector2 i1 = incident.Vertices[inc], i2 = incident.Vertices[(inc + 1) % incident.Vertices.Length];
+            Vector2 v1 = reference.Vertices[edge], v2 = reference.Vertices[(edge + 1) % reference.Vertices.Length];
             Vector2 t = Vector2.Normalize(v2 - v1);
             if (!Clip(ref i1, ref i2, t, Vector2.Dot(t, v1)) || !Clip(ref i1, ref i2, -t, -Vector2.Dot(t, v2)))
                 return points;
@@ -221,11 +225,11 @@ public class Contact
     {
         float best = float.MinValue;
         edge = 0;
-        for (int i = 0; i < p1.V.Length; i++)
+        for (int i = 0; i < p1.Vertices.Length; i++)
         {
             float s = float.MaxValue;
-            foreach (Vector2 v in p2.V)
-                s = Math.Min(s, Vector2.Dot(p1.N[i], v - p1.V[i]));
+            foreach (Vector2 v in p2.Vertices)
+                s = Math.Min(s, Vector2.Dot(p1.Normals[i], v - p1.Vertices[i]));
             if (s > best)
             {
                 best = s;

@@ -26,8 +26,8 @@ public class DebugViewXNA
             Color color = !body.Enabled ? Color.Gray : body.BodyType == BodyType.Dynamic ? Color.Pink : Color.LightGreen;
             foreach (Fixture fixture in body.FixtureList)
             {
-                Vector2[] v = fixture.V ?? new Vector2[24];
-                if (fixture.V == null)
+                Vector2[] v = fixture.Vertices ?? new Vector2[24];
+                if (fixture.Vertices == null)
                     for (int i = 0; i < v.Length; i++)
                         v[i] = fixture.Center + fixture.Radius * new Vector2(MathF.Cos(i * MathHelper.TwoPi / v.Length), MathF.Sin(i * MathHelper.TwoPi / v.Length));
                 for (int i = 0; i < v.Length; i++)

@@ -19,7 +19,7 @@ public class World
 
     public World(Vector2 gravity) => Gravity = gravity;
 
-    public Vector2 Gravity { get; set; }
+    public Vector2 Gravity { get; }
     public List<Body> BodyList { get; } = new List<Body>();
 
     // The callback returns -1 to ignore that fixture, 0 to stop, a fraction to clip the ray there, 1 to go on.
@@ -47,9 +47,9 @@ public class World
         foreach (Body body in BodyList)
             if (body.Enabled && body.BodyType == BodyType.Dynamic)
             {
-                body.V += ((body.IgnoreGravity ? Vector2.Zero : Gravity) + body.InvMass * body.Force) * dt;
-                body.V /= 1f + dt * body.LinearDamping;
-                body.W /= 1f + dt * body.AngularDamping;
+                body.LinearVelocity += ((body.IgnoreGravity ? Vector2.Zero : Gravity) + body.InvMass * body.Force) * dt;
+                body.LinearVelocity /= 1f + dt * body.LinearDamping;
+                body.AngularVelocity /= 1f + dt * body.AngularDamping;
             }
         List<Contact> solved = _contacts.Values.Where(c => c.HasResponse).ToList();
         solved.ForEach(c => c.Prepare());
@@ -58,7 +58,7 @@ public class World
         foreach (Body body in BodyList)
         {
             if (body.Enabled && body.BodyType != BodyType.Static)
-                body.Shift(body.V * dt, body.W * dt);
+                body.Shift(body.LinearVelocity * dt, body.AngularVelocity * dt);
             body.Force = Vector2.Zero;
         }
         for (int i = 0; i < 3; i++)
