@@ -146,20 +146,56 @@ namespace NinjaCrash.Game {
         private int UnlockedCharacterCount => Enumerable.Range(0, _ninjaParameters.Characters.Length).Count(IsCharacterUnlocked);
 
         public int GetNinjaSkillProgress(NinjaSkill skill, out int target) {
+            target = GetNinjaSkillTarget(skill);
+            return Math.Min(GetNinjaSkillCount(skill), target);
+        }
+
+        // A feat counts 1 once achieved; the other skills count up to their target.
+        private int GetNinjaSkillCount(NinjaSkill skill) {
             var p = _parameters.NinjaSkills;
-            PowerupType[] weapons = p.WeaponsExpert.WeaponPowerups, defences = p.AlwaysUseProtection.DefensivePowerups;
-            Func<PowerupType, bool> used = powerup => IsSet(_usedPowerups, (int)powerup);
-            int[] progress = { Flag(_campaignCompletedDifficultyLevel >= 0), Flag(_campaignLevelCompletedWithTwoNinjas),
-                Flag(_fourPlayerMatchCompleted), Flag(_killedEnemyWhilstFalling), Flag(_campaignLevelCompletedWithoutCrashing),
-                weapons.Count(used), defences.Count(used), Flag(_bombMultiKillAchieved), _lanternCollectCount, _lanternBuildCount,
-                _enemyKillCount, BitOperations.PopCount((uint)_playedLevels), Flag(_twoOnTwoTeamMatchWon), _freeForAllMatchWonCount,
-                Flag(_survivedSuddenDeath), Flag(_greatestKillMultiplierAchieved), Flag(_killedEnemyWhilstGroundedWithNoLanterns),
-                Flag(_kamikazeKillAchieved), Flag(_kickedFallingEnemy), _multiplayerMatchCompletedCount };
-            int[] targets = { 1, 1, 1, 1, 1, weapons.Length, defences.Length, 1, p.LanternHunter.TargetLanternCollectCount,
-                p.ButtonMasher.TargetLanternBuildCount, p.ModernArt.TargetKillCount, (int)LevelId.ChaosVoid + 1, 1,
-                p.ShogunOfTheSky.TargetFreeForAllWinCount, 1, 1, 1, 1, 1, p.BigLaat.TargetMultiplayerMatchCount };
-            target = targets[(int)skill];
-            return Math.Min(progress[(int)skill], target);
+            switch (skill) {
+                case NinjaSkill.MmmCheese: return Flag(_campaignCompletedDifficultyLevel >= 0);
+                case NinjaSkill.TwoNinjasStrikeBack: return Flag(_campaignLevelCompletedWithTwoNinjas);
+                case NinjaSkill.NinjasAssemble: return Flag(_fourPlayerMatchCompleted);
+                case NinjaSkill.AirJitsu: return Flag(_killedEnemyWhilstFalling);
+                case NinjaSkill.CrashProof: return Flag(_campaignLevelCompletedWithoutCrashing);
+                case NinjaSkill.WeaponsExpert: return p.WeaponsExpert.WeaponPowerups.Count(IsPowerupUsed);
+                case NinjaSkill.AlwaysUseProtection: return p.AlwaysUseProtection.DefensivePowerups.Count(IsPowerupUsed);
+                case NinjaSkill.MasterOfExploding: return Flag(_bombMultiKillAchieved);
+                case NinjaSkill.LanternHunter: return _lanternCollectCount;
+                case NinjaSkill.ButtonMasher: return _lanternBuildCount;
+                case NinjaSkill.ModernArt: return _enemyKillCount;
+                case NinjaSkill.WellTravelled: return BitOperations.PopCount((uint)_playedLevels);
+                case NinjaSkill.DoubleTeamYall: return Flag(_twoOnTwoTeamMatchWon);
+                case NinjaSkill.ShogunOfTheSky: return _freeForAllMatchWonCount;
+                case NinjaSkill.AdaptAndSurvive: return Flag(_survivedSuddenDeath);
+                case NinjaSkill.SuperiorNinja: return Flag(_greatestKillMultiplierAchieved);
+                case NinjaSkill.DownButNotOut: return Flag(_killedEnemyWhilstGroundedWithNoLanterns);
+                case NinjaSkill.Kamikaze: return Flag(_kamikazeKillAchieved);
+                case NinjaSkill.InsultToInjury: return Flag(_kickedFallingEnemy);
+                case NinjaSkill.BigLaat: return _multiplayerMatchCompletedCount;
+            }
+            throw new ArgumentOutOfRangeException("skill");
+        }
+
+        // Every skill not named here is a feat, with a target of 1.
+        private static int GetNinjaSkillTarget(NinjaSkill skill) {
+            var p = _parameters.NinjaSkills;
+            switch (skill) {
+                case NinjaSkill.WeaponsExpert: return p.WeaponsExpert.WeaponPowerups.Length;
+                case NinjaSkill.AlwaysUseProtection: return p.AlwaysUseProtection.DefensivePowerups.Length;
+                case NinjaSkill.LanternHunter: return p.LanternHunter.TargetLanternCollectCount;
+                case NinjaSkill.ButtonMasher: return p.ButtonMasher.TargetLanternBuildCount;
+                case NinjaSkill.ModernArt: return p.ModernArt.TargetKillCount;
+                case NinjaSkill.WellTravelled: return (int)LevelId.ChaosVoid + 1;
+                case NinjaSkill.ShogunOfTheSky: return p.ShogunOfTheSky.TargetFreeForAllWinCount;
+                case NinjaSkill.BigLaat: return p.BigLaat.TargetMultiplayerMatchCount;
+            }
+            return 1;
+        }
+
+        private bool IsPowerupUsed(PowerupType powerup) {
+            return IsSet(_usedPowerups, (int)powerup);
         }
 
         public void OnLanternBuilt() { _lanternBuildCount++; OnProgress(); }
@@ -233,22 +269,47 @@ namespace NinjaCrash.Game {
                 using (Stream stream = save ? container.CreateFile(FileName) : container.OpenFile(FileName, FileMode.Open)) {
                     BinaryReader reader = new BinaryReader(stream);
                     BinaryWriter writer = new BinaryWriter(stream);
-                    void I(ref int value) { if (save) writer.Write(value); else value = reader.ReadInt32(); }
-                    void B(ref bool value) { if (save) writer.Write(value); else value = reader.ReadBoolean(); }
+                    void TransferInt(ref int value) {
+                        if (save) {
+                            writer.Write(value);
+                        } else {
+                            value = reader.ReadInt32();
+                        }
+                    }
+                    void TransferBool(ref bool value) {
+                        if (save) {
+                            writer.Write(value);
+                        } else {
+                            value = reader.ReadBoolean();
+                        }
+                    }
                     int version = Version;
-                    I(ref version);
+                    TransferInt(ref version);
                     if (version != Version) {
                         return;
                     }
-                    I(ref _lanternBuildCount); I(ref _lanternCollectCount); I(ref _enemyKillCount);
-                    I(ref _freeForAllMatchWonCount); I(ref _multiplayerMatchCompletedCount);
-                    B(ref _greatestKillMultiplierAchieved); B(ref _campaignLevelCompletedWithoutCrashing);
-                    B(ref _bombMultiKillAchieved); B(ref _twoOnTwoTeamMatchWon); B(ref _survivedSuddenDeath);
-                    B(ref _kickedFallingEnemy); B(ref _killedEnemyWhilstGroundedWithNoLanterns);
-                    B(ref _killedEnemyWhilstFalling); I(ref _unlockedNinjaSkills); I(ref _recentlyUnlockedNinjaSkills);
-                    I(ref _usedPowerups); I(ref _playedLevels); I(ref _completedCampaignLevels);
-                    I(ref _campaignCompletedDifficultyLevel); B(ref _fourPlayerMatchCompleted);
-                    B(ref _campaignLevelCompletedWithTwoNinjas); B(ref _kamikazeKillAchieved);
+                    TransferInt(ref _lanternBuildCount);
+                    TransferInt(ref _lanternCollectCount);
+                    TransferInt(ref _enemyKillCount);
+                    TransferInt(ref _freeForAllMatchWonCount);
+                    TransferInt(ref _multiplayerMatchCompletedCount);
+                    TransferBool(ref _greatestKillMultiplierAchieved);
+                    TransferBool(ref _campaignLevelCompletedWithoutCrashing);
+                    TransferBool(ref _bombMultiKillAchieved);
+                    TransferBool(ref _twoOnTwoTeamMatchWon);
+                    TransferBool(ref _survivedSuddenDeath);
+                    TransferBool(ref _kickedFallingEnemy);
+                    TransferBool(ref _killedEnemyWhilstGroundedWithNoLanterns);
+                    TransferBool(ref _killedEnemyWhilstFalling);
+                    TransferInt(ref _unlockedNinjaSkills);
+                    TransferInt(ref _recentlyUnlockedNinjaSkills);
+                    TransferInt(ref _usedPowerups);
+                    TransferInt(ref _playedLevels);
+                    TransferInt(ref _completedCampaignLevels);
+                    TransferInt(ref _campaignCompletedDifficultyLevel);
+                    TransferBool(ref _fourPlayerMatchCompleted);
+                    TransferBool(ref _campaignLevelCompletedWithTwoNinjas);
+                    TransferBool(ref _kamikazeKillAchieved);
                 }
             }
         }

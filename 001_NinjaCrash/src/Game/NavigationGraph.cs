@@ -327,13 +327,20 @@ namespace NinjaCrash.Game {
             for (int y = 0; y < rows; ++y) {
                 for (int x = 0; x < columns; ++x) {
                     int from = indices[x, y];
-                    for (int d = 0; d < 9 && from != -1; ++d) {
-                        int ny = y + d / 3 - 1, to = indices[(x + d % 3 - 1 + columns) % columns, (ny + rows) % rows];
-                        var offset = new Vector2(d % 3 - 1, d / 3 - 1) * NodeSpacing;
-                        neighbours[from] = neighbours[from] ?? new List<int>();
-                        if (d != 4 && to != -1 && (verticalWorldWrap || ny >= 0 && ny < rows) && IsFree(world, positions[from] + offset / 2f)) {
-                            neighbours[from].Add(to);
-                            offsets.Add(offset);
+                    if (from == -1) {
+                        continue;
+                    }
+                    neighbours[from] = new List<int>();
+                    for (int dy = -1; dy <= 1; ++dy) {
+                        int ny = y + dy;
+                        bool rowInWorld = verticalWorldWrap || ny >= 0 && ny < rows;
+                        for (int dx = -1; dx <= 1; ++dx) {
+                            int to = indices[(x + dx + columns) % columns, (ny + rows) % rows];
+                            var offset = new Vector2(dx, dy) * NodeSpacing;
+                            if ((dx != 0 || dy != 0) && to != -1 && rowInWorld && IsFree(world, positions[from] + offset / 2f)) {
+                                neighbours[from].Add(to);
+                                offsets.Add(offset);
+                            }
                         }
                     }
                 }
@@ -354,11 +361,14 @@ namespace NinjaCrash.Game {
             return offset;
         }
 
+        // The point itself, then one to the right, left, below and above it.
+        private static readonly Vector2[] _clearanceDirections = { Vector2.Zero, Vector2.UnitX, -Vector2.UnitX, Vector2.UnitY, -Vector2.UnitY };
+
         private static bool IsFree(World world, Vector2 point) {
             foreach (Body body in world.BodyList) {
                 foreach (Fixture fixture in body.FixtureList) {
-                    for (int i = 0; i < 5; ++i) {
-                        Vector2 p = point + new Vector2(i == 1 ? 1 : i == 2 ? -1 : 0, i == 3 ? 1 : i == 4 ? -1 : 0) * NodeClearance;
+                    foreach (Vector2 direction in _clearanceDirections) {
+                        Vector2 p = point + direction * NodeClearance;
                         if (IsObstacle(fixture) && fixture.TestPoint(ref p)) {
                             return false;
                         }

@@ -16,7 +16,9 @@ namespace NinjaCrash.Circus.Tweening
 
         private KeyFrameTween(float[] times, Vector3[] values, float[] speeds)
         {
-            (_times, _values, _speeds) = (times, values, speeds);
+            _times = times;
+            _values = values;
+            _speeds = speeds;
             Update(0f);
         }
 

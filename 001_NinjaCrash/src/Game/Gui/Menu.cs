@@ -113,8 +113,9 @@ namespace NinjaCrash.Game.Gui {
             _renderables.AddRange(_template.Backgrounds.Select(b => _scene.Add(b, SceneDepth.HUD)));
             for (int i = 0; i < _template.MenuItems.Length; i++) {
                 foreach (var item in new[] { _template.MenuItems[i].Unselected, _template.MenuItems[i].Selected }) {
-                    _renderables.Add(_scene.Add(item, SceneDepth.HUD));
-                    _renderables[^1].Position = _template.MenuItemsStartPosition + i * _template.SuccessiveMenuItemOffset;
+                    Renderable renderable = _scene.Add(item, SceneDepth.HUD);
+                    _renderables.Add(renderable);
+                    renderable.Position = _template.MenuItemsStartPosition + i * _template.SuccessiveMenuItemOffset;
                 }
             }
             Select(_selectedIndex);

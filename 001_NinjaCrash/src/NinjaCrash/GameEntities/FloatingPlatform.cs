@@ -176,7 +176,8 @@ namespace NinjaCrash.Game.GameEntities
             _oscillate = true;
             _elapsedIntervals = _random.NextSingle();
             _spikeSets = new SpikeSet[template.SpikeSets?.Length ?? 0];
-            _particleSystems = Array.ConvertAll(template.ParticleSystems ?? [], p => new ParticleSystem(context, p));
+            _particleSystems = Array.ConvertAll(template.ParticleSystems ?? new ParticleSystemTemplate[0],
+                p => new ParticleSystem(context, p));
         }
 
         void IGameEntity.Initialize(GameEntityManager gameEntityManager)
@@ -236,7 +237,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private Renderable[] AddRenderables(IRenderableTemplate[] templates, SceneDepth depth)
         {
-            Renderable[] renderables = Array.ConvertAll(templates ?? [], t => _context.Scene.Add(t, depth));
+            Renderable[] renderables = Array.ConvertAll(templates ?? new IRenderableTemplate[0], t => _context.Scene.Add(t, depth));
             _allRenderables.AddRange(renderables);
             return renderables;
         }

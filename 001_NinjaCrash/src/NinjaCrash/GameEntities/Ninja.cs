@@ -783,10 +783,17 @@ namespace NinjaCrash.Game.GameEntities
         private Renderable _lanternBuildPrompt, _aimArrow;
         private Vector2 _aimDirection;
         private bool _usePowerup, _sinking, _withdrawn;
-        private float _buildProgress, _timeSinceBuildPress, _crashTimeRemaining, _speedBoostTimeRemaining, _invincibilityTimeRemaining;
+        private float _buildProgress;
+        private float _timeSinceBuildPress;
+        private float _crashTimeRemaining;
+        private float _speedBoostTimeRemaining;
+        private float _invincibilityTimeRemaining;
 
         public event NinjaKilledEventHandler Killed;
-        public event Action<Ninja> HardImpact, Disposing, LanternCollected, LanternBuilt;
+        public event Action<Ninja> HardImpact;
+        public event Action<Ninja> Disposing;
+        public event Action<Ninja> LanternCollected;
+        public event Action<Ninja> LanternBuilt;
         public event Action<Ninja, bool> FlappedArms;
         public event Action<Ninja, PowerupType, Ninja> DefensivePowerupUsed;
         public event Action<Ninja, NinjaState, NinjaState> StateChanged;
@@ -856,7 +863,11 @@ namespace NinjaCrash.Game.GameEntities
 
         public void Respawn(Vector2 position)
         {
-            Pricked = Burning = _sinking = _withdrawn = _body.IsSensor = false;
+            _body.IsSensor = false;
+            _withdrawn = false;
+            _sinking = false;
+            Burning = false;
+            Pricked = false;
             _platformContacts.Clear();
             ClearAttacker();
             Visible = _body.Enabled = true;
@@ -1034,7 +1045,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private void RetractKiteChute()
         {
-            if (Chute.State is not (KiteChuteState.Expanding or KiteChuteState.Deployed))
+            if (Chute.State != KiteChuteState.Expanding && Chute.State != KiteChuteState.Deployed)
                 return;
             Chute.State = KiteChuteState.Retracting;
             Chute.Sprite.Play(KiteChuteAnimations.Expand, false);
@@ -1319,7 +1330,7 @@ namespace NinjaCrash.Game.GameEntities
             if (_immuneToArrowStorm || _respawning)
                 return;
             if (_lanterns.Count > 0)
-                _lanterns[^1].TryDestroy(null, null);
+                _lanterns[_lanterns.Count - 1].TryDestroy(null, null);
             else
                 Die(CauseOfDeath.Arrow, null, null);
         }
@@ -1468,7 +1479,13 @@ namespace NinjaCrash.Game.GameEntities
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds)
         {
             if (_sinking)
-                _sinking = Burning = Pricked = _body.Enabled = Visible = false;
+            {
+                Visible = false;
+                _body.Enabled = false;
+                Pricked = false;
+                Burning = false;
+                _sinking = false;
+            }
             _currentState.Position = _body.Position;
             _currentState.Velocity = _body.LinearVelocity;
             _currentState.LanternCount = _lanterns.Count;
@@ -1492,7 +1509,7 @@ namespace NinjaCrash.Game.GameEntities
                 Chute.Sprite.Visible = false;
             }
             Chute.Sprite.Rotation = Chute.Tilt;
-            _aimArrow.Visible = !IsDead && _inventory.OnDemandPowerup is not (null or PowerupType.Whirlriken);
+            _aimArrow.Visible = !IsDead && _inventory.OnDemandPowerup != null && _inventory.OnDemandPowerup != PowerupType.Whirlriken;
             _aimArrow.Rotation = (float)Math.Atan2(Aim.Y, Aim.X);
         }
 

@@ -15,7 +15,17 @@ namespace NinjaCrash.Game
         private readonly float _aptitude, _minTimeBetweenJumps;
         private readonly List<NavigationGraph.Node> _path = new List<NavigationGraph.Node>();
         private bool _enabled = true;
-        private float _timeSinceLastJump, _timeSinceDirectionChange, _timeSinceBuildPress, _timeSincePathSearch, _wanderAngle, _movement, _facingRequest, _stuckTime, _escapeDirection, _ceiling, _floor;
+        private float _timeSinceLastJump;
+        private float _timeSinceDirectionChange;
+        private float _timeSinceBuildPress;
+        private float _timeSincePathSearch;
+        private float _wanderAngle;
+        private float _movement;
+        private float _facingRequest;
+        private float _stuckTime;
+        private float _escapeDirection;
+        private float _ceiling;
+        private float _floor;
 
         // The aptitude (0..1) scales awareness, prediction, jump rate and building speed.
         public AIPlayer(GameContext context, Ninja ninja, float aptitude)
@@ -234,7 +244,11 @@ namespace NinjaCrash.Game
                 direction += GetAvoidance(position, heading);
 
             // Stuck (lanterns caught under a platform?): backs away.
-            _stuckTime = _stuckTime < 0f || _ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f ? _stuckTime + elapsedSeconds : 0f;
+            bool stuck = _ninja.State == NinjaState.Flying && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f;
+            if (_stuckTime < 0f || stuck)
+                _stuckTime += elapsedSeconds;
+            else
+                _stuckTime = 0f;
             if (_stuckTime > 1f)
             {
                 _stuckTime = -1f;
@@ -261,9 +275,14 @@ namespace NinjaCrash.Game
 
             float verticalSpeed = _ninja.Velocity.Y;
             var motion = _ninjaParameters.Motion;
-            if (_ninja.State == NinjaState.Walking ? direction.Y < -0.3f || Math.Abs(offset.X) > _parameters.Navigation.MaxLookAheadDistance
-                : _ninja.State == NinjaState.Flying && ((direction.Y < -0.3f && verticalSpeed > -motion.MaxAscendFlightSpeed * 0.2f)
-                    || (direction.Y < 0.3f && verticalSpeed > motion.MaxDescendFlightSpeed * 0.4f) || (_ninja.LanternCount == 0 && verticalSpeed > 0f)))
+            bool jump = false;
+            if (_ninja.State == NinjaState.Walking)
+                jump = direction.Y < -0.3f || Math.Abs(offset.X) > _parameters.Navigation.MaxLookAheadDistance;
+            else if (_ninja.State == NinjaState.Flying)
+                jump = (direction.Y < -0.3f && verticalSpeed > -motion.MaxAscendFlightSpeed * 0.2f)
+                    || (direction.Y < 0.3f && verticalSpeed > motion.MaxDescendFlightSpeed * 0.4f)
+                    || (_ninja.LanternCount == 0 && verticalSpeed > 0f);
+            if (jump)
                 TryNinjaJump();
         }
 

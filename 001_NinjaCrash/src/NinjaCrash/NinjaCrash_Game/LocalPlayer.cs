@@ -62,10 +62,19 @@ namespace NinjaCrash.Game
             if (ninja != null && !ninja.IsDisposed)
             {
                 var state = ninja.State;
-                var basic = ninja.Burning ? _vibration.Burning : ninja.Pricked ? _vibration.Pricked
-                    : state == NinjaState.Flying ? (ninja.LanternCount > 0 ? _vibration.Flying : _vibration.Falling)
-                    : state == NinjaState.KiteChuting ? _vibration.KiteChuting
-                    : state == NinjaState.BuildingLantern ? _vibration.BuildingLantern : default;
+                Vibration.BasicVibrationParameters basic = default;
+                if (ninja.Burning)
+                    basic = _vibration.Burning;
+                else if (ninja.Pricked)
+                    basic = _vibration.Pricked;
+                else if (state == NinjaState.Flying && ninja.LanternCount > 0)
+                    basic = _vibration.Flying;
+                else if (state == NinjaState.Flying)
+                    basic = _vibration.Falling;
+                else if (state == NinjaState.KiteChuting)
+                    basic = _vibration.KiteChuting;
+                else if (state == NinjaState.BuildingLantern)
+                    basic = _vibration.BuildingLantern;
                 speeds = Vector2.Max(speeds, new Vector2(basic.LowFrequencyMotorSpeed, basic.HighFrequencyMotorSpeed));
             }
             SetMotorSpeeds(speeds);
@@ -95,9 +104,18 @@ namespace NinjaCrash.Game
         private void ninja_Killed(Ninja ninja, ref NinjaStateSnapshot priorState, NinjaKilledEventArgs e)
         {
             var cause = e.Cause;
-            Vibrate(cause == CauseOfDeath.Crash ? _vibration.Crashed : cause == CauseOfDeath.Attack ? _vibration.Kicked
-                : cause == CauseOfDeath.Projectile ? _vibration.HitByProjectile : cause == CauseOfDeath.TenguSpirit ? _vibration.HitByTenguSpirit
-                : e.HazardType == HazardType.Ocean ? _vibration.Splash : _vibration.HardImpact);
+            if (cause == CauseOfDeath.Crash)
+                Vibrate(_vibration.Crashed);
+            else if (cause == CauseOfDeath.Attack)
+                Vibrate(_vibration.Kicked);
+            else if (cause == CauseOfDeath.Projectile)
+                Vibrate(_vibration.HitByProjectile);
+            else if (cause == CauseOfDeath.TenguSpirit)
+                Vibrate(_vibration.HitByTenguSpirit);
+            else if (e.HazardType == HazardType.Ocean)
+                Vibrate(_vibration.Splash);
+            else
+                Vibrate(_vibration.HardImpact);
         }
 
         #region Nested Types

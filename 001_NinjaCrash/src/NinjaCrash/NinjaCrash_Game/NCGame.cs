@@ -198,7 +198,11 @@ namespace NinjaCrash.Game
                     var match = CreateMultiplayerMatch(level);
                     for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
                     {
-                        if (_characterSelect.IsPlaying(p)) { AddPlayer(match, p, _characterSelect.GetCharacterIndex(p), _characterSelect.GetTeam(p), _characterSelect.GetPlayerType(p)); }
+                        if (_characterSelect.IsPlaying(p))
+                        {
+                            int characterIndex = _characterSelect.GetCharacterIndex(p);
+                            AddPlayer(match, p, characterIndex, _characterSelect.GetTeam(p), _characterSelect.GetPlayerType(p));
+                        }
                     }
                     ShowLoadingScreen(match);
                 }
@@ -213,7 +217,11 @@ namespace NinjaCrash.Game
             SetScreen(levelSelect, true);
         }
 
-        private MultiplayerMatch CreateMultiplayerMatch(LevelId level) { return new MultiplayerMatch(this, _initiatingPlayer, GetLevelParameters(LevelSelectMode.Multiplayer, level).TemplateAssetName, _gameType, _targetScore, _friendlyFire, _aiAptitude); }
+        private MultiplayerMatch CreateMultiplayerMatch(LevelId level)
+        {
+            string templateAssetName = GetLevelParameters(LevelSelectMode.Multiplayer, level).TemplateAssetName;
+            return new MultiplayerMatch(this, _initiatingPlayer, templateAssetName, _gameType, _targetScore, _friendlyFire, _aiAptitude);
+        }
 
         private void AddPlayer(MultiplayerMatch match, PlayerIndex playerIndex, int characterIndex, Team team, PlayerType playerType)
         {
@@ -268,9 +276,14 @@ namespace NinjaCrash.Game
                     return;
                 }
                 Action playLevel = () => StartCampaignLevel(campaign.Levels[next], match.Contender2PlayerIndex);
-                Action play = next == campaign.MidPointCutscene.IndexOfLevelBeforePlay ? () => ShowCutscene(new CampaignMidPoint(this, _initiatingPlayer), playLevel) : playLevel;
+                Action play = playLevel;
+                if (next == campaign.MidPointCutscene.IndexOfLevelBeforePlay)
+                    play = () => ShowCutscene(new CampaignMidPoint(this, _initiatingPlayer), playLevel);
                 if (!Guide.IsTrialMode) { play(); }
-                else if (GetLevelParameters(LevelSelectMode.Campaign, campaign.Levels[next]).AvailableInTrial) { ShowTrialScreen(TrialScreenMode.NextLevel, play); }
+                else if (GetLevelParameters(LevelSelectMode.Campaign, campaign.Levels[next]).AvailableInTrial)
+                {
+                    ShowTrialScreen(TrialScreenMode.NextLevel, play);
+                }
                 else { ShowTrialScreen(TrialScreenMode.ContinueTrial, ShowMainMenu); }
             };
             ShowLoadingScreen(match);
@@ -311,10 +324,14 @@ namespace NinjaCrash.Game
         private static T Parse<T>(string argumentName, string value, T defaultValue) where T : struct
         {
             T result = defaultValue;
-            if (value != null && (!Enum.TryParse<T>(value, true, out result) || !Enum.IsDefined(typeof(T), result))) { throw BadArgument(argumentName, value); }
+            if (value != null && (!Enum.TryParse<T>(value, true, out result) || !Enum.IsDefined(typeof(T), result)))
+                throw BadArgument(argumentName, value);
             return result;
         }
 
-        private static CommandLineArgumentsException BadArgument(string argumentName, string value) { return new CommandLineArgumentsException(string.Format("Argument \"{0}\" has an unknown value \"{1}\".", argumentName, value)); }
+        private static CommandLineArgumentsException BadArgument(string argumentName, string value)
+        {
+            return new CommandLineArgumentsException(string.Format("Argument \"{0}\" has an unknown value \"{1}\".", argumentName, value));
+        }
     }
 }

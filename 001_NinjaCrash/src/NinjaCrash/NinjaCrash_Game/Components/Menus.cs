@@ -14,9 +14,24 @@ namespace NinjaCrash.Game.Components
 {
     internal sealed partial class Menus : DrawableGameComponent
     {
-        private const int CampaignMenuItem = 0, MultiplayerMenuItem = 1, NinjaSkillsMenuItem = 2, HowToPlayMenuItem = 3, OptionsMenuItem = 4, QuitMenuItem = 5;
+        private const int CampaignMenuItem = 0;
+        private const int MultiplayerMenuItem = 1;
+        private const int NinjaSkillsMenuItem = 2;
+        private const int HowToPlayMenuItem = 3;
+        private const int OptionsMenuItem = 4;
+        private const int QuitMenuItem = 5;
 
-        private const int TargetScoreItem = 0, AIPlayersItem = 1, AIAptitudeItem = 2, FriendlyFireItem = 3, DifficultyItem = 4, MusicLevelItem = 5, EffectsLevelItem = 6;
+        private const int TargetScoreItem = 0;
+        private const int AIPlayersItem = 1;
+        private const int AIAptitudeItem = 2;
+        private const int FriendlyFireItem = 3;
+        private const int DifficultyItem = 4;
+        private const int MusicLevelItem = 5;
+        private const int EffectsLevelItem = 6;
+
+        // Indices in _screens.
+        private const int CampaignSetupScreen = (int)GameType.Campaign;
+        private const int OptionsScreen = CampaignSetupScreen + 1;
 
         internal enum Page { MainMenu, CampaignSetup, MultiplayerGameType, MultiplayerSetup, Options, QuitConfirmation }
 
@@ -78,7 +93,7 @@ namespace NinjaCrash.Game.Components
                 screen.CommandIssued += screen_CommandIssued;
                 screen.Cancelled += delegate { ShowPage(_page == Page.MultiplayerSetup ? Page.MultiplayerGameType : Page.MainMenu); };
             }
-            _screens[5].ScreenItemValueChanged += (sender, e) =>
+            _screens[OptionsScreen].ScreenItemValueChanged += (sender, e) =>
             {
                 OptionsChanged?.Invoke(this, new OptionsChangedEventArgs(_playerIndex, sender.GetValue(MusicLevelItem), sender.GetValue(EffectsLevelItem)));
             };
@@ -87,7 +102,19 @@ namespace NinjaCrash.Game.Components
             ShowPage(_page);
         }
 
-        private Screen CurrentScreen => _page == Page.Options ? _screens[5] : _page == Page.CampaignSetup ? _screens[4] : _page == Page.MultiplayerSetup ? _screens[(int)_gameType] : null;
+        private Screen CurrentScreen
+        {
+            get
+            {
+                if (_page == Page.Options)
+                    return _screens[OptionsScreen];
+                if (_page == Page.CampaignSetup)
+                    return _screens[CampaignSetupScreen];
+                if (_page == Page.MultiplayerSetup)
+                    return _screens[(int)_gameType];
+                return null;
+            }
+        }
 
         private void ShowPage(Page page)
         {
@@ -100,8 +127,8 @@ namespace NinjaCrash.Game.Components
             else if (page == Page.MultiplayerGameType) { _multiplayerGameTypeMenu.Show(); }
             else if (page == Page.Options)
             {
-                _screens[5].SetValue(MusicLevelItem, GameOptions.MusicLevel);
-                _screens[5].SetValue(EffectsLevelItem, GameOptions.EffectsLevel);
+                _screens[OptionsScreen].SetValue(MusicLevelItem, GameOptions.MusicLevel);
+                _screens[OptionsScreen].SetValue(EffectsLevelItem, GameOptions.EffectsLevel);
             }
             CurrentScreen?.Show();
         }
@@ -137,8 +164,8 @@ namespace NinjaCrash.Game.Components
         private void screen_CommandIssued(Screen sender, CommandIssuedEventArgs e)
         {
             var items = _screenTemplates[Array.IndexOf(_screens, sender)].ScreenItems;
-            if (sender == _screens[5]) { GoToMainMenu(); }
-            else if (sender == _screens[4])
+            if (sender == _screens[OptionsScreen]) { GoToMainMenu(); }
+            else if (sender == _screens[CampaignSetupScreen])
             {
                 _gameType = GameType.Campaign;
                 DifficultyLevel = sender.GetValue(DifficultyItem);

@@ -69,7 +69,11 @@ namespace NinjaCrash.Game.Components
 
         private void ShowNotification(PlayerIndex player, NotificationType type)
         {
-            var template = new[] { _parameters.NinjaSkillUnlockedScrollSprite, _parameters.LevelUnlockedScrollSprite, _parameters.CharacterUnlockedScrollSprite }[(int)type];
+            var template = _parameters.CharacterUnlockedScrollSprite;
+            if (type == NotificationType.NinjaSkillUnlocked)
+                template = _parameters.NinjaSkillUnlockedScrollSprite;
+            else if (type == NotificationType.LevelUnlocked)
+                template = _parameters.LevelUnlockedScrollSprite;
             _notificationInProgress = true;
             _openTime = 0f;
             _scroll = _scene.Add(template, SceneDepth.HUD);

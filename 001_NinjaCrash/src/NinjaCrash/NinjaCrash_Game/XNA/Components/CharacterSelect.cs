@@ -139,7 +139,12 @@ namespace NinjaCrash.Game.Components
             return tracker != null ? !tracker.IsCharacterUnlocked(characterIndex) : !_characters[characterIndex].UnlockedAtStart;
         }
 
-        private bool IsSelectable(int player, int characterIndex) { return !IsLocked(player, characterIndex) && Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0; }
+        private bool IsSelectable(int player, int characterIndex)
+        {
+            if (IsLocked(player, characterIndex))
+                return false;
+            return Count(i => i != player && _states[i] >= PlayerState.Ready && _characterIndices[i] == characterIndex) == 0;
+        }
 
         private int NextSelectableCharacter(int player, int start)
         {
