@@ -362,7 +362,9 @@ namespace NinjaCrash.Game {
         }
 
         // The point itself, then one to the right, left, below and above it.
-        private static readonly Vector2[] _clearanceDirections = { Vector2.Zero, Vector2.UnitX, -Vector2.UnitX, Vector2.UnitY, -Vector2.UnitY };
+        private static readonly Vector2[] _clearanceDirections = {
+            Vector2.Zero, Vector2.UnitX, -Vector2.UnitX, Vector2.UnitY, -Vector2.UnitY
+        };
 
         private static bool IsFree(World world, Vector2 point) {
             foreach (Body body in world.BodyList) {
