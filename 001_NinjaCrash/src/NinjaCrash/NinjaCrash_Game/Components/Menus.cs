@@ -29,7 +29,6 @@ namespace NinjaCrash.Game.Components
         private const int MusicLevelItem = 5;
         private const int EffectsLevelItem = 6;
 
-        // Indices in _screens.
         private const int CampaignSetupScreen = (int)GameType.Campaign;
         private const int OptionsScreen = CampaignSetupScreen + 1;
 
