@@ -145,53 +145,49 @@ namespace NinjaCrash.Game {
 
         private int UnlockedCharacterCount => Enumerable.Range(0, _ninjaParameters.Characters.Length).Count(IsCharacterUnlocked);
 
+        // A feat counts 1 once achieved, against a target of 1; the other skills count up to their own target.
         public int GetNinjaSkillProgress(NinjaSkill skill, out int target) {
-            target = GetNinjaSkillTarget(skill);
-            return Math.Min(GetNinjaSkillCount(skill), target);
-        }
-
-        // A feat counts 1 once achieved; the other skills count up to their target.
-        private int GetNinjaSkillCount(NinjaSkill skill) {
             var p = _parameters.NinjaSkills;
+            target = 1;
             switch (skill) {
                 case NinjaSkill.MmmCheese: return Flag(_campaignCompletedDifficultyLevel >= 0);
                 case NinjaSkill.TwoNinjasStrikeBack: return Flag(_campaignLevelCompletedWithTwoNinjas);
                 case NinjaSkill.NinjasAssemble: return Flag(_fourPlayerMatchCompleted);
                 case NinjaSkill.AirJitsu: return Flag(_killedEnemyWhilstFalling);
                 case NinjaSkill.CrashProof: return Flag(_campaignLevelCompletedWithoutCrashing);
-                case NinjaSkill.WeaponsExpert: return p.WeaponsExpert.WeaponPowerups.Count(IsPowerupUsed);
-                case NinjaSkill.AlwaysUseProtection: return p.AlwaysUseProtection.DefensivePowerups.Count(IsPowerupUsed);
+                case NinjaSkill.WeaponsExpert:
+                    target = p.WeaponsExpert.WeaponPowerups.Length;
+                    return Math.Min(p.WeaponsExpert.WeaponPowerups.Count(IsPowerupUsed), target);
+                case NinjaSkill.AlwaysUseProtection:
+                    target = p.AlwaysUseProtection.DefensivePowerups.Length;
+                    return Math.Min(p.AlwaysUseProtection.DefensivePowerups.Count(IsPowerupUsed), target);
                 case NinjaSkill.MasterOfExploding: return Flag(_bombMultiKillAchieved);
-                case NinjaSkill.LanternHunter: return _lanternCollectCount;
-                case NinjaSkill.ButtonMasher: return _lanternBuildCount;
-                case NinjaSkill.ModernArt: return _enemyKillCount;
-                case NinjaSkill.WellTravelled: return BitOperations.PopCount((uint)_playedLevels);
+                case NinjaSkill.LanternHunter:
+                    target = p.LanternHunter.TargetLanternCollectCount;
+                    return Math.Min(_lanternCollectCount, target);
+                case NinjaSkill.ButtonMasher:
+                    target = p.ButtonMasher.TargetLanternBuildCount;
+                    return Math.Min(_lanternBuildCount, target);
+                case NinjaSkill.ModernArt:
+                    target = p.ModernArt.TargetKillCount;
+                    return Math.Min(_enemyKillCount, target);
+                case NinjaSkill.WellTravelled:
+                    target = (int)LevelId.ChaosVoid + 1;
+                    return Math.Min(BitOperations.PopCount((uint)_playedLevels), target);
                 case NinjaSkill.DoubleTeamYall: return Flag(_twoOnTwoTeamMatchWon);
-                case NinjaSkill.ShogunOfTheSky: return _freeForAllMatchWonCount;
+                case NinjaSkill.ShogunOfTheSky:
+                    target = p.ShogunOfTheSky.TargetFreeForAllWinCount;
+                    return Math.Min(_freeForAllMatchWonCount, target);
                 case NinjaSkill.AdaptAndSurvive: return Flag(_survivedSuddenDeath);
                 case NinjaSkill.SuperiorNinja: return Flag(_greatestKillMultiplierAchieved);
                 case NinjaSkill.DownButNotOut: return Flag(_killedEnemyWhilstGroundedWithNoLanterns);
                 case NinjaSkill.Kamikaze: return Flag(_kamikazeKillAchieved);
                 case NinjaSkill.InsultToInjury: return Flag(_kickedFallingEnemy);
-                case NinjaSkill.BigLaat: return _multiplayerMatchCompletedCount;
+                case NinjaSkill.BigLaat:
+                    target = p.BigLaat.TargetMultiplayerMatchCount;
+                    return Math.Min(_multiplayerMatchCompletedCount, target);
             }
             throw new ArgumentOutOfRangeException("skill");
-        }
-
-        // Every skill not named here is a feat, with a target of 1.
-        private static int GetNinjaSkillTarget(NinjaSkill skill) {
-            var p = _parameters.NinjaSkills;
-            switch (skill) {
-                case NinjaSkill.WeaponsExpert: return p.WeaponsExpert.WeaponPowerups.Length;
-                case NinjaSkill.AlwaysUseProtection: return p.AlwaysUseProtection.DefensivePowerups.Length;
-                case NinjaSkill.LanternHunter: return p.LanternHunter.TargetLanternCollectCount;
-                case NinjaSkill.ButtonMasher: return p.ButtonMasher.TargetLanternBuildCount;
-                case NinjaSkill.ModernArt: return p.ModernArt.TargetKillCount;
-                case NinjaSkill.WellTravelled: return (int)LevelId.ChaosVoid + 1;
-                case NinjaSkill.ShogunOfTheSky: return p.ShogunOfTheSky.TargetFreeForAllWinCount;
-                case NinjaSkill.BigLaat: return p.BigLaat.TargetMultiplayerMatchCount;
-            }
-            return 1;
         }
 
         private bool IsPowerupUsed(PowerupType powerup) {
