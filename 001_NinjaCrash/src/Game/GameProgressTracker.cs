@@ -145,21 +145,53 @@ namespace NinjaCrash.Game {
 
         private int UnlockedCharacterCount => Enumerable.Range(0, _ninjaParameters.Characters.Length).Count(IsCharacterUnlocked);
 
+        // A feat counts 1 once achieved, against a target of 1; the other skills count up to their own target.
         public int GetNinjaSkillProgress(NinjaSkill skill, out int target) {
             var p = _parameters.NinjaSkills;
-            PowerupType[] weapons = p.WeaponsExpert.WeaponPowerups, defences = p.AlwaysUseProtection.DefensivePowerups;
-            Func<PowerupType, bool> used = powerup => IsSet(_usedPowerups, (int)powerup);
-            int[] progress = { Flag(_campaignCompletedDifficultyLevel >= 0), Flag(_campaignLevelCompletedWithTwoNinjas),
-                Flag(_fourPlayerMatchCompleted), Flag(_killedEnemyWhilstFalling), Flag(_campaignLevelCompletedWithoutCrashing),
-                weapons.Count(used), defences.Count(used), Flag(_bombMultiKillAchieved), _lanternCollectCount, _lanternBuildCount,
-                _enemyKillCount, BitOperations.PopCount((uint)_playedLevels), Flag(_twoOnTwoTeamMatchWon), _freeForAllMatchWonCount,
-                Flag(_survivedSuddenDeath), Flag(_greatestKillMultiplierAchieved), Flag(_killedEnemyWhilstGroundedWithNoLanterns),
-                Flag(_kamikazeKillAchieved), Flag(_kickedFallingEnemy), _multiplayerMatchCompletedCount };
-            int[] targets = { 1, 1, 1, 1, 1, weapons.Length, defences.Length, 1, p.LanternHunter.TargetLanternCollectCount,
-                p.ButtonMasher.TargetLanternBuildCount, p.ModernArt.TargetKillCount, (int)LevelId.ChaosVoid + 1, 1,
-                p.ShogunOfTheSky.TargetFreeForAllWinCount, 1, 1, 1, 1, 1, p.BigLaat.TargetMultiplayerMatchCount };
-            target = targets[(int)skill];
-            return Math.Min(progress[(int)skill], target);
+            target = 1;
+            switch (skill) {
+                case NinjaSkill.MmmCheese: return Flag(_campaignCompletedDifficultyLevel >= 0);
+                case NinjaSkill.TwoNinjasStrikeBack: return Flag(_campaignLevelCompletedWithTwoNinjas);
+                case NinjaSkill.NinjasAssemble: return Flag(_fourPlayerMatchCompleted);
+                case NinjaSkill.AirJitsu: return Flag(_killedEnemyWhilstFalling);
+                case NinjaSkill.CrashProof: return Flag(_campaignLevelCompletedWithoutCrashing);
+                case NinjaSkill.WeaponsExpert:
+                    target = p.WeaponsExpert.WeaponPowerups.Length;
+                    return Math.Min(p.WeaponsExpert.WeaponPowerups.Count(IsPowerupUsed), target);
+                case NinjaSkill.AlwaysUseProtection:
+                    target = p.AlwaysUseProtection.DefensivePowerups.Length;
+                    return Math.Min(p.AlwaysUseProtection.DefensivePowerups.Count(IsPowerupUsed), target);
+                case NinjaSkill.MasterOfExploding: return Flag(_bombMultiKillAchieved);
+                case NinjaSkill.LanternHunter:
+                    target = p.LanternHunter.TargetLanternCollectCount;
+                    return Math.Min(_lanternCollectCount, target);
+                case NinjaSkill.ButtonMasher:
+                    target = p.ButtonMasher.TargetLanternBuildCount;
+                    return Math.Min(_lanternBuildCount, target);
+                case NinjaSkill.ModernArt:
+                    target = p.ModernArt.TargetKillCount;
+                    return Math.Min(_enemyKillCount, target);
+                case NinjaSkill.WellTravelled:
+                    target = (int)LevelId.ChaosVoid + 1;
+                    return Math.Min(BitOperations.PopCount((uint)_playedLevels), target);
+                case NinjaSkill.DoubleTeamYall: return Flag(_twoOnTwoTeamMatchWon);
+                case NinjaSkill.ShogunOfTheSky:
+                    target = p.ShogunOfTheSky.TargetFreeForAllWinCount;
+                    return Math.Min(_freeForAllMatchWonCount, target);
+                case NinjaSkill.AdaptAndSurvive: return Flag(_survivedSuddenDeath);
+                case NinjaSkill.SuperiorNinja: return Flag(_greatestKillMultiplierAchieved);
+                case NinjaSkill.DownButNotOut: return Flag(_killedEnemyWhilstGroundedWithNoLanterns);
+                case NinjaSkill.Kamikaze: return Flag(_kamikazeKillAchieved);
+                case NinjaSkill.InsultToInjury: return Flag(_kickedFallingEnemy);
+                case NinjaSkill.BigLaat:
+                    target = p.BigLaat.TargetMultiplayerMatchCount;
+                    return Math.Min(_multiplayerMatchCompletedCount, target);
+            }
+            throw new ArgumentOutOfRangeException("skill");
+        }
+
+        private bool IsPowerupUsed(PowerupType powerup) {
+            return IsSet(_usedPowerups, (int)powerup);
         }
 
         public void OnLanternBuilt() { _lanternBuildCount++; OnProgress(); }
@@ -233,22 +265,47 @@ namespace NinjaCrash.Game {
                 using (Stream stream = save ? container.CreateFile(FileName) : container.OpenFile(FileName, FileMode.Open)) {
                     BinaryReader reader = new BinaryReader(stream);
                     BinaryWriter writer = new BinaryWriter(stream);
-                    void I(ref int value) { if (save) writer.Write(value); else value = reader.ReadInt32(); }
-                    void B(ref bool value) { if (save) writer.Write(value); else value = reader.ReadBoolean(); }
+                    void TransferInt(ref int value) {
+                        if (save) {
+                            writer.Write(value);
+                        } else {
+                            value = reader.ReadInt32();
+                        }
+                    }
+                    void TransferBool(ref bool value) {
+                        if (save) {
+                            writer.Write(value);
+                        } else {
+                            value = reader.ReadBoolean();
+                        }
+                    }
                     int version = Version;
-                    I(ref version);
+                    TransferInt(ref version);
                     if (version != Version) {
                         return;
                     }
-                    I(ref _lanternBuildCount); I(ref _lanternCollectCount); I(ref _enemyKillCount);
-                    I(ref _freeForAllMatchWonCount); I(ref _multiplayerMatchCompletedCount);
-                    B(ref _greatestKillMultiplierAchieved); B(ref _campaignLevelCompletedWithoutCrashing);
-                    B(ref _bombMultiKillAchieved); B(ref _twoOnTwoTeamMatchWon); B(ref _survivedSuddenDeath);
-                    B(ref _kickedFallingEnemy); B(ref _killedEnemyWhilstGroundedWithNoLanterns);
-                    B(ref _killedEnemyWhilstFalling); I(ref _unlockedNinjaSkills); I(ref _recentlyUnlockedNinjaSkills);
-                    I(ref _usedPowerups); I(ref _playedLevels); I(ref _completedCampaignLevels);
-                    I(ref _campaignCompletedDifficultyLevel); B(ref _fourPlayerMatchCompleted);
-                    B(ref _campaignLevelCompletedWithTwoNinjas); B(ref _kamikazeKillAchieved);
+                    TransferInt(ref _lanternBuildCount);
+                    TransferInt(ref _lanternCollectCount);
+                    TransferInt(ref _enemyKillCount);
+                    TransferInt(ref _freeForAllMatchWonCount);
+                    TransferInt(ref _multiplayerMatchCompletedCount);
+                    TransferBool(ref _greatestKillMultiplierAchieved);
+                    TransferBool(ref _campaignLevelCompletedWithoutCrashing);
+                    TransferBool(ref _bombMultiKillAchieved);
+                    TransferBool(ref _twoOnTwoTeamMatchWon);
+                    TransferBool(ref _survivedSuddenDeath);
+                    TransferBool(ref _kickedFallingEnemy);
+                    TransferBool(ref _killedEnemyWhilstGroundedWithNoLanterns);
+                    TransferBool(ref _killedEnemyWhilstFalling);
+                    TransferInt(ref _unlockedNinjaSkills);
+                    TransferInt(ref _recentlyUnlockedNinjaSkills);
+                    TransferInt(ref _usedPowerups);
+                    TransferInt(ref _playedLevels);
+                    TransferInt(ref _completedCampaignLevels);
+                    TransferInt(ref _campaignCompletedDifficultyLevel);
+                    TransferBool(ref _fourPlayerMatchCompleted);
+                    TransferBool(ref _campaignLevelCompletedWithTwoNinjas);
+                    TransferBool(ref _kamikazeKillAchieved);
                 }
             }
         }
