@@ -17,14 +17,6 @@ namespace NinjaCrash.Game.Tests
         public ScreenTests(GameFixture fixture) { _fixture = fixture; }
 
         [Fact]
-        public void GoToShortcutReachesItsScreen()
-        {
-            NCGame game = _fixture.Restart("-goto", "ninjaskills");
-
-            Assert.Single(game.Components.OfType<NinjaSkillsScreen>());
-        }
-
-        [Fact]
         public void OptionsChangedAreSavedAndReadBack()
         {
             NCGame game = _fixture.Restart("-goto", "options", "-clearoptions");

@@ -278,7 +278,9 @@ namespace NinjaCrash.Game
                 Action playLevel = () => StartCampaignLevel(campaign.Levels[next], match.Contender2PlayerIndex);
                 Action play = playLevel;
                 if (next == campaign.MidPointCutscene.IndexOfLevelBeforePlay)
+                {
                     play = () => ShowCutscene(new CampaignMidPoint(this, _initiatingPlayer), playLevel);
+                }
                 if (!Guide.IsTrialMode) { play(); }
                 else if (GetLevelParameters(LevelSelectMode.Campaign, campaign.Levels[next]).AvailableInTrial)
                 {
@@ -331,7 +333,9 @@ namespace NinjaCrash.Game
         {
             T result = defaultValue;
             if (value != null && (!Enum.TryParse<T>(value, true, out result) || !Enum.IsDefined(typeof(T), result)))
+            {
                 throw BadArgument(argumentName, value);
+            }
             return result;
         }
 

@@ -8,6 +8,7 @@ namespace NinjaCrash.Templates.Video
 		[ContentSerializer ( Optional = true )]
 		public string String = string.Empty;
 
+		[ContentSerializer ( Optional = true )]
 		public string BitmapFontAssetName;
 
 		[ContentSerializer ( Optional = true )]

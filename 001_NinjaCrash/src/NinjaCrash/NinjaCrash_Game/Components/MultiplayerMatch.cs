@@ -81,7 +81,11 @@ namespace NinjaCrash.Game.Components
             _matchOver = _matchOverMenuEnabled = _suddenDeath = false;
 
             var start = _level.Multiplayer;
-            int[][] sides = [[start.NinjaStartPoint1Index, start.NinjaStartPoint2Index], [start.UndeadStartPoint1Index, start.UndeadStartPoint2Index]];
+            int[][] sides =
+            {
+                new[] { start.NinjaStartPoint1Index, start.NinjaStartPoint2Index },
+                new[] { start.UndeadStartPoint1Index, start.UndeadStartPoint2Index }
+            };
             var sideCounts = new int[2];
             _joinedPlayers.Sort(new JoinedPlayerComparer().Compare);
             for (int i = 0; i < _joinedPlayers.Count; i++)
@@ -208,7 +212,7 @@ namespace NinjaCrash.Game.Components
             {
                 AddHudRenderable(t.Header, t.Position);
                 return (BitmapText)AddHudRenderable(t.ScoreText, t.Position);
-            }) : [];
+            }) : new BitmapText[0];
             if (teams)
                 _scene.Add(hud.TeamScoreSeparator, SceneDepth.HUD);
             for (int i = 0; i < _contenders.Count; i++)
