@@ -190,7 +190,8 @@ namespace NinjaCrash.Game.Tests
         [Fact]
         public void AINinjasAloneEndALastNinjaStandingMatch()
         {
-            var match = new MultiplayerMatch(_fixture.Game, PlayerIndex.One, "levels\\brightlake", GameType.LastNinjaStanding, 0, false, 1f);
+            var match = new MultiplayerMatch(_fixture.Game, PlayerIndex.One, "levels\\brightlake", GameType.LastNinjaStanding,
+                0, false, 1f);
             for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Three; player++)
                 match.AddPlayer(player, (int)player, PlayerType.AI);
             _fixture.Game.Components.Add(match);

@@ -18,10 +18,12 @@ namespace NinjaCrash.Stubs
         // Keys of each pad: up, down, left, right, then A, B, X, Y, Back, Guide, Start (SDL buttons 0 to 6).
         private static readonly Keys[][][] Pads =
         {
-            new[] { new[] { Keys.Up }, new[] { Keys.Down }, new[] { Keys.Left }, new[] { Keys.Right }, new[] { Keys.Space, Keys.Z },
-                new[] { Keys.X }, new[] { Keys.C }, new[] { Keys.V }, new[] { Keys.Escape, Keys.Back }, new[] { Keys.F1 }, new[] { Keys.Enter } },
-            new[] { new[] { Keys.W }, new[] { Keys.S }, new[] { Keys.A }, new[] { Keys.D }, new[] { Keys.G },
-                new[] { Keys.H }, new[] { Keys.J }, new[] { Keys.K }, new[] { Keys.Y }, new[] { Keys.F2 }, new[] { Keys.T } }
+            new[] { new[] { Keys.Up }, new[] { Keys.Down }, new[] { Keys.Left }, new[] { Keys.Right },
+                new[] { Keys.Space, Keys.Z }, new[] { Keys.X }, new[] { Keys.C }, new[] { Keys.V },
+                new[] { Keys.Escape, Keys.Back }, new[] { Keys.F1 }, new[] { Keys.Enter } },
+            new[] { new[] { Keys.W }, new[] { Keys.S }, new[] { Keys.A }, new[] { Keys.D },
+                new[] { Keys.G }, new[] { Keys.H }, new[] { Keys.J }, new[] { Keys.K },
+                new[] { Keys.Y }, new[] { Keys.F2 }, new[] { Keys.T } }
         };
 
         private readonly IntPtr[] _joysticks = new IntPtr[Pads.Length];

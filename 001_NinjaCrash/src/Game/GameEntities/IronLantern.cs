@@ -20,7 +20,12 @@ namespace NinjaCrash.Game.GameEntities {
             _hitPoints = context.Content.Load<LanternParameters>(ParametersAssetName).IronLantern.Renderables.Length;
         }
 
-        protected override IRenderableTemplate RenderableTemplate => _parameters.IronLantern.Renderables[^_hitPoints];
+        protected override IRenderableTemplate RenderableTemplate {
+            get {
+                var renderables = _parameters.IronLantern.Renderables;
+                return renderables[renderables.Length - _hitPoints];
+            }
+        }
 
         public override bool TryDestroy(Ninja attacker, IProjectile attackedWith) {
             bool destroyed = --_hitPoints <= 0;
