@@ -56,7 +56,7 @@ namespace NinjaCrash.Game {
             return instance;
         }
 
-        public SoundEffectInstance CreateInstance(SoundEffectTemplate template, bool loop) {
+        private SoundEffectInstance CreateInstance(SoundEffectTemplate template, bool loop) {
             _soundEffect ??= SoundEffect.FromFile(Path.Combine(_directory, "silence.wav"));
             Prune();
             SoundEffectInstance instance = _soundEffect.CreateInstance();

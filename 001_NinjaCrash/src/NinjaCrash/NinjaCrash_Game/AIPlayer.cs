@@ -247,8 +247,8 @@ namespace NinjaCrash.Game
                 direction += GetAvoidance(position, heading);
 
             // Stuck (lanterns caught under a platform, or standing over a way down?): backs away.
-            bool moving = _ninja.State == NinjaState.Flying || _ninja.State == NinjaState.Walking;
-            bool stuck = moving && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f;
+            bool flyingOrWalking = _ninja.State == NinjaState.Flying || _ninja.State == NinjaState.Walking;
+            bool stuck = flyingOrWalking && _ninja.Velocity.LengthSquared() < 0.04f && offset.LengthSquared() > 1f;
             if (_stuckTime < 0f || stuck)
                 _stuckTime += elapsedSeconds;
             else
