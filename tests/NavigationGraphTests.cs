@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -24,6 +25,17 @@ namespace NinjaCrash.Game.Tests
             Assert.Equal(new[] { 0, 1, 2 }, path.ConvertAll(n => n.Index));
             Assert.Equal(1f, graph.GetNode(0).Connections[0].Distance);
             Assert.Equal(2, graph.GetNearestNode(new Vector2(1.9f, 0.2f)).Index);
+        }
+
+        [Fact]
+        public void PathTakesTheWrapWhenItIsShorter()
+        {
+            NavigationGraph graph = NavigationGraph.Build(new World(Vector2.Zero), false);
+            var path = new List<NavigationGraph.Node>();
+            NavigationGraph.Node goal = graph.GetNearestNode(new Vector2(NavigationGraph.WorldWidth - 1f, 5f));
+
+            Assert.True(graph.FindPath(graph.GetNearestNode(new Vector2(1f, 5f)), goal, path));
+            Assert.Equal(4, path.Count);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using NinjaCrash.Templates.Parameters;
 using Xunit;
@@ -11,9 +12,12 @@ namespace NinjaCrash.Game.Tests
         [Fact]
         public void LaunchParametersTakeValuesAndFlags()
         {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             LaunchParameters.Initialize(new CommandLineArguments(new[] {
                 "-goto", "match", "-level", "Dojo", "-players", "2", "-aiplayers", "1", "-aiaptitude", "0.5",
                 "-targetscore", "7", "-screenheight", "540", "-friendlyfire", "-skiplogos", "-drawgrid" }));
+            CultureInfo.CurrentCulture = culture;
 
             Assert.Equal("match", LaunchParameters.GoTo);
             Assert.Equal("Dojo", LaunchParameters.Level);

@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace FarseerPhysics.DebugView;
 
-public class DebugViewXNA
+public class DebugViewXNA : IDisposable
 {
     private readonly World _world;
     private BasicEffect _effect;
@@ -17,6 +17,8 @@ public class DebugViewXNA
     public DebugViewXNA(World world) => _world = world;
 
     public void LoadContent(GraphicsDevice device, ContentManager content) => _effect = new BasicEffect(device) { VertexColorEnabled = true };
+
+    public void Dispose() => _effect.Dispose();
 
     public void RenderDebugData(ref Matrix projection, ref Matrix view)
     {

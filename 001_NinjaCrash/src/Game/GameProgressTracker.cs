@@ -258,6 +258,9 @@ namespace NinjaCrash.Game {
 
         private void Transfer(bool save) {
             StorageDevice device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(_playerIndex, null, null));
+            if (device == null) {
+                return;
+            }
             using (StorageContainer container = device.EndOpenContainer(device.BeginOpenContainer(StorageContainerName, null, null))) {
                 if (!save && !container.FileExists(FileName)) {
                     return;

@@ -101,7 +101,8 @@ namespace NinjaCrash.Game {
                     }
                     records[to].ConnectionIndex = connection.Index;
                     records[to].DistanceSoFar = distance;
-                    records[to].EstimatedTotalDistance = distance + Vector2.Distance(_nodePositions[to], _nodePositions[goal.Index]);
+                    // Across the wrap both ways, so that the estimate is never longer than the path.
+                    records[to].EstimatedTotalDistance = distance + GetWrappedOffset(_nodePositions[to], _nodePositions[goal.Index], true).Length();
                 }
             }
             return false;

@@ -38,7 +38,7 @@ namespace NinjaCrash.Game
         {
             using (StorageContainer container = OpenContainer())
             {
-                if (!container.FileExists(FileName))
+                if (container == null || !container.FileExists(FileName))
                     return;
                 using (BinaryReader reader = new BinaryReader(container.OpenFile(FileName, FileMode.Open)))
                 {
@@ -52,11 +52,15 @@ namespace NinjaCrash.Game
         public static void Save()
         {
             using (StorageContainer container = OpenContainer())
-            using (BinaryWriter writer = new BinaryWriter(container.CreateFile(FileName)))
             {
-                writer.Write(_musicLevel);
-                writer.Write(_effectsLevel);
-                writer.Write(_howToPlayViewed);
+                if (container == null)
+                    return;
+                using (BinaryWriter writer = new BinaryWriter(container.CreateFile(FileName)))
+                {
+                    writer.Write(_musicLevel);
+                    writer.Write(_effectsLevel);
+                    writer.Write(_howToPlayViewed);
+                }
             }
         }
 
@@ -70,6 +74,8 @@ namespace NinjaCrash.Game
         private static StorageContainer OpenContainer()
         {
             StorageDevice device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(null, null));
+            if (device == null)
+                return null;
             return device.EndOpenContainer(device.BeginOpenContainer(StorageContainerName, null, null));
         }
     }

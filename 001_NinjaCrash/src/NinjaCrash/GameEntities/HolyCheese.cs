@@ -81,6 +81,7 @@ namespace NinjaCrash.Game.GameEntities
         
         void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
+            Target = null;
             _renderable.Dispose();
             _initialized = false;
         }

@@ -42,7 +42,7 @@ namespace NinjaCrash
 
         public bool Equals(StringId other)
         {
-            bool ret = _hash == other.GetHashCode();
+            bool ret = _hash == other.GetHashCode() && _value == other._value;
             return ret;
         }
 

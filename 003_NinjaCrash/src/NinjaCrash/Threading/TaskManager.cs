@@ -59,11 +59,6 @@ namespace NinjaCrash.Threading
 
         private void BeginTask(object parameter)
         {
-            lock (_activeThreads)
-            {
-                _activeThreads.Add(Thread.CurrentThread);
-            }
-
             try
             {
                 var task = (Action)parameter;
@@ -99,6 +94,11 @@ namespace NinjaCrash.Threading
 
             var result = new Thread(BeginTask);
             result.Name = threadName;
+            lock (_activeThreads)
+            {
+                _activeThreads.Add(result);
+            }
+
             result.Start(task);
             return result;
         }

@@ -319,7 +319,10 @@ namespace NinjaCrash.Game.Components
 
             private void LoadImpl()
             {
-                _content.Load<Sprite>(_skinTemplate.SkinAssetName);
+                lock (_content)
+                {
+                    _content.Load<Sprite>(_skinTemplate.SkinAssetName);
+                }
             }
 
             public void Join()

@@ -11,7 +11,7 @@ namespace NinjaCrash.Game.Components
     {
         public World World { get { return _world; } }
 
-        protected override void UnloadContent() { _content.Dispose(); }
+        protected override void UnloadContent() { _debugView.Dispose(); _content.Dispose(); }
 
         public override void Update(GameTime gameTime) {}
 

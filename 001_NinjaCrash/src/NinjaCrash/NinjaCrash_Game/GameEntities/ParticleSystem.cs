@@ -22,6 +22,8 @@ namespace NinjaCrash.Game.GameEntities
                 Velocities = new Vector2[capacity];
                 Ages = new float[capacity];
                 Renderables = new Renderable[capacity];
+                First = 0;
+                Count = 0;
             }
         }
 

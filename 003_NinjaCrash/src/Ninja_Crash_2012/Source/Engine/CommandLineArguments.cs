@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace NinjaCrash
 {
@@ -43,8 +44,11 @@ namespace NinjaCrash
                 for (int i = 1; i < args.Length; i++)
                 {
                     string arg = args[i];
+                    float number;
 
-                    if (arg.StartsWith(NinjaCrash.CommandLineArguments.ArgumentNamePrefix))
+                    // A negative number is a value, not an argument name
+                    if (arg.StartsWith(NinjaCrash.CommandLineArguments.ArgumentNamePrefix)
+                        && !float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                     {
                         // 'arg' is a name of an argument
                         // We've finished all arguments for the previous value
@@ -196,7 +200,7 @@ namespace NinjaCrash
                 float valueAsSingle;
                 try
                 {
-                    valueAsSingle = Convert.ToSingle(value);
+                    valueAsSingle = Convert.ToSingle(value, CultureInfo.InvariantCulture);
                 }
                 catch (FormatException)
                 {
