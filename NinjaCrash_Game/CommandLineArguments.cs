@@ -34,11 +34,11 @@ namespace NinjaCrash
                 // Ensure the first element is an argument name
                 if (!args[0].StartsWith(ArgumentNamePrefix))
                 {
-                    string message = string.Format("First parameter is not an argument name. Argument names must be prefixed by '{0}'.", NinjaCrash.CommandLineArguments.ArgumentNamePrefix);
+                    string message = string.Format("First parameter is not an argument name. Argument names must be prefixed by '{0}'.", ArgumentNamePrefix);
                     throw new CommandLineArgumentsException(message);
                 }
 
-                string argName = args[0].Substring(NinjaCrash.CommandLineArguments.ArgumentNamePrefix.Length);
+                string argName = args[0].Substring(ArgumentNamePrefix.Length);
                 StartNewValuesList(argName);
 
                 for (int i = 1; i < args.Length; i++)
@@ -47,13 +47,13 @@ namespace NinjaCrash
                     float number;
 
                     // A negative number is a value, not an argument name
-                    if (arg.StartsWith(NinjaCrash.CommandLineArguments.ArgumentNamePrefix)
+                    if (arg.StartsWith(ArgumentNamePrefix)
                         && !float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                     {
                         // 'arg' is a name of an argument
                         // We've finished all arguments for the previous value
                         CommitCurrentValuesList();
-                        argName = arg.Substring(NinjaCrash.CommandLineArguments.ArgumentNamePrefix.Length);
+                        argName = arg.Substring(ArgumentNamePrefix.Length);
                         // Now, reset the values list and set a new current argument name
                         StartNewValuesList(argName);
                     }
@@ -76,7 +76,7 @@ namespace NinjaCrash
         {
             if (argName.Length == 0)
             {
-                string message = string.Format("'{0}' must be followed by an argument name.", NinjaCrash.CommandLineArguments.ArgumentNamePrefix);
+                string message = string.Format("'{0}' must be followed by an argument name.", ArgumentNamePrefix);
                 throw new CommandLineArgumentsException(message);
             }
             if (_argMap.ContainsKey(argName))
