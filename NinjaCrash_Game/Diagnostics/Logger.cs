@@ -104,11 +104,11 @@ namespace NinjaCrash.Diagnostics
                 // Remove everything in the StringBuilder.
                 sb.Remove(0, sb.Length);
 
-                string timestamp = string.Format("[{0}]", level).ToUpper();
+                string levelTag = string.Format("[{0}]", level).ToUpper();
                 DateTime now = DateTime.Now;
                 string dateStamp = now.ToString("yyyy/MM/dd HH:mm:ss:fff");
                 DebugWriter.WriteLine("{0,-7} {1} {2}",
-                    timestamp,
+                    levelTag,
                     dateStamp,
                     message);
 
