@@ -48,8 +48,8 @@ namespace NinjaCrash
                     string entryName = assetName.Substring(index + 1);
 
                     var archive = base.Load<Archive>(archiveName);
-                    bool globalAssetExists = archive.TryGetAsset(entryName, out asset);
-                    if (!globalAssetExists)
+                    bool entryExists = archive.TryGetAsset(entryName, out asset);
+                    if (!entryExists)
                     {
                         throw new ContentLoadException(
                             string.Format(
