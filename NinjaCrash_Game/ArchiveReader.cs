@@ -19,8 +19,8 @@ namespace NinjaCrash
             {
                 // Drat - BinaryReader has no way to skip a string!
                 string entryName = input.ReadString();
-                object obj = input.ReadObject<object>();
-                result.AddEntry(entryName, obj);
+                object asset = input.ReadObject<object>();
+                result.AddEntry(entryName, asset);
             }
 
             return result;
