@@ -66,11 +66,11 @@ namespace NinjaCrash.Collections
         private bool Add(Node[] data, int[] bucketStartIndices, ref int count, ref T item)
         {
             int bucket = GetBucket(ref item, bucketStartIndices.Length);
-            int previousIndex;
+            int bucketStart;
             int indexOfNext;
             bool bucketHasExistingItems = bucketStartIndices[bucket] != -1;
 
-            previousIndex = bucketStartIndices[bucket];
+            bucketStart = bucketStartIndices[bucket];
             if (!bucketHasExistingItems)
             {
                 bucketStartIndices[bucket] = count;
@@ -78,7 +78,7 @@ namespace NinjaCrash.Collections
             else
             {
                 int indexOfPrevious = -1;
-                for (indexOfNext = previousIndex; indexOfNext != -1; indexOfNext = data[indexOfNext].IndexOfNext)
+                for (indexOfNext = bucketStart; indexOfNext != -1; indexOfNext = data[indexOfNext].IndexOfNext)
                 {
                     if (!_comparer.Equals(data[indexOfNext].Item, item))
                     {
