@@ -46,8 +46,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 				
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.BatSwarm, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.BatSwarm, NinjaCrash_Game", true);
 			}
 		}
 	}

@@ -12,8 +12,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.Cheddarmancer, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.Cheddarmancer, NinjaCrash_Game", true);
 			}
 		}
 

@@ -76,8 +76,7 @@ namespace NinjaCrash.Templates.GameEntities
         {
             get
             {
-                Type floatingPlatformType = Type.GetType("NinjaCrash.Game.GameEntities.FloatingPlatform, NinjaCrash_Game", true, false);
-                return floatingPlatformType;
+                return Type.GetType("NinjaCrash.Game.GameEntities.FloatingPlatform, NinjaCrash_Game", true, false);
             }
         }
 

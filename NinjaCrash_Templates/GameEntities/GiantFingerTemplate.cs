@@ -12,8 +12,7 @@ namespace NinjaCrash.Templates.GameEntities
         {
             get
             {
-                Type giantFingerType = Type.GetType("NinjaCrash.Game.GameEntities.GiantFinger, NinjaCrash_Game", true, false);
-                return giantFingerType;
+                return Type.GetType("NinjaCrash.Game.GameEntities.GiantFinger, NinjaCrash_Game", true, false);
             }
         }
 

@@ -22,8 +22,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.Effects.Glow, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.Effects.Glow, NinjaCrash_Game", true);
 			}
 		}
 	}

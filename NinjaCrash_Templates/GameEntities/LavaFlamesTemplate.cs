@@ -31,8 +31,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.Hazards.LavaFlames, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.Hazards.LavaFlames, NinjaCrash_Game", true);
 			}
 		}
 

@@ -44,8 +44,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 				
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.Ocean, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.Ocean, NinjaCrash_Game", true);
 			}
 		}
 	}

@@ -85,8 +85,7 @@ namespace NinjaCrash.Templates.GameEntities
         {
             get
             {
-                Type particleSystemType = Type.GetType("NinjaCrash.Game.GameEntities.ParticleSystem, NinjaCrash_Game", true, false);
-                return particleSystemType;
+                return Type.GetType("NinjaCrash.Game.GameEntities.ParticleSystem, NinjaCrash_Game", true, false);
             }
         }
 

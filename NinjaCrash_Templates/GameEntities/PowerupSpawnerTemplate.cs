@@ -11,8 +11,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.PowerupSpawner, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.PowerupSpawner, NinjaCrash_Game", true);
 			}
 		}
 	}

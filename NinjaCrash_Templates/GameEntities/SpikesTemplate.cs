@@ -20,8 +20,7 @@ namespace NinjaCrash.Templates.GameEntities {
 		Type IGameEntityTemplate.GameEntityType {
 			get {
 				
-				var ret = Type.GetType("NinjaCrash.Game.GameEntities.Hazards.Spikes, NinjaCrash_Game", true);
-				return ret;
+				return Type.GetType("NinjaCrash.Game.GameEntities.Hazards.Spikes, NinjaCrash_Game", true);
 			}
 		}
 	}
