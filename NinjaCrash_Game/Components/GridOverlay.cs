@@ -15,13 +15,13 @@ namespace NinjaCrash.Game.Components {
             _game = game;
         }
 
-        int Microsoft.Xna.Framework.IDrawable.DrawOrder {
+        int IDrawable.DrawOrder {
             get {
                 return 0;
             }
         }
 
-        bool Microsoft.Xna.Framework.IDrawable.Visible {
+        bool IDrawable.Visible {
             get {
                 return true;
             }
