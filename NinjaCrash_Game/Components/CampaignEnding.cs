@@ -147,10 +147,6 @@ namespace NinjaCrash.Game.Components
 
         protected override void UnloadContent() { _unloaded = true; }
 
-        #region Anonymous Methods
-
         private void StopCreditMessages() { StopCreditMessage(0); StopCreditMessage(1); }
-        #endregion
-
     }
 }

@@ -151,10 +151,6 @@ namespace NinjaCrash.Game.Components
 
         protected bool IsDisposed { get { return _disposed; } }
 
-        #region Anonymous Methods
-
         private void HoldFadeColor() { _fade.FromColor = _fade.ToColor; }
-
-        #endregion
     }
 }
