@@ -97,7 +97,7 @@ namespace NinjaCrash.Game.Components
                 var ninja = SpawnNinja(contender, _level.SpawnPoints[sides[side][sideCounts[side]++]]);
                 contender.Player = joined.PlayerType == PlayerType.Local
                     ? new LocalPlayer(_context, joined.PlayerIndex) { Ninja = ninja }
-                    : (Player)new AIPlayer(_context, ninja, _aiAptitude);
+                    : new AIPlayer(_context, ninja, _aiAptitude);
             }
             CreateHud();
             _context.Timeline.AddEvent(() => ShowMessage(_parameters.Messages.GetReady, () =>
