@@ -25,9 +25,9 @@ namespace NinjaCrash.Game.Components
         private readonly PlayerIndex _initiatingPlayer;
         private readonly bool _teams;
         private readonly int _aiPlayers;
-        private readonly PlayerState[] _states = new PlayerState[4];
-        private readonly int[] _characterIndices = new int[4];
-        private readonly Team[] _playerTeams = new Team[4];
+        private readonly PlayerState[] _states = new PlayerState[GameConstants.PlayerCount];
+        private readonly int[] _characterIndices = new int[GameConstants.PlayerCount];
+        private readonly Team[] _playerTeams = new Team[GameConstants.PlayerCount];
         private readonly List<Renderable> _renderables = new();
         private readonly List<Renderable> _arrows = new();
         private ContentManager _content;
@@ -83,7 +83,7 @@ namespace NinjaCrash.Game.Components
             var teamSelect = _parameters.TeamSelect;
             Array.ForEach(_teamSelect ? teamSelect.Backgrounds : avatarSelect.Backgrounds, template => Add(template, Vector2.Zero, SceneDepth.Background));
             Array.ForEach(_teamSelect ? teamSelect.Foregrounds : avatarSelect.Foregrounds, template => Add(template, Vector2.Zero, SceneDepth.Foreground));
-            for (int player = 0; player < 4; player++)
+            for (int player = 0; player < GameConstants.PlayerCount; player++)
             {
                 PlayerState state = _states[player];
                 if (_teamSelect)
@@ -113,7 +113,7 @@ namespace NinjaCrash.Game.Components
             _arrows.ForEach(arrow => arrow.Visible = _arrowsVisible);
             int joined = Count(i => _states[i] != PlayerState.Absent);
             Renderable prompt = Count(i => _states[i] == PlayerState.Choosing) > 0 ? null
-                : (_teamSelect ? FillWithAIPlayers(false) : joined + AIPlayerCount(joined) >= 2) ? _pressStartPrompt : _insufficientPlayersPrompt;
+                : (_teamSelect ? FillWithAIPlayers(false) : joined + AIPlayerCount(joined) >= GameConstants.MinCompetitivePlayers) ? _pressStartPrompt : _insufficientPlayersPrompt;
             if (prompt == _promptRenderable) { return; }
             _promptRenderable?.Visible = false;
             _timeline.CancelAll(TogglePromptVisibility);
@@ -157,14 +157,14 @@ namespace NinjaCrash.Game.Components
 
         private int TeamCount(Team team) { return Count(i => _states[i] == PlayerState.Ready && _playerTeams[i] == team); }
 
-        private int AIPlayerCount(int joined) { return Math.Min(_aiPlayers, 4 - joined); }
+        private int AIPlayerCount(int joined) { return Math.Min(_aiPlayers, GameConstants.PlayerCount - joined); }
 
         // apply false: only counts; says whether both teams have players.
         private bool FillWithAIPlayers(bool apply)
         {
             int ninjas = TeamCount(Team.Ninja), undead = TeamCount(Team.Undead);
             int aiPlayers = AIPlayerCount(ninjas + undead);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConstants.PlayerCount; i++)
             {
                 if (_states[i] == PlayerState.Ready || aiPlayers-- <= 0) { continue; }
                 Team team = ninjas <= undead ? Team.Ninja : Team.Undead;
@@ -185,7 +185,7 @@ namespace NinjaCrash.Game.Components
             _timeline.AddTime(elapsedSeconds);
             _scene.Update(elapsedSeconds);
             bool teamSelect = _teamSelect;
-            for (int player = 0; player < 4 && !_finished && teamSelect == _teamSelect; player++)
+            for (int player = 0; player < GameConstants.PlayerCount && !_finished && teamSelect == _teamSelect; player++)
             {
                 UpdatePlayer(player, GamePadInputSource.FromPlayerIndex((PlayerIndex)player));
             }
@@ -207,13 +207,13 @@ namespace NinjaCrash.Game.Components
             if (_teamSelect && leader && b) { _teamSelect = false; }
             else if (_teamSelect)
             {
-                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team || TeamCount(team) >= 2) { return; }
+                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team || TeamCount(team) >= GameConstants.MaxPlayersPerTeam) { return; }
                 _playerTeams[player] = team;
             }
             else if (go)
             {
                 int joined = 0;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GameConstants.PlayerCount; i++)
                 {
                     _playerTeams[i] = _states[i] == PlayerState.Ready && joined++ % 2 == 1 ? Team.Undead : Team.Ninja;
                 }
