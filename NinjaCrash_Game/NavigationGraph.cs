@@ -112,7 +112,7 @@ namespace NinjaCrash.Game {
             value = _nodePositions[index];
         }
 
-        public struct Node : IEquatable<NavigationGraph.Node> {
+        public struct Node : IEquatable<Node> {
             private readonly NavigationGraph _graph;
             private readonly int _index;
 
@@ -141,7 +141,7 @@ namespace NinjaCrash.Game {
                 }
             }
 
-            public bool Equals(NavigationGraph.Node other) {
+            public bool Equals(Node other) {
                 return _graph == other._graph && _index == other._index;
             }
 
@@ -150,7 +150,7 @@ namespace NinjaCrash.Game {
             }
         }
 
-        public struct Connection : IEquatable<NavigationGraph.Connection> {
+        public struct Connection : IEquatable<Connection> {
             private readonly NavigationGraph _graph;
             private readonly int _index;
 
@@ -183,7 +183,7 @@ namespace NinjaCrash.Game {
                 }
             }
 
-            public bool Equals(NavigationGraph.Connection other) {
+            public bool Equals(Connection other) {
                 return _graph == other._graph && _index == other._index;
             }
 
@@ -192,7 +192,7 @@ namespace NinjaCrash.Game {
             }
         }
 
-        public struct ConnectionList : ICollection<NavigationGraph.Connection>, IList<NavigationGraph.Connection> {
+        public struct ConnectionList : ICollection<Connection>, IList<Connection> {
             private readonly NavigationGraph _graph;
             private readonly int _connectionsFromIndex;
             private readonly int _connectionsToIndex;
@@ -209,7 +209,7 @@ namespace NinjaCrash.Game {
                 }
             }
 
-            public NavigationGraph.Connection this[int index] {
+            public Connection this[int index] {
                 get {
                     return new Connection(_graph, _connectionsFromIndex + index);
                 }
@@ -218,29 +218,29 @@ namespace NinjaCrash.Game {
                 }
             }
 
-            public int IndexOf(NavigationGraph.Connection item) {
+            public int IndexOf(Connection item) {
                 return item.Index >= _connectionsFromIndex && item.Index < _connectionsToIndex ? item.Index - _connectionsFromIndex : -1;
             }
 
-            public bool Contains(NavigationGraph.Connection item) {
+            public bool Contains(Connection item) {
                 return IndexOf(item) != -1;
             }
 
-            public void CopyTo(NavigationGraph.Connection[] array, int arrayIndex) {
+            public void CopyTo(Connection[] array, int arrayIndex) {
                 for (int i = 0; i < Count; ++i) {
                     array[arrayIndex + i] = this[i];
                 }
             }
 
-            public void Add(NavigationGraph.Connection item) {
+            public void Add(Connection item) {
                 throw new NotSupportedException();
             }
 
-            public void Insert(int index, NavigationGraph.Connection item) {
+            public void Insert(int index, Connection item) {
                 throw new NotSupportedException();
             }
 
-            public bool Remove(NavigationGraph.Connection item) {
+            public bool Remove(Connection item) {
                 throw new NotSupportedException();
             }
 
@@ -248,7 +248,7 @@ namespace NinjaCrash.Game {
                 return new Enumerator(_graph, _connectionsFromIndex, _connectionsToIndex);
             }
 
-            IEnumerator<NavigationGraph.Connection> IEnumerable<NavigationGraph.Connection>.GetEnumerator() {
+            IEnumerator<Connection> IEnumerable<Connection>.GetEnumerator() {
                 return GetEnumerator();
             }
 
@@ -256,21 +256,21 @@ namespace NinjaCrash.Game {
                 return GetEnumerator();
             }
 
-            bool ICollection<NavigationGraph.Connection>.IsReadOnly {
+            bool ICollection<Connection>.IsReadOnly {
                 get {
                     return true;
                 }
             }
 
-            void ICollection<NavigationGraph.Connection>.Clear() {
+            void ICollection<Connection>.Clear() {
                 throw new NotSupportedException();
             }
 
-            void IList<NavigationGraph.Connection>.RemoveAt(int index) {
+            void IList<Connection>.RemoveAt(int index) {
                 throw new NotSupportedException();
             }
 
-            public struct Enumerator : IEnumerator<NavigationGraph.Connection>, IDisposable, IEnumerator {
+            public struct Enumerator : IEnumerator<Connection>, IDisposable, IEnumerator {
                 private readonly NavigationGraph _graph;
                 private int _connectionsCurrentIndex;
                 private readonly int _connectionsToIndex;
@@ -281,7 +281,7 @@ namespace NinjaCrash.Game {
                     _connectionsToIndex = connectionsToIndex;
                 }
 
-                public NavigationGraph.Connection Current {
+                public Connection Current {
                     get {
                         return new Connection(_graph, _connectionsCurrentIndex);
                     }
