@@ -138,30 +138,30 @@ namespace NinjaCrash.Game.Gui {
             _screenItems[_focusedItemIndex].Show(hasFocus);
         }
 
-        private sealed class BreakScreenItem : Screen.IScreenItem {
-            void Screen.IScreenItem.Show(bool hasFocus) {
+        private sealed class BreakScreenItem : IScreenItem {
+            void IScreenItem.Show(bool hasFocus) {
             }
 
-            void Screen.IScreenItem.Hide() {
+            void IScreenItem.Hide() {
             }
 
-            bool Screen.IScreenItem.IsFocusable {
+            bool IScreenItem.IsFocusable {
                 get {
                     return false;
                 }
             }
 
-            void Screen.IScreenItem.Next() {
+            void IScreenItem.Next() {
             }
 
-            void Screen.IScreenItem.Prev() {
+            void IScreenItem.Prev() {
             }
 
-            bool Screen.IScreenItem.Click() {
+            bool IScreenItem.Click() {
                 return false;
             }
 
-            int Screen.IScreenItem.Value {
+            int IScreenItem.Value {
                 get {
                     return 0;
                 }
@@ -169,7 +169,7 @@ namespace NinjaCrash.Game.Gui {
                 }
             }
 
-            bool Screen.IScreenItem.Enabled {
+            bool IScreenItem.Enabled {
                 get {
                     return false;
                 }
