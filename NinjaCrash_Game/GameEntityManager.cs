@@ -9,8 +9,8 @@ namespace NinjaCrash.Game {
         private bool _updating;
         private readonly List<IGameEntity> _entities = new(), _added = new(), _removed = new();
 
-        public const float WorldWidth = 1280 / GameConstants.PixelsPerMeter;
-        public const float SouthBorder = 720 / GameConstants.PixelsPerMeter + 1;
+        public const float WorldWidth = Video.Scene.VirtualWidth / GameConstants.PixelsPerMeter;
+        public const float SouthBorder = Video.Scene.VirtualHeight / GameConstants.PixelsPerMeter + 1;
 
         internal GameContext Context { get; set; }
 
