@@ -36,7 +36,7 @@ namespace NinjaCrash.Game
 
         static GamePadInputSource()
         {
-            _inputSources = Enumerable.Range(0, 4).Select(i => new GamePadInputSource((PlayerIndex) i)).ToArray();
+            _inputSources = Enumerable.Range(0, GameConstants.PlayerCount).Select(i => new GamePadInputSource((PlayerIndex) i)).ToArray();
         }
 
         public static IList<GamePadInputSource> All => _inputSources;

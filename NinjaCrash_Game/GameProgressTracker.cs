@@ -59,7 +59,7 @@ namespace NinjaCrash.Game {
 
         private const string ParametersAssetName = "gameparameters#parameters\\gameprogresstracker";
 
-        private static readonly GameProgressTracker[] _trackers = new GameProgressTracker[4];
+        private static readonly GameProgressTracker[] _trackers = new GameProgressTracker[GameConstants.PlayerCount];
         private static GameProgressTrackerParameters _parameters;
         private static NinjaParameters _ninjaParameters;
         private static bool _clearProgress;

@@ -319,7 +319,7 @@ namespace NinjaCrash.Game
                         return;
                     }
                     var match = CreateMultiplayerMatch(_goToLevel);
-                    for (int i = 0; i < Math.Min(4, players + _aiPlayers); i++)
+                    for (int i = 0; i < Math.Min(GameConstants.PlayerCount, players + _aiPlayers); i++)
                     {
                         AddPlayer(match, (PlayerIndex)i, i, (Team)(i % 2), i < players ? PlayerType.Local : PlayerType.AI);
                     }
