@@ -206,8 +206,8 @@ namespace NinjaCrash.Game.GameEntities
 
         private bool Visible
         {
-            get { return ((Renderable)_sprite).Visible; }
-            set { ((Renderable)_sprite).Visible = value; }
+            get { return _sprite.Visible; }
+            set { _sprite.Visible = value; }
         }
 
         private void ToggleVisibility()
@@ -313,7 +313,7 @@ namespace NinjaCrash.Game.GameEntities
             AbstractState state)
         {
             _sprite.PlaybackRate = 1.0f;
-            ((Renderable)_lanternBuildPrompt).Visible = false;
+            _lanternBuildPrompt.Visible = false;
         }
 
         public void DieUnconditionally()

@@ -24,7 +24,7 @@ namespace NinjaCrash.Game.GameEntities.Effects
 
         void IGameEntity.Dispose(GameEntityManager gameObjectManager)
         {
-            ((Renderable)_sprite).Dispose();
+            _sprite.Dispose();
             _disposed = true;
         }
         

@@ -25,7 +25,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards
             if (_flameSprite.IsAnimationFinished())
             {
                 _flameBody.Enabled = false;
-                ((Renderable)_flameSprite).Visible = false;
+                _flameSprite.Visible = false;
             }
         }
 
