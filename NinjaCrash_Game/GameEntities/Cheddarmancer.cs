@@ -252,19 +252,19 @@ namespace NinjaCrash.Game.GameEntities {
         private abstract class State {
         }
 
-        private sealed class WaitingState : Cheddarmancer.State {
+        private sealed class WaitingState : State {
         }
 
-        private sealed class PanickingState : Cheddarmancer.State {
+        private sealed class PanickingState : State {
         }
 
-        private sealed class BuildingLanternsState : Cheddarmancer.State {
+        private sealed class BuildingLanternsState : State {
         }
 
-        private sealed class ThrowingFireballsState : Cheddarmancer.State {
+        private sealed class ThrowingFireballsState : State {
         }
 
-        private class AerialFightingState : Cheddarmancer.State {
+        private class AerialFightingState : State {
         }
     }
 }

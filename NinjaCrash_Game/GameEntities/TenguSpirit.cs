@@ -228,22 +228,22 @@ namespace NinjaCrash.Game.GameEntities {
         private interface IState {
         }
 
-        private abstract class State : TenguSpirit.IState {
+        private abstract class State : IState {
         }
 
-        private sealed class SpawningState : TenguSpirit.State {
+        private sealed class SpawningState : State {
         }
 
-        private sealed class FollowingOwnerState : TenguSpirit.State {
+        private sealed class FollowingOwnerState : State {
         }
 
-        private sealed class AttackingState : TenguSpirit.State {
+        private sealed class AttackingState : State {
         }
 
-        private sealed class FadingState : TenguSpirit.State {
+        private sealed class FadingState : State {
         }
 
-        private sealed class ChasingState : TenguSpirit.State {
+        private sealed class ChasingState : State {
         }
     }
 }

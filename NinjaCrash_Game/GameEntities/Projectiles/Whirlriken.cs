@@ -48,22 +48,22 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
             }
         }
 
-        private abstract class LethalState : Whirlriken.IState {
+        private abstract class LethalState : IState {
         }
 
-        private sealed class LaunchingState : Whirlriken.LethalState {
+        private sealed class LaunchingState : LethalState {
         }
 
-        private sealed class OrbitingState : Whirlriken.LethalState {
+        private sealed class OrbitingState : LethalState {
         }
 
-        private sealed class ReleasedState : Whirlriken.LethalState {
+        private sealed class ReleasedState : LethalState {
         }
 
-        private sealed class InertState : Whirlriken.IState {
+        private sealed class InertState : IState {
         }
 
-        private sealed class CollectedState : Whirlriken.IState {
+        private sealed class CollectedState : IState {
         }
 
         private interface IState {
