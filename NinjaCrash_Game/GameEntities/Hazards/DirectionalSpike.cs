@@ -10,8 +10,8 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
     internal sealed partial class DirectionalSpike : ISpike, IHazard, IGameEntity {
         private const string ParametersAssetName = "parameters\\directionalspike";
         private readonly GameContext _context;
-        private readonly float _coefficient1;
-        private readonly float _coefficient2;
+        private readonly float _baseOffset;
+        private readonly float _tipOffset;
 
         public Vector2 Normal {
             get {
@@ -64,16 +64,16 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
             _body = body;
             _localPosition = localPosition;
             _normal = angle.ToUnitVector();
-            _coefficient1 = Vector2.Dot(_normal, localPosition);
-            _coefficient2 = _coefficient1 + _parameters.CollisionVolumeRadius;
+            _baseOffset = Vector2.Dot(_normal, localPosition);
+            _tipOffset = _baseOffset + _parameters.CollisionVolumeRadius;
             FixtureFactory.AttachCircle(_parameters.CollisionVolumeRadius, 0f, body, localPosition, this).OnCollision += (fixtureA, fixtureB, contact) => {
-                if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _coefficient1)
+                if (!fixtureB.IsSensor && Vector2.Dot(_normal, _body.GetLocalPoint(fixtureB.Body.Position)) > _baseOffset)
                     PiercedSomething?.Invoke(this, EventArgs.Empty);
                 return true;
             };
         }
 
-        public Vector2 TipPosition => _body.GetWorldPoint(_localPosition + _normal * (_coefficient2 - _coefficient1));
+        public Vector2 TipPosition => _body.GetWorldPoint(_localPosition + _normal * (_tipOffset - _baseOffset));
 
         public void CreateImpactEffect() {
             _context.GameEntities.Add(new StationaryEffect(_context, _parameters.SpikeImpactEffect, SceneDepth.Effects, TipPosition));
