@@ -16,7 +16,7 @@ namespace NinjaCrash.Game.GameEntities
         private FingerState _state;
         private bool _initialized;
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager)
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             _watchRegionBody.Dispose();
             _fingerBody.Dispose();

@@ -19,7 +19,7 @@ namespace NinjaCrash.Game.GameEntities
 
         private void SpawnPowerup() { _spawnPowerup = true; }
 
-        void IGameEntity.Initialize(GameEntityManager gameObjectManager)
+        void IGameEntity.Initialize(GameEntityManager gameEntityManager)
         {
             _spawnPowerup = false;
             QueueSpawnPowerup();

@@ -14,7 +14,7 @@ namespace NinjaCrash.Game.GameEntities.Effects
         private readonly GameContext _context;
         private bool _initialized;
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager)
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             _renderable.Dispose();
             _initialized = false;

@@ -14,7 +14,7 @@ namespace NinjaCrash.Game.GameEntities.Effects {
         void IGameEntity.PostWorldStepUpdate(float elapsedSeconds) {
         }
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager) {
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             _text.Dispose();
             _disposed = true;
         }

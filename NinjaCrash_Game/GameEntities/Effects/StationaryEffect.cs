@@ -22,7 +22,7 @@ namespace NinjaCrash.Game.GameEntities.Effects
             _position = position;
         }
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager)
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             _sprite.Dispose();
             _disposed = true;

@@ -12,7 +12,7 @@ namespace NinjaCrash.Game.GameEntities.Hazards {
 
         private bool _initialized;
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager) {
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             _body.Dispose();
             _renderable.Dispose();
             _initialized = false;

@@ -12,7 +12,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
     {
         #region IGameEntity Members
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager)
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
             _body.Dispose();
             _renderable.Dispose();

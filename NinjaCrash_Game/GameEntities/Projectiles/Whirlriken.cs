@@ -17,7 +17,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles {
         private float _time;
         private bool _initialized;
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager) {
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager) {
             _body.Dispose();
             _sprite.Dispose();
             _soundEffect.Dispose();
