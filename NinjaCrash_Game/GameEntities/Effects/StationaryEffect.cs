@@ -22,9 +22,9 @@ namespace NinjaCrash.Game.GameEntities.Effects
             _position = position;
         }
 
-        void IGameEntity.Dispose(GameEntityManager gameObjectManager)
+        void IGameEntity.Dispose(GameEntityManager gameEntityManager)
         {
-            ((Renderable)_sprite).Dispose();
+            _sprite.Dispose();
             _disposed = true;
         }
         
