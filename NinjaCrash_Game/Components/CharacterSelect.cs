@@ -113,7 +113,8 @@ namespace NinjaCrash.Game.Components
             _arrows.ForEach(arrow => arrow.Visible = _arrowsVisible);
             int joined = Count(i => _states[i] != PlayerState.Absent);
             Renderable prompt = Count(i => _states[i] == PlayerState.Choosing) > 0 ? null
-                : (_teamSelect ? FillWithAIPlayers(false) : joined + AIPlayerCount(joined) >= GameConstants.MinCompetitivePlayers) ? _pressStartPrompt : _insufficientPlayersPrompt;
+                : (_teamSelect ? FillWithAIPlayers(false) : joined + AIPlayerCount(joined) >= GameConstants.MinCompetitivePlayers)
+                ? _pressStartPrompt : _insufficientPlayersPrompt;
             if (prompt == _promptRenderable) { return; }
             _promptRenderable?.Visible = false;
             _timeline.CancelAll(TogglePromptVisibility);
@@ -207,7 +208,8 @@ namespace NinjaCrash.Game.Components
             if (_teamSelect && leader && b) { _teamSelect = false; }
             else if (_teamSelect)
             {
-                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team || TeamCount(team) >= GameConstants.MaxPlayersPerTeam) { return; }
+                if (state != PlayerState.Ready || !leftOrRight || _playerTeams[player] == team
+                    || TeamCount(team) >= GameConstants.MaxPlayersPerTeam) { return; }
                 _playerTeams[player] = team;
             }
             else if (go)

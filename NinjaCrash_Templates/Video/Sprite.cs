@@ -30,9 +30,7 @@ namespace NinjaCrash.Video
         /// <param name="animationId">The ID of the animation to get.</param>
         public Animation GetAnimation(StringId animationId)
         {
-            var ret = _animations[animationId];
-
-            return ret;
+            return _animations[animationId];
         }
     }
 }

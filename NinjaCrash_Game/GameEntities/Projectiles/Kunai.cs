@@ -34,11 +34,7 @@ namespace NinjaCrash.Game.GameEntities.Projectiles
 
         public Vector2 Position { get { return _body.Position; } }
 
-        #region Anonymous Methods
-
         private void SetAsLethalToOwner() { _lethalToOwner = true; }
-
-        #endregion
 
         private KunaiParameters _parameters;
         private bool _disposed, _collected, _lethalToOwner, _inert;
