@@ -9,8 +9,8 @@ namespace NinjaCrash.Game {
         private bool _updating;
         private readonly List<IGameEntity> _entities = new(), _added = new(), _removed = new();
 
-        public const float WorldWidth = Video.Scene.VirtualWidth / GameConstants.PixelsPerMeter;
-        public const float SouthBorder = Video.Scene.VirtualHeight / GameConstants.PixelsPerMeter + 1;
+        public const float WorldWidth = NavigationGraph.WorldWidth;
+        public const float SouthBorder = NavigationGraph.WorldHeight + 1;
 
         internal GameContext Context { get; set; }
 
